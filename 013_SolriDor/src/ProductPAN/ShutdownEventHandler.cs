@@ -1,0 +1,9 @@
+using System;
+
+namespace SolriDor.ProductPAN
+{
+    /// <summary>
+    /// Receives shutdown progress as a text message.
+    /// </summary>
+    public delegate void ShutdownEventHandler(String progress);
+}

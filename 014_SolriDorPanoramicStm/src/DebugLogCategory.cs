@@ -32,7 +32,20 @@ namespace SolriDor.Panoramic.Stm
         FactoryTestError = 0x51,
 
         DevelopmentLifeTest = 0xF0,
-        DevelopmentShortTest = 0xF1
+        DevelopmentShortTest = 0xF1,
+
+        // Names used by the panoramic parts (issue 9); joins are listed in PanoramicTypes.cs.
+        STM_STATE_PROCEDURE_UPDATE = Maintenance,
+        AcquisitionImageRetransmitRT = AcquisitionImageRetransmit,
+        MoveToPrepare = AcquisitionMoveToPosition,
+        RtcDevelopmentLifeTest = DevelopmentLifeTest,
+        RtcMovingColumn = AcquisitionColumnMotion,
+        SensorPreparationMotionToReady = AcquisitionMotionToReady,
+        STM_STATE_ACS_CALIB = 5,
+        STM_STATE_ACS_OFFSET = 6,
+        AcquisitionOpeningStabilizeStop = 7,
+        RtcFocusedTestSetup = 8,
+        RtcLifeTestSetup = 9,
     }
 
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 
 using SolriDor.ProductPAN;
-using SolriDor.ProductPAN.PanoramicConfiguration;
+using static SolriDor.ProductPAN.PanoramicConfiguration;
 
 namespace SolriDor.Panoramic.Stm
 {

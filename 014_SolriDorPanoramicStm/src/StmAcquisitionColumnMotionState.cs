@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using SolriDor.ProductPAN;
-using SolriDor.PanoramicCommon;
 
 namespace SolriDor.Panoramic.Stm
 {

@@ -9,7 +9,7 @@ using System;
 using System.Diagnostics;
 using System.Threading;
 using SolriDor.ProductPAN;
-using SolriDor.ProductPAN.PanoramicConfiguration;
+using static SolriDor.ProductPAN.PanoramicConfiguration;
 using SensorMessageCode = SolriDor.ProductPAN.MessageCode;
 
 namespace SolriDor.Panoramic.Stm

@@ -414,5 +414,12 @@ namespace SolriDor.Panoramic.Stm
         }
 
         #endregion ## Override
+
+        /// <summary>
+        /// This state never arms its timer, so there is nothing to do when it fires.
+        /// </summary>
+        protected override void OnStateTimer(object args)
+        {
+        }
     }
 }

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Threading;
 using SolriDor.Common;
 using SolriDor.ProductPAN;
-using SolriDor.ProductPAN.PanoramicConfiguration;
+using static SolriDor.ProductPAN.PanoramicConfiguration;
 
 namespace SolriDor.Panoramic.Stm
 {
@@ -189,7 +189,7 @@ namespace SolriDor.Panoramic.Stm
         /// VerifySystemCanChange agrees. If the gate is closed, nothing is recorded and the result
         /// is false.
         /// </summary>
-        protected virtual bool UpdateVerifySystem(StmSignal signal, int state, int substate, bool verify)
+        protected virtual bool UpdateVerifySystem(StmSignal signal, int state, int substate = 0, bool verify = true)
         {
             lock (ChangeStateLock)
             {

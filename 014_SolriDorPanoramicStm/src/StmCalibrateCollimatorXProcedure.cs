@@ -4,7 +4,7 @@ using System.Threading;
 
 using SolriDor.Common;
 using SolriDor.ProductPAN;
-using SolriDor.ProductPAN.PanoramicConfiguration;
+using static SolriDor.ProductPAN.PanoramicConfiguration;
 
 namespace SolriDor.Panoramic.Stm
 {

@@ -8,7 +8,13 @@ namespace SolriDor.Panoramic.Stm
     /// <summary>
     /// Identifies which side sent or receives a signal; Own refers to the state machine itself.
     /// </summary>
-    public enum StmSignal { Unknown, RealTime, Sensor, ControlModule, Own };
+    public enum StmSignal { Unknown, RealTime, Sensor, ControlModule, Own,
+
+        // Names used by the panoramic parts (issue 9); joins are listed in PanoramicTypes.cs.
+        FromControlModule = ControlModule,
+        FromRealTime = RealTime,
+        FromSensor = Sensor,
+    };
 
     public interface IStmSignalConnector
     {
@@ -34,7 +40,7 @@ namespace SolriDor.Panoramic.Stm
     {
         bool EnterProcedure(MaintenanceProcedure procedure);
         void ExitProcedure();
-        void OnProcedureSignal(StmBaseMaintenanceProcedure procedure, StmSignal signal, StmToRealTimeEventArgs rtcArgs, StmToSensorEventArgs scArgs, StmToControlModuleEventArgs cmArgs);
+        void OnProcedureSignal(StmBaseMaintenanceProcedure procedure, StmSignal signal, StmToRealTimeEventArgs rtcArgs, StmToSensorEventArgs scArgs = null, StmToControlModuleEventArgs cmArgs = null);
     }
 
     public interface IStmCommunicableToStm<T> where T : EventAgrsLink<T>, new()
@@ -73,6 +79,14 @@ namespace SolriDor.Panoramic.Stm
         SubStarted1 = 0x008000,
         SubStarted2 = 0x010000,
         SubStarted3 = 0x020000,
+
+        // Names used by the panoramic parts (issue 9); joins are listed in PanoramicTypes.cs.
+        Default = New,
+        Idle = New,
+        Initial = New,
+        None = New,
+        NotStarted = New,
+        Invalid = 0x40000,
     }
 
     public delegate void StmSignalInType<T>(T args) where T : EventAgrsLink<T>, new();

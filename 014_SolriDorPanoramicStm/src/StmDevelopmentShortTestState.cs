@@ -1,5 +1,5 @@
 using SolriDor.ProductPAN;
-using SolriDor.ProductPAN.PanoramicConfiguration;
+using static SolriDor.ProductPAN.PanoramicConfiguration;
 
 namespace SolriDor.Panoramic.Stm
 {

@@ -552,7 +552,7 @@ namespace SolriDor.Panoramic.Stm
             /// This state has no exceptions specifically defined. Any exceptions generated during processing 
             /// will be logged and passed upward.
             /// </exception>
-            public void OnProcedureSignal(StmBaseMaintenanceProcedure procedure, StmSignal signal, StmToRealTimeEventArgs rtcArgs, StmToSensorEventArgs scArgs, StmToControlModuleEventArgs cmArgs)
+            public void OnProcedureSignal(StmBaseMaintenanceProcedure procedure, StmSignal signal, StmToRealTimeEventArgs rtcArgs, StmToSensorEventArgs scArgs = null, StmToControlModuleEventArgs cmArgs = null)
             {
                 // Signals from a procedure that is no longer current are dropped. After
                 // ExitProcedure or a new procedure replacing it, a late signal from the old one
@@ -606,6 +606,13 @@ namespace SolriDor.Panoramic.Stm
             }
 
             #endregion
+
+            /// <summary>
+            /// This state never arms its timer, so there is nothing to do when it fires.
+            /// </summary>
+            protected override void OnStateTimer(object args)
+            {
+            }
         }
 
 }

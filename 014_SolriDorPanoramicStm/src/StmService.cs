@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 
 using SolriDor.ProductPAN;
-using SolriDor.ApplicationManagement;
 using SolriDor.Common;
 
 namespace SolriDor.Panoramic.Stm
@@ -364,6 +363,13 @@ namespace SolriDor.Panoramic.Stm
             }
 
         }
+
+        /// <summary>
+        /// This procedure never arms its timer, so there is nothing to do when it fires.
+        /// </summary>
+        protected override void OnProcedureTimer(object args)
+        {
+        }
     }
     #endregion
 
@@ -684,6 +690,13 @@ namespace SolriDor.Panoramic.Stm
             }
 
         }
+
+        /// <summary>
+        /// This procedure never arms its timer, so there is nothing to do when it fires.
+        /// </summary>
+        protected override void OnProcedureTimer(object args)
+        {
+        }
     }
     #endregion
 
@@ -990,6 +1003,13 @@ namespace SolriDor.Panoramic.Stm
                 return;
             }
 
+        }
+
+        /// <summary>
+        /// This procedure never arms its timer, so there is nothing to do when it fires.
+        /// </summary>
+        protected override void OnProcedureTimer(object args)
+        {
         }
     }
     #endregion

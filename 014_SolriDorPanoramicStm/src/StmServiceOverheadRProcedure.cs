@@ -235,5 +235,12 @@ namespace SolriDor.Panoramic.Stm
         }
 
         #endregion
+
+        /// <summary>
+        /// This procedure never arms its timer, so there is nothing to do when it fires.
+        /// </summary>
+        protected override void OnProcedureTimer(object args)
+        {
+        }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Diagnostics;
 using SolriDor.ProductPAN;
-using SolriDor.PanoramicCommon;
 
 namespace SolriDor.Panoramic.Stm
 {

@@ -4,7 +4,7 @@ namespace SolriDor.Panoramic.Stm
 
     using SolriDor.ProductPAN;
     using System.Threading;
-    using SolriDor.ProductPAN.PanoramicConfiguration;
+    using static SolriDor.ProductPAN.PanoramicConfiguration;
 
     public sealed class StmServiceXRayProcedure : StmBaseMaintenanceProcedure
     {
@@ -52,7 +52,7 @@ namespace SolriDor.Panoramic.Stm
                         // code are stored for the operator panel, so the hardware leaves the
                         // procedure even if the panel is never notified.
                         rtcArgsRTC.CurrentMaintenanceParameters.Reset();
-                        this.ProcedureManager.OnProcedureSignal(this, StmSignal.RealTime, (IStmInterface)rtcArgsRTC, null, null);
+                        this.ProcedureManager.OnProcedureSignal(this, StmSignal.RealTime, rtcArgsRTC, null, null);
                         cmArgsRTC.CurrentParameters.MaintenanceMessageCode = MaintenanceMessageCode.EntryPoint13;
                         cmArgsRTC.CurrentParameters.DeviceErrorCode = args.CurrentParameters.DeviceErrorCode;
                         this.Destroy();

@@ -7,7 +7,7 @@ using System.Diagnostics;
 using Melravia;
 using SolriDor.Common;
 using SolriDor.ProductPAN;
-using SolriDor.ProductPAN.PanoramicConfiguration;
+using static SolriDor.ProductPAN.PanoramicConfiguration;
 
 namespace SolriDor.Panoramic.Stm
 {
@@ -19,6 +19,11 @@ namespace SolriDor.Panoramic.Stm
 	public class StmStateManager : IStmStateManager, IDisposable
 	{
 		public static TraceSource StmTraceSource = new TraceSource("Panoramic.Stm");
+
+		/// <summary>
+		/// Timeout for a state that waits without limit.
+		/// </summary>
+		public const int OperationNoTimeout = Timeout.Infinite;
 
 		/// <summary>
 		/// One entry per channel. It holds the in/out connectors, their threads and the pending

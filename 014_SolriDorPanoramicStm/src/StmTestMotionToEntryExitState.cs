@@ -1,7 +1,6 @@
 using System.IO.Ports;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
-using System.ServiceProcess;
 
 using SolriDor.Common;
 using SolriDor.ProductPAN;
@@ -367,6 +366,13 @@ namespace SolriDor.Panoramic.Stm
                 default:
                     break;
             }
+        }
+
+        /// <summary>
+        /// This state never arms its timer, so there is nothing to do when it fires.
+        /// </summary>
+        protected override void OnStateTimer(object args)
+        {
         }
     }
 }

@@ -550,5 +550,12 @@ namespace SolriDor.Panoramic.Stm
             // action code.
             UpdateVerifySystem(StmSignal.ControlModule, (Int32)args.CurrentState, 0, false);
         }
+
+        /// <summary>
+        /// This state never arms its timer, so there is nothing to do when it fires.
+        /// </summary>
+        protected override void OnStateTimer(object args)
+        {
+        }
     }
 }

@@ -205,5 +205,12 @@ namespace SolriDor.Panoramic.Stm
 					}
 			}
 		}
+
+		/// <summary>
+		/// This state never arms its timer, so there is nothing to do when it fires.
+		/// </summary>
+		protected override void OnStateTimer(object args)
+		{
+		}
 	}
 }

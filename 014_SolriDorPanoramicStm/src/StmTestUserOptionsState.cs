@@ -311,5 +311,11 @@ namespace SolriDor.Panoramic.Stm
         #region Event Handlers
         #endregion
 
+           /// <summary>
+           /// This state never arms its timer, so there is nothing to do when it fires.
+           /// </summary>
+           protected override void OnStateTimer(object args)
+           {
+           }
        }
 }

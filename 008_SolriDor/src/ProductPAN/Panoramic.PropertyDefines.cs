@@ -29,7 +29,7 @@ namespace SolriDor.ProductPAN
                 // The device file is in the machine-wide common application data folder. On
                 // Windows this usually resolves to something like
                 // C:\ProgramData\Melravia\Panoramic.device.
-                return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\Panoramic.device";
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Melravia", "Panoramic.device");
             }
         }
 
@@ -42,7 +42,7 @@ namespace SolriDor.ProductPAN
             {
                 // The registration file is in a subfolder of the same common application data
                 // folder, separate from the device file.
-                return Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\VantageTrust\\VantageTrust.xml";
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Melravia", "VantageTrust", "VantageTrust.xml");
             }
         }
 
@@ -54,7 +54,7 @@ namespace SolriDor.ProductPAN
             //Server
             PanServerProperties.AdapterName = "";
             // ReadConfiguration reuses this loopback address as its literal fallback for RemoteIP.
-            PanServerProperties.RemoteIP = "127.0.0.1";
+            PanServerProperties.RemoteIP = System.Net.IPAddress.Loopback.ToString();
             PanServerProperties.RemotePort = VantageInfo.DataPort;
             // A single space rather than an empty string lets the string read treat this as a
             // non-empty default.
@@ -100,6 +100,10 @@ namespace SolriDor.ProductPAN
             PanCommProperties.PingInterval = 1500;
             // ReadConfiguration stores this scheme as an integer and casts it back.
             PanComm.CurrentScheme = PanComm.AddressScheme.Primary;
+            PanCommProperties.RealTimeControllerAddress = PanCommProperties.ControlModuleAddress = PanCommProperties.SensorControllerAddress = System.Net.IPAddress.Loopback.ToString();
+            PanCommProperties.RealTimePort = 9001;
+            PanCommProperties.ControlModulePort = 9002;
+            PanCommProperties.SensorControllerPort = 9003;
 
             //CommRealTimeSocket
             CommRealTimeSocketProperties.RecycleInterval = 1000;
@@ -762,6 +766,12 @@ namespace SolriDor.ProductPAN
                         // The scheme is stored as its integer value. Any integer of 0 or more is
                         // accepted and cast to the enum, even one that has no named member.
                         PanComm.CurrentScheme = (PanComm.AddressScheme)GetAttributeValue(propertiesElement, "CurrentScheme", (int)PanComm.CurrentScheme, 0);
+                        PanCommProperties.RealTimeControllerAddress = GetAttributeValue(propertiesElement, "RealTimeControllerAddress", PanCommProperties.RealTimeControllerAddress);
+                        PanCommProperties.ControlModuleAddress = GetAttributeValue(propertiesElement, "ControlModuleAddress", PanCommProperties.ControlModuleAddress);
+                        PanCommProperties.SensorControllerAddress = GetAttributeValue(propertiesElement, "SensorControllerAddress", PanCommProperties.SensorControllerAddress);
+                        PanCommProperties.RealTimePort = GetAttributeValue(propertiesElement, "RealTimePort", PanCommProperties.RealTimePort, 1);
+                        PanCommProperties.ControlModulePort = GetAttributeValue(propertiesElement, "ControlModulePort", PanCommProperties.ControlModulePort, 1);
+                        PanCommProperties.SensorControllerPort = GetAttributeValue(propertiesElement, "SensorControllerPort", PanCommProperties.SensorControllerPort, 1);
                     }
                 }
 
@@ -1875,6 +1885,23 @@ namespace SolriDor.ProductPAN
         }
 
         /// <summary>
+        /// Parallel port address and the data values that press the unit's keys, used by the
+        /// production automation (life test).
+        /// </summary>
+        public static class PanoramicAutomationProperties
+        {
+            public static ushort ParallelPortDataAddress { get; set; } = 0x378;
+            public static ushort ExposureSwitchOn { get; set; } = 0x01;
+            public static ushort ColumnUpOn { get; set; } = 0x02;
+            public static ushort ColumnDownOn { get; set; } = 0x04;
+            public static ushort WandsOn { get; set; } = 0x08;
+            public static ushort LasersOn { get; set; } = 0x10;
+            public static ushort ColumnHome1On { get; set; } = 0x20;
+            public static ushort ColumnHome2On { get; set; } = 0x40;
+            public static ushort AllOff { get; set; } = 0x00;
+        }
+
+        /// <summary>
         /// Class with constant variables for PanComm configuration parameters.
         /// </summary>
         public static class PanCommProperties
@@ -1889,6 +1916,17 @@ namespace SolriDor.ProductPAN
             /// the PanServer sends the ping message of the product PAN communication.
             /// </summary>
             public static int PingInterval { get; set; }
+
+            /// <summary>
+            /// Addresses and ports of the real-time controller, the control module and the
+            /// sensor controller, read by PanComm.
+            /// </summary>
+            public static string RealTimeControllerAddress { get; set; }
+            public static string ControlModuleAddress { get; set; }
+            public static string SensorControllerAddress { get; set; }
+            public static int RealTimePort { get; set; }
+            public static int ControlModulePort { get; set; }
+            public static int SensorControllerPort { get; set; }
         }
 
         /// <summary>

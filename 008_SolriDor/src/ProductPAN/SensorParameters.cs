@@ -153,6 +153,26 @@ namespace SolriDor.ProductPAN
         /// <summary>
         /// Return data structure pretty printed
         /// </summary>
+        /// <summary>
+        /// Reads the text ToString makes back into the values, in the same order.
+        /// </summary>
+        public static SensorParameters Parse(string text)
+        {
+            SensorParameters parameters = new SensorParameters();
+            parameters.Reset();
+            string input = text;
+            parameters.Type = string.Empty.GetNextValue(ref input);
+            parameters.SerialNumber = string.Empty.GetNextValue(ref input);
+            parameters.FirmwareVersion1 = string.Empty.GetNextValue(ref input);
+            parameters.FirmwareVersion2 = string.Empty.GetNextValue(ref input);
+            parameters.Calibrated = false.GetNextValue(ref input);
+            parameters.CalibratedCeph = false.GetNextValue(ref input);
+            parameters.CalibrationTimestamp = DateTime.MinValue.GetNextValue(ref input);
+            parameters.StandardDeviation = ((ushort)0).GetNextValue(ref input);
+            parameters.AverageGain = ((ushort)0).GetNextValue(ref input);
+            return parameters;
+        }
+
         public override string ToString()
         {
             string SensorParameterString = String.Empty;

@@ -10,5 +10,14 @@ namespace SolriDor.ProductPAN
         On = 11,
         No = 12,
         Yes = 13,
+
+        // Names used by the panoramic parts (issue 9); joins are listed in PanoramicTypes.cs.
+        Error = No,
+        OK = Yes,
+        Bad = No,
+        Good = Yes,
+        Supported = On,
+        Undetermined = Unknown,
+        Aligned = 14,
     }
 }

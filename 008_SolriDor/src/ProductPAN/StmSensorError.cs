@@ -16,6 +16,21 @@ namespace SolriDor.ProductPAN
         VoltageDecreaseRequired,
         WrongXMLVersion,
         WrongXMLFile,
-        Success
+        Success,
+
+        // Names used by the panoramic parts (issue 9); joins are listed in PanoramicTypes.cs.
+        CalibrationFailed = 12,
+        NoCalibration = 13,
+        NoError = 14,
+        PanoramicNotConnected = 15,
+        SensorReady = 16,
+        ExposureErrorCassetteSizeChanged = 17,
+        ExposureErrorCollimationFieldLampBurnoutError = 18,
+        ExposureErrorExposureInterrupted = 19,
+        ImageDataTransmittingError = 20,
+        MotorLockError = 21,
+        Stall = 22,
+        Timeout = 23,
+        Unknown = 24,
     }
 }

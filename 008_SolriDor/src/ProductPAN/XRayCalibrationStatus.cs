@@ -14,5 +14,16 @@ namespace SolriDor.ProductPAN
         FailedNormalCalibration,
         Undefined,
         KVCalibration,
+
+        // Names used by the panoramic parts (issue 9); joins are listed in PanoramicTypes.cs.
+        BadCalibration = FailedNormalCalibration,
+        NoCalibration = Undefined,
+        Failed = FailedNormalCalibration,
+        None = Idle,
+        Passed = SuccessfulCalibration,
+        AdjustedCalibration = 8,
+        Acquired = 9,
+        BackgroundFailed = 10,
+        SumFailed = 11,
     }
 }

@@ -46,6 +46,8 @@ namespace SolriDor.Generics
         #region inital
         /// <summary> initial 'UNKNOWN' IDEntry </summary>
         public IdValueData() : base(IdType.UNKNOWN_ID) { }
+        /// <summary> initial IDEntry holding the value </summary>
+        public IdValueData(IdValueType value) : base(new IdType{ Value = value }) { }
         #endregion
 
 

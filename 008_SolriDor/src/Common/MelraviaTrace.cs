@@ -61,13 +61,14 @@ namespace SolriDor.Common
             string message = format;
             if (args != null && args.Length > 0)
             {
+                // Callers also pass a text without placeholders followed by the exception or value
+                // to show: those arguments are appended.
                 try
                 {
-                    message = string.Format(format, args);
+                    message = format.IndexOf('{') < 0 ? format + " " + string.Join(" ", args) : string.Format(format, args);
                 }
                 catch (FormatException)
                 {
-                    // Callers also pass text with arguments that has no placeholders for them.
                     message = format + " " + string.Join(" ", args);
                 }
             }

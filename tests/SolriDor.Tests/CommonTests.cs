@@ -2,9 +2,11 @@ using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.ComponentModel;
 using System.Linq;
 using System.Xml;
 using SolriDor.Common;
+using SolriDor.Generics;
 using Xunit;
 
 namespace SolriDor.Tests
@@ -110,6 +112,35 @@ namespace SolriDor.Tests
             Assert.Contains("LoadDevices failed System.InvalidOperationException: no folder", log);
             Assert.DoesNotContain("below the level", log);
             Assert.DoesNotContain(listener, Trace.Listeners.Cast<TraceListener>());
+        }
+
+        [Fact]
+        public void PropertySorterOrdersByPropertyOrderThenName()
+        {
+            // As 009's PIEBaseProperties shows its properties in the property grid.
+            PropertyDescriptorCollection properties = TypeDescriptor.GetConverter(typeof(SortedProperties))
+                .GetProperties(null, new SortedProperties(), null);
+            Assert.Equal(new[] { "Zulu", "Alpha", "Bravo", "Second" }, properties.Cast<PropertyDescriptor>().Select(p => p.Name));
+        }
+
+        [Fact]
+        public void IdValueChangeIsUndoneWhenAHandlerThrows()
+        {
+            IdValueData<ushort> sensorType = (IdValueData<ushort>)(ushort)5;
+            Assert.Equal(5, sensorType.ID);
+            sensorType.Changed += (sender, e) => { throw new InvalidOperationException("refused"); };
+
+            Assert.Throws<IdData<IdValueData<ushort>.IdType>.InvalidIdException>(() => sensorType.ID = 7);
+            Assert.Equal(5, sensorType.ID);
+        }
+
+        [TypeConverter(typeof(PropertySorter))]
+        public class SortedProperties
+        {
+            [PropertyOrder(2)] public int Second { get; set; }
+            [PropertyOrder(1)] public int Bravo { get; set; }
+            [PropertyOrder(1)] public int Alpha { get; set; }
+            public int Zulu { get; set; }
         }
     }
 }

@@ -299,14 +299,14 @@ namespace MelviFen
                 lbVisionDx630SerNum.Visible = false;
             }
 
-            theWindowsDir = Environment.GetEnvironmentVariable("windir");
-            theSystemDir = Environment.GetFolderPath(Environment.SpecialFolder.System);
-            theDirectory = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Melravia";
+            theWindowsDir = InstallHelper.GetFolderPath(Environment.SpecialFolder.Windows);
+            theSystemDir = InstallHelper.GetFolderPath(Environment.SpecialFolder.System);
+            theDirectory = InstallHelper.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Melravia";
             // Source paths are resolved against the current directory at construction time.
             // Changing the working directory later does not move them.
             theExecFolder = Environment.CurrentDirectory;
             theDriverDir = Environment.CurrentDirectory + @"\Firmware";
-            theCommonAppFolder = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+            theCommonAppFolder = InstallHelper.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
         }
 
         public void SelectVantagePan(String sernum)
@@ -500,9 +500,9 @@ namespace MelviFen
                     InstallHelper.Files.CopyFile(theExecFolder + @"\ConfigFiles\Vantage Pan.xml", theCommonAppFolder + @"\Melravia\Devices\Vantage Pan.xml");
                     InstallHelper.Files.CopyFile(theExecFolder + @"\DexDentalLic", theCommonAppFolder + @"\Melravia\DexDentalLic");
                     //create a shortcut on startup
-                    String targetpath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Melravia\SolriDor.Panoramic.Server.exe";
-                    String startuppath = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
-                    String desktoppath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                    String targetpath = InstallHelper.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Melravia\SolriDor.Panoramic.Server.exe";
+                    String startuppath = InstallHelper.GetFolderPath(Environment.SpecialFolder.Startup);
+                    String desktoppath = InstallHelper.GetFolderPath(Environment.SpecialFolder.Desktop);
                     String shortcutname = "Vantage Pan";
 
                     //create a shortcut on desktop
@@ -550,14 +550,14 @@ namespace MelviFen
                 {
 
                     //Create SDK .NET shortcut on desktop
-                    String sdkpath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Melravia\SDK\References\Melravia.Sample.Net.exe";
-                    String programpath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-                    String desktoppath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                    String sdkpath = InstallHelper.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Melravia\SDK\References\Melravia.Sample.Net.exe";
+                    String programpath = InstallHelper.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+                    String desktoppath = InstallHelper.GetFolderPath(Environment.SpecialFolder.Desktop);
                     String sdkshortcutname = "SolriDor .NET Sample";
                     InstallHelper.CreateShortcutSHL(sdkpath, sdkshortcutname, desktoppath);
 
                     //Create SDK CPP shortcut on desktop
-                    sdkpath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Melravia\SDK\References\Melravia.Sample.Vcpp.exe";
+                    sdkpath = InstallHelper.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + @"\Melravia\SDK\References\Melravia.Sample.Vcpp.exe";
                     sdkshortcutname = "SolriDor MFC Sample";
                     InstallHelper.CreateShortcutSHL(sdkpath, sdkshortcutname, desktoppath);
                 }

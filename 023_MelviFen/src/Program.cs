@@ -26,9 +26,9 @@ namespace MelviFen
                 // takes this path. Later arguments are ignored.
                 if (args[0].Contains("Uninstall"))
                 {
-                    String serverBinary = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Melravia\\SolriDor.Panoramic.Server.exe";
-                    String StartupFolderFull = Environment.GetFolderPath(Environment.SpecialFolder.Startup);
-                    String DesktopFolderFull = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+                    String serverBinary = InstallHelper.GetFolderPath(Environment.SpecialFolder.ProgramFiles) + "\\Melravia\\SolriDor.Panoramic.Server.exe";
+                    String StartupFolderFull = InstallHelper.GetFolderPath(Environment.SpecialFolder.Startup);
+                    String DesktopFolderFull = InstallHelper.GetFolderPath(Environment.SpecialFolder.Desktop);
                     String StartupFolderShortcut = "Vantage Pan";
 
                     // Only "Vantage Pan" has a Startup shortcut; the sample shortcuts are removed
@@ -42,11 +42,11 @@ namespace MelviFen
 
                     // These are machine-wide device files; the Devices folder itself is left in
                     // place.
-                    InstallHelper.Files.RemoveFile(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\Devices\\Vantage Pan.xml");
-                    InstallHelper.Files.RemoveFile(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\Devices\\VisionDX 500.xml");
-                    InstallHelper.Files.RemoveFile(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\Devices\\VisionDX 600.xml");
-                    InstallHelper.Files.RemoveFile(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\Devices\\ClearVision.xml");
-                    InstallHelper.Files.RemoveFile(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\Devices\\VetPro VDX.xml");
+                    InstallHelper.Files.RemoveFile(InstallHelper.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\Devices\\Vantage Pan.xml");
+                    InstallHelper.Files.RemoveFile(InstallHelper.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\Devices\\VisionDX 500.xml");
+                    InstallHelper.Files.RemoveFile(InstallHelper.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\Devices\\VisionDX 600.xml");
+                    InstallHelper.Files.RemoveFile(InstallHelper.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\Devices\\ClearVision.xml");
+                    InstallHelper.Files.RemoveFile(InstallHelper.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\Melravia\\Devices\\VetPro VDX.xml");
                 }
                 else
                 {

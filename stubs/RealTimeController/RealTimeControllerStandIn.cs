@@ -1,0 +1,207 @@
+// Stand-in for the panoramic unit's real-time controller, the board that drives the motors and
+// the X-ray generator. It speaks the UDP protocol of 012's CommRealTimeManager: it takes the
+// state machine's 8-byte driver-state packets (byte 0 the StmDriverState, bytes 1-6 the
+// acquisition or procedure data, byte sums to 0 mod 256) and answers each with a 16-byte
+// controller-state packet (byte 0 the StmRealTimeState, byte sum 0 mod 256), first the version
+// packet. The answers are the controller states that move each driver state on: idle then
+// ready in Safe, the motion to the patient position, the exposure and its end, the maintenance
+// procedure's service states, and an error when one is requested.
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using SolriDor.Panoramic.Stm;
+using SolriDor.ProductPAN;
+
+namespace SolriDor.Stubs
+{
+    public class RealTimeControllerStandIn : IDisposable
+    {
+        /// <summary>Major version (high nibble) and protocol version the codec accepts.</summary>
+        public const byte Version = 0x21;
+        public const byte ProtocolVersion = 6;
+
+        private readonly Socket socket;
+        private readonly Thread receiver;
+        private volatile bool stopping;
+        private bool versionSent;
+        private StmDriverState lastDriverState = StmDriverState.Offline;
+        private int repeats;
+        private bool idleAnswered;
+
+        /// <summary>Number of packets with a bad length or checksum that were dropped.</summary>
+        public int BadCommands { get; private set; }
+
+        /// <summary>Last valid driver state received.</summary>
+        public StmDriverState DriverState { get { return lastDriverState; } }
+
+        /// <summary>When set, every answer is the controller's error state.</summary>
+        public bool Error { get; set; }
+
+        /// <summary>How many answers the exposure lasts before the controller ends it.</summary>
+        public int ExposureAnswers { get; set; } = 3;
+
+        /// <summary>
+        /// Answers at the controller's address. The link binds the same port on every address of
+        /// this machine, without sharing it; so the stand-in is started after the link and binds
+        /// with ReuseAddress, which the system allows only after the link's bind.
+        /// </summary>
+        public RealTimeControllerStandIn(IPEndPoint local)
+        {
+            socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            socket.Bind(local);
+            socket.ReceiveTimeout = 500;
+            receiver = new Thread(Run) { IsBackground = true, Name = "RealTimeControllerStandIn" };
+            receiver.Start();
+        }
+
+        /// <summary>True when the bytes sum to 0 modulo 256.</summary>
+        public static bool ChecksumIsValid(byte[] packet, int length)
+        {
+            byte sum = 0;
+            for (int i = 0; i < length; i++)
+            {
+                sum += packet[i];
+            }
+
+            return sum == 0;
+        }
+
+        /// <summary>Sets the last byte so that the packet sums to 0 modulo 256.</summary>
+        public static byte[] Seal(byte[] packet)
+        {
+            byte sum = 0;
+            for (int i = 0; i < packet.Length - 1; i++)
+            {
+                sum += packet[i];
+            }
+
+            packet[packet.Length - 1] = (byte)(0x100 - sum);
+            return packet;
+        }
+
+        private void Run()
+        {
+            byte[] buffer = new byte[64];
+            EndPoint from = new IPEndPoint(IPAddress.Any, 0);
+            while (!stopping)
+            {
+                int length;
+                try
+                {
+                    length = socket.ReceiveFrom(buffer, ref from);
+                }
+                catch (SocketException)
+                {
+                    continue;
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
+
+                if (length != 8 || !ChecksumIsValid(buffer, length))
+                {
+                    BadCommands++;
+                    continue;
+                }
+
+                byte[] answer = Answer((StmDriverState)buffer[0], buffer);
+                try
+                {
+                    socket.SendTo(answer, from);
+                }
+                catch (SocketException)
+                {
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
+            }
+        }
+
+        /// <summary>The controller state packet that answers one driver state packet.</summary>
+        public byte[] Answer(StmDriverState driverState, byte[] command)
+        {
+            byte[] packet = new byte[16];
+            if (driverState != lastDriverState)
+            {
+                lastDriverState = driverState;
+                repeats = 0;
+                idleAnswered = false;
+            }
+            else
+            {
+                repeats++;
+            }
+
+            if (!versionSent)
+            {
+                versionSent = true;
+                packet[0] = (byte)StmRealTimeState.RTC_STATE_PROTOCOL_VERSION;
+                packet[1] = Version;
+                packet[2] = ProtocolVersion;
+                return Seal(packet);
+            }
+
+            packet[0] = (byte)State(driverState, command);
+            return Seal(packet);
+        }
+
+        private StmRealTimeState State(StmDriverState driverState, byte[] command)
+        {
+            if (Error)
+            {
+                return StmRealTimeState.RTC_STATE_XX_ERROR;
+            }
+
+            switch (driverState)
+            {
+                case StmDriverState.Safe:
+                    // The first answer to Safe is the reset's idle; ready follows.
+                    if (!idleAnswered)
+                    {
+                        idleAnswered = true;
+                        return StmRealTimeState.IDLE;
+                    }
+
+                    return StmRealTimeState.SW_READY;
+                case StmDriverState.AcquisitionSetup:
+                    return StmRealTimeState.Ready;
+                case StmDriverState.AcquisitionMotionToEntryExit:
+                    return StmRealTimeState.MoveToReadyStart;
+                case StmDriverState.AcquisitionMotionToReady:
+                    return StmRealTimeState.MotionPending;
+                case StmDriverState.AcquisitionReady:
+                    return StmRealTimeState.State_Idle;
+                case StmDriverState.Acquisition:
+                    return repeats <= ExposureAnswers ? StmRealTimeState.RTC_STATE_ACQ_STARTED : StmRealTimeState.RTC_STATE_ACQ_DONE;
+                case StmDriverState.Maintenance:
+                    return MaintenanceState((MaintenanceProcedure)command[1]);
+                default:
+                    return StmRealTimeState.RTC_STATE_XX_READY;
+            }
+        }
+
+        /// <summary>The service state of the procedure named in byte 1 of a procedure update.</summary>
+        private StmRealTimeState MaintenanceState(MaintenanceProcedure procedure)
+        {
+            switch (procedure)
+            {
+                case MaintenanceProcedure.ServiceWands:
+                    return StmRealTimeState.MaintenanceServiceWands;
+                default:
+                    return StmRealTimeState.MaintenanceSetup;
+            }
+        }
+
+        public void Dispose()
+        {
+            stopping = true;
+            socket.Close();
+            receiver.Join(2000);
+        }
+    }
+}

@@ -41,6 +41,16 @@ namespace SolriDor.Stubs
         /// <summary>How many answers the exposure lasts before the controller ends it.</summary>
         public int ExposureAnswers { get; set; } = 3;
 
+        /// <summary>How many answers the entry position holds before the move to ready starts.</summary>
+        public int EntryAnswers { get; set; } = 5;
+
+        /// <summary>
+        /// The unit's exposure key, wired to the controller: pressed in acquisition setup, it
+        /// starts the move from the entry position to ready.
+        /// </summary>
+        public bool ExposureSwitch { get; set; }
+        private int switchAnswers;
+
         /// <summary>
         /// Answers at the controller's address. The link binds the same port on every address of
         /// this machine, without sharing it; so the stand-in is started after the link and binds
@@ -169,9 +179,13 @@ namespace SolriDor.Stubs
 
                     return StmRealTimeState.SW_READY;
                 case StmDriverState.AcquisitionSetup:
-                    return StmRealTimeState.Ready;
-                case StmDriverState.AcquisitionMotionToEntryExit:
-                    return StmRealTimeState.MoveToReadyStart;
+                    if (!ExposureSwitch)
+                    {
+                        switchAnswers = 0;
+                        return StmRealTimeState.Ready;
+                    }
+
+                    return switchAnswers++ < EntryAnswers ? StmRealTimeState.EntryMoveToReadyStart : StmRealTimeState.MoveToReadyStart;
                 case StmDriverState.AcquisitionMotionToReady:
                     return StmRealTimeState.MotionPending;
                 case StmDriverState.AcquisitionReady:

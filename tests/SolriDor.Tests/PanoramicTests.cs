@@ -70,10 +70,12 @@ namespace SolriDor.Tests
             }
 
             stm.RunStateMachine();
+            new Thread(Watch) { IsBackground = true }.Start();
         }
 
         public void Dispose()
         {
+            stopWatching = true;
             ManualResetEvent done = new ManualResetEvent(false);
             stm.TerminateStateMachine(done);
             done.WaitOne(10000, false);
@@ -93,21 +95,57 @@ namespace SolriDor.Tests
             cm.ToStm(new StmFromControlModuleEventArgs { CurrentState = state, CurrentAction = action });
         }
 
-        private bool WaitFor(StmDriverState state, int milliseconds = 8000)
+        /// <summary>
+        /// Waits until the state machine has entered the state (since the last state waited
+        /// for), repeating the side's report as the devices do.
+        /// </summary>
+        private bool WaitFor(StmDriverState state, Action report = null)
         {
             Stopwatch watch = Stopwatch.StartNew();
-            while (watch.ElapsedMilliseconds < milliseconds)
+            while (watch.ElapsedMilliseconds < 8000)
             {
-                if (stm.LastSystemState.DriverState == state)
+                lock (visited)
                 {
-                    return true;
+                    int index = visited.IndexOf(state, seen);
+                    if (index >= 0)
+                    {
+                        seen = index + 1;
+                        return true;
+                    }
                 }
 
-                Thread.Sleep(50);
+                report?.Invoke();
+                Thread.Sleep(200);
             }
 
             return false;
         }
+
+        private readonly List<StmDriverState> visited = new List<StmDriverState>();
+        private int seen;
+
+        /// <summary>Notes each state the machine enters.</summary>
+        private void Watch()
+        {
+            StmDriverState last = (StmDriverState)0xEE;
+            while (!stopWatching)
+            {
+                StmDriverState current = stm.LastSystemState.DriverState;
+                if (current != last)
+                {
+                    lock (visited)
+                    {
+                        visited.Add(current);
+                    }
+
+                    last = current;
+                }
+
+                Thread.Sleep(5);
+            }
+        }
+
+        private volatile bool stopWatching;
 
         private static bool WaitForCommand<T, F>(Side<T, F> side, object received) where T : EventAgrsLink<T>, new() where F : EventAgrsLink<F>, new()
         {
@@ -128,15 +166,48 @@ namespace SolriDor.Tests
             return false;
         }
 
-        [Fact]
-        public void SafeGoesToAcquisitionSetupOnControllerReady()
+        /// <summary>Safe to acquisition setup: the controller's idle, then ready.</summary>
+        private void ToAcquisitionSetup()
         {
             Assert.True(WaitFor(StmDriverState.Safe));
             ControlModule(StmControlModuleState.Init_Done);
             // The controller's idle makes the state machine open the sensor.
-            Assert.True(WaitForCommand(sensor, StmCommandToSensor.Open), "sensor got " + string.Join(",", sensor.Received) + " rt " + (int)stm.LastSystemState.RealTimeState + " saw " + controller.DriverState);
-            Sensor(StmSensorState.Open);
-            Assert.True(WaitFor(StmDriverState.AcquisitionSetup), "state " + stm.LastSystemState.DriverState + ", controller " + stm.LastSystemState.RealTimeState + ", stand-in saw " + controller.DriverState + " bad " + controller.BadCommands + " sensor " + stm.LastSystemState.SensorState + " cm " + stm.LastSystemState.ControlModuleState);
+            Assert.True(WaitForCommand(sensor, StmCommandToSensor.Open), "sensor got " + string.Join(",", sensor.Received));
+            Assert.True(WaitFor(StmDriverState.AcquisitionSetup, () => Sensor(StmSensorState.Open)), Describe());
+        }
+
+        private string Describe()
+        {
+            return "state " + stm.LastSystemState.DriverState + ", controller " + (int)stm.LastSystemState.RealTimeState
+                + " after " + string.Join(",", visited) + ", sensor " + stm.LastSystemState.SensorState + ", control module " + stm.LastSystemState.ControlModuleState + ", stand-in saw " + controller.DriverState;
+        }
+
+        [Fact]
+        public void AcquisitionRunsFromSafeToSetup()
+        {
+            ToAcquisitionSetup();
+            // The user starts the acquisition on the panel; the controller moves to the patient.
+            Sensor(StmSensorState.StopAtCurrentStandardPosition);
+            Assert.True(WaitFor(StmDriverState.AcquisitionMotionToEntryExit,
+                () => ControlModule(StmControlModuleState.Executing, StmUserAction.ExecuteAcquisition)), Describe());
+            Sensor(StmSensorState.Ready);
+            controller.ExposureSwitch = true;
+            Assert.True(WaitFor(StmDriverState.AcquisitionMotionToReady), Describe());
+            controller.ExposureSwitch = false;
+            Assert.True(WaitFor(StmDriverState.AcquisitionReady), Describe());
+            Assert.True(WaitFor(StmDriverState.Acquisition, () => Sensor(StmSensorState.Exposure_ADC)), Describe());
+            // The controller ends the exposure; the sensor cools down.
+            Assert.True(WaitForCommand(sensor, StmCommandToSensor.StopImaging), Describe());
+            Assert.True(WaitFor(StmDriverState.AcquisitionSetup, () => Sensor(StmSensorState.OnAirCooling)), Describe());
+        }
+
+        [Fact]
+        public void ControllerErrorGoesToSafe()
+        {
+            ToAcquisitionSetup();
+            controller.Error = true;
+            Assert.True(WaitFor(StmDriverState.Safe), Describe());
+            Assert.Equal(StmRealTimeState.RTC_STATE_XX_ERROR, stm.LastSystemState.RealTimeState);
         }
     }
 }

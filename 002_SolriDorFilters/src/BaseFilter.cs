@@ -239,6 +239,14 @@ namespace SolriDor.Filters
             return pCurr;
         }
 
+        // The names BMask and the TDI flat field filter call the line helpers by.
+        protected unsafe static ushort* NextLine16(ref ushort* pCurr, ushort dwordWidth) => __NextLine16(ref pCurr, dwordWidth);
+        protected unsafe static short* NextLine16(ref short* pCurr, ushort dwordWidth) => __NextLine16(ref pCurr, dwordWidth);
+        protected unsafe static ushort* MoveLine16(ref ushort* pCurr, ushort dwordWidth, int n) => __MoveLine16(ref pCurr, dwordWidth, n);
+        protected unsafe static short* MoveLine16(ref short* pCurr, ushort dwordWidth, int n) => __MoveLine16(ref pCurr, dwordWidth, n);
+        protected unsafe static ushort* MoveBackLine16(ref ushort* pCurr, ushort dwordWidth, int n) => __MoveBackLine16(ref pCurr, dwordWidth, n);
+        protected unsafe static short* MoveBackLine16(ref short* pCurr, ushort dwordWidth, int n) => __MoveBackLine16(ref pCurr, dwordWidth, n);
+
         #endregion
 
         #region Calculates average and variance
@@ -433,6 +441,15 @@ namespace SolriDor.Filters
             // The reader stays on whatever attribute it reached, and the next call starts again
             // from MoveToContent.
             return defaultValue;
+        }
+
+        /// <summary>
+        /// Integer defaults (e.g. <c>getXmlParameter(reader, name, "Mode", 0)</c>) read the value as a
+        /// <see cref="decimal"/>, so fractional attribute text still parses.
+        /// </summary>
+        protected static decimal getXmlParameter(XmlReader reader, string filterName, string parameterName, int defaultValue)
+        {
+            return getXmlParameter(reader, filterName, parameterName, (decimal)defaultValue);
         }
 
         /// <summary>

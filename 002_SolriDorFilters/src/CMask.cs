@@ -39,6 +39,15 @@ namespace SolriDor.Filters
         }
 
         /// <summary>
+        /// Mode 0: rounds the four corners off with Filler, through PFImage.ApplyMask with no
+        /// border and a corner radius of one eighth of the shorter side.
+        /// </summary>
+        public void MaskCorners(ref PFImage image)
+        {
+            image.ApplyMask(0, System.Math.Min(image.Size.W, image.Size.H) / 8, this.Filler);
+        }
+
+        /// <summary>
         /// Fills a right-triangle in each corner with Filler, its legs sized for one of five known
         /// image sizes. Any other size is left untouched.
         /// </summary>

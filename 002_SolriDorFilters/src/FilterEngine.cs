@@ -3,7 +3,7 @@ using System.Collections;
 using System.Xml;
 using System.Xml.Serialization;
 using SolriDor.Common;
-using SolriDor.Common.Rules;
+using static SolriDor.Common.Rules;
 
 namespace SolriDor.Filters
 {

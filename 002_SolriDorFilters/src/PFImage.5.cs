@@ -675,6 +675,34 @@ namespace SolriDor.Filters
             }
         }
         /// <summary>
+        /// Replaces columns start..end of every row by the median of the nonzero pixels found up to
+        /// windowsize columns on either side of them (Blemishcorrection's median mode).
+        /// </summary>
+        public unsafe void Stitch(ushort start, ushort end, int windowsize)
+        {
+            if (NumBitsPerPixel != 16)
+                throw new ArgumentOutOfRangeException(" only 16bit images supported");
+            if (end < start || end >= Size.W || windowsize < 1)
+                throw new ArgumentOutOfRangeException(" invalid parameters");
+            ushort[] window = new ushort[windowsize * 2];
+            fixed (byte* pb = &Pixels[0])
+            {
+                ushort* pLine = (ushort*)pb + HeaderLength;
+                for (int row = 0; row < Size.H; row++, NextLine16(ref pLine, NumLineDWords))
+                {
+                    int n = 0;
+                    for (int k = 1; k <= windowsize; k++)
+                    {
+                        if (start - k >= 0 && pLine[start - k] != 0) window[n++] = pLine[start - k];
+                        if (end + k < Size.W && pLine[end + k] != 0) window[n++] = pLine[end + k];
+                    }
+                    if (n == 0) continue;
+                    Array.Sort(window, 0, n);
+                    for (int x = start; x <= end; x++) pLine[x] = window[n / 2];
+                }
+            }
+        }
+        /// <summary>
         /// Returns the sum of absolute differences between consecutive nonzero samples along a
         /// 2*windowsize+1 line centred on pImage. weight receives their mean. Zero pixels are
         /// treated as missing and skipped. degree 0 is horizontal and 45/135 are diagonals. Any

@@ -44,7 +44,7 @@ namespace SolriDor.Filters
             imageinfo = (BitmapMetadata) frame.Metadata;
             this._chromaticity = ImageChromaticity.Monochrome;
             this._headerLength = 0;
-            this._mode = SolriDor.Filters.PFImage.ImageMode.Image16bit;
+            this._mode = SolriDor.Filters.ImageMode.Image16bit;
             this._numLineDWords = (ushort) ((((frame.PixelWidth * frame.Format.BitsPerPixel) / 8) + 3) >> 2);
             this._size.H = (ushort) frame.PixelHeight;
             this._size.W = (ushort) frame.PixelWidth;
@@ -191,11 +191,11 @@ namespace SolriDor.Filters
             switch (numberBitsPerPixel)
             {
                 case 8:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image8bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image8bit;
                     break;
 
                 case 0x10:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image16bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image16bit;
                     break;
 
                 default:
@@ -233,11 +233,11 @@ namespace SolriDor.Filters
             switch (numberBitsPerPixel)
             {
                 case 8:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image8bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image8bit;
                     break;
 
                 case 0x10:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image16bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image16bit;
                     break;
 
                 default:
@@ -292,11 +292,11 @@ namespace SolriDor.Filters
             switch (numberBitsPerPixel)
             {
                 case 8:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image8bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image8bit;
                     break;
 
                 case 0x10:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image16bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image16bit;
                     break;
 
                 default:

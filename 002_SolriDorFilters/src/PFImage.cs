@@ -50,6 +50,15 @@ namespace SolriDor.Filters {
 		protected unsafe static Int16* __MoveBackLine16(ref Int16* pCurr, UInt16 dwordWidth, Int32 n) {
 			return pCurr = (Int16*) ((Int32*)pCurr - n * dwordWidth);
 		}
+		// The names PFImage.4 calls the line helpers by.
+		protected unsafe static UInt16* NextLine16(ref UInt16* pCurr, UInt16 dwordWidth) => __NextLine16(ref pCurr, dwordWidth);
+		protected unsafe static UInt16* NextLine16(ref UInt16* pCurr, UInt32 dwordWidth) => __NextLine16(ref pCurr, dwordWidth);
+		protected unsafe static UInt16* PrevLine16(ref UInt16* pCurr, UInt16 dwordWidth) => __PrevLine16(ref pCurr, dwordWidth);
+		protected unsafe static UInt16* PrevLine16(ref UInt16* pCurr, UInt32 dwordWidth) => __PrevLine16(ref pCurr, dwordWidth);
+		protected unsafe static UInt16* MoveLine16(ref UInt16* pCurr, UInt16 dwordWidth, Int32 n) => __MoveLine16(ref pCurr, dwordWidth, n);
+		protected unsafe static Int16* MoveLine16(ref Int16* pCurr, UInt16 dwordWidth, Int32 n) => __MoveLine16(ref pCurr, dwordWidth, n);
+		protected unsafe static UInt16* MoveBackLine16(ref UInt16* pCurr, UInt16 dwordWidth, Int32 n) => __MoveBackLine16(ref pCurr, dwordWidth, n);
+		protected unsafe static Int16* MoveBackLine16(ref Int16* pCurr, UInt16 dwordWidth, Int32 n) => __MoveBackLine16(ref pCurr, dwordWidth, n);
 		/// <summary>
 		/// Copies 16-bit gray samples row by row into a bitmap buffer whose rows are dstStride
 		/// bytes apart. A non-negative gain shifts each sample left and a negative gain shifts it
@@ -129,8 +138,8 @@ namespace SolriDor.Filters {
 					pDstRow = pSrcRowLo;
 					Byte*	pDestPel = pDstData;
 					while (pDstRow < pSrcRowHi) {
-						p1	= ((UInt32)*pDstRow << shift1) & mask1;
-						p2	= ((UInt32)*pDstRow << shift2) & mask2;
+						p1	= ((UInt32)(*pDstRow) << shift1) & mask1;
+						p2	= ((UInt32)(*pDstRow) << shift2) & mask2;
 						*(UInt16*)pDestPel = (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
 						pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);
 						pDestPel			+= numBytes;
@@ -147,8 +156,8 @@ namespace SolriDor.Filters {
 					pDstRow = pSrcRowLo;
 					Byte*	pDestPel = pDstData;
 					while (pDstRow < pSrcRowHi) {
-						p1	= ((UInt32)*pDstRow >> shift1) & mask1;
-						p2	= ((UInt32)*pDstRow << shift2) & mask2;
+						p1	= ((UInt32)(*pDstRow) >> shift1) & mask1;
+						p2	= ((UInt32)(*pDstRow) << shift2) & mask2;
 						*(UInt16*)pDestPel = (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
 						pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);
 						pDestPel			+= numBytes;
@@ -165,8 +174,8 @@ namespace SolriDor.Filters {
 					pDstRow = pSrcRowLo;
 					Byte*	pDestPel = pDstData;
 					while (pDstRow < pSrcRowHi) {
-						p1	= ((UInt32)*pDstRow << shift1) & mask1;
-						p2	= ((UInt32)*pDstRow >> shift2) & mask2;
+						p1	= ((UInt32)(*pDstRow) << shift1) & mask1;
+						p2	= ((UInt32)(*pDstRow) >> shift2) & mask2;
 						*(UInt16*)pDestPel = (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
 						pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);
 						pDestPel			+= numBytes;
@@ -183,8 +192,8 @@ namespace SolriDor.Filters {
 				pDstRow = pSrcRowLo;
 				Byte*	pDestPel = pDstData;
 				while (pDstRow < pSrcRowHi) {
-					p1	= ((UInt32)*pDstRow >> shift1) & mask1;
-					p2	= ((UInt32)*pDstRow >> shift2) & mask2;
+					p1	= ((UInt32)(*pDstRow) >> shift1) & mask1;
+					p2	= ((UInt32)(*pDstRow) >> shift2) & mask2;
 					*(UInt16*)pDestPel = (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
 					pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);
 					pDestPel			+= numBytes;
@@ -218,8 +227,8 @@ namespace SolriDor.Filters {
 					pDstRow = pSrcRowLo;
 					Byte*	pDestPel = pDstData;
 					while (pDstRow < pSrcRowHi) {
-						p1	= ((UInt32)*pDstRow << shift1) & mask1;
-						p2	= ((UInt32)*pDstRow << shift2) & mask2;
+						p1	= ((UInt32)(*pDstRow) << shift1) & mask1;
+						p2	= ((UInt32)(*pDstRow) << shift2) & mask2;
 						p3	= (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
 						*(UInt16*)pDestPel = (UInt16)((p3 & 0xFF00) | (p3 & 0xFF));
 						pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);
@@ -237,8 +246,8 @@ namespace SolriDor.Filters {
 					pDstRow = pSrcRowLo;
 					Byte*	pDestPel = pDstData;
 					while (pDstRow < pSrcRowHi) {
-						p1	= ((UInt32)*pDstRow >> shift1) & mask1;
-						p2	= ((UInt32)*pDstRow << shift2) & mask2;
+						p1	= ((UInt32)(*pDstRow) >> shift1) & mask1;
+						p2	= ((UInt32)(*pDstRow) << shift2) & mask2;
 						p3	= (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
 						*(UInt16*)pDestPel = (UInt16)((p3 & 0xFF00) | (p3 & 0xFF));
 						pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);
@@ -256,8 +265,8 @@ namespace SolriDor.Filters {
 					pDstRow = pSrcRowLo;
 					Byte*	pDestPel = pDstData;
 					while (pDstRow < pSrcRowHi) {
-						p1	= ((UInt32)*pDstRow << shift1) & mask1;
-						p2	= ((UInt32)*pDstRow >> shift2) & mask2;
+						p1	= ((UInt32)(*pDstRow) << shift1) & mask1;
+						p2	= ((UInt32)(*pDstRow) >> shift2) & mask2;
 						p3	= (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
 						*(UInt16*)pDestPel = (UInt16)((p3 & 0xFF00) | (p3 & 0xFF));
 						pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);
@@ -275,8 +284,8 @@ namespace SolriDor.Filters {
 				pDstRow		= pSrcRowLo;
 				Byte*		pDestPel = pDstData;
 				while (pDstRow < pSrcRowHi) {
-					p1	= ((UInt32)*pDstRow >> shift1) & mask1;
-					p2	= ((UInt32)*pDstRow >> shift2) & mask2;
+					p1	= ((UInt32)(*pDstRow) >> shift1) & mask1;
+					p2	= ((UInt32)(*pDstRow) >> shift2) & mask2;
 					p3	= (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
 					*(UInt16*)pDestPel = (UInt16)((p3 & 0xFF00) | (p3 & 0xFF));
 					pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);

@@ -326,6 +326,64 @@ namespace SolriDor.Filters
 			return offsetData;
 		}
 
+		// Gain makes the flat field image even: for each calibration pixel the difference
+		// d = bias - pixel - offset that the correction multiplies is compared with its mean, and
+		// gain = mean(d) / d in fixed point with GainFactor fractional bits, so the corrected flat
+		// field is 65535 - mean(d) everywhere. Passes are averaged as the offset is.
+		private static unsafe byte[] __CalculateGainCalibration(
+			byte[] imageData,
+			byte[] gainData,
+			byte[] offsetData,
+			uint imageHeaderLength,
+			uint gainHeaderLength,
+			uint offsetHeaderLength,
+			ushort imageDwordWidth,
+			ushort gainDwordWidth,
+			ushort offsetDwordWidth,
+			Size16 imageSize,
+			Rectangle16[] calibrationSegments,
+			int[][] biasColumns,
+			ushort iteration,
+			out ushort avgGain)
+		{
+			ushort halfIteration = (ushort)(iteration >> 1);
+			uint numPixels = __CalculateNumImagePixels(calibrationSegments);
+			long sumDiff = 0, sumGain = 0, meanDiff = 0;
+			fixed(byte* pImageData = imageData, pGainData = gainData, pOffsetData = offsetData)
+			{
+				for (int pass = 0; pass < 2; pass++)
+				{
+					for (ushort i = 0; i < calibrationSegments.Length; ++i)
+					{
+						Rectangle16 rectangle = calibrationSegments[i];
+						for (ushort j = rectangle.Y1; j <= rectangle.Y2; ++j)
+						{
+							int bias = (i < biasColumns.Length && biasColumns[i] != null) ? biasColumns[i][j] : 0;
+							ushort* pImage = (ushort*)((int*)(pImageData + imageHeaderLength) + j * imageDwordWidth);
+							ushort* pGain = (ushort*)((int*)(pGainData + gainHeaderLength) + j * gainDwordWidth);
+							short* pOffset = (short*)((int*)(pOffsetData + offsetHeaderLength) + j * offsetDwordWidth);
+							for (ushort x = rectangle.X1; x <= rectangle.X2; ++x)
+							{
+								int diff = bias - pImage[x] - pOffset[x];
+								if (pass == 0)
+								{
+									sumDiff += diff;
+									continue;
+								}
+								long gain = (diff == 0) ? 0 : (meanDiff << GainFactor) / diff;
+								gain = pGain[x] + (gain - pGain[x] + halfIteration) / iteration;
+								pGain[x] = (gain < 0) ? (ushort)0 : (gain > 65535) ? (ushort)65535 : (ushort)gain;
+								sumGain += pGain[x];
+							}
+						}
+					}
+					meanDiff = (sumDiff + (numPixels >> 1)) / numPixels;
+				}
+			}
+			avgGain = (ushort)((sumGain + (numPixels >> 1)) / numPixels);
+			return gainData;
+		}
+
 		public new virtual unsafe void BeforeExecuteIteration(PFImage[] images) {
 			// Must be read before the base call increments the iteration count, which would make
 			// calibration look started.

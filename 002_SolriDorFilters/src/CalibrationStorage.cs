@@ -410,6 +410,12 @@ namespace SolriDor.Filters
                 /// Storage conrrupted.
                 /// </summary>
                 STORAGE_CORRUPTED = 2,
+                // Names other parts use.
+                Unknown = UNKNOWN,
+                StorageNotFound = STORAGE_NOT_FOUND,
+                StorageCorrupted = STORAGE_CORRUPTED,
+                SerialNumberNotMatched = 3,
+                SensorIdNotMatched = 4,
             }
             /// <summary>
             /// A <see cref="Failure"/> indicating reason of the failure.

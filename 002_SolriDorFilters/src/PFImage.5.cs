@@ -8,8 +8,6 @@ using System.Drawing.Printing;
 using System.IO;
 using System.IO.Compression;
 using System.IO.Pipes;
-using System.Windows.Media;
-using System.Windows.Media.Imaging;
 using System.Security.Permissions;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
@@ -819,25 +817,9 @@ namespace SolriDor.Filters
             double units = 0.0254; // convert the values to be per inch, since bitmapsource uses an inch tyep scale 
             double xdpi = pixelsPerMeterX * units;
             double ydpi = pixelsPerMeterY * units;
-            TiffBitmapEncoder tiffEncoder = new TiffBitmapEncoder();
-            byte[] pixelBuffer = Pixels;
-
-            // Pixels is copied to unmanaged memory for BitmapSource.Create. The block is freed
-            // only after the encoder has saved.
-            IntPtr imagePtr = Marshal.AllocHGlobal(_pixels.Length);
-            Marshal.Copy(Pixels, 0, imagePtr, Pixels.Length);
-            tiffEncoder.Frames.Clear();
-            if (NumBitsPerPixel == 16)
-            {
-                // The stride is NumLineDWords x 4 bytes, so rows padded to a 4-byte boundary are
-                // handled.
-                BitmapSource bmSource = BitmapSource.Create((int)Size.W, (int)Size.H, xdpi, ydpi, PixelFormats.Gray16, null, imagePtr, (int)Size.H * (int)NumLineDWords * 4, (int)NumLineDWords * 4);
-                tiffEncoder.Frames.Add(BitmapFrame.Create(bmSource));
-            }
-            else
-                tiffEncoder.Frames.Add(BitmapFrame.Create(BitmapSource.Create((int)Size.W, (int)Size.H, xdpi, ydpi, PixelFormats.Gray8, null, imagePtr, (int)Size.H * (int)NumLineDWords * 4, (int)NumLineDWords * 4)));
-            tiffEncoder.Save(filestream);
-           Marshal.FreeHGlobal(imagePtr);
+            // Rows are NumLineDWords x 4 bytes apart, so rows padded to a 4-byte boundary are
+            // handled; 16-bit images are written as 16-bit gray, others as 8-bit gray.
+            __WriteTiff(filestream, xdpi, ydpi, BitMiracle.LibTiff.Classic.Compression.NONE, null);
 
         }
         public void SaveToJpg(Stream filestream, uint pixelsPerMeterX, uint pixelsPerMeterY)
@@ -863,47 +845,8 @@ namespace SolriDor.Filters
             // metre.
             double xdpi = pixelsPerMeterX;
             double ydpi = pixelsPerMeterY;
-            JpegBitmapEncoder jpegEncoder = new JpegBitmapEncoder();
-            jpegEncoder.QualityLevel = quality;
-            fixed (byte* pbuffer = Pixels)
-            {
-                var pwork = (ushort*)pbuffer;
-                IntPtr imagePtr;
-                // RGB output uses 3 bytes for every 16-bit sample in Pixels.
-                byte[] rgbbuffer = new byte[_pixels.Length / 2 * 3];
-
-                if (rgb == false)
-                    imagePtr = Marshal.AllocHGlobal(_pixels.Length);
-                else
-                {
-                    for (int i = 0, k = 0; i < _pixels.Length / 2; i++, k += 3)
-                        rgbbuffer[k] = rgbbuffer[k + 1] = rgbbuffer[k + 2] = (byte)((*pwork++) / 256.0);
-                    imagePtr = Marshal.AllocHGlobal(_pixels.Length / 2 * 3);
-                }
-                if (rgb == false)
-                    Marshal.Copy(Pixels, 0, imagePtr, Pixels.Length);
-                else
-                    Marshal.Copy(rgbbuffer, 0, imagePtr, Pixels.Length / 2 * 3);
-                jpegEncoder.Frames.Clear();
-                if (NumBitsPerPixel == 16 && !rgb)
-                {
-                    jpegEncoder.Frames.Add(BitmapFrame.Create(BitmapSource.Create((int)Size.W, (int)Size.H, xdpi, ydpi, PixelFormats.Gray16, null, imagePtr, (int)Size.H * (int)NumLineDWords * 4, (int)NumLineDWords * 4)));
-                }
-                else if (rgb == false)
-                {
-                    jpegEncoder.Frames.Add(BitmapFrame.Create(BitmapSource.Create((int)Size.W, (int)Size.H, xdpi, ydpi, PixelFormats.Gray8, null, imagePtr, (int)Size.H * (int)NumLineDWords * 4, (int)NumLineDWords * 4)));
-                }
-                else
-                {
-                    // The stride is Size.W x 3 with no padding, and every word of Pixels is
-                    // converted in order. So this layout holds only when rows carry no padding.
-                    BitmapSource bitmapSource = BitmapSource.Create((int)Size.W, (int)Size.H, xdpi, ydpi, PixelFormats.Rgb24, null, imagePtr, rgbbuffer.Length, (int)Size.W * 3);
-                    jpegEncoder.Frames.Add(BitmapFrame.Create(bitmapSource));
-                }
-                jpegEncoder.Save(filestream);
-
-                Marshal.FreeHGlobal(imagePtr);
-            }
+            // JPEG holds 8 bits a sample: 16-bit pixels keep their high byte, gray or RGB alike.
+            __WriteGdi(filestream, xdpi, ydpi, ImageFormat.Jpeg, quality);
         }
         public void SaveToPng(Stream filestream, uint pixelsPerMeterX, uint pixelsPerMeterY)
         {
@@ -920,20 +863,8 @@ namespace SolriDor.Filters
             double units = 0.0254; // convert the values to be per inch, since bitmapsource uses an inch tyep scale 
             double xdpi = pixelsPerMeterX * units;
             double ydpi = pixelsPerMeterY * units;
-            PngBitmapEncoder pngEncoder = new PngBitmapEncoder();
-            byte[] pixelBuffer = Pixels;
-
-            IntPtr imagePtr = Marshal.AllocHGlobal(_pixels.Length);
-            Marshal.Copy(Pixels, 0, imagePtr, Pixels.Length);
-            pngEncoder.Frames.Clear();
-            // 16-bit images are written as Gray16; anything else is passed as Gray8 with the same
-            // stride.
-            if (NumBitsPerPixel == 16)
-                pngEncoder.Frames.Add(BitmapFrame.Create(BitmapSource.Create((int)Size.W, (int)Size.H, xdpi, ydpi, PixelFormats.Gray16, null, imagePtr, (int)Size.H * (int)NumLineDWords * 4, (int)NumLineDWords * 4)));
-            else
-                pngEncoder.Frames.Add(BitmapFrame.Create(BitmapSource.Create((int)Size.W, (int)Size.H, xdpi, ydpi, PixelFormats.Gray8, null, imagePtr, (int)Size.H * (int)NumLineDWords * 4, (int)NumLineDWords * 4)));
-            pngEncoder.Save(filestream);
-            Marshal.FreeHGlobal(imagePtr);
+            // System.Drawing writes 8 bits a sample: 16-bit pixels keep their high byte.
+            __WriteGdi(filestream, xdpi, ydpi, ImageFormat.Png, 100);
         }
         /// <summary>
         /// Same as SaveToTiff, plus TIFF metadata. kV, mA and mS go into private tags 1090-1092 as
@@ -953,34 +884,28 @@ namespace SolriDor.Filters
             double units = 0.0254; // convert the values to be per inch, since bitmapsource uses an inch tyep scale 
             double xdpi = pixelsPerMeterX * units;
             double ydpi = pixelsPerMeterY * units;
-            TiffBitmapEncoder tiffEncoder = new TiffBitmapEncoder();
-            BitmapMetadata bmptag = new BitmapMetadata("tiff");
-            bmptag.SetQuery("/ifd/{ushort=1090}", kV);
-            bmptag.SetQuery("/ifd/{ushort=1091}", mA);
-            bmptag.SetQuery("/ifd/{ushort=1092}", mS);
-            bmptag.ApplicationName = application;
-            bmptag.Copyright = "(c) Melvoria 2015";
-            // Records the local save date as a long date string, not the exposure time.
-            bmptag.DateTaken = DateTime.Now.ToLongDateString();
-            bmptag.Comment = taginfo;
-            bmptag.CameraManufacturer = "Melvoria";
-            bmptag.CameraModel = imagesource;
-            byte[] pixelBuffer = Pixels;
-
-            IntPtr imagePtr = Marshal.AllocHGlobal(_pixels.Length);
-            Marshal.Copy(Pixels, 0, imagePtr, Pixels.Length);
-            tiffEncoder.Frames.Clear();
+            // The metadata is attached only to 16-bit images; 8-bit images are written with no
+            // tags.
+            Action<BitMiracle.LibTiff.Classic.Tiff> tags = null;
             if (NumBitsPerPixel == 16)
-            {
-                BitmapSource bmSource = BitmapSource.Create((int)Size.W, (int)Size.H, xdpi, ydpi, PixelFormats.Gray16, null, imagePtr, (int)Size.H * (int)NumLineDWords * 4, (int)NumLineDWords * 4);
-                // The metadata is attached only to 16-bit frames; the 8-bit branch below writes no
-                // tags.
-                tiffEncoder.Frames.Add(BitmapFrame.Create(bmSource, null, bmptag, null));
-            }
-            else
-                tiffEncoder.Frames.Add(BitmapFrame.Create(BitmapSource.Create((int)Size.W, (int)Size.H, xdpi, ydpi, PixelFormats.Gray8, null, imagePtr, (int)Size.H * (int)NumLineDWords * 4, (int)NumLineDWords * 4)));
-            tiffEncoder.Save(filestream);
-            Marshal.FreeHGlobal(imagePtr);
+                tags = tif =>
+                {
+                    tif.MergeFieldInfo(new[] {
+                        new BitMiracle.LibTiff.Classic.TiffFieldInfo((BitMiracle.LibTiff.Classic.TiffTag)1090, -1, -1, BitMiracle.LibTiff.Classic.TiffType.ASCII, BitMiracle.LibTiff.Classic.FieldBit.Custom, true, false, "kV"),
+                        new BitMiracle.LibTiff.Classic.TiffFieldInfo((BitMiracle.LibTiff.Classic.TiffTag)1091, -1, -1, BitMiracle.LibTiff.Classic.TiffType.ASCII, BitMiracle.LibTiff.Classic.FieldBit.Custom, true, false, "mA"),
+                        new BitMiracle.LibTiff.Classic.TiffFieldInfo((BitMiracle.LibTiff.Classic.TiffTag)1092, -1, -1, BitMiracle.LibTiff.Classic.TiffType.ASCII, BitMiracle.LibTiff.Classic.FieldBit.Custom, true, false, "mS") }, 3);
+                    tif.SetField((BitMiracle.LibTiff.Classic.TiffTag)1090, kV);
+                    tif.SetField((BitMiracle.LibTiff.Classic.TiffTag)1091, mA);
+                    tif.SetField((BitMiracle.LibTiff.Classic.TiffTag)1092, mS);
+                    tif.SetField(BitMiracle.LibTiff.Classic.TiffTag.SOFTWARE, application);
+                    tif.SetField(BitMiracle.LibTiff.Classic.TiffTag.COPYRIGHT, "(c) Melvoria 2015");
+                    // Records the local save date as a long date string, not the exposure time.
+                    tif.SetField(BitMiracle.LibTiff.Classic.TiffTag.DATETIME, DateTime.Now.ToLongDateString());
+                    tif.SetField(BitMiracle.LibTiff.Classic.TiffTag.IMAGEDESCRIPTION, taginfo);
+                    tif.SetField(BitMiracle.LibTiff.Classic.TiffTag.MAKE, "Melvoria");
+                    tif.SetField(BitMiracle.LibTiff.Classic.TiffTag.MODEL, imagesource);
+                };
+            __WriteTiff(filestream, xdpi, ydpi, BitMiracle.LibTiff.Classic.Compression.NONE, tags);
         }
 
     }

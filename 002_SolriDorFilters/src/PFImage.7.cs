@@ -14,7 +14,11 @@ namespace SolriDor.Filters
             TopLeft,
             BottomLeft,
             TopRight,
-            BottomRight
+            BottomRight,
+            // Names other parts use: the corner a top-left origin moves to when turned clockwise.
+            Rotate0 = TopLeft,
+            Rotate90 = TopRight,
+            Rotate270 = BottomLeft
         }
 
         public unsafe PFImage(Stream stream, string imgtype, ref BitmapMetadata imageinfo)

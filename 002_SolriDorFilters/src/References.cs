@@ -16,7 +16,17 @@ namespace SolriDor.Filters
     TWO_LPMM = 2,
     SIX_LPMM = 6,
     TWELVE_LPMM = 12,
-    USER_LPMM = 255
+    USER_LPMM = 255,
+
+    // Names other parts use (values in line pairs per mm, as ResizeImage reads them).
+    Undefined = Raw,
+    RES_FULLACC = Raw,
+    R_1X1 = Raw,
+    RES_300BPI = SIX_LPMM,
+    RES_600BPI = TWELVE_LPMM,
+    R_2X2 = TWELVE_LPMM,
+    Default = TWELVE_LPMM,
+    R_3X3 = 9
   }
 
   public enum ImageChromaticity : uint
@@ -40,7 +50,14 @@ namespace SolriDor.Filters
     HSV = 15,
     HLS = 16,
     Bgr = 17,
-    Romm = 18
+    Romm = 18,
+
+    // Names other parts use.
+    MONOCHROME = Monochrome,
+    MONOCHROMATIC = Monochrome,
+    GrayScale = Monochrome,
+    Gray = Monochrome,
+    GRAY_IMAGE = Monochrome
   };
 
   public enum ImageMode : uint
@@ -50,14 +67,37 @@ namespace SolriDor.Filters
     Image8bit = 8,
     Image12bit = 12,
     Image16bit = 16,
-    ImageStream = 100
+    ImageStream = 100,
+
+    // Names other parts use.
+    Grey = Image16bit,
+    IMAGE_MODE_GREY16 = Image16bit,
+    IMAGE_MODE_NORMAL = Image16bit,
+    IMAGE_MODE_GREY8 = Image8bit,
+    BPP16 = Image16bit,
+    ANIMAGE = Image16bit,
+    Raw = Image16bit,
+    Scan = Image16bit,
+    SINGLEPIX = Image16bit,
+    GRAY8 = Image8bit,
+    GRAY_SCALE = Image8bit,
+    BINARY = 2,
+    Corrected = 101,
+    NOPOWER = 200,
+    HALFPOWER = 201,
+    HIGHPOWER = 202
   };
 
   public enum ImageCorrection : uint
   {
     Static = 0,
     Dynamic = 1,
-    DynamicEstimate = 2
+    DynamicEstimate = 2,
+
+    // Names other parts use.
+    STATIC = Static,
+    DYNAMIC = Dynamic,
+    NONE = 3
   }
 
   public enum BlemishCorrection : uint
@@ -65,6 +105,7 @@ namespace SolriDor.Filters
     Linear = 0,
     Gradient = 1,
     Median = 2,
+    Mean = 3,
   }
 
   public enum CommandResult : int
@@ -72,7 +113,20 @@ namespace SolriDor.Filters
     NotDefined = -1,
     FAIL = 0,
     SUCCESS = 1,
-    CLOSE = 2
+    CLOSE = 2,
+
+    // Names other parts use.
+    NONE = NotDefined,
+    FAILED = FAIL,
+    Failed = FAIL,
+    Failure = FAIL,
+    COMMAND_RESULT_FAILED = FAIL,
+    OK = SUCCESS,
+    Success = SUCCESS,
+    Succeeded = SUCCESS,
+    COMMAND_RESULT_SUCCESS = SUCCESS,
+    Aborted = 3,
+    ConfigureAbort = Aborted
   };
 
   public enum DefaultFilteringType : uint
@@ -129,7 +183,86 @@ namespace SolriDor.Filters
     CalibrationFailed = 20,
     CorrectionNotAvailable = 21,
     CalibrationMode = 22,
-    ImageTimeout = 23
+    ImageTimeout = 23,
+
+    // Names other parts use, as aliases of the members above that mean the same.
+    Unknown = NotDefined,
+    NOT_READY = NotReady,
+    NOTREADY = NotReady,
+    DEV_STATUS_NOT_READY = NotReady,
+    StDeviceNotReady = NotReady,
+    NOTFOUND = NotFound,
+    NOTPRESENT = NotFound,
+    READY = Ready,
+    DEVICE_READY = Ready,
+    DEVICE_IDLE = Ready,
+    DEV_STATUS_READY = Ready,
+    ST_READY = Ready,
+    StDeviceReady = Ready,
+    IMGRDY = ImageReady,
+    DEVICE_IMGRDY = ImageReady,
+    ImageAvailable = ImageReady,
+    PROCESSING = Processing,
+    DEVICE_PROC = Processing,
+    StCheckDevice = Attention,
+    BUSY = Busy,
+    DEV_STATUS_BUSY = Busy,
+    MissingSensorCalFile = MissingCalibrationFile,
+    DEV_STATUS_NO_CALIB_DATA = MissingCalibrationFile,
+    StMissingSensorCalibration = MissingCalibrationFile,
+    ImageCancelled = CaptureCancelled,
+    DEVICE_REMOVED = DeviceRemoved,
+    DEVICE_MIA = DeviceRemoved,
+    DEVICE_ARRIVING = DeviceAdded,
+    CLEAR = Clear,
+    WAITXRAY = WaitXray,
+    XRayOn = WaitXray,
+    StDeviceArmed = WaitXray,
+    DEVICE_CAPTURE = Capture,
+    Acquisition = Capture,
+    StDeviceAcquisition = Capture,
+    XRayDetected = AcqStarted,
+    StDeviceRadiationOn = AcqStarted,
+    DataTransfer = AcqFinished,
+    DeviceErrorCorrectionMissing = CorrectionNotAvailable,
+    DeviceErrorCalibrationMode = CalibrationMode,
+    DEV_STATUS_CALIBRATING = CalibrationMode,
+
+    // Names other parts use that have no counterpart above.
+    Error = 24,
+    FAIL = Error,
+    DeviceErrorUnknown = Error,
+    Uninitialized = 25,
+    DEV_STATUS_NOT_INITIALIZED = Uninitialized,
+    INIT = Uninitialized,
+    INITIALIZE = Uninitialized,
+    Closed = 26,
+    DEV_STATUS_DEVICE_CLOSED = Closed,
+    Opened = 27,
+    CONNECTED = Opened,
+    Searching = 28,
+    CONNECTINPROG = Searching,
+    WaitForPlugin = 29,
+    InvalidHardware = 30,
+    Saturated = 31,
+    Exposure = 32,
+    DEVICE_OFFLINE = 33,
+    NOT_CONNECTED = DEVICE_OFFLINE,
+    PINGFAILED = DEVICE_OFFLINE,
+    StDeviceDisconnected = DEVICE_OFFLINE,
+    RecalibrationRequired = 34,
+    Require630CalibrationForFastTransfer = 35,
+    CustomMessage = 36,
+    InvalidArgument = 37,
+    DeviceErrorInvalidStorage = 38,
+    DEV_STATUS_WARMING_UP = 39,
+    DEV_STATUS_AUTO_EXPOSURE = 40,
+    DEV_STATUS_PANORAMIC_MODE = 41,
+    StDeviceAttanuation = 42,
+    StDeviceLocked = 43,
+    StMissingDeviceProperties = 44,
+    StXrayOn = 45,
+    StDeviceDisarmed = 46
   };
 
   /// <summary>

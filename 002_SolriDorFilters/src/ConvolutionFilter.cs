@@ -115,6 +115,50 @@ namespace SolriDor.Filters
             }
         }
 
+        /// <summary>
+        /// Convolves the image with Coefficients (dimension 0 the column offset, dimension 1 the
+        /// row offset), divided by their sum, or by Power when they sum to zero or less. Pixels
+        /// past the edges repeat the nearest edge pixel; results are clamped to 0..65535.
+        /// </summary>
+        public override void ApplyFilter(PFImage image) {
+            long sum = 0;
+            foreach(short c in _coefficients) sum += c;
+            double divisor = sum > 0 ? sum : Power;
+            ConvolveImage(image, false, divisor, (pixel, value) => value);
+        }
+
+        /// <summary>
+        /// Runs the kernel over the image (only its centre row and column when crossOnly) and
+        /// stores result(pixel, weighted sum / divisor) for every pixel.
+        /// </summary>
+        protected unsafe void ConvolveImage(PFImage image, bool crossOnly, double divisor, Func<ushort, double, double> result) {
+            CheckApplyFilterInput(image);
+            int width = image.Size.W, height = image.Size.H;
+            int lineWords = image.NumLineDWords << 1;
+            int rw = _kernelWidth >> 1, rh = _kernelHeight >> 1;
+            ushort[] source = new ushort[width * height];
+            fixed(byte* pPixels = image.Pixels) {
+                ushort* pFirst = (ushort*)(pPixels + image.HeaderLength);
+                for(int y = 0; y < height; y++)
+                    for(int x = 0; x < width; x++)
+                        source[y * width + x] = pFirst[y * lineWords + x];
+                for(int y = 0; y < height; y++) {
+                    for(int x = 0; x < width; x++) {
+                        double acc = 0;
+                        for(int j = -rh; j <= rh; j++) {
+                            int row = Math.Min(Math.Max(y + j, 0), height - 1) * width;
+                            for(int i = -rw; i <= rw; i++) {
+                                if(crossOnly && i != 0 && j != 0) continue;
+                                acc += _coefficients[i + rw, j + rh] * source[row + Math.Min(Math.Max(x + i, 0), width - 1)];
+                            }
+                        }
+                        double value = Math.Round(result(source[y * width + x], acc / divisor));
+                        pFirst[y * lineWords + x] = (ushort)Math.Min(Math.Max(value, 0), 65535);
+                    }
+                }
+            }
+        }
+
         protected uint Power {
             get {
                 return _power;

@@ -23,8 +23,8 @@ namespace SolriDor.Filters
         }
 
         /// <summary>
-        /// The walk uses Size.W per line and no stride, so it assumes the lines are stored back to
-        /// back with no padding.
+        /// Maps the Size.W pixels of each line and skips the padding up to the next line, which
+        /// starts NumLineDWords dwords further on.
         /// </summary>
         public override unsafe void ApplyFilter(PFImage image)
         {
@@ -44,6 +44,7 @@ namespace SolriDor.Filters
                         *p = _lut[*p];
                         ++p;
                     }
+                    p += (image.NumLineDWords << 1) - LineLength;
                 }
             }
         }

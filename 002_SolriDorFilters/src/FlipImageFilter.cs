@@ -32,6 +32,33 @@ namespace SolriDor.Filters
         }
 
         /// <summary>
+        /// Flips the image in place: each line is mirrored when horizontal flipping is on, and
+        /// lines are swapped top to bottom when vertical flipping is on.
+        /// </summary>
+        public override unsafe void ApplyFilter(PFImage image)
+        {
+            CheckApplyFilterInput(image);
+            ushort width = image.Size.W;
+            ushort height = image.Size.H;
+            ushort numLineDWords = image.NumLineDWords;
+            int stride = numLineDWords << 2;
+            fixed (byte* pPixels = image.Pixels)
+            {
+                byte* pFirst = pPixels + image.HeaderLength;
+                if (_horz)
+                {
+                    for (int y = 0; y < height; y++)
+                        FlipLine_16(pFirst + y * stride, width);
+                }
+                if (_vert)
+                {
+                    for (int top = 0, bottom = height - 1; top < bottom; top++, bottom--)
+                        ExchangeLines(pFirst + top * stride, pFirst + bottom * stride, numLineDWords);
+                }
+            }
+        }
+
+        /// <summary>
         /// Flip the line horizontally.
         /// </summary>
         /// <param name="pLine1"></param>

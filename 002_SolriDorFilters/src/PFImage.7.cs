@@ -4,8 +4,10 @@ namespace SolriDor.Filters
     using System;
     using System.IO;
     using System.Runtime.CompilerServices;
+#if WPF
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
+#endif
 
     public partial class PFImage : MarshalByRefObject
     {
@@ -21,6 +23,9 @@ namespace SolriDor.Filters
             Rotate270 = BottomLeft
         }
 
+#if WPF
+        // Built only where WPF exists (define WPF): its signature names a WPF type, and Mono
+        // resolves every PFImage constructor's signature when any of them is called.
         public unsafe PFImage(Stream stream, string imgtype, ref BitmapMetadata imageinfo)
         {
             BitmapFrame frame;
@@ -150,6 +155,7 @@ namespace SolriDor.Filters
             frame.CopyPixels(this._pixels, this.NumLineDWords << 2, (int) this.HeaderLength);
         }
 
+#endif
         public PFImage(PFImage image)
         {
             if (image == null)

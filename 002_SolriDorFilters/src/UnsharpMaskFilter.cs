@@ -273,6 +273,28 @@ namespace SolriDor.Filters
         ///   XmlNodeReader содержащий XML-представление фильтра.
         ///   Содержит подлежащие применению значения его параметров "Радиус", "Количество", "Порог"
         /// </param>
+        /// <summary>
+        /// Sharpens the image: the Gaussian cross of Coefficients gives a blurred value b of each
+        /// pixel p; where p - b lies outside the threshold band the pixel becomes
+        /// p + Amount% x (p - b), else it is kept.
+        /// </summary>
+        public override void ApplyFilter(PFImage image)
+        {
+            short[,] coefficients = Coefficients;
+            int rw = _kernelWidth >> 1, rh = _kernelHeight >> 1;
+            long sum = 0;
+            for (int i = 0; i < _kernelWidth; i++) sum += coefficients[i, rh];
+            for (int j = 0; j < _kernelHeight; j++) if (j != rh) sum += coefficients[rw, j];
+            ConvolveImage(image, true, sum > 0 ? sum : 1, (pixel, blur) =>
+            {
+                double diff = pixel - blur;
+                double band = diff + _midPixelValue;
+                if (band >= _threshold1 && band <= _threshold2)
+                    return pixel;
+                return pixel + diff * _amount / (1 << _scaleFactorLog2);
+            });
+        }
+
         public UnsharpMaskFilter(XmlNodeReader reader)
             : base((ushort)(getXmlParameter(reader, "UnsharpMask", "Radius", 1m)))
         {

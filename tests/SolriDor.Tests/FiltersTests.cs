@@ -1,0 +1,158 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using SolriDor.Common;
+using SolriDor.Filters;
+using Xunit;
+
+namespace SolriDor.Tests
+{
+    /// <summary>
+    /// SolriDor.Filters: the filter chain a device builds from its XML file, the TIFF/PNG codecs
+    /// of PFImage, and the rules the filters rest on.
+    /// </summary>
+    [Collection("MelraviaData")]
+    public class FiltersTests : IDisposable
+    {
+        private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "melravia-filters-" + Guid.NewGuid().ToString("N"));
+
+        public FiltersTests()
+        {
+            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, dataDirectory);
+            Directory.CreateDirectory(Path.Combine(dataDirectory, "Devices"));
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
+            Directory.Delete(dataDirectory, true);
+        }
+
+        /// <summary>A 16-bit image whose rows are padded to whole dwords (width 7: 8 pixels a row).</summary>
+        private static PFImage Image(ushort width, ushort height, Func<int, int, ushort> pixel)
+        {
+            ushort numLineDWords = (ushort)((width * 2 + 3) >> 2);
+            byte[] data = new byte[height * numLineDWords * 4];
+            for (int y = 0; y < height; y++)
+                for (int x = 0; x < width; x++)
+                    BitConverter.GetBytes(pixel(x, y)).CopyTo(data, y * numLineDWords * 4 + x * 2);
+            return new PFImage(data, 16, 0, height, width, numLineDWords, ImageChromaticity.Monochrome, false);
+        }
+
+        private void WriteDevice(string name, string filters)
+        {
+            File.WriteAllText(Path.Combine(dataDirectory, "Devices", name + ".xml"),
+                "<Configuration><Device><Attribute Family=\"500\"/></Device>" + filters + "</Configuration>");
+        }
+
+        [Fact]
+        public void DeviceFilterSequenceChangesImageAsItsFiltersSay()
+        {
+            WriteDevice("Sensor", "<Filter Name=\"Default\">" +
+                "<Filter Name=\"Gamma\" Gamma=\"50\"/>" +
+                "<Filter Name=\"Median\" MedianRadius=\"1\"/>" +
+                "<Filter Name=\"UnsharpMask\" Radius=\"1\" Amount=\"100\" Threshold=\"1\"/>" +
+                "</Filter><Filter Name=\"Other\"><Filter Name=\"Gamma\" Gamma=\"200\"/></Filter>");
+            // Columns 0-2 bright, 3-6 dark, one hot pixel at (1, 2).
+            PFImage image = Image(7, 6, (x, y) => x == 1 && y == 2 ? (ushort)65535 : x < 3 ? (ushort)16383 : (ushort)4095);
+
+            FilterEngine engine = new FilterEngine("Sensor", "Default");
+            Assert.Equal(new[] { typeof(GammaCorrectionFilter), typeof(MedianFilter), typeof(UnsharpMaskFilter) },
+                engine.Cast<object>().Select(f => f.GetType()));
+            engine.ApplyAllFilters(image);
+
+            // Gamma 0.5 with white reference: 65535 - 65535 * sqrt(1 - v / 65535).
+            Assert.Equal(8779, image.GetPixel(0, 0));
+            Assert.Equal(2080, image.GetPixel(0, 6));
+            // The median removed the hot pixel.
+            Assert.Equal(8779, image.GetPixel(2, 1));
+            // Unsharp masking steepens the step on both sides of the edge.
+            Assert.True(image.GetPixel(3, 2) > 8779);
+            Assert.True(image.GetPixel(3, 3) < 2080);
+
+            // The orientation filter devices schedule: a horizontal flip mirrors every row.
+            new FlipImageFilterCollection()[FlipImageFilterCollection.Type.HORIZONTAL].ApplyFilter(image);
+            Assert.Equal(2080, image.GetPixel(5, 0));
+            Assert.Equal(8779, image.GetPixel(5, 6));
+            PFImage rows = Image(3, 3, (x, y) => (ushort)y);
+            new FlipImageFilterCollection()[FlipImageFilterCollection.Type.VERTICAL].ApplyFilter(rows);
+            Assert.Equal(2, rows.GetPixel(0, 1));
+            Assert.Equal(0, rows.GetPixel(2, 1));
+        }
+
+        [Fact]
+        public void TiffWrittenAndReadBackIsIdentical()
+        {
+            PFImage image = Image(7, 5, (x, y) => (ushort)(x * 9000 + y * 1777));
+            using (MemoryStream stream = new MemoryStream())
+            {
+                image.SaveToTiff(stream, 10416, 10416);
+                stream.Position = 0;
+                PFImage read = new PFImage(stream, "TIFF");
+                Assert.Equal(ImageMode.Image16bit, read.Mode);
+                Assert.Equal(image.Size.W, read.Size.W);
+                Assert.Equal(image.Size.H, read.Size.H);
+                for (int y = 0; y < 5; y++)
+                    for (int x = 0; x < 7; x++)
+                        Assert.Equal(image.GetPixel(y, x), read.GetPixel(y, x));
+                // The caller's stream stays open, as the devices write several parts to it.
+                Assert.True(stream.CanRead);
+            }
+        }
+
+        [Fact]
+        public void PngAndBitmapKeepTheHighByteOfEveryPixel()
+        {
+            PFImage image = Image(7, 3, (x, y) => (ushort)((x * 30 + y * 7) << 8 | 0x55));
+            using (MemoryStream stream = new MemoryStream())
+            {
+                image.SaveToPng(stream, 10416, 10416);
+                stream.Position = 0;
+                PFImage read = new PFImage(stream, "PNG");
+                Assert.Equal(image.GetPixel(2, 6) & 0xff00, read.GetPixel(2, 6));
+            }
+            // The last row and column are converted too.
+            using (Bitmap bitmap = image.ToBitmap(PixelFormat.Format24bppRgb))
+                Assert.Equal(6 * 30 + 2 * 7, bitmap.GetPixel(6, 2).R);
+        }
+
+        [Fact]
+        public void FilterEngineSkipsUnknownFiltersAndKeepsTen()
+        {
+            WriteDevice("Many", "<Filter Name=\"Default\"><Filter Name=\"Bogus\" X=\"1\"/>" +
+                string.Concat(Enumerable.Repeat("<Filter Name=\"Median\" MedianRadius=\"1\"/>", 11)) + "</Filter>");
+            Assert.Equal(10, new FilterEngine("Many", "Default").Cast<object>().Count());
+            // A file that does not exist gives an empty chain, not an exception.
+            Assert.Empty(new FilterEngine("Missing", "Default").Cast<object>());
+        }
+
+        [Fact]
+        public void RankFiltersPickMinimumMedianAndMaximum()
+        {
+            ushort[] values = { 7, 3, 9, 1, 5, 8, 2, 6, 4 };
+            Func<StatisticOrderFilter, ushort> centre = filter =>
+            {
+                PFImage image = Image(3, 3, (x, y) => values[y * 3 + x]);
+                filter.ApplyFilter(image);
+                return image.GetPixel(1, 1);
+            };
+            Assert.Equal(1, centre(new MinimumFilter(1)));
+            Assert.Equal(5, centre(new MedianFilter(1)));
+            Assert.Equal(9, centre(new MaximumFilter(1)));
+        }
+
+        [Fact]
+        public void MedianBlemishCorrectionStitchesTheColumnAfterEachFlaggedOne()
+        {
+            PFImage image = Image(9, 2, (x, y) => x == 5 ? (ushort)0 : (ushort)(1000 + x));
+            double[] blemish = new double[9];
+            blemish[4] = 1;
+            image.Blemishcorrection(blemish, 2, BlemishCorrection.Median);
+            // The upper median of columns 3, 4, 6 and 7.
+            Assert.Equal(1006, image.GetPixel(1, 5));
+            Assert.Equal(1004, image.GetPixel(1, 4));
+        }
+    }
+}

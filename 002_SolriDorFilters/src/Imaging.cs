@@ -93,6 +93,46 @@ namespace SolriDor.Filters
 		}
 
 		/// <summary>
+		/// Linear stretch from the histogram: the darkest and the brightest saturatedPixels/1024 of
+		/// the width x height pixels clip, the values between span 0..65535 (inverted when invert is
+		/// set, bright inputs coming out dark as in FixedStretchTo16). Rows are numImgDWords dwords
+		/// apart from headerLen bytes on.
+		/// </summary>
+		unsafe static public short HistogramStretch(byte[] imageData, uint numberBitsPerPixel, uint headerLen, uint height, uint width, uint numImgDWords, int saturatedPixels, bool invert)
+		{
+			if (imageData == null)
+			{
+				throw new ArgumentOutOfRangeException("imageData", "Cannot be null");
+			}
+			if (numberBitsPerPixel > 16 || height == 0 || width == 0 || numImgDWords * 2 < width)
+			{
+				throw new ArgumentOutOfRangeException("numberBitsPerPixel", numberBitsPerPixel, "Not valid");
+			}
+			uint maxValue = (1u << (int)numberBitsPerPixel) - 1;
+			uint[] histogram = new uint[maxValue + 1];
+			fixed (byte* pptbl = imageData)
+			{
+				UInt16* pixels = (UInt16*)(pptbl + headerLen);
+				for (uint i = 0; i < height; i++)
+					for (uint j = 0; j < width; j++)
+						histogram[Math.Min(pixels[i * numImgDWords * 2 + j], maxValue)]++;
+				long clip = (long)height * width * Math.Max(saturatedPixels, 0) / 1024;
+				uint low = 0, high = maxValue;
+				for (long count = histogram[0]; low < maxValue && count <= clip; count += histogram[++low]) { }
+				for (long count = histogram[maxValue]; high > low && count <= clip; count += histogram[--high]) { }
+				double scale = 65535.0 / Math.Max(high - low, 1);
+				for (uint i = 0; i < height; i++)
+					for (uint j = 0; j < width; j++)
+					{
+						UInt16* p = pixels + i * numImgDWords * 2 + j;
+						double value = Math.Min(Math.Max((Math.Min(*p, maxValue) - (double)low) * scale, 0), 65535);
+						*p = (UInt16)(invert ? 65535 - value : value);
+					}
+			}
+			return 0;
+		}
+
+		/// <summary>
 		/// Linear fixed streatch
 		/// </summary>
 		/// <param name="numberBitsPerPixel"></param>

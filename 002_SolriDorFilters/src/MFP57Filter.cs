@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Xml;
+using System.Linq;
 using System.Windows.Forms;
 using System.Runtime.Serialization.Formatters.Soap;
 
@@ -70,6 +71,29 @@ namespace SolriDor.Filters
             hp_smooth = 10.0;
             bp_smooth = 5.0;
         }
+        /// <summary>
+        /// Median (when set), then on 12-bit log codes: the seven bands scaled by the level gains times Sharpness / 2.5, GradFilter smoothing blended by DNblend, and the S (Mode 0) or J tone scale of Contrast and Brightness, Latitude widening it, centred on the median code when EQ is set. With ApplyMask, the direct-exposure area (raw values from 90% of the maximum, grown TRANSITION times) takes the tone of the brightest code.
+        /// </summary>
+        public override void ApplyFilter(PFImage image)
+        {
+            CheckApplyFilterInput(image);
+            if (Median > 0) new MedianFilter(1).ApplyFilter(image);
+            int w = image.Size.W, h = image.Size.H;
+            double[] raw = MultiFrequencyProcessing.Read(image);
+            PFImage skin = ApplyMask != 0 ? mask(image, (int)(0.9 * raw.Max()), TRANSITION) : null;
+            double[] codes = MultiFrequencyProcessing.Enhance(MultiFrequencyProcessing.ToCodes(raw), w, h, new[] { hpfgain0, hpfgain1, hpfgain2, hpfgain3, hpfgain4, hpfgain5, hpfgain6 }.Select(g => g * Sharpness / 2.5).ToArray());
+            // Edge-following smoothing (GradFilter) blended in by DNblend.
+            MultiFrequencyProcessing.Write(image, codes);
+            double[] smooth = MultiFrequencyProcessing.Read(GradFilter(image, GradFilterCut));
+            for (int i = 0; i < codes.Length; i++) codes[i] = DNblend * smooth[i] + (1 - DNblend) * codes[i];
+            double centeroffset = 0;
+            int[] lut = MultiFrequencyProcessing.ToneScale(codes, Equalization != 0, center => Mode == 0
+                ? createSLUT(ref centeroffset, MultiFrequencyProcessing.LogDecades / Latitude, Contrast, center, Brightness)
+                : createJLUT(ref centeroffset, MultiFrequencyProcessing.LogDecades / Latitude, Contrast, center, Brightness));
+            MultiFrequencyProcessing.Write(image, codes);
+            if (skin != null) applyMask(image, skin, (ushort)Math.Min(Math.Max(lut[4095], 0), 65535));
+        }
+
         public int[] createSLUT(ref double centeroffset, double logDecades, double contrast, double center,
             double brightness)
         {

@@ -52,6 +52,26 @@ namespace SolriDor.Filters
         /// Builds a 4096-entry sigmoid map from a 12-bit input to 16-bit output, decreasing from
         /// white to black. Brightness sets the midpoint shift; 50 gives a zero offset.
         /// </summary>
+        /// <summary>
+        /// Median (when set), then on 12-bit log codes: the finest band raised by Sharpness, edge-preserving smoothing of Noise codes (BLF5), and the S (Mode 0) or J tone scale of Contrast and Brightness, Latitude widening it, centred on the median code when EQ is set.
+        /// </summary>
+        public override void ApplyFilter(PFImage image)
+        {
+            CheckApplyFilterInput(image);
+            if (Median > 0) new MedianFilter(1).ApplyFilter(image);
+            int w = image.Size.W, h = image.Size.H;
+            double[] raw = MultiFrequencyProcessing.Read(image);
+            double[] codes = MultiFrequencyProcessing.Enhance(MultiFrequencyProcessing.ToCodes(raw), w, h, new[] { Sharpness });
+            MultiFrequencyProcessing.Write(image, codes);
+            BLF5(image, Noise);
+            codes = MultiFrequencyProcessing.Read(image);
+            double centeroffset = 0;
+            int[] lut = MultiFrequencyProcessing.ToneScale(codes, Equalization != 0, center => Mode == 0
+                ? createSLUT(ref centeroffset, MultiFrequencyProcessing.LogDecades / Latitude, Contrast, center, Brightness)
+                : createJLUT(ref centeroffset, MultiFrequencyProcessing.LogDecades / Latitude, Contrast, center, Brightness));
+            MultiFrequencyProcessing.Write(image, codes);
+        }
+
         public int[] createSLUT(ref double centeroffset, double logDecades, double contrast, double center, double brightness)
         {
             int[] dest = new int[4096];

@@ -94,7 +94,7 @@ namespace SolriDor.Filters {
         /// Secondary constructor which accepts sorted objects with the name of each filter and the actualy filter.
         /// </summary>
         /// <param name="filters">Sorted set of filters with the corresponding names.</param>
-        public FilterSequence(KeyValuePair<string, BaseFilter>[] filters) : base() {
+        public FilterSequence(params KeyValuePair<string, BaseFilter>[] filters) : base() {
             if (filters == null) {
                 throw new ArgumentNullException("filters");
             }

@@ -1631,7 +1631,7 @@ namespace SolriDor.Panoramic.ControlModuleManager
                         ModuleMessageArgs finalPreviewArgs = new ModuleMessageArgs();
                         finalPreviewArgs.PreviewWidth = args.PreviewPFImage.Size.W;
                         finalPreviewArgs.PreviewHeight = args.PreviewPFImage.Size.H;
-                        finalPreviewArgs.PreviewImage = args.PreviewPFImage.ToBitmap(PixelFormat.Format32bppRgb, 0);
+                        finalPreviewArgs.PreviewImage = args.PreviewPFImage.ToBitmap(PixelFormat.Format32bppRgb);
                         finalPreviewArgs.ParamName = "FinalPreviewData";
                         MessageReceivedEvent(this, finalPreviewArgs);
                         break;

@@ -35,6 +35,9 @@ namespace SolriDor.Stubs
         /// <summary>Last valid driver state received.</summary>
         public StmDriverState DriverState { get { return lastDriverState; } }
 
+        /// <summary>The driver states received, each change once.</summary>
+        public readonly System.Collections.Generic.List<StmDriverState> DriverStates = new System.Collections.Generic.List<StmDriverState>();
+
         /// <summary>When set, every answer is the controller's error state.</summary>
         public bool Error { get; set; }
 
@@ -138,6 +141,11 @@ namespace SolriDor.Stubs
             byte[] packet = new byte[16];
             if (driverState != lastDriverState)
             {
+                lock (DriverStates)
+                {
+                    DriverStates.Add(driverState);
+                }
+
                 lastDriverState = driverState;
                 repeats = 0;
                 idleAnswered = false;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
 using System.Threading;
+using SolriDor.Panoramic.ControlModuleManager;
 using SolriDor.Panoramic.Rtc;
 using SolriDor.Panoramic.Stm;
 using SolriDor.ProductPAN;
@@ -13,8 +14,9 @@ namespace SolriDor.Tests
 {
     /// <summary>
     /// The panoramic unit: the state machine (014) started as 013's InitializeComponents starts
-    /// it, with the real-time link (012) talking UDP to the stand-in controller; the sensor and
-    /// control-module sides are played by the test.
+    /// it, with the real-time link (012) talking UDP to the stand-in controller and the
+    /// control-module manager (010), whose panel handlers the test sets as 011's FormMain does;
+    /// the sensor side is played by the test.
     /// </summary>
     [Collection("Panoramic")]
     public class PanoramicTests : IDisposable
@@ -37,7 +39,9 @@ namespace SolriDor.Tests
         private readonly StmStateManager stm;
         private readonly CommRealTimeManager rtc;
         private readonly Side<StmFromSensorEventArgs, StmToSensorEventArgs> sensor = new Side<StmFromSensorEventArgs, StmToSensorEventArgs>(a => a.CurrentCommand);
-        private readonly Side<StmFromControlModuleEventArgs, StmToControlModuleEventArgs> cm = new Side<StmFromControlModuleEventArgs, StmToControlModuleEventArgs>(a => a.CurrentCommand);
+        private readonly CMManager cm;
+        /// <summary>Commands the panel handler got from the control-module manager.</summary>
+        private readonly List<object> panel = new List<object>();
 
         public PanoramicTests()
         {
@@ -50,11 +54,17 @@ namespace SolriDor.Tests
 
             stm = new StmStateManager();
             rtc = new CommRealTimeManager();
+            PanoramicConfiguration.PanCommProperties.ControlModulePort = port;
+            cm = new CMManager();
+            cm.StmMessageReceivedHandler = (sender, args) => { lock (panel) panel.Add(args.CurrentCommand); };
+            cm.MessageReceivedHandler = (sender, args) => { };
+            cm.HeartbeatEventHandler = status => { };
             stm.SetCommunication<StmFromRealTimeEventArgs, StmToRealTimeEventArgs>(StmSignal.FromRealTime, rtc, rtc);
             stm.SetCommunication<StmFromSensorEventArgs, StmToSensorEventArgs>(StmSignal.FromSensor, sensor, sensor);
             stm.SetCommunication<StmFromControlModuleEventArgs, StmToControlModuleEventArgs>(StmSignal.FromControlModule, cm, cm);
             stm.StartStateMachine();
             rtc.RunManager();
+            cm.RunManager();
             // The stand-in binds after the link (see RealTimeControllerStandIn).
             Stopwatch watch = Stopwatch.StartNew();
             while (controller == null)
@@ -82,6 +92,9 @@ namespace SolriDor.Tests
             done.Reset();
             rtc.TerminateManager(done);
             done.WaitOne(10000, false);
+            done.Reset();
+            cm.TerminateManager(done);
+            done.WaitOne(10000, false);
             controller.Dispose();
         }
 
@@ -90,14 +103,11 @@ namespace SolriDor.Tests
             sensor.ToStm(new StmFromSensorEventArgs { CurrentState = state });
         }
 
-        private void ControlModule(StmControlModuleState state, StmUserAction action = StmUserAction.Unknown)
-        {
-            cm.ToStm(new StmFromControlModuleEventArgs { CurrentState = state, CurrentAction = action });
-        }
 
         /// <summary>
         /// Waits until the state machine has entered the state (since the last state waited
-        /// for), repeating the side's report as the devices do.
+        /// for), repeating the side's report as the devices do. A state that passes quickly is
+        /// seen by the controller, which gets each state's driver state.
         /// </summary>
         private bool WaitFor(StmDriverState state, Action report = null)
         {
@@ -110,7 +120,20 @@ namespace SolriDor.Tests
                     if (index >= 0)
                     {
                         seen = index + 1;
-                        return true;
+                    }
+
+                    lock (controller.DriverStates)
+                    {
+                        int sent = controller.DriverStates.IndexOf(state, sentSeen);
+                        if (sent >= 0)
+                        {
+                            sentSeen = sent + 1;
+                        }
+
+                        if (index >= 0 || sent >= 0)
+                        {
+                            return true;
+                        }
                     }
                 }
 
@@ -121,8 +144,25 @@ namespace SolriDor.Tests
             return false;
         }
 
+        private static bool Until(Func<bool> condition)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.ElapsedMilliseconds > 8000)
+                {
+                    return false;
+                }
+
+                Thread.Sleep(50);
+            }
+
+            return true;
+        }
+
         private readonly List<StmDriverState> visited = new List<StmDriverState>();
         private int seen;
+        private int sentSeen;
 
         /// <summary>Notes each state the machine enters.</summary>
         private void Watch()
@@ -147,14 +187,14 @@ namespace SolriDor.Tests
 
         private volatile bool stopWatching;
 
-        private static bool WaitForCommand<T, F>(Side<T, F> side, object received) where T : EventAgrsLink<T>, new() where F : EventAgrsLink<F>, new()
+        private static bool WaitForCommand(List<object> received, object command)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (watch.ElapsedMilliseconds < 8000)
             {
-                lock (side.Received)
+                lock (received)
                 {
-                    if (side.Received.Contains(received))
+                    if (received.Contains(command))
                     {
                         return true;
                     }
@@ -170,10 +210,13 @@ namespace SolriDor.Tests
         private void ToAcquisitionSetup()
         {
             Assert.True(WaitFor(StmDriverState.Safe));
-            ControlModule(StmControlModuleState.Init_Done);
+            // The panel reports its start-up done (011's name for the state machine's Init_Done).
+            cm.OnSignalToStm(StmControlModuleState.CmInitializedSoftDone);
             // The controller's idle makes the state machine open the sensor.
-            Assert.True(WaitForCommand(sensor, StmCommandToSensor.Open), "sensor got " + string.Join(",", sensor.Received));
+            Assert.True(WaitForCommand(sensor.Received, StmCommandToSensor.Open), "sensor got " + string.Join(",", sensor.Received));
             Assert.True(WaitFor(StmDriverState.AcquisitionSetup, () => Sensor(StmSensorState.Open)), Describe());
+            // Safe's sensor message reached the panel handler under 011's name.
+            Assert.True(WaitForCommand(panel, StmCommandToControlModule.StmPanSensorMessage));
         }
 
         private string Describe()
@@ -188,8 +231,13 @@ namespace SolriDor.Tests
             ToAcquisitionSetup();
             // The user starts the acquisition on the panel; the controller moves to the patient.
             Sensor(StmSensorState.StopAtCurrentStandardPosition);
-            Assert.True(WaitFor(StmDriverState.AcquisitionMotionToEntryExit,
-                () => ControlModule(StmControlModuleState.Executing, StmUserAction.ExecuteAcquisition)), Describe());
+            // The panel's action is delivered once: the user presses when the unit shows ready.
+            Assert.True(Until(() => stm.LastSystemState.SensorState == StmSensorState.StopAtCurrentStandardPosition
+                && stm.LastSystemState.RealTimeState == StmRealTimeState.Ready), Describe());
+            // The user starts the acquisition on the panel (011's names).
+            cm.OnSignalToStm(StmControlModuleState.CmInitializedCmReady);
+            cm.OnSignalToStm(StmUserAction.RFIStart);
+            Assert.True(WaitFor(StmDriverState.AcquisitionMotionToEntryExit), Describe());
             Sensor(StmSensorState.Ready);
             controller.ExposureSwitch = true;
             Assert.True(WaitFor(StmDriverState.AcquisitionMotionToReady), Describe());
@@ -197,7 +245,7 @@ namespace SolriDor.Tests
             Assert.True(WaitFor(StmDriverState.AcquisitionReady), Describe());
             Assert.True(WaitFor(StmDriverState.Acquisition, () => Sensor(StmSensorState.Exposure_ADC)), Describe());
             // The controller ends the exposure; the sensor cools down.
-            Assert.True(WaitForCommand(sensor, StmCommandToSensor.StopImaging), Describe());
+            Assert.True(WaitForCommand(sensor.Received, StmCommandToSensor.StopImaging), Describe());
             Assert.True(WaitFor(StmDriverState.AcquisitionSetup, () => Sensor(StmSensorState.OnAirCooling)), Describe());
         }
 

@@ -38,6 +38,21 @@ namespace SolriDor.Stubs
         /// <summary>The driver states received, each change once.</summary>
         public readonly System.Collections.Generic.List<StmDriverState> DriverStates = new System.Collections.Generic.List<StmDriverState>();
 
+        /// <summary>Protocol version the version packet names.</summary>
+        public byte AnsweredProtocolVersion { get; set; } = ProtocolVersion;
+
+        /// <summary>When set, answers go out with a wrong checksum.</summary>
+        public bool CorruptChecksums { get; set; }
+
+        /// <summary>Number of answers sent with a wrong checksum.</summary>
+        public int CorruptAnswers { get; private set; }
+
+        /// <summary>The next answer is the version packet again.</summary>
+        public void SendVersion()
+        {
+            versionSent = false;
+        }
+
         /// <summary>When set, every answer is the controller's error state.</summary>
         public bool Error { get; set; }
 
@@ -121,6 +136,12 @@ namespace SolriDor.Stubs
                 }
 
                 byte[] answer = Answer((StmDriverState)buffer[0], buffer);
+                if (CorruptChecksums)
+                {
+                    answer[answer.Length - 1]++;
+                    CorruptAnswers++;
+                }
+
                 try
                 {
                     socket.SendTo(answer, from);
@@ -160,7 +181,7 @@ namespace SolriDor.Stubs
                 versionSent = true;
                 packet[0] = (byte)StmRealTimeState.RTC_STATE_PROTOCOL_VERSION;
                 packet[1] = Version;
-                packet[2] = ProtocolVersion;
+                packet[2] = AnsweredProtocolVersion;
                 return Seal(packet);
             }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using SolriDor.Panoramic.ControlModuleManager;
@@ -256,6 +257,36 @@ namespace SolriDor.Tests
             controller.Error = true;
             Assert.True(WaitFor(StmDriverState.Safe), Describe());
             Assert.Equal(StmRealTimeState.RTC_STATE_XX_ERROR, stm.LastSystemState.RealTimeState);
+        }
+
+        [Fact]
+        public void CodecDropsBadPacketsAndRefusesOtherProtocols()
+        {
+            List<Tuple<StmRealTimeState, RealTimeError, int>> decoded = new List<Tuple<StmRealTimeState, RealTimeError, int>>();
+            rtc.DebugRtcEvent += (sender, args) =>
+            {
+                lock (decoded) decoded.Add(Tuple.Create(args.CurrentState, args.CurrentParameters.DeviceErrorCode, controller.CorruptAnswers));
+            };
+            Func<RealTimeError, Tuple<StmRealTimeState, RealTimeError, int>> badData = error =>
+            {
+                lock (decoded) return decoded.Find(d => d.Item1 == StmRealTimeState.RTC_STATE_BAD_DATA && d.Item2 == error);
+            };
+            Assert.True(Until(() => controller.DriverStates.Count > 0));
+
+            // Packets that do not sum to zero are dropped until MaxBadSignalCount of them came in
+            // a row; then the state machine gets BAD_DATA.
+            controller.CorruptChecksums = true;
+            Assert.True(Until(() => badData(RealTimeError.RealTimeBadDataError) != null));
+            Assert.True(badData(RealTimeError.RealTimeBadDataError).Item3 >= PanoramicConfiguration.CommRealTimeProperties.MaxBadSignalCount);
+            controller.CorruptChecksums = false;
+            int good;
+            lock (decoded) good = decoded.Count;
+            Assert.True(Until(() => { lock (decoded) return decoded.Skip(good).Any(d => d.Item1 == StmRealTimeState.SW_READY); }));
+
+            // A version packet with another protocol turns into BAD_DATA.
+            controller.AnsweredProtocolVersion = RealTimeControllerStandIn.ProtocolVersion + 1;
+            controller.SendVersion();
+            Assert.True(Until(() => badData(RealTimeError.RealTimeAIBoardProtocolError) != null));
         }
     }
 }

@@ -53,6 +53,16 @@ namespace SolriDor.Stubs
             versionSent = false;
         }
 
+        /// <summary>
+        /// Set when a maintenance step makes the controller move: it answers the procedure's
+        /// pending state until the state machine's update carries the pending flag, then the
+        /// move is done.
+        /// </summary>
+        public bool Moving { get; set; }
+
+        /// <summary>Procedure of the last procedure update.</summary>
+        public MaintenanceProcedure Procedure { get; private set; }
+
         /// <summary>When set, every answer is the controller's error state.</summary>
         public bool Error { get; set; }
 
@@ -61,6 +71,12 @@ namespace SolriDor.Stubs
 
         /// <summary>How many answers the entry position holds before the move to ready starts.</summary>
         public int EntryAnswers { get; set; } = 5;
+
+        /// <summary>
+        /// Whether the generator is ready to expose in acquisition setup; when not, the
+        /// controller reports itself ready for other work (as before maintenance).
+        /// </summary>
+        public bool GeneratorReady { get; set; } = true;
 
         /// <summary>
         /// The unit's exposure key, wired to the controller: pressed in acquisition setup, it
@@ -208,6 +224,11 @@ namespace SolriDor.Stubs
 
                     return StmRealTimeState.SW_READY;
                 case StmDriverState.AcquisitionSetup:
+                    if (!GeneratorReady)
+                    {
+                        return StmRealTimeState.RTC_STATE_XX_READY;
+                    }
+
                     if (!ExposureSwitch)
                     {
                         switchAnswers = 0;
@@ -222,19 +243,47 @@ namespace SolriDor.Stubs
                 case StmDriverState.Acquisition:
                     return repeats <= ExposureAnswers ? StmRealTimeState.RTC_STATE_ACQ_STARTED : StmRealTimeState.RTC_STATE_ACQ_DONE;
                 case StmDriverState.Maintenance:
-                    return MaintenanceState((MaintenanceProcedure)command[1]);
+                    // A procedure update: byte 1 the procedure, byte 2 its status with the
+                    // pending flag when the procedure waits for the controller.
+                    Procedure = (MaintenanceProcedure)command[1];
+                    if (Moving && (command[2] & (byte)MaintenanceParameterType.PendingFlag) != 0)
+                    {
+                        Moving = false;
+                    }
+
+                    return MaintenanceState(Procedure, Moving);
                 default:
                     return StmRealTimeState.RTC_STATE_XX_READY;
             }
         }
 
-        /// <summary>The service state of the procedure named in byte 1 of a procedure update.</summary>
-        private StmRealTimeState MaintenanceState(MaintenanceProcedure procedure)
+        /// <summary>The service or pending state of the procedure of a procedure update.</summary>
+        private StmRealTimeState MaintenanceState(MaintenanceProcedure procedure, bool pending)
         {
             switch (procedure)
             {
+                case MaintenanceProcedure.ServiceOverheadY:
+                    return pending ? StmRealTimeState.MaintenancePendingY : StmRealTimeState.MaintenanceServiceY;
+                case MaintenanceProcedure.ServiceOverheadX:
+                    return pending ? StmRealTimeState.MaintenancePendingX : StmRealTimeState.MaintenanceServiceX;
+                case MaintenanceProcedure.ServiceOverheadR:
+                    return pending ? StmRealTimeState.MaintenancePendingR : StmRealTimeState.MaintenanceServiceR;
+                case MaintenanceProcedure.ServiceCollimatorX:
+                    return pending ? StmRealTimeState.MaintenancePendingCollimatorX : StmRealTimeState.MaintenanceServiceCollimatorX;
+                case MaintenanceProcedure.ServiceCollimatorY:
+                    return pending ? StmRealTimeState.MaintenancePendingCollimatorY : StmRealTimeState.MaintenanceServiceCollimatorY;
+                case MaintenanceProcedure.ServiceSensor:
+                    return pending ? StmRealTimeState.MaintenancePendingSensor : StmRealTimeState.MaintenanceServiceSensor;
+                case MaintenanceProcedure.ServiceColumn:
+                    return pending ? StmRealTimeState.MaintenancePendingColumn : StmRealTimeState.MaintenanceServiceColumn;
                 case MaintenanceProcedure.ServiceWands:
-                    return StmRealTimeState.MaintenanceServiceWands;
+                    return pending ? StmRealTimeState.MaintenancePendingWands : StmRealTimeState.MaintenanceServiceWands;
+                case MaintenanceProcedure.ServiceData:
+                    return pending ? StmRealTimeState.MaintenancePendingData : StmRealTimeState.MaintenanceServiceData;
+                case MaintenanceProcedure.ServiceSystem:
+                    return pending ? StmRealTimeState.MaintenancePendingSystem : StmRealTimeState.MaintenanceServiceSystem;
+                case MaintenanceProcedure.ServiceXRay:
+                    return pending ? StmRealTimeState.MaintenancePendingXRay : StmRealTimeState.MaintenanceServiceXRay;
                 default:
                     return StmRealTimeState.MaintenanceSetup;
             }

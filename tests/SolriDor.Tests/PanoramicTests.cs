@@ -57,7 +57,14 @@ namespace SolriDor.Tests
             rtc = new CommRealTimeManager();
             PanoramicConfiguration.PanCommProperties.ControlModulePort = port;
             cm = new CMManager();
-            cm.StmMessageReceivedHandler = (sender, args) => { lock (panel) panel.Add(args.CurrentCommand); };
+            cm.StmMessageReceivedHandler = (sender, args) =>
+            {
+                lock (panel)
+                {
+                    panel.Add(args.CurrentCommand);
+                    panel.Add(args.CurrentParameters.MaintenanceMessageCode);
+                }
+            };
             cm.MessageReceivedHandler = (sender, args) => { };
             cm.HeartbeatEventHandler = status => { };
             stm.SetCommunication<StmFromRealTimeEventArgs, StmToRealTimeEventArgs>(StmSignal.FromRealTime, rtc, rtc);
@@ -257,6 +264,35 @@ namespace SolriDor.Tests
             controller.Error = true;
             Assert.True(WaitFor(StmDriverState.Safe), Describe());
             Assert.Equal(StmRealTimeState.RTC_STATE_XX_ERROR, stm.LastSystemState.RealTimeState);
+        }
+
+        [Fact]
+        public void MaintenanceProcedureRunsToItsEnd()
+        {
+            ToAcquisitionSetup();
+            // With the generator not ready to expose, the user opens maintenance.
+            controller.GeneratorReady = false;
+            Thread.Sleep(600);
+            cm.OnSignalToStm(StmControlModuleState.CmInitializedCmReady);
+            cm.OnSignalToStm(StmUserAction.PressMaintenance);
+            Assert.True(WaitFor(StmDriverState.Maintenance), Describe());
+
+            // The service screen starts the wands procedure; the controller reports it ready.
+            cm.OnSignalToStm(MaintenanceProcedure.ServiceWands);
+            cm.OnSignalToStm(StmControlModuleState.Maintenance);
+            cm.OnSignalToStm(StmUserAction.StartMaintenanceProcedure);
+            Assert.True(WaitForCommand(panel, MaintenanceMessageCode.WandsReady), Describe());
+            Assert.Equal(MaintenanceProcedure.ServiceWands, controller.Procedure);
+
+            // The step moves the wands: pending, acknowledged, ready again; the scan may start.
+            cm.OnSignalToStm(StmUserAction.Completed);
+            controller.Moving = true;
+            Assert.True(WaitForCommand(panel, MaintenanceMessageCode.StartWandsScan), Describe());
+            Assert.False(controller.Moving);
+
+            // The scan ends the procedure and resets the controller's procedure.
+            cm.OnSignalToStm(StmUserAction.PerformScan);
+            Assert.True(Until(() => controller.Procedure == MaintenanceProcedure.None), Describe());
         }
 
         [Fact]

@@ -296,6 +296,24 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void ControlModuleVersionIsCheckedOnConnection()
+        {
+            List<CommCMStatus> statuses = new List<CommCMStatus>();
+            cm.HeartbeatEventHandler = status => { lock (statuses) statuses.Add(status); };
+            using (System.Net.Sockets.TcpClient module = new System.Net.Sockets.TcpClient())
+            {
+                module.Connect(IPAddress.Loopback, PanComm.ControlModulePort);
+                Assert.True(Until(() => { lock (statuses) return statuses.Contains(CommCMStatus.ConnectedToCM); }));
+                // Frames are a little-endian length and the ASCII text.
+                byte[] text = System.Text.Encoding.ASCII.GetBytes("$Version=13");
+                module.GetStream().Write(BitConverter.GetBytes(text.Length), 0, 4);
+                module.GetStream().Write(text, 0, text.Length);
+                // The panel's name for a compatible module.
+                Assert.True(Until(() => { lock (statuses) return statuses.Contains(CommCMStatus.Connected); }));
+            }
+        }
+
+        [Fact]
         public void CodecDropsBadPacketsAndRefusesOtherProtocols()
         {
             List<Tuple<StmRealTimeState, RealTimeError, int>> decoded = new List<Tuple<StmRealTimeState, RealTimeError, int>>();

@@ -15,7 +15,7 @@ namespace SolriDor.ProductPAN
         Options = 16,
         Maintenance = 17,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in PanoramicTypes.cs.
+        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         Executing = Synchronized,
         CmInitializedCmReady = Synchronized,
         CmPreviewHelpCmComplete = Preview,

@@ -14,7 +14,7 @@ using System.IO;
 using SolriDor.Panoramic.WinCE;
 using SolriDor.ProductPAN;
 using SolriDor.Panoramic.ControlModuleManager;
-using JawShapes;
+using static SolriDor.Panoramic.WinCE.JawShapes;
 
 namespace SolriDor.Panoramic.WinCE
 {
@@ -219,22 +219,22 @@ namespace SolriDor.Panoramic.WinCE
             {
                 scrnProfileProperties.lblPedokV.Text = ModuleConfiguration.ProfileProperties.Pedo_kV.ToString();
                 scrnProfileProperties.lblPedomA.Text = ModuleConfiguration.ProfileProperties.Pedo_mA.ToString();
-                scrnProfileProperties.jawShapePedo.CurrentShape = ModuleConfiguration.ProfileProperties.Pedo_JawShape; ;
+                scrnProfileProperties.jawShapePedo.CurrentShape = ToJawShape(ModuleConfiguration.ProfileProperties.Pedo_JawShape); ;
                 scrnProfileProperties.jawShapePedo.ChangeShape(scrnProfileProperties.jawShapePedo.CurrentShape);
 
                 scrnProfileProperties.lblSmallAdultkV.Text = ModuleConfiguration.ProfileProperties.SmallAdult_kV.ToString();
                 scrnProfileProperties.lblSmallAdultmA.Text = ModuleConfiguration.ProfileProperties.SmallAdult_mA.ToString();
-                scrnProfileProperties.jawShapeSmallAdult.CurrentShape = ModuleConfiguration.ProfileProperties.SmallAdult_JawShape; ;
+                scrnProfileProperties.jawShapeSmallAdult.CurrentShape = ToJawShape(ModuleConfiguration.ProfileProperties.SmallAdult_JawShape); ;
                 scrnProfileProperties.jawShapeSmallAdult.ChangeShape(scrnProfileProperties.jawShapeSmallAdult.CurrentShape);
 
                 scrnProfileProperties.lblAdultkV.Text = ModuleConfiguration.ProfileProperties.Adult_kV.ToString();
                 scrnProfileProperties.lblAdultmA.Text = ModuleConfiguration.ProfileProperties.Adult_mA.ToString();
-                scrnProfileProperties.jawShapeAdult.CurrentShape = ModuleConfiguration.ProfileProperties.Adult_JawShape; ;
+                scrnProfileProperties.jawShapeAdult.CurrentShape = ToJawShape(ModuleConfiguration.ProfileProperties.Adult_JawShape); ;
                 scrnProfileProperties.jawShapeAdult.ChangeShape(scrnProfileProperties.jawShapeAdult.CurrentShape);
 
                 scrnProfileProperties.lblLargeAdultkV.Text = ModuleConfiguration.ProfileProperties.LargeAdult_kV.ToString();
                 scrnProfileProperties.lblLargeAdultmA.Text = ModuleConfiguration.ProfileProperties.LargeAdult_mA.ToString();
-                scrnProfileProperties.jawShapeLargeAdult.CurrentShape = ModuleConfiguration.ProfileProperties.LargeAdult_JawShape; ;
+                scrnProfileProperties.jawShapeLargeAdult.CurrentShape = ToJawShape(ModuleConfiguration.ProfileProperties.LargeAdult_JawShape); ;
                 scrnProfileProperties.jawShapeLargeAdult.ChangeShape(scrnProfileProperties.jawShapeLargeAdult.CurrentShape);
 
                 // Both PAN/TMJ switches start on PAN (Value1), matching the PAN values loaded into
@@ -1968,6 +1968,15 @@ namespace SolriDor.Panoramic.WinCE
         }
 
         /// <summary>
+        /// The configuration holds ProductPAN.JawType; the screen shows JawShapes.JawShape. The two
+        /// enums share names but not values, so the shape is taken by name.
+        /// </summary>
+        private static JawShape ToJawShape(JawType jaw)
+        {
+            return (JawShape)Enum.Parse(typeof(JawShape), jaw.ToString());
+        }
+
+        /// <summary>
         /// Profile handler for profile properties with TMJ
         /// </summary>
         /// <param name="sender"></param>
@@ -1987,22 +1996,22 @@ namespace SolriDor.Panoramic.WinCE
                     // kV and mA
                     scrnProfileProperties.lblPedokV.Text = ModuleConfiguration.ProfileProperties.Pedo_kV.ToString();
                     scrnProfileProperties.lblPedomA.Text = ModuleConfiguration.ProfileProperties.Pedo_mA.ToString();
-                    scrnProfileProperties.jawShapePedo.CurrentShape = ModuleConfiguration.ProfileProperties.Pedo_JawShape;
+                    scrnProfileProperties.jawShapePedo.CurrentShape = ToJawShape(ModuleConfiguration.ProfileProperties.Pedo_JawShape);
                     scrnProfileProperties.jawShapePedo.ChangeShape(scrnProfileProperties.jawShapePedo.CurrentShape);
 
                     scrnProfileProperties.lblSmallAdultkV.Text = ModuleConfiguration.ProfileProperties.SmallAdult_kV.ToString();
                     scrnProfileProperties.lblSmallAdultmA.Text = ModuleConfiguration.ProfileProperties.SmallAdult_mA.ToString();
-                    scrnProfileProperties.jawShapeSmallAdult.CurrentShape = ModuleConfiguration.ProfileProperties.SmallAdult_JawShape;
+                    scrnProfileProperties.jawShapeSmallAdult.CurrentShape = ToJawShape(ModuleConfiguration.ProfileProperties.SmallAdult_JawShape);
                     scrnProfileProperties.jawShapeSmallAdult.ChangeShape(scrnProfileProperties.jawShapeSmallAdult.CurrentShape);
 
                     scrnProfileProperties.lblAdultkV.Text = ModuleConfiguration.ProfileProperties.Adult_kV.ToString();
                     scrnProfileProperties.lblAdultmA.Text = ModuleConfiguration.ProfileProperties.Adult_mA.ToString();
-                    scrnProfileProperties.jawShapeAdult.CurrentShape = ModuleConfiguration.ProfileProperties.Adult_JawShape;
+                    scrnProfileProperties.jawShapeAdult.CurrentShape = ToJawShape(ModuleConfiguration.ProfileProperties.Adult_JawShape);
                     scrnProfileProperties.jawShapeAdult.ChangeShape(scrnProfileProperties.jawShapeAdult.CurrentShape);
 
                     scrnProfileProperties.lblLargeAdultkV.Text = ModuleConfiguration.ProfileProperties.LargeAdult_kV.ToString();
                     scrnProfileProperties.lblLargeAdultmA.Text = ModuleConfiguration.ProfileProperties.LargeAdult_mA.ToString();
-                    scrnProfileProperties.jawShapeLargeAdult.CurrentShape = ModuleConfiguration.ProfileProperties.LargeAdult_JawShape;
+                    scrnProfileProperties.jawShapeLargeAdult.CurrentShape = ToJawShape(ModuleConfiguration.ProfileProperties.LargeAdult_JawShape);
                     scrnProfileProperties.jawShapeLargeAdult.ChangeShape(scrnProfileProperties.jawShapeLargeAdult.CurrentShape);
                     break;
 

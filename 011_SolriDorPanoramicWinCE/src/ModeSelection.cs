@@ -3,8 +3,7 @@ namespace SolriDor.Panoramic.WinCE{
 	using System.Data;
 	using System.Drawing;
     using SolriDor.ProductPAN;
-    using Melravia.Licensing;
-	using WINCEAPI;
+	using static WINCEAPI;
 
 	/// <summary>
 	/// Summary description for ModeSelection

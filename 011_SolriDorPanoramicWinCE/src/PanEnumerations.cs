@@ -236,7 +236,17 @@ namespace SolriDor.Panoramic.WinCE
       /// <summary>
       /// ShowMessage - when an error occurs, we want to show the Error in the message center (and log it)
       /// </summary>
-   	ShowMessage = 8
+   	ShowMessage = 8,
+
+      /// <summary>
+      /// StmResponse - an answer from the state machine passed on to the page
+      /// </summary>
+   	StmResponse = 9,
+
+      /// <summary>
+      /// StartProcedure - the page's procedure has started
+      /// </summary>
+   	StartProcedure = 10
    }
    /// <summary>
    /// Specifies the real-time mode that we are in

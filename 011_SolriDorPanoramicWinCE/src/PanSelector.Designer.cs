@@ -213,7 +213,14 @@ namespace SolriDor.Panoramic.WinCE
             Workstation,
             PatientTable,
             Column,            
-            Default
+            Default,
+            // Task groups of the service screen (same values as ScreenService.TaskGroup)
+            ReturnToShipping = 11,
+            Network = 12,
+            Update = 13,
+            LifeTest = 14,
+            Messaging = 15,
+            PatientEntry = 16
         }
     }
 }

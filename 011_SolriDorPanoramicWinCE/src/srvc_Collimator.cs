@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using System.Windows.Forms;
-using SolriDor.Panoramic.ControlModule;
+using System.Drawing;
 using SolriDor.ProductPAN;
 
 using PProduct = SolriDor.ProductPAN;

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 using SolriDor.ProductPAN;
-using SolriDor.Panoramic.ControlModule.WMControls;
 #endregion
 
 namespace SolriDor.Panoramic.WinCE

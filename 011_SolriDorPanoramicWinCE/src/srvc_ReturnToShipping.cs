@@ -4,7 +4,6 @@ namespace SolriDor.Panoramic.WinCE
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
-    using SolriDor.Common.Framework;
     using SolriDor.ProductPAN;
     using SolriDor.Panoramic.ControlModuleManager;
 

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using SolriDor.ProductPAN;
 using SolriDor.Panoramic;
-using SolriDor.Panoramic.ControlModule;
 
 namespace SolriDor.Panoramic.WinCE
 {

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.Drawing;
 using SolriDor.ProductPAN;
-using SolriDor.Panoramic.ControlModule;
 
 namespace SolriDor.Panoramic.WinCE
 {

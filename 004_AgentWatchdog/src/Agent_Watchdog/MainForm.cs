@@ -177,7 +177,7 @@ namespace Agent_Watchdog
                 bool slaveSystemMutex;
                 // Taking ownership succeeds only when no other process holds this name, which is
                 // read as the agent not running; the mutex is released at once by the using block.
-                using (new Mutex(true, "Acquisition Agent Mutex", out slaveSystemMutex))
+                using (Kernel32.CreateMutex("Acquisition Agent Mutex", out slaveSystemMutex))
                 {
                     if (!slaveSystemMutex)
                     {

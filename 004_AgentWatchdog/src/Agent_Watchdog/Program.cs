@@ -94,7 +94,7 @@ namespace Agent_Watchdog
                     bool foundMutex;
                     // Only the first instance to own this named mutex runs the form; later
                     // launches return at once.
-                    using (new Mutex(true, "Agent Watchdog Mutex", out foundMutex))
+                    using (Kernel32.CreateMutex("Agent Watchdog Mutex", out foundMutex))
                     {
                         if (foundMutex)
                         {

@@ -1,0 +1,30 @@
+using System;
+using System.Net;
+using System.Reflection;
+
+namespace Agent.Common
+{
+    /// <summary>
+    /// Compares the running version with the one the update server publishes in Version.txt
+    /// beside the installer.
+    /// </summary>
+    public static class AutoUpdate
+    {
+        public const string VersionFileName = "Version.txt";
+
+        public static string CoreVersion =>
+            (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
+
+        /// <summary>
+        /// True when the server's version is newer than the running one.
+        /// </summary>
+        public static bool PerformCurrentAutoUpdateCheck(string baseUrl)
+        {
+            using (var webClient = new WebClient())
+            {
+                var serverVersion = Version.Parse(webClient.DownloadString(baseUrl.TrimEnd('/') + "/" + VersionFileName).Trim());
+                return serverVersion > Version.Parse(CoreVersion);
+            }
+        }
+    }
+}

@@ -71,7 +71,7 @@ namespace Acquisition_Agent
 			this._labelInfo.Name = "_labelInfo";
 			this._labelInfo.Size = new System.Drawing.Size(246, 132);
 			this._labelInfo.TabIndex = 3;
-			this._labelInfo.Text = resources.GetString("_labelInfo.Text");
+			this._labelInfo.Text = "A new version of the Acquisition Agent is available.\r\n\r\nChoose Download And Install to download its installer and run it.";
 			// 
 			// AutoUpdateDialog
 			// 

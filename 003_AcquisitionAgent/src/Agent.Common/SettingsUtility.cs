@@ -146,7 +146,7 @@ namespace Agent.Common
                 value = type == typeof(string)
                     ? text
                     : TypeDescriptor.GetConverter(type).ConvertFromString(null, CultureInfo.InvariantCulture, text.Trim());
-                return true;
+                return value != null || !type.IsValueType;
             }
             catch (Exception)
             {

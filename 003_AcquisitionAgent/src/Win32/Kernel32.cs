@@ -51,8 +51,9 @@ namespace Acquisition_Agent.Win32
         /// <summary>
         /// Takes the system-wide mutex of this name, as new Mutex(true, name, out createdNew):
         /// createdNew tells whether no other process held it. Mono does not share named mutexes
-        /// between processes, so on Linux the mutex is an exclusive flock on a file of that name in
-        /// the temp folder, which the system frees when the holder ends. Dispose releases it.
+        /// between processes, so on Linux the mutex is an exclusive flock on a file named after it
+        /// and the user (as a Windows mutex is the session's) in the temp folder, which the system
+        /// frees when the holder ends. Dispose releases it.
         /// </summary>
         public static IDisposable CreateMutex(string name, out bool createdNew)
         {
@@ -61,7 +62,7 @@ namespace Acquisition_Agent.Win32
                 return new Mutex(true, name, out createdNew);
             }
 
-            var lockFile = new FileLockMutex(Path.Combine(Path.GetTempPath(), name.Replace(' ', '_') + ".lock"));
+            var lockFile = new FileLockMutex(Path.Combine(Path.GetTempPath(), $"{name}_{Environment.UserName}.lock".Replace(' ', '_')));
             createdNew = lockFile.IsOwned;
             return lockFile;
         }
@@ -111,7 +112,7 @@ namespace Acquisition_Agent.Win32
         /// </summary>
         private sealed class FileLockMutex : IDisposable
         {
-            private const int O_RDWR = 2;
+            private const int O_RDONLY = 0;
             private const int O_CREAT = 0x40;
             private const int LOCK_EX = 2;
             private const int LOCK_NB = 4;
@@ -119,7 +120,7 @@ namespace Acquisition_Agent.Win32
 
             public FileLockMutex(string path)
             {
-                _fileDescriptor = open(path, O_RDWR | O_CREAT, 0x1B6);
+                _fileDescriptor = open(path, O_RDONLY | O_CREAT, 0x1B6);
                 if (_fileDescriptor < 0)
                 {
                     throw new IOException($"Could not open the lock file {path}.");

@@ -435,7 +435,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Sirona")]
-        [SettingDefault("0")]
+        [SettingDefault("70")]
         public static int SironaSupremeGeneralSharp
         {
             get { return (int) ReadPropertyValue("SironaSupremeGeneralSharp"); }
@@ -443,7 +443,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Sirona")]
-        [SettingDefault("0")]
+        [SettingDefault("70")]
         public static int SironaSupremeEndodonticSharp
         {
             get { return (int) ReadPropertyValue("SironaSupremeEndodonticSharp"); }
@@ -451,7 +451,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Sirona")]
-        [SettingDefault("0")]
+        [SettingDefault("70")]
         public static int SironaSupremePeriodonticSharp
         {
             get { return (int) ReadPropertyValue("SironaSupremePeriodonticSharp"); }
@@ -459,7 +459,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Sirona")]
-        [SettingDefault("0")]
+        [SettingDefault("70")]
         public static int SironaSupremeRestorativeSharp
         {
             get { return (int) ReadPropertyValue("SironaSupremeRestorativeSharp"); }
@@ -467,7 +467,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Sirona")]
-        [SettingDefault("0")]
+        [SettingDefault("70")]
         public static int SironaSupremeHygieneSharp
         {
             get { return (int) ReadPropertyValue("SironaSupremeHygieneSharp"); }
@@ -475,7 +475,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Sirona")]
-        [SettingDefault("0")]
+        [SettingDefault("70")]
         public static int SironaVelocityGeneralSharp
         {
             get { return (int) ReadPropertyValue("SironaVelocityGeneralSharp"); }
@@ -483,7 +483,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Sirona")]
-        [SettingDefault("0")]
+        [SettingDefault("70")]
         public static int SironaVelocityEndodonticSharp
         {
             get { return (int) ReadPropertyValue("SironaVelocityEndodonticSharp"); }
@@ -491,7 +491,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Sirona")]
-        [SettingDefault("0")]
+        [SettingDefault("70")]
         public static int SironaVelocityPeriodonticSharp
         {
             get { return (int) ReadPropertyValue("SironaVelocityPeriodonticSharp"); }
@@ -499,7 +499,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Sirona")]
-        [SettingDefault("0")]
+        [SettingDefault("70")]
         public static int SironaVelocityRestorativeSharp
         {
             get { return (int) ReadPropertyValue("SironaVelocityRestorativeSharp"); }
@@ -523,7 +523,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Hamamatsu")]
-        [SettingDefault("0")]
+        [SettingDefault("1")]
         public static int HamamatsuIntegrationTime
         {
             get { return (int) ReadPropertyValue("HamamatsuIntegrationTime"); }
@@ -531,7 +531,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Hamamatsu")]
-        [SettingDefault("0")]
+        [SettingDefault("1")]
         public static int HamamatsuIncidentThreshold
         {
             get { return (int) ReadPropertyValue("HamamatsuIncidentThreshold"); }
@@ -539,7 +539,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("Hamamatsu")]
-        [SettingDefault("0")]
+        [SettingDefault("1")]
         public static int HamamatsuIntegrationEndThreshold
         {
             get { return (int) ReadPropertyValue("HamamatsuIntegrationEndThreshold"); }
@@ -579,7 +579,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("e2v")]
-        [SettingDefault("100")]
+        [SettingDefault("85")]
         public static int e2vSizeOneSensorGamma
         {
             get { return (int) ReadPropertyValue("e2vSizeOneSensorGamma"); }
@@ -587,7 +587,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("e2v")]
-        [SettingDefault("0")]
+        [SettingDefault("700")]
         public static int e2vSizeOneSensorIntegrationTime
         {
             get { return (int) ReadPropertyValue("e2vSizeOneSensorIntegrationTime"); }
@@ -595,7 +595,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("e2v")]
-        [SettingDefault("0")]
+        [SettingDefault("250")]
         public static int e2vSizeOneTriggeringLevel
         {
             get { return (int) ReadPropertyValue("e2vSizeOneTriggeringLevel"); }
@@ -627,7 +627,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("e2v")]
-        [SettingDefault("100")]
+        [SettingDefault("85")]
         public static int e2vSizeTwoSensorGamma
         {
             get { return (int) ReadPropertyValue("e2vSizeTwoSensorGamma"); }
@@ -635,7 +635,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("e2v")]
-        [SettingDefault("0")]
+        [SettingDefault("700")]
         public static int e2vSizeTwoSensorIntegrationTime
         {
             get { return (int) ReadPropertyValue("e2vSizeTwoSensorIntegrationTime"); }
@@ -643,7 +643,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("e2v")]
-        [SettingDefault("0")]
+        [SettingDefault("250")]
         public static int e2vSizeTwoTriggeringLevel
         {
             get { return (int) ReadPropertyValue("e2vSizeTwoTriggeringLevel"); }
@@ -811,7 +811,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("ScanX")]
-        [SettingDefault("0")]
+        [SettingDefault("1")]
         public static int ScanXIntraoralMode
         {
             get { return (int) ReadPropertyValue("ScanXIntraoralMode"); }
@@ -819,7 +819,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("ScanX")]
-        [SettingDefault("0")]
+        [SettingDefault("1")]
         public static int ScanXPanoramicMode
         {
             get { return (int) ReadPropertyValue("ScanXPanoramicMode"); }
@@ -827,7 +827,7 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("ScanX")]
-        [SettingDefault("0")]
+        [SettingDefault("1")]
         public static int ScanXCephalometricMode
         {
             get { return (int) ReadPropertyValue("ScanXCephalometricMode"); }

@@ -4,7 +4,6 @@ using System.IO;
 using System.Windows.Forms;
 using Agent.Common.Models;
 using Acquisition_Agent.Behaviors;
-using DSIO.Modality.Api.Sdk.Client;
 using Agent.Common;
 using Acquisition_Agent.Wrappers.DSD;
 using System.Linq;

@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.CodeDom.Compiler;
+using System.Threading;
+using Agent.Common;
+using Agent.Common.Models;
+using Microsoft.CSharp;
+using WebSocketSharp;
+using Xunit;
+
+namespace Agent.Tests
+{
+    /// <summary>
+    /// Runs the agent's program in a folder of its own under Mono, as nobody when root (whom Mono
+    /// counts as SYSTEM). Both tests serve port 8844, so they share this class and run one after
+    /// the other.
+    /// </summary>
+    public class AcquisitionAgentTests : IDisposable
+    {
+        private readonly string _directory = Path.Combine(Path.GetTempPath(), "AcquisitionAgentTests_" + Guid.NewGuid().ToString("N"));
+        private readonly bool _isRoot = Environment.UserName == "root";
+
+        public AcquisitionAgentTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_directory, "home"));
+            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory)
+                         .Where(path => path.EndsWith(".dll") || path.EndsWith(".ico") || path.EndsWith("Acquisition Agent.exe")))
+            {
+                File.Copy(file, Path.Combine(_directory, Path.GetFileName(file)));
+            }
+
+            File.WriteAllText(Path.Combine(_directory, "Acquisition Agent.ini"), "[General]\nEnableSimulationDevices=True\n[Devices]\nFileImport=False\n");
+            var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
+            if (_isRoot && File.Exists(xauthority))
+            {
+                File.Copy(xauthority, Path.Combine(_directory, "xauth"));
+            }
+
+            Run("chmod", $"-R a+rwX \"{_directory}\"").WaitForExit();
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_directory))
+            {
+                Directory.Delete(_directory, true);
+            }
+        }
+
+        /// <summary>
+        /// Starts "Acquisition Agent.exe" and asks ws://127.0.0.1:8844/Agent for the devices the
+        /// INI enables; "Exit" then closes it.
+        /// </summary>
+        [Fact]
+        public void AgentStartsLogsAndServesTheDeviceList()
+        {
+            using (var agent = StartAgent(string.Empty))
+            {
+                try
+                {
+                    var received = new BlockingCollection<string>();
+                    using (var client = new WebSocket("ws://127.0.0.1:8844/Agent"))
+                    {
+                        client.OnMessage += (sender, e) => received.Add(e.Data);
+                        Assert.True(WaitFor(() =>
+                        {
+                            client.Connect();
+                            return client.ReadyState == WebSocketState.Open;
+                        }, 60), "agent not listening");
+                        client.Send("{\"Message\":\"ListDevices\"}");
+                        Assert.True(received.TryTake(out var answer, TimeSpan.FromSeconds(10)), "no answer");
+
+                        var devices = MessageBroker.Deserialize<AgentDevice[]>(MessageBroker.Deserialize<AgentMessage>(answer).Data);
+                        Assert.Equal(new[] { "PhosphorPlateFileImport", "Simulation", "PhosphorPlateSimulation" }, devices.Select(device => device.Name));
+                    }
+
+                    var log = string.Concat(Directory.GetFiles(Path.Combine(_directory, "home"), "Acquisition Agent_*.txt", SearchOption.AllDirectories)
+                        .Select(path => File.ReadAllText(path)));
+                    Assert.Contains("Application start.", log);
+                    Assert.Contains("AgentBehavior received: {\"Message\":\"ListDevices\"}", log);
+
+                    StartAgent("Exit").WaitForExit(30000);
+                    Assert.True(agent.WaitForExit(15000), "agent still running");
+                }
+                finally
+                {
+                    if (!agent.HasExited)
+                    {
+                        agent.Kill();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Opens Preferences from the tray as the agent does, shows every tab, changes a setting
+        /// and presses Done; the INI then holds it and the next load reads it back. A small program
+        /// beside the agent drives its forms, so that they find their files in its folder.
+        /// </summary>
+        [Fact]
+        public void PreferencesShowEveryTabAndDoneSavesTheIni()
+        {
+            var parameters = new CompilerParameters(new[] { "System.dll", "System.Windows.Forms.dll", "System.Core.dll",
+                Path.Combine(_directory, "Acquisition Agent.exe"), Path.Combine(_directory, "INIFileParser.dll") }, Path.Combine(_directory, "PreferencesDriver.exe"))
+            {
+                GenerateExecutable = true
+            };
+            var results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, PreferencesDriver);
+            Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
+            Run("chmod", $"-R a+rwX \"{_directory}\"").WaitForExit();
+
+            var driver = _isRoot
+                ? Run("setpriv", $"--reuid=65534 --regid=65534 --clear-groups mono \"{Path.Combine(_directory, "PreferencesDriver.exe")}\"")
+                : Run("mono", $"\"{Path.Combine(_directory, "PreferencesDriver.exe")}\"");
+            Assert.True(driver.WaitForExit(60000), "Preferences still open");
+
+            Assert.Equal("tabs=7 saved=True", File.ReadAllText(Path.Combine(_directory, "driver.txt")));
+            Assert.Contains("EnableSimulationDevices = False", File.ReadAllText(Path.Combine(_directory, "Acquisition Agent.ini")));
+        }
+
+        private const string PreferencesDriver = @"
+using System; using System.IO; using System.Linq; using System.Reflection; using System.Windows.Forms; using Acquisition_Agent;
+static class PreferencesDriver {
+    static void Main() {
+        var mainForm = new MainForm(false);
+        typeof(Program).GetProperty(""MainForm"").SetValue(null, mainForm);
+        var tabs = 0;
+        var timer = new Timer { Interval = 200 };
+        timer.Tick += (s, e) => {
+            var dialog = Application.OpenForms.OfType<PreferencesDialog>().FirstOrDefault();
+            if (dialog == null || !dialog.Visible) return;
+            timer.Stop();
+            var tabControl = (TabControl)dialog.Controls.Find(""tabControl"", true).Single();
+            foreach (TabPage tabPage in tabControl.TabPages) { tabControl.SelectedTab = tabPage; Application.DoEvents(); if (tabPage.Visible) tabs++; }
+            ((CheckBox)dialog.Controls.Find(""checkBoxEnableSimulation"", true).Single()).Checked = !AgentSettings.EnableSimulationDevices;
+            dialog.BeginInvoke(new Action(((Button)dialog.Controls.Find(""buttonDone"", true).Single()).PerformClick));
+        };
+        mainForm.Shown += (s, e) => {
+            timer.Start();
+            typeof(MainForm).GetMethod(""ShowPreferencesDialog"", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mainForm, null);
+            var enabled = AgentSettings.EnableSimulationDevices;
+            AgentSettings.EnableSimulationDevices = !enabled;
+            AgentSettings.LoadIni();
+            File.WriteAllText(Path.Combine(Application.StartupPath, ""driver.txt""), ""tabs="" + tabs + "" saved="" + (AgentSettings.EnableSimulationDevices == enabled));
+            mainForm.Close();
+        };
+        Application.Run(mainForm);
+    }
+}";
+
+        private Process StartAgent(string arguments)
+        {
+            var mono = $"mono \"{Path.Combine(_directory, "Acquisition Agent.exe")}\" {arguments}";
+            return _isRoot ? Run("setpriv", "--reuid=65534 --regid=65534 --clear-groups " + mono) : Run("sh", $"-c '{mono}'");
+        }
+
+        private Process Run(string fileName, string arguments)
+        {
+            var startInfo = new ProcessStartInfo(fileName, arguments)
+            {
+                UseShellExecute = false,
+                WorkingDirectory = _directory
+            };
+            startInfo.EnvironmentVariables["HOME"] = Path.Combine(_directory, "home");
+            startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
+            if (_isRoot)
+            {
+                startInfo.EnvironmentVariables["XAUTHORITY"] = Path.Combine(_directory, "xauth");
+            }
+
+            return Process.Start(startInfo);
+        }
+
+        private static bool WaitFor(Func<bool> condition, int seconds)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > deadline)
+                {
+                    return false;
+                }
+
+                Thread.Sleep(500);
+            }
+
+            return true;
+        }
+    }
+}

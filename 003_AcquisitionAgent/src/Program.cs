@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Acquisition_Agent.Win32;
 using BitFactory.Logging;
+using Microsoft.Win32;
 
 namespace Acquisition_Agent
 {
@@ -57,7 +58,11 @@ namespace Acquisition_Agent
                     if (ownsMutex)
                     {
                         MainForm = new MainForm(secure);
+                        // A console session switch hands port 8844 to the agent of the active
+                        // session.
+                        SystemEvents.SessionSwitch += SystemEventsSessionSwitch;
                         Application.Run(MainForm);
+                        SystemEvents.SessionSwitch -= SystemEventsSessionSwitch;
                     }
                     else
                     {
@@ -68,6 +73,11 @@ namespace Acquisition_Agent
 
             AppDomain.CurrentDomain.UnhandledException -= CurrentDomainUnhandledException;
             Application.ThreadException -= ApplicationThreadException;
+        }
+
+        private static void SystemEventsSessionSwitch(object sender, SessionSwitchEventArgs e)
+        {
+            MainForm.UpdateWebSocketServer();
         }
 
         private static void ApplicationApplicationExit(object sender, EventArgs e)
@@ -88,6 +98,8 @@ namespace Acquisition_Agent
         private static void ApplicationThreadException(object sender, ThreadExceptionEventArgs e)
         {
             Logger.LogFatal(e.Exception);
+
+            Application.Exit();
         }
     }
 }

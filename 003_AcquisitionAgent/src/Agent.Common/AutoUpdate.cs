@@ -12,8 +12,10 @@ namespace Agent.Common
     {
         public const string VersionFileName = "Version.txt";
 
-        public static string CoreVersion =>
-            (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
+        /// <summary>
+        /// The version of this core library, which ships with the agent.
+        /// </summary>
+        public static string CoreVersion => typeof(AutoUpdate).Assembly.GetName().Version.ToString();
 
         /// <summary>
         /// True when the server's version is newer than the running one.

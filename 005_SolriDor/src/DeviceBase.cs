@@ -943,6 +943,18 @@ namespace SolriDor
         public abstract void HeartbeatEventHandler();
         public abstract void ConfigurationSave(string fileName);
 
+        /// <summary>
+        /// Saves the device under a new name and description, as the device wizard does for a
+        /// new 600 or PAN device: both are set on the device, then the device's own save writes
+        /// its configuration under that name.
+        /// </summary>
+        public virtual void ConfigurationSave(string name, string description)
+        {
+            Name = name;
+            Description = description;
+            ConfigurationSave(name);
+        }
+
         public abstract bool ConfigurationRead(string fileName);
 
         public abstract CommandResult DeviceStatus();

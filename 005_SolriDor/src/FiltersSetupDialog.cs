@@ -111,6 +111,14 @@ namespace SolriDor
         }
 
         /// <summary>
+        /// The main (non-Ceph) preset set of the device, as the 630 configure dialog opens it.
+        /// </summary>
+        public FiltersSetupDialog(Object sender)
+            : this(sender, false)
+        {
+        }
+
+        /// <summary>
         /// Builds the same buttons from a given preset set with no device; CephOption stays false.
         /// </summary>
         public FiltersSetupDialog( ActionButtons PrefilterButtons)

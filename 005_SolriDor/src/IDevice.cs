@@ -9,7 +9,8 @@ namespace SolriDor
 
 	/// <summary>
 	/// Bit flags meant to be combined: controller bits run from 1 to 16, sensor bits from 128 to
-	/// 4096, and removal is 8192, while 32 and 64 are unassigned. CNTLR_UNKNOWN is 0, so a flag
+	/// 4096, and removal is 8192; 32 and 64 mark an internal error and a capture request. The
+	/// drivers' names stand beside them as aliases of the same bits. CNTLR_UNKNOWN is 0, so a flag
 	/// test with it is always true, and only equality tells it apart.
 	/// </summary>
 	[Flags]
@@ -27,7 +28,17 @@ namespace SolriDor
 		SENSOR_READY = 1024,
 		SENSOR_NO_CALIBRATE = 2048,
 		SENSOR_INITIALIZED = 4096,
-		CNTLR_REMOVED = 8192
+		CNTLR_REMOVED = 8192,
+		// Names used by the drivers (015 Product500, 013 ProductPAN, 017 Product630).
+		INTERNAL_ERROR = 32,
+		SEND_CAPTURE = 64,
+		DEVICE_FOUND = CNTLR_KNOWN,
+		DEVICE_STBY = CNTLR_READY,
+		DEVICE_CAPTURING = CNTLR_PROCESSING,
+		CaptureInProgress = CNTLR_PROCESSING,
+		Initialized = SENSOR_INITIALIZED,
+		DEVICE_MORIBUND = CNTLR_REMOVED,
+		DeviceRemoved = CNTLR_REMOVED
 	}
 
 	public delegate void DeviceStatusChangeHandler(object sender, DeviceMessageArgs e);

@@ -96,6 +96,7 @@ namespace SolriDor
             }
             remove
             {
+                SendDeviceMessage -= value;
             }
         }
 
@@ -357,7 +358,7 @@ namespace SolriDor
                         else if (tempStr.Contains(".CFG"))
                         {
                             // BEGIN NON-NLS                             
-                            string xmlPath = Path.GetDirectoryName(tempStr) + "\\" + Path.GetFileNameWithoutExtension(tempStr) + ".xml";
+                            string xmlPath = Path.Combine(Path.GetDirectoryName(filepath), Path.GetFileNameWithoutExtension(filepath) + ".xml");
                             if (File.Exists(xmlPath))
                             {
                                 continue;
@@ -410,11 +411,11 @@ namespace SolriDor
 
             try
             {
-                this.DeviceXMLName = Common.Rules.MelraviaDirectory + "Devices\\" + deviceName + ".xml";
+                this.DeviceXMLName = Path.Combine(Common.Rules.MelraviaDirectory, "Devices", deviceName + ".xml");
                 if (!File.Exists(this.DeviceXMLName))
                 {
                     // If the xml doesn't exist, look for the *.cfg, if it doesn't exist then error!          
-                    this.DeviceXMLName = Common.Rules.MelraviaDirectory + "Devices\\" + deviceName + ".cfg";
+                    this.DeviceXMLName = Path.Combine(Common.Rules.MelraviaDirectory, "Devices", deviceName + ".cfg");
                     if (!File.Exists(this.DeviceXMLName))
                     {
                         return MelraviaLibraryErrorCode.DeviceNotFound;
@@ -521,11 +522,11 @@ namespace SolriDor
 
             try
             {
-                this.DeviceXMLName = Common.Rules.MelraviaDirectory + "Devices\\" + deviceName + ".xml";
+                this.DeviceXMLName = Path.Combine(Common.Rules.MelraviaDirectory, "Devices", deviceName + ".xml");
                 if (!File.Exists(this.DeviceXMLName))
                 {
                     // If the xml doesn't exist, look for the *.cfg, if it doesn't exist then error!          
-                    this.DeviceXMLName = Common.Rules.MelraviaDirectory + "Devices\\" + deviceName + ".cfg";
+                    this.DeviceXMLName = Path.Combine(Common.Rules.MelraviaDirectory, "Devices", deviceName + ".cfg");
                     if (!File.Exists(this.DeviceXMLName))
                     {
                         return MelraviaLibraryErrorCode.DeviceNotFound;

@@ -45,29 +45,39 @@ namespace SolriDor
             switch (className)
             {
             case "500":
-                return typeof (SolriDor.Product500.Product500Device);
+                return DriverType ("SolriDor.Product500.Product500Device");
             case "600":
-                return typeof (SolriDor.Product600.Product600Device);
+                return DriverType ("SolriDor.Product600.Product600Device");
             case "PAN":
-                return typeof (SolriDor.ProductPANWrapper.ProductPANDevice);
+                return DriverType ("SolriDor.ProductPAN.ProductPANDevice");
             case "630":
-                return typeof (SolriDor.Product630.Product630Device);
+                return DriverType ("SolriDor.Product630.Product630Device");
             case "700":
-                return typeof (SolriDor.Product700.Product700Device);
+                return DriverType ("SolriDor.Product700.Product700Device");
             case "800":
-                return typeof (SolriDor.Product800.Product800Device);
+                return DriverType ("SolriDor.Product800.Product800Device");
             default:
                 // The TWAIN name is looked up through Rules rather than written as a literal, so
                 // it matches whatever that string table holds.
                 if (className == Rules.GetString ("TWAIN_SELECT_DEVICE"))
                 {
-                    return typeof (SolriDor.ProductTwain.TwainDevice);
+                    return DriverType ("SolriDor.ProductTwain.TwainDevice");
                 }
                 break;
             }
             // Unknown families, including null, return null rather than throwing; callers must
             // check.
             return null;
+        }
+
+        /// <summary>
+        /// The drivers are named rather than referenced, so this assembly builds without them: a
+        /// driver class that is not in this assembly gives null, like an unknown family. The
+        /// 700, 800 and TWAIN classes exist nowhere, so those families always give null.
+        /// </summary>
+        private static Type DriverType (string fullName)
+        {
+            return typeof (DeviceCatalog).Assembly.GetType (fullName, false);
         }
 
         public DeviceBase this[int i]
@@ -130,7 +140,14 @@ namespace SolriDor
         DeviceOpenFailed = -340,
         DeviceStatusFailed = -350,
         DeviceNotFound = -360,
-        CommandNotSupported = -370
+        CommandNotSupported = -370,
+
+        // Names used by the sample (009), the Win32 wrapper (020) and the TWAIN client (022).
+        SUCCESS = Success,
+        PLERR_NONE = Success,
+        INITIALIZATION_ERROR = DeviceInitFailed,
+        DEVICE_DLL_NOT_FOUND = DeviceNotFound,
+        DEVICE_DLL_IO_CONFIGURATION_FAILED = GeneralFailure
     }
 
     #endregion

@@ -5,7 +5,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 
 using SolriDor.Filters;
-using SolriDor.Device;
 
 namespace SolriDor.Win32
 {

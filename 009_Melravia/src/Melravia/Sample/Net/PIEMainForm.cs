@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Reflection;
 using SolriDor;
-using SolriDor.Device;
 using SolriDor.Filters;
 using System.Threading;
 using SolriDor.Common;
@@ -499,6 +498,12 @@ namespace Melravia.Sample.Net
 
             // Main update used
             this.ResumeLayout();
+        }
+
+        //16-bit grey image to a displayable bitmap: PFImage keeps the high byte of each pixel
+        private Bitmap CreateBitmapFrom16Bit(PDSImage image)
+        {
+            return image.FilterImage.ToBitmap(System.Drawing.Imaging.PixelFormat.Format24bppRgb, 0);
         }
 
         //device switch helper function

@@ -4,8 +4,10 @@ namespace SolriDor.Filters
     using System;
     using System.IO;
     using System.Runtime.CompilerServices;
+#if WPF
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
+#endif
 
     public partial class PFImage : MarshalByRefObject
     {
@@ -14,9 +16,16 @@ namespace SolriDor.Filters
             TopLeft,
             BottomLeft,
             TopRight,
-            BottomRight
+            BottomRight,
+            // Names other parts use: the corner a top-left origin moves to when turned clockwise.
+            Rotate0 = TopLeft,
+            Rotate90 = TopRight,
+            Rotate270 = BottomLeft
         }
 
+#if WPF
+        // Built only where WPF exists (define WPF): its signature names a WPF type, and Mono
+        // resolves every PFImage constructor's signature when any of them is called.
         public unsafe PFImage(Stream stream, string imgtype, ref BitmapMetadata imageinfo)
         {
             BitmapFrame frame;
@@ -44,7 +53,7 @@ namespace SolriDor.Filters
             imageinfo = (BitmapMetadata) frame.Metadata;
             this._chromaticity = ImageChromaticity.Monochrome;
             this._headerLength = 0;
-            this._mode = SolriDor.Filters.PFImage.ImageMode.Image16bit;
+            this._mode = SolriDor.Filters.ImageMode.Image16bit;
             this._numLineDWords = (ushort) ((((frame.PixelWidth * frame.Format.BitsPerPixel) / 8) + 3) >> 2);
             this._size.H = (ushort) frame.PixelHeight;
             this._size.W = (ushort) frame.PixelWidth;
@@ -146,6 +155,7 @@ namespace SolriDor.Filters
             frame.CopyPixels(this._pixels, this.NumLineDWords << 2, (int) this.HeaderLength);
         }
 
+#endif
         public PFImage(PFImage image)
         {
             if (image == null)
@@ -191,11 +201,11 @@ namespace SolriDor.Filters
             switch (numberBitsPerPixel)
             {
                 case 8:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image8bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image8bit;
                     break;
 
                 case 0x10:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image16bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image16bit;
                     break;
 
                 default:
@@ -233,11 +243,11 @@ namespace SolriDor.Filters
             switch (numberBitsPerPixel)
             {
                 case 8:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image8bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image8bit;
                     break;
 
                 case 0x10:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image16bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image16bit;
                     break;
 
                 default:
@@ -292,11 +302,11 @@ namespace SolriDor.Filters
             switch (numberBitsPerPixel)
             {
                 case 8:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image8bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image8bit;
                     break;
 
                 case 0x10:
-                    this._mode = SolriDor.Filters.PFImage.ImageMode.Image16bit;
+                    this._mode = SolriDor.Filters.ImageMode.Image16bit;
                     break;
 
                 default:

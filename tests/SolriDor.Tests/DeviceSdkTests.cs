@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using SolriDor.Common;
+using SolriDor.Filters;
+using SolriDor.Win32;
+using Xunit;
+
+namespace SolriDor.Tests
+{
+    /// <summary>
+    /// 005/007/020: the device files found in the devices folder, the device factory and the
+    /// selection errors, through MelraviaLibrary and the Win32 wrapper.
+    /// </summary>
+    [Collection("MelraviaData")]
+    public class DeviceSdkTests : IDisposable
+    {
+        private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "melravia-sdk-" + Guid.NewGuid().ToString("N"));
+
+        public DeviceSdkTests()
+        {
+            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, dataDirectory);
+            Directory.CreateDirectory(Path.Combine(dataDirectory, "Devices"));
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
+            Directory.Delete(dataDirectory, true);
+        }
+
+        private void PlaceDevice(string fileName, string deviceAttributes)
+        {
+            File.WriteAllText(Path.Combine(Rules.MelraviaDevicesDirectory, fileName),
+                "<Configuration><Device>" + deviceAttributes + "</Device></Configuration>");
+        }
+
+        [Fact]
+        public void LibraryListsDeviceFilesAndReportsSelectionErrors()
+        {
+            PlaceDevice("Sensor500.xml", "<Attribute Name=\"Sensor500\"/><Attribute Family=\"500\"/>");
+            PlaceDevice("NoFamily.xml", "<Attribute Name=\"NoFamily\"/>");
+            PlaceDevice("Psp.xml", "<Attribute Family=\"800\"/>");   // no 800 driver exists
+            File.WriteAllText(Path.Combine(Rules.MelraviaDevicesDirectory, "notes.txt"), "");
+
+            using (MelraviaLibrary library = new MelraviaLibrary())
+            {
+                List<string> devices = new List<string>();
+                library.LoadDeviceNamesList(ref devices);
+                devices.Sort();
+                Assert.Equal(new[] { "NoFamily", "Psp", "Sensor500" }, devices.ToArray());
+
+                Assert.Equal(MelraviaLibraryErrorCode.GeneralFailure, library.SelectDevice(null));
+                Assert.Equal(MelraviaLibraryErrorCode.DeviceNotFound, library.SelectDevice("Missing"));
+                Assert.Equal(MelraviaLibraryErrorCode.DeviceInitFailed, library.SelectDevice("NoFamily"));
+                Assert.Equal(MelraviaLibraryErrorCode.GeneralFailure, library.SelectDevice("Psp"));
+                Assert.Null(library.CurrentDevice);
+                Assert.Equal(MelraviaLibraryErrorCode.DeviceNotOpen, library.SendCapture(ImageMode.Image16bit));
+            }
+
+            Assert.Equal(4, new DeviceCatalog().Length);
+        }
+
+        [Fact]
+        public void FactoryGuessesClassFromFamilyAndReadsTheDeviceFile()
+        {
+            PlaceDevice("Bench.xml", "<Attribute Name=\"Bench\"/><Attribute Family=\"Test\"/>");
+
+            // "Test" is tried as Test, then ProductTest, then ProductTestDevice.
+            List<string> tried = new List<string>();
+            DeviceBase device = DeviceBase.CreateInstanceFromXml("Bench", name =>
+            {
+                tried.Add(name);
+                return name == typeof(ProductTestDevice).Name ? typeof(ProductTestDevice) : null;
+            });
+
+            Assert.Equal(new[] { "Test", "ProductTest", "ProductTestDevice" }, tried);
+            Assert.Equal("Bench", device.Name);
+            Assert.Equal("Bench", ((ProductTestDevice)device).ReadFrom);
+            Assert.NotNull(device.PreFilters);
+
+            Assert.Null(DeviceBase.CreateInstanceByFamily("Unknown", "Bench", name => null));
+            Assert.Throws<ArgumentOutOfRangeException>(() => DeviceBase.CreateInstanceFromXml("Missing", DeviceCatalog.GetQualifiedType));
+        }
+
+        [Fact]
+        public unsafe void Win32WrapperListsDevicesAndKeepsItsCommandGateOpenAfterAFailedSelection()
+        {
+            using (SolriDorWin32Wrap wrap = new SolriDorWin32Wrap())
+            {
+                Assert.Equal((int)DeviceServiceErrorCodes.DS_ERROR, wrap.GetAllDevices());
+                Assert.Equal((int)DeviceServiceErrorCodes.DS_NULL_CLASS_PTR, wrap.GetStatus.ErrorCode);
+
+                Assert.Equal((int)DeviceServiceErrorCodes.DS_ERROR_NONE, wrap.Initialize());
+                Assert.Equal((int)DeviceServiceErrorCodes.DS_ERROR, wrap.GetAllDevices());
+                Assert.Equal((int)DeviceServiceErrorCodes.DS_NO_DEVICES_FOUND, wrap.GetStatus.ErrorCode);
+
+                PlaceDevice("Sensor500.xml", "<Attribute Family=\"500\"/>");
+                Assert.Equal((int)DeviceServiceErrorCodes.DS_ERROR_NONE, wrap.GetAllDevices());
+                Assert.Equal(new[] { "Sensor500" }, wrap.GetStatus.Devices.ToArray());
+                Assert.Equal(1u, wrap.GetStatus.NumberOfDevices);
+
+                // A failed selection reopens the command gate, so the next command does not block.
+                for (int i = 0; i < 2; i++)
+                {
+                    Assert.Equal((int)DeviceServiceErrorCodes.DS_ERROR, wrap.SelectDevice("Missing", Resolution.Raw));
+                    Assert.Equal((int)MelraviaLibraryErrorCode.DeviceNotFound, wrap.GetStatus.ErrorCode);
+                }
+            }
+        }
+
+        /// <summary>A device class for the factory: it records what it was asked to read.</summary>
+        public class ProductTestDevice : DeviceBase
+        {
+            public string ReadFrom;
+
+            public ProductTestDevice(string xmlFileName) : base(xmlFileName) { }
+
+            public override bool ConfigurationRead(string fileName) { ReadFrom = fileName; return true; }
+            public override void ConfigurationSave(string fileName) { }
+            public override void HeartbeatEventHandler() { }
+            public override CommandResult DeviceStatus() { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceCaptureClose() { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceCapture(ImageMode picMode) { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceGet(ImageMode picMode) { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceCaptureCancel() { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceParameterSet(string param, string value) { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceParameterGet(string param) { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceReset() { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceSetResolution(Resolution res) { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceSetSaturatedPixelValue(float spv) { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceConfigure(object owner) { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceConfigureSensors(object owner) { return CommandResult.SUCCESS; }
+            public override CommandResult DeviceOpen() { return CommandResult.SUCCESS; }
+        }
+    }
+}

@@ -84,7 +84,7 @@ namespace SolriDor.Tests
         }
 
         [Fact]
-        public unsafe void Win32WrapperListsDevicesAndKeepsItsCommandGateOpenAfterAFailedSelection()
+        public void Win32WrapperListsDevicesAndKeepsItsCommandGateOpenAfterAFailedSelection()
         {
             using (SolriDorWin32Wrap wrap = new SolriDorWin32Wrap())
             {

@@ -1,4 +1,5 @@
 using System;
+using SolriDor.Panoramic.SensorController;
 
 namespace SolriDor.Product500
 {

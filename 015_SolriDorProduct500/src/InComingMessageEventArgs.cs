@@ -5,14 +5,14 @@ namespace SolriDor.Product500
     /// <summary>
     /// Summary description for InComingMessageEventArgs.
     /// </summary>
-    public class InComingMessageEventArgs : EventArgs, IDisposable
+    public class InComingMessageEventArgs : SolriDor.Panoramic.SensorController.InComingMessageEventArgs, IDisposable
     {
         private bool disposed = false;
 
         /// <summary>
         /// Owned by this instance and disposed by Dispose, including from the finalizer.
         /// </summary>
-        public Product500ResponseMessage rspMsg;
+        public new Product500ResponseMessage rspMsg;
 
         public InComingMessageEventArgs()
         {

@@ -1,4 +1,5 @@
 using System;
+using Product500Command = SolriDor.Panoramic.SensorController.SCCommand;
 using System.Data.SqlTypes;
 using SolriDor.Common;
 using SolriDor.Filters;

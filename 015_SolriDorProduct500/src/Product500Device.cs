@@ -1,7 +1,7 @@
 using System;
+using Product500Command = SolriDor.Panoramic.SensorController.SCCommand;
 using SolriDor.Common;
 using SolriDor.Filters;
-using SolriDor.Filters.CTE;
 using System.Windows.Forms;
 using System.Xml;
 using System.Threading;
@@ -259,6 +259,14 @@ namespace SolriDor.Product500
                 return CommandResult.Aborted;
             }
 
+            return CommandResult.Succeeded;
+        }
+
+        /// <summary>
+        /// The 500 keeps its sensors' calibration itself, so there is nothing to configure here.
+        /// </summary>
+        public override CommandResult DeviceConfigureSensors(object owner)
+        {
             return CommandResult.Succeeded;
         }
 
@@ -1066,7 +1074,7 @@ namespace SolriDor.Product500
             return CommandResult.Succeeded;
         }
         
-        public CommandResult DeviceClose()
+        public override CommandResult DeviceClose()
         {
             try
             {
@@ -1157,8 +1165,9 @@ namespace SolriDor.Product500
             return CommandResult.Succeeded;
         }
         
-        private unsafe void InComingMsgHandler(object sender, InComingMessageEventArgs e)
+        private unsafe void InComingMsgHandler(object sender, Panoramic.SensorController.InComingMessageEventArgs args)
         {
+            InComingMessageEventArgs e = (InComingMessageEventArgs)args;
             DeviceMessage dm = null;
             //The incoming message is not irrelative command, send back bad status
             if (cmdManager.FindCommand(e.rspMsg.MessageId, e.rspMsg.Command))
@@ -1241,10 +1250,10 @@ namespace SolriDor.Product500
                             // their low 16 bits count.
                             m_mode = *(msgReferenceB + 28);
 
-                            m_w = ((UInt16)*(uint*)(msgReferenceB + 18));
-                            m_h = ((UInt16)*(uint*)(msgReferenceB + 22));
+                            m_w = ((UInt16)(*(uint*)(msgReferenceB + 18)));
+                            m_h = ((UInt16)(*(uint*)(msgReferenceB + 22)));
                             //Get DataoffSet
-                            m_paddingBytes = (UInt16)*(uint*)(msgReferenceB + 10);
+                            m_paddingBytes = (UInt16)(*(uint*)(msgReferenceB + 10));
                             m_dataLength = (*(uint*)(msgReferenceB + 34));
                             ImagesPerMeterX = (*(uint*)(msgReferenceB + 38));
                         }
@@ -1998,7 +2007,7 @@ namespace SolriDor.Product500
             try
             {
                 //Get Node List
-                XmlNodeList m_XmlNL = __GetXmlNodeList(fileName);
+                XmlNodeList m_XmlNL = Rules.Utilities.__GetXmlNodeList(fileName);
 
                 foreach (XmlNode m_xNode in m_XmlNL)
                 {

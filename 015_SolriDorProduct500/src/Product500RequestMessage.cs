@@ -3,6 +3,8 @@
 using SolriDor.Filters;
 
 using System;
+using Product500Command = SolriDor.Panoramic.SensorController.SCCommand;
+using SolriDor.Panoramic.SensorController;
 
 #endregion
 

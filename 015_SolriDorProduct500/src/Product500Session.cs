@@ -1,4 +1,5 @@
 using System;
+using Product500Command = SolriDor.Panoramic.SensorController.SCCommand;
 using System.Net;
 
 using System.Net.Sockets;
@@ -10,6 +11,7 @@ using System.Threading;
 using System.Windows.Forms;
 using SolriDor.Common;
 using SolriDor.Filters;
+using SolriDor.Panoramic.SensorController;
 
 using System.Text;
 
@@ -18,7 +20,7 @@ namespace SolriDor.Product500
 	/// <summary>
 	/// Summary description for Product500Session.
 	/// </summary>
-	public class Product500Session : Product500.IP500Session, Product500.IP500Event, IDisposable
+	public class Product500Session : IP500Session, IP500Event, IDisposable
 	{
 		private TcpClient tcpClient = new TcpClient();
 		private string ipRemote="192.168.100.190";

@@ -8,7 +8,6 @@ namespace SolriDor.Product630
     using System.Xml.XPath;
 
     using SolriDor.Common;
-    using Product630Wrapper;
     using SolriDor.Filters;
 
     /// <summary>
@@ -470,7 +469,7 @@ namespace SolriDor.Product630
         {
             try
             {
-                FiltersSetupDialog Filters = new FiltersSetupDialog(MyProduct630);
+                FiltersSetupDialog Filters = new FiltersSetupDialog(MyProduct630, false);
                 // The flag is set only when the filter dialog returns OK. Once set it never
                 // clears, so every later close will prompt.
                 if (DialogResult.OK == Filters.ShowDialog(this))

@@ -540,7 +540,7 @@ namespace SolriDor.Product630
 
             try
             {
-                XmlNodeList nodeList = __GetXmlNodeList(fileName);
+                XmlNodeList nodeList = Rules.Utilities.__GetXmlNodeList(fileName);
                 foreach (XmlNode node in nodeList)
                 {
 
@@ -1135,7 +1135,7 @@ namespace SolriDor.Product630
             return CommandResult.Success;
         }
 
-        public CommandResult Deviceclose()
+        public override CommandResult DeviceClose()
         {
             if (Status != DeviceStatusType.Uninitialized)
             {
@@ -1177,7 +1177,7 @@ namespace SolriDor.Product630
         /// is rejected. With fast transfer, the correction is applied in software and needs the
         /// dark file. Otherwise the driver loads the correction from the path.
         /// </summary>
-        private bool LoadSensorCalFile()
+        protected virtual bool LoadSensorCalFile()
         {
             bool result = false;
 
@@ -1239,7 +1239,7 @@ namespace SolriDor.Product630
                 // The path is held as ASCII bytes so it can be passed to the driver as an sbyte
                 // pointer below. The driver receives no length, so it depends on the NUL
                 // terminator.
-                tempPath = Encoding.ASCII.GetBytes(Calpath);
+                tempPath = Encoding.ASCII.GetBytes(Calpath + "\0");
 
                 System.IO.Stream calStream = new System.IO.FileStream
                          (Calpath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
@@ -1266,7 +1266,7 @@ namespace SolriDor.Product630
                     return false;
                 }
                
-                tempPath = Encoding.ASCII.GetBytes(altCalpath);
+                tempPath = Encoding.ASCII.GetBytes(altCalpath + "\0");
 
                 System.IO.Stream calStream = new System.IO.FileStream
                          (altCalpath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
@@ -1580,7 +1580,7 @@ namespace SolriDor.Product630
                                     // later steps work on the corrected image.
                                     PFImage temp = new PFImage(pfimage);
                                     pfimage = null;
-                                    pfimage = temp.Add(DarkImage);
+                                    pfimage = temp.Add(ref DarkImage);
 
                                     if (DeviceInfo.BinningMode == 0)
                                     {
@@ -2266,6 +2266,30 @@ namespace SolriDor.Product630
 
 
 
+        }
+
+        /// <summary>
+        /// The sensor keeps no image after sending it, so there is nothing to get again.
+        /// </summary>
+        public override CommandResult DeviceGet(ImageMode picMode)
+        {
+            return CommandResult.Failure;
+        }
+
+        /// <summary>
+        /// Cancels any capture and closes the sensor; the heartbeat searches and opens it again.
+        /// </summary>
+        public override CommandResult DeviceReset()
+        {
+            if (Driver == null)
+                return CommandResult.Failure;
+            DeviceCaptureCancel();
+            lock (deviceLock)
+            {
+                Driver.CloseDevice();
+                Status = DeviceStatusType.Closed;
+            }
+            return CommandResult.Success;
         }
 
         public override CommandResult DeviceConfigureSensors(object owner)

@@ -2,7 +2,6 @@ namespace SolriDor.Panoramic.SensorController
 {
     #region NameSpaces
     using System.Timers;
-    using SolriDor.Panoramic.Rtc;
     #endregion end of NameSpaces
 
     /// <summary>

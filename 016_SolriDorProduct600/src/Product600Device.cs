@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Windows.Forms;
+using SolriDor.Common;
+using SolriDor.Filters;
+
+namespace SolriDor.Product600
+{
+    /// <summary>
+    /// The 600 USB sensor. It runs on the 630's driver and vendor SDK; what differs is its sensor
+    /// record (serial number, type) and its offset calibration files, which the sensors dialog
+    /// lists as "&lt;serial number&gt; Offset Image.*" in the 600 sensors folder.
+    /// </summary>
+    public class Product600Device : Product630.Product630Device
+    {
+        public Product600Device()
+        {
+            Product = "600";
+            DeviceSensor = new UnknownDeviceSensor();
+        }
+
+        public Product600Device(string filepath) : base(filepath)
+        {
+            Product = "600";
+            DeviceSensor = new UnknownDeviceSensor();
+        }
+
+        /// <summary>
+        /// The serial number of the plugged sensor, 12 characters as the offset files name it.
+        /// </summary>
+        public string GetSensorSerialNumber()
+        {
+            DeviceSensor.SerialNumber = DeviceInfo.SensorSerialNum;
+            return DeviceSensor.SerialNumber;
+        }
+
+        public uint GetSensorType()
+        {
+            return Driver == null ? 0u : (uint)Driver.vSensorType;
+        }
+
+        /// <summary>
+        /// Hands the sensor's offset image to the driver; without one the device reports that
+        /// its calibration file is missing.
+        /// </summary>
+        protected override bool LoadSensorCalFile()
+        {
+            if (DeviceInfo.CalBypass)
+                return true;
+            string serialNumber = GetSensorSerialNumber();
+            if (Driver == null || !Directory.Exists(Rules.MelraviaSensors600Directory))
+                return false;
+            foreach (string file in Directory.GetFiles(Rules.MelraviaSensors600Directory, serialNumber + " Offset Image.*"))
+            {
+                unsafe
+                {
+                    fixed (byte* path = Encoding.ASCII.GetBytes(file + "\0"))
+                    {
+                        return Driver.LoadCorrectionImageFile((sbyte*)path);
+                    }
+                }
+            }
+            return false;
+        }
+
+        public override CommandResult DeviceConfigureSensors(object owner)
+        {
+            ConfigureSensorsDialog dialog = new ConfigureSensorsDialog(this);
+            if (owner is IWin32Window)
+                dialog.ShowDialog((IWin32Window)owner);
+            else
+                dialog.ShowDialog();
+            return CommandResult.Success;
+        }
+    }
+}

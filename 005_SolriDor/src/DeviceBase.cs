@@ -943,30 +943,6 @@ namespace SolriDor
         public abstract void HeartbeatEventHandler();
         public abstract void ConfigurationSave(string fileName);
 
-        /// <summary>
-        /// Saves a device under a new name and description. A device that has no file yet gets
-        /// one holding its Name, Family, Description and Manufacture, which the one-argument form
-        /// then updates.
-        /// </summary>
-        public virtual void ConfigurationSave(string name, string description)
-        {
-            Name = name;
-            Description = description;
-            string filePath = ConfigurationFilePath + name + ".xml";
-            if (!File.Exists(filePath))
-            {
-                Directory.CreateDirectory(ConfigurationFilePath);
-                XmlDocument doc = XmlManager.CreateXmlDocument();
-                XmlElement device = (XmlElement)doc.AppendChild(doc.CreateElement("Configuration")).AppendChild(doc.CreateElement("Device"));
-                foreach (string attribute in new[] { "Name", "Family", "Description", "Manufacture" })
-                {
-                    device.AppendChild(doc.CreateElement("Attribute")).Attributes.Append(doc.CreateAttribute(attribute));
-                }
-                doc.Save(filePath);
-            }
-            ConfigurationSave(name);
-        }
-
         public abstract bool ConfigurationRead(string fileName);
 
         public abstract CommandResult DeviceStatus();

@@ -27,15 +27,7 @@ namespace SolriDor
 		SENSOR_READY = 1024,
 		SENSOR_NO_CALIBRATE = 2048,
 		SENSOR_INITIALIZED = 4096,
-		CNTLR_REMOVED = 8192,
-		// Names the 500 and 630 drivers use.
-		DEVICE_FOUND = CNTLR_KNOWN,
-		DEVICE_STBY = CNTLR_READY,
-		DEVICE_CAPTURING = CNTLR_PROCESSING,
-		SEND_CAPTURE = CNTLR_BUSY,
-		DEVICE_MORIBUND = CNTLR_REMOVED,
-		DeviceRemoved = CNTLR_REMOVED,
-		INTERNAL_ERROR = 16384
+		CNTLR_REMOVED = 8192
 	}
 
 	public delegate void DeviceStatusChangeHandler(object sender, DeviceMessageArgs e);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
+using System.Xml;
 using SolriDor.Common;
 using SolriDor.Filters;
 
@@ -62,6 +63,27 @@ namespace SolriDor.Product600
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// The wizard saves a new 600 before any file exists: one is made with the attributes the
+        /// save writes back, then the device's own save fills it.
+        /// </summary>
+        public override void ConfigurationSave(string name, string description)
+        {
+            string filePath = ConfigurationFilePath + name + ".xml";
+            if (!File.Exists(filePath))
+            {
+                Directory.CreateDirectory(ConfigurationFilePath);
+                XmlDocument doc = XmlManager.CreateXmlDocument();
+                XmlNode device = doc.AppendChild(doc.CreateElement("Configuration")).AppendChild(doc.CreateElement("Device"));
+                foreach (string attribute in new[] { "Name", "Family", "Description", "Manufacture", "XRayTimeout", "Resolution" })
+                {
+                    device.AppendChild(doc.CreateElement("Attribute")).Attributes.Append(doc.CreateAttribute(attribute));
+                }
+                doc.Save(filePath);
+            }
+            base.ConfigurationSave(name, description);
         }
 
         public override CommandResult DeviceConfigureSensors(object owner)

@@ -1352,15 +1352,14 @@ namespace SolriDor.Product500
                             
                             try
                             {
-                                // Prefilters run on the copy made here. A failure is logged, and
-                                // delivery goes on.
-                                PDSImage m_pds_temp = new PDSImage(dm.PdsImage);
+                                // Prefilters run on the image that is delivered. A failure is
+                                // logged, and delivery goes on.
 
                                 if (PreFilters != null)
                                 {
                                     try
                                     {
-                                        PreFilters.ApplyAllFilters(m_pds_temp.FilterImage);
+                                        PreFilters.ApplyAllFilters(dm.PdsImage.FilterImage);
                                     }
                                     catch (Exception ex)
                                     {

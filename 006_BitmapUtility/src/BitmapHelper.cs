@@ -367,7 +367,7 @@ namespace BitmapUtility
 						ImageCodecInfo imageEncoder = ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == ImageFormat.Jpeg.Guid);
 
 						EncoderParameters encoderParameters = new EncoderParameters(1);
-						EncoderParameter encoderParameter = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 96L);
+						EncoderParameter encoderParameter = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (Int64)settings.GrayscaleJpegQuality);
 						encoderParameters.Param[0] = encoderParameter;
 
 						sanitized.Save(ms, imageEncoder, encoderParameters);
@@ -399,7 +399,7 @@ namespace BitmapUtility
 						ImageCodecInfo imageEncoder = ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == ImageFormat.Jpeg.Guid);
 
 						EncoderParameters encoderParameters = new EncoderParameters(1);
-						EncoderParameter encoderParameter = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 96L);
+						EncoderParameter encoderParameter = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, (Int64)settings.GrayscaleJpegQuality);
 						encoderParameters.Param[0] = encoderParameter;
 
 						thumbnail.Save(ms, imageEncoder, encoderParameters);
@@ -589,7 +589,7 @@ namespace BitmapUtility
 			return isGray;
 		}
 
-		private static Boolean IsTiffFile(String filename)
+		public static Boolean IsTiffFile(String filename)
 		{
 			Byte[] buffer = new Byte[4];
 
@@ -605,7 +605,7 @@ namespace BitmapUtility
 			return false;
 		}
 
-		private static unsafe Bitmap LoadTiffFromFile(String filename)
+		public static unsafe Bitmap LoadTiffFromFile(String filename)
 		{
 			Bitmap result;
 

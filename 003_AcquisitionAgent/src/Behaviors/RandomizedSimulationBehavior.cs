@@ -111,7 +111,7 @@ namespace Acquisition_Agent.Behaviors
                     : images.Where(i => Path.GetExtension(i.ImagePath).ToLower() != ".png").ToArray();
             }
             // An empty candidate list makes ElementAt throw, which fails the acquisition.
-            var image = images.ElementAt(new Random().Next(images.Length));
+            var image = PickImage(images);
             var attributes = new SimulationDeviceAttributes()
             {
                 Gender = image.Gender,
@@ -177,6 +177,11 @@ namespace Acquisition_Agent.Behaviors
             SendAgentMessage(AgentMessageType.ImageReady, attributes);
             SendImageAndThumbnail(result[0], result[1]);
         }
+
+        /// <summary>
+        /// The sample sent out of the matching candidates; SimulationBehavior takes the first one.
+        /// </summary>
+        protected virtual SimulationImage PickImage(SimulationImage[] images) => images.ElementAt(new Random().Next(images.Length));
 
         /// <summary>
         /// Guards _triggerSimulation between OnMessage and the trigger polling loop.

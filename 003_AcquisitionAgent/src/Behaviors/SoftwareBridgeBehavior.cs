@@ -1996,7 +1996,7 @@ namespace Acquisition_Agent.Behaviors
             DSCore.DSCoreWrapper.SearchPatientResponse patientSearch = dsCore.SearchPatients(parameters.PreferredPatientId, cancellationToken).Result;
             if (patientSearch.total == 0)
             {
-                DSCore.DSCoreWrapper.Patient patient = dsCore.CreatePatient(parameters, cancellationToken).Result;
+                DSCore.DSCoreWrapper.CreatePatientResponse patient = dsCore.CreatePatient(parameters, cancellationToken).Result;
                 patientId = patient.id;
             }
             else if (patientSearch.total == 1)

@@ -255,7 +255,7 @@ namespace Acquisition_Agent.Wrappers.DtxStudioBridge
             }
         }
 
-        private static string ComputeToken(string challenge)
+        internal static string ComputeToken(string challenge)
         {
             var secret = "YOUR_DTX_BRIDGE_SECRET";
             // The token is the lowercase hex MD5 of the secret followed by the challenge, 32

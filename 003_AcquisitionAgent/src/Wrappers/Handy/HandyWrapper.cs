@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using Agent.Common.Models;
 using ImageUtility;
 using SixLabors.ImageSharp;
-using SixLabors.ImageSharp.Drawing.Processing;
 using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
 

@@ -1,0 +1,363 @@
+// Stand-in for DirectShowLib (DirectShow COM binding). No DirectShow exists here: it offers one
+// plain video input device, "Stand-in Camera", whose renderer hands out a generated RGB frame as a
+// DIB. Only the types and members the Acquisition Agent calls are declared.
+using System;
+using System.Runtime.InteropServices;
+
+namespace DirectShowLib
+{
+    public enum PinDirection { Input, Output }
+    public enum FilterState { Stopped, Paused, Running }
+    public enum EventCode { Complete = 0x01, DeviceLost = 0x1F }
+    public enum OABool { False = 0, True = -1 }
+
+    [Flags]
+    public enum WindowStyle { Child = 0x40000000, ClipChildren = 0x02000000, ClipSiblings = 0x04000000 }
+
+    public enum VideoProcAmpProperty { Brightness, Contrast, Hue, Saturation, Sharpness, Gamma, ColorEnable, WhiteBalance, BacklightCompensation, Gain }
+
+    [Flags]
+    public enum VideoProcAmpFlags { None = 0, Auto = 1, Manual = 2 }
+
+    [Flags]
+    public enum VideoControlFlags { None = 0, FlipHorizontal = 1, FlipVertical = 2, ExternalTriggerEnable = 4, Trigger = 8 }
+
+    public static class FilterCategory
+    {
+        public static readonly Guid VideoInputDevice = new Guid("860BB310-5D01-11d0-BD3B-00A0C911CE86");
+    }
+
+    public static class PinCategory
+    {
+        public static readonly Guid Capture = new Guid("fb6c4281-0353-11d1-905f-0000c0cc16ba");
+        public static readonly Guid Preview = new Guid("fb6c4282-0353-11d1-905f-0000c0cc16ba");
+        public static readonly Guid Still = new Guid("fb6c428a-0353-11d1-905f-0000c0cc16ba");
+    }
+
+    public static class MediaType
+    {
+        public static readonly Guid Video = new Guid("73646976-0000-0010-8000-00AA00389B71");
+    }
+
+    public static class MediaSubType
+    {
+        public static readonly Guid RGB24 = new Guid("e436eb7d-524f-11ce-9f53-0020af0ba770");
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct DsCAUUID
+    {
+        public int cElems;
+        public IntPtr pElems;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct PinInfo
+    {
+        public IBaseFilter filter;
+        public PinDirection dir;
+        public string name;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public class AMMediaType
+    {
+        public Guid majorType;
+        public Guid subType;
+        public bool fixedSizeSamples;
+        public bool temporalCompression;
+        public int sampleSize;
+        public Guid formatType;
+        public IntPtr unkPtr;
+        public int formatSize;
+        public IntPtr formatPtr;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct DsRect
+    {
+        public int left, top, right, bottom;
+    }
+
+    /// <summary>The BITMAPINFOHEADER of DirectShowLib (named apart from the agent's own one).</summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 2)]
+    public struct DsBitmapInfoHeader
+    {
+        public int Size;
+        public int Width;
+        public int Height;
+        public short Planes;
+        public short BitCount;
+        public int Compression;
+        public int ImageSize;
+        public int XPelsPerMeter;
+        public int YPelsPerMeter;
+        public int ClrUsed;
+        public int ClrImportant;
+    }
+
+    [StructLayout(LayoutKind.Sequential)]
+    public class VideoInfoHeader
+    {
+        public DsRect SrcRect;
+        public DsRect TargetRect;
+        public int BitRate;
+        public int BitErrorRate;
+        public long AvgTimePerFrame;
+        public DsBitmapInfoHeader BmiHeader;
+    }
+
+    public interface IBaseFilter { int EnumPins(out IEnumPins ppEnum); }
+    public interface IEnumPins { int Next(int cPins, IPin[] ppPins, IntPtr pcFetched); int Reset(); }
+    public interface IPin { int ConnectedTo(out IPin ppPin); int QueryPinInfo(out PinInfo pInfo); }
+    public interface IFilterGraph
+    {
+        int AddFilter(IBaseFilter pFilter, string pName);
+        int RemoveFilter(IBaseFilter pFilter);
+        int Disconnect(IPin ppin);
+    }
+    public interface IGraphBuilder : IFilterGraph { int Connect(IPin ppinOut, IPin ppinIn); }
+    public interface IFilterGraph2 : IGraphBuilder { }
+    public interface ICaptureGraphBuilder2
+    {
+        int SetFiltergraph(IGraphBuilder pfg);
+        int FindInterface(Guid pCategory, Guid pType, IBaseFilter pbf, Guid riid, out object ppint);
+        int RenderStream(Guid pCategory, Guid pType, object pSource, IBaseFilter pfCompressor, IBaseFilter pfRenderer);
+    }
+    public interface IAMVideoProcAmp
+    {
+        int Get(VideoProcAmpProperty property, out int lValue, out VideoProcAmpFlags flags);
+        int Set(VideoProcAmpProperty property, int lValue, VideoProcAmpFlags flags);
+    }
+    public interface IAMCrossbar
+    {
+        int get_PinCounts(out int outputPinCount, out int inputPinCount);
+        int Route(int outputPinIndex, int inputPinIndex);
+        int get_IsRoutedTo(int outputPinIndex, out int inputPinIndex);
+    }
+    public interface IAMVideoCompression { }
+    public interface IAMStreamConfig { int GetFormat(out AMMediaType pmt); int SetFormat(AMMediaType pmt); }
+    public interface IAMVideoControl { int SetMode(IPin pPin, VideoControlFlags mode); }
+    public interface IMediaSample { }
+    public interface ISampleGrabberCB
+    {
+        int SampleCB(double sampleTime, IMediaSample pSample);
+        int BufferCB(double sampleTime, IntPtr pBuffer, int bufferLen);
+    }
+    public interface ISampleGrabber
+    {
+        int SetMediaType(AMMediaType pmt);
+        int GetConnectedMediaType(AMMediaType pmt);
+        int SetCallback(ISampleGrabberCB pCallback, int whichMethodToCallback);
+    }
+    public interface IMediaControl
+    {
+        int Run();
+        int Pause();
+        int Stop();
+        int GetState(int msTimeout, out FilterState pfs);
+    }
+    public interface IMediaEventEx
+    {
+        int GetEvent(out EventCode lEventCode, out IntPtr lParam1, out IntPtr lParam2, int msTimeout);
+        int FreeEventParams(EventCode lEvCode, IntPtr lParam1, IntPtr lParam2);
+        int SetNotifyWindow(IntPtr hwnd, int lMsg, IntPtr lInstanceData);
+    }
+    public interface IVideoWindow
+    {
+        int put_Owner(IntPtr owner);
+        int put_Visible(OABool visible);
+        int put_WindowStyle(WindowStyle windowStyle);
+        int SetWindowPosition(int left, int top, int width, int height);
+    }
+    public interface IBasicVideo { int GetCurrentImage(ref int pBufferSize, IntPtr pDIBImage); }
+    public interface ISpecifyPropertyPages { int GetPages(out DsCAUUID pPages); }
+
+    /// <summary>Moniker of a device; binding it gives the device's capture filter.</summary>
+    public class DsMoniker
+    {
+        private readonly string _name;
+        internal DsMoniker(string name) { _name = name; }
+
+        public void BindToObject(object pbc, object pmkToLeft, ref Guid riidResult, out object ppvResult)
+        {
+            ppvResult = new StandInFilter(_name);
+        }
+    }
+
+    public class DsDevice : IDisposable
+    {
+        public string Name { get; }
+        public DsMoniker Mon { get; }
+
+        private DsDevice(string name) { Name = name; Mon = new DsMoniker(name); }
+
+        public static DsDevice[] GetDevicesOfCat(Guid filterCategory)
+        {
+            return filterCategory == FilterCategory.VideoInputDevice ? new[] { new DsDevice("Stand-in Camera") } : new DsDevice[0];
+        }
+
+        public void Dispose() { }
+    }
+
+    /// <summary>A filter with no pins: the capture filter, decoders and renderers of the stand-in.</summary>
+    public class StandInFilter : IBaseFilter
+    {
+        public string Name { get; }
+        public StandInFilter(string name) { Name = name; }
+
+        public int EnumPins(out IEnumPins ppEnum)
+        {
+            ppEnum = new NoPins();
+            return 0;
+        }
+
+        private class NoPins : IEnumPins
+        {
+            public int Next(int cPins, IPin[] ppPins, IntPtr pcFetched) => 1;
+            public int Reset() => 0;
+        }
+    }
+
+    public class FilterGraph : IFilterGraph2, IMediaControl, IMediaEventEx
+    {
+        private FilterState _state;
+
+        public int AddFilter(IBaseFilter pFilter, string pName) => 0;
+        public int RemoveFilter(IBaseFilter pFilter) => 0;
+        public int Disconnect(IPin ppin) => 0;
+        public int Connect(IPin ppinOut, IPin ppinIn) => ppinOut == null || ppinIn == null ? DsError.E_POINTER : 0;
+        public int Run() { _state = FilterState.Running; return 0; }
+        public int Pause() { _state = FilterState.Paused; return 0; }
+        public int Stop() { _state = FilterState.Stopped; return 0; }
+        public int GetState(int msTimeout, out FilterState pfs) { pfs = _state; return 0; }
+
+        public int GetEvent(out EventCode lEventCode, out IntPtr lParam1, out IntPtr lParam2, int msTimeout)
+        {
+            lEventCode = 0;
+            lParam1 = lParam2 = IntPtr.Zero;
+            return DsError.E_ABORT;
+        }
+
+        public int FreeEventParams(EventCode lEvCode, IntPtr lParam1, IntPtr lParam2) => 0;
+        public int SetNotifyWindow(IntPtr hwnd, int lMsg, IntPtr lInstanceData) => 0;
+    }
+
+    public class CaptureGraphBuilder2 : ICaptureGraphBuilder2
+    {
+        public int SetFiltergraph(IGraphBuilder pfg) => 0;
+
+        public int FindInterface(Guid pCategory, Guid pType, IBaseFilter pbf, Guid riid, out object ppint)
+        {
+            ppint = null;
+            return DsError.E_NOINTERFACE;
+        }
+
+        public int RenderStream(Guid pCategory, Guid pType, object pSource, IBaseFilter pfCompressor, IBaseFilter pfRenderer) => 0;
+    }
+
+    public class SampleGrabber : StandInFilter, ISampleGrabber
+    {
+        public SampleGrabber() : base("Sample Grabber") { }
+        public int SetMediaType(AMMediaType pmt) => 0;
+        public int GetConnectedMediaType(AMMediaType pmt) => DsError.E_NOINTERFACE;
+        public int SetCallback(ISampleGrabberCB pCallback, int whichMethodToCallback) => 0;
+    }
+
+    public class SmartTee : StandInFilter { public SmartTee() : base("Smart Tee") { } }
+    public class AVIDec : StandInFilter { public AVIDec() : base("AVI Decompressor") { } }
+    public class Colour : StandInFilter { public Colour() : base("Color Space Converter") { } }
+    public class NullRenderer : StandInFilter { public NullRenderer() : base("Null Renderer") { } }
+
+    /// <summary>Renderer whose current image is a generated 640x480 RGB24 gradient as a packed DIB.</summary>
+    public class VideoMixingRenderer : StandInFilter, IVideoWindow, IBasicVideo
+    {
+        private const int Width = 640, Height = 480;
+
+        public VideoMixingRenderer() : base("Video Renderer") { }
+
+        public int put_Owner(IntPtr owner) => 0;
+        public int put_Visible(OABool visible) => 0;
+        public int put_WindowStyle(WindowStyle windowStyle) => 0;
+        public int SetWindowPosition(int left, int top, int width, int height) => 0;
+
+        public int GetCurrentImage(ref int pBufferSize, IntPtr pDIBImage)
+        {
+            int headerSize = Marshal.SizeOf(typeof(DsBitmapInfoHeader));
+            int stride = Width * 3;
+            int size = headerSize + stride * Height;
+
+            if (pDIBImage == IntPtr.Zero)
+            {
+                pBufferSize = size;
+                return 0;
+            }
+
+            if (pBufferSize < size)
+            {
+                return DsError.E_OUTOFMEMORY;
+            }
+
+            var header = new DsBitmapInfoHeader { Size = headerSize, Width = Width, Height = Height, Planes = 1, BitCount = 24, ImageSize = stride * Height };
+            Marshal.StructureToPtr(header, pDIBImage, false);
+
+            var pixels = new byte[stride * Height];
+            for (int y = 0; y < Height; y++)
+            {
+                for (int x = 0; x < Width; x++)
+                {
+                    int i = y * stride + x * 3;
+                    pixels[i] = (byte)(x * 255 / Width);
+                    pixels[i + 1] = (byte)(y * 255 / Height);
+                    pixels[i + 2] = 128;
+                }
+            }
+
+            Marshal.Copy(pixels, 0, pDIBImage + headerSize, pixels.Length);
+            return 0;
+        }
+    }
+
+    public class VideoMixingRenderer9 : VideoMixingRenderer { }
+
+    public class DsROTEntry : IDisposable
+    {
+        public DsROTEntry(IFilterGraph graph) { }
+        public void Dispose() { }
+    }
+
+    public static class DsFindPin
+    {
+        public static IPin ByCategory(IBaseFilter vSource, Guid pinCategory, int iIndex) => null;
+        public static IPin ByDirection(IBaseFilter vSource, PinDirection vDir, int iIndex) => null;
+    }
+
+    public static class DsError
+    {
+        public const int E_POINTER = unchecked((int)0x80004003);
+        public const int E_NOINTERFACE = unchecked((int)0x80004002);
+        public const int E_ABORT = unchecked((int)0x80004004);
+        public const int E_OUTOFMEMORY = unchecked((int)0x8007000E);
+
+        public static void ThrowExceptionForHR(int hr)
+        {
+            if (hr < 0)
+            {
+                Marshal.ThrowExceptionForHR(hr);
+            }
+        }
+    }
+
+    public static class DsUtils
+    {
+        public static void FreeAMMediaType(AMMediaType mediaType)
+        {
+            if (mediaType != null && mediaType.formatPtr != IntPtr.Zero)
+            {
+                Marshal.FreeCoTaskMem(mediaType.formatPtr);
+                mediaType.formatPtr = IntPtr.Zero;
+                mediaType.formatSize = 0;
+            }
+        }
+    }
+}

@@ -1,4 +1,3 @@
-using Acquisition_Agent.Core.Services;
 using System;
 using System.Windows.Forms;
 

@@ -40,7 +40,7 @@ namespace Acquisition_Agent.Wrappers.ITero
 
     public class PracticeDoctor
     {
-        public int DoctorId { get; set; }
+        public string DoctorId { get; set; }
         public string DoctorName { get; set; }
 
         public override string ToString() => $"{DoctorName} ({DoctorId})";
@@ -59,7 +59,7 @@ namespace Acquisition_Agent.Wrappers.ITero
     public class ScanRequest
     {
         public int CompanyId { get; set; }
-        public int DoctorId { get; set; }
+        public string DoctorId { get; set; }
         public string LicenseNumber { get; set; }
         public string PatientFirstName { get; set; }
         public string PatientLastName { get; set; }

@@ -310,22 +310,28 @@ namespace Acquisition_Agent.Behaviors
                 DCAirWrapper.OpenDevice();
                 DCAirWrapper.GetDeviceStatus();
 
-                bool downloading = false;
+                bool downloading = false, previewSent = false;
                 PollExposures(parameters, cancellationToken,
                     () => downloading = downloading || DCAirWrapper.DownloadImage(),
                     () =>
                     {
-                        Image image = DCAirWrapper.GetImage(true, out bool isPreview);
-                        if (image != null && isPreview)
+                        // One preview is sent while the final image is still being processed.
+                        Image image = DCAirWrapper.GetImage(!previewSent, out bool isPreview);
+                        if (isPreview)
                         {
-                            SendPreviewImage(image, parameters.Category);
+                            previewSent = true;
+                            if (image != null)
+                            {
+                                SendPreviewImage(image, parameters.Category);
+                            }
+
                             return null;
                         }
 
                         return image;
                     },
                     () => new DeviceAttributes(),
-                    () => downloading = false);
+                    () => downloading = previewSent = false);
             }
             finally
             {

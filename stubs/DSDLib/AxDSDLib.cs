@@ -66,7 +66,10 @@ namespace AxDSDLib
                     }
                 }
 
-                bitmap.Save(_imageStore, ImageFormat.Bmp);
+                using (var stream = File.Create(_imageStore))
+                {
+                    bitmap.Save(stream, ImageFormat.Bmp);
+                }
             }
 
             EndOfImage?.Invoke(this, new _DDsdEvents_EndOfImageEvent(SoS_OK));

@@ -1,6 +1,8 @@
 // Stand-in for the Gendex/KaVo GxPicture ActiveX control (GxPictureLib type library and its
 // AxGxPictureLib host). No device exists here: every acquisition source is listed, and a scan
-// writes one plain generated grayscale image file, reports it through ImageReadyFile and ends.
+// (started, or by itself a second after a source is selected, as a plate reader does) writes
+// one plain generated grayscale image file into its folder C:\VixTemp (created with the
+// control, as the installation does), reports it through ImageReadyFile and ends.
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -60,8 +62,17 @@ namespace AxGxPictureLib
 
     public class AxGxPictureCtrl : Control
     {
+        /// <summary>The folder the installed control saves its images in.</summary>
+        private const string ImageFolder = @"C:\VixTemp";
+
         private GxAcqusitionSource _selected = GxAcqusitionSource.iGA_UNKNOWN;
+
+        public AxGxPictureCtrl()
+        {
+            Directory.CreateDirectory(ImageFolder);
+        }
         private short _position;
+        private Timer _plateTimer;
 
         public event _IGxPictureEvents_ImageReadyFileEventHandler ImageReadyFile;
         public event EventHandler EndingScan;
@@ -71,15 +82,28 @@ namespace AxGxPictureLib
         public string SerialNumber => "STANDIN-" + (int)_selected;
         public int Resolution => 1000;
 
-        public void Select() => _selected = Devices.get_DeviceID(1);
+        public void Select() => Select((short)Devices.get_DeviceID(1));
 
-        public void Select(short source) => _selected = (GxAcqusitionSource)source;
+        /// <summary>
+        /// Selects the source. A second later the device scans a plate by itself (as a reader
+        /// does when a plate goes in), unless an acquisition was started meanwhile.
+        /// </summary>
+        public void Select(short source)
+        {
+            _selected = (GxAcqusitionSource)source;
+            _plateTimer?.Dispose();
+            _plateTimer = new Timer { Interval = 1000 };
+            _plateTimer.Tick += (sender, e) => StartAcquisition();
+            _plateTimer.Start();
+        }
 
         /// <summary>Writes one generated 16 x 20 mm plate at 25 microns and reports it.</summary>
         public void StartAcquisition()
         {
+            _plateTimer?.Dispose();
+            _plateTimer = null;
             _position++;
-            string path = Path.Combine(Path.GetTempPath(), $"GxPicture_{Guid.NewGuid():N}.png");
+            string path = Path.Combine(ImageFolder, $"GxPicture_{Guid.NewGuid():N}.png");
             using (var bitmap = new Bitmap(640, 800, PixelFormat.Format24bppRgb))
             {
                 for (int y = 0; y < bitmap.Height; y++)
@@ -91,7 +115,10 @@ namespace AxGxPictureLib
                     }
                 }
 
-                bitmap.Save(path, ImageFormat.Png);
+                using (var stream = File.Create(path))
+                {
+                    bitmap.Save(stream, ImageFormat.Png);
+                }
             }
 
             ImageReadyFile?.Invoke(this, new _IGxPictureEvents_ImageReadyFileEvent(_position, (short)_selected, "IO", path));
@@ -99,5 +126,15 @@ namespace AxGxPictureLib
         }
 
         public void Commit() => _position = 0;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _plateTimer?.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
     }
 }

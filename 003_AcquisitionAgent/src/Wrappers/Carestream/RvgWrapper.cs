@@ -143,10 +143,11 @@ namespace Acquisition_Agent.Wrappers.Carestream
 
         private static string GetCommonFilesPath()
         {
-            // Uses the 32-bit Program Files folder on a 64-bit OS.
-            return Path.Combine(Environment.Is64BitOperatingSystem
+            // Uses the 32-bit Program Files folder on a 64-bit OS. Where the system has no Program
+            // Files folder (Linux), the folder is taken from the current directory.
+            return Path.GetFullPath(Path.Combine(Environment.Is64BitOperatingSystem
                 ? Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86)
-                : Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Common Files", "Trophy");
+                : Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Common Files", "Trophy"));
         }
     }
 }

@@ -194,8 +194,8 @@ namespace Acquisition_Agent.Wrappers.Owandy
             /// The array must hold exactly 110 entries when marshalled; a shorter or null array
             /// does not match the fixed native layout.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, ArraySubType = UnmanagedType.LPStr, SizeConst = 110)]
-            public string[] rsrv;                   // we suggest use the 2 first fields to overcome a drawback in the FOV acquisition method,
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 110)]
+            public IntPtr[] rsrv;                   // we suggest use the 2 first fields to overcome a drawback in the FOV acquisition method,
                                                     // The Provider can put for example the total time in the first field of the array
         }
 

@@ -57,7 +57,7 @@ namespace Acquisition_Agent.Wrappers.Owandy
                 ReferringPhysiciansName = string.Empty,
                 AcquisitionDate = now.ToString("yyyyMMdd"),
                 AcquisitionTime = now.ToString("HHmmss"),
-                rsrv = new string[110]
+                rsrv = new IntPtr[110]
             };
 
             return OwandyLib.PanOw3D_SaveVolume(ref volumeDicomInfo, ref ImageInfo);

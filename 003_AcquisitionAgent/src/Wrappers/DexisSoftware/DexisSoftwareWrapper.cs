@@ -73,7 +73,16 @@ namespace Acquisition_Agent.Wrappers.DexisSoftware
                 // front. The loop also stops if the process exits or cancellation is requested.
                 while (!dexis.HasExited && !cancellationToken.IsCancellationRequested)
                 {
-                    dexis.WaitForInputIdle(100);
+                    // Dexis can exit between the check above and this wait (a second DEXIS.exe hands
+                    // the patient to the running one and ends), which ends the loop like an exit.
+                    try
+                    {
+                        dexis.WaitForInputIdle(100);
+                    }
+                    catch (InvalidOperationException) when (dexis.HasExited)
+                    {
+                        break;
+                    }
                     dexis.Refresh();
                     if (dexis.MainWindowHandle == IntPtr.Zero)
                     {

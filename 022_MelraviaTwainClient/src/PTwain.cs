@@ -10,11 +10,10 @@ using System.Security.Permissions;
 using System.Threading;
 using System.Windows.Forms;
 using SolriDor;
-using SolriDor.Device;
 using SolriDor.Common;
 using SolriDor.Filters;
-using System.Windows.Media.Imaging;
-using System.Windows.Media;
+using System.Drawing.Imaging;
+using BitMiracle.LibTiff.Classic;
 
 namespace Melravia.TwainClient
 {
@@ -3066,59 +3065,37 @@ namespace Melravia.TwainClient
         /// </summary>
         public static PFImage LoadImage(Stream stream, string imgtype)
         {
-            BitmapFrame bitmapFrame = null;
+            PFImage tempImage = null;
+            bool gray16 = false;
             string _imgtype = imgtype;
 
             switch (_imgtype)
             {
                 case "TIFF":
-                    // PreservePixelFormat keeps the file's own format, so the Gray16 check below
-                    // sees it unconverted. Only the first frame of a multi-page TIFF is used.
-                    TiffBitmapDecoder tiffBitmapDecoder = new TiffBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
-                    bitmapFrame = tiffBitmapDecoder.Frames[0];
+                    // Only the first page of a multi-page TIFF is used. PFImage reads it through
+                    // LibTiff.NET and widens 8-bit and colour pages, so the page's own format is
+                    // read first for the Gray16 check below.
+                    byte[] file = new BinaryReader(stream).ReadBytes((int)(stream.Length - stream.Position));
+                    using (Tiff tiff = Tiff.ClientOpen("TIFF", "r", new MemoryStream(file), new TiffStream()))
+                    {
+                        gray16 = tiff.GetField(TiffTag.BITSPERSAMPLE)[0].ToInt() == 16
+                              && tiff.GetFieldDefaulted(TiffTag.SAMPLESPERPIXEL)[0].ToInt() == 1;
+                    }
+                    // Height and width are stored as ushort, so PFImage throws for a page above
+                    // 65535 pixels on either side instead of truncating. Rows are padded to whole
+                    // 32-bit words: width 101 at 16 bits is 202 bytes, stored as 51 words (204).
+                    tempImage = new PFImage(new MemoryStream(file), "TIFF");
                     break;
                 default:
                     break;
 
             }
 
-            // Height and width are stored as ushort, so a frame above 65535 pixels on either side
-            // throws instead of being truncated.
-            if (bitmapFrame.PixelHeight > ushort.MaxValue)
-            {
-                throw new ArgumentOutOfRangeException("bitmapFrame.PixelHeight", bitmapFrame.PixelHeight, "Must fit in ushort.");
-            }
-
-            if (bitmapFrame.PixelWidth > ushort.MaxValue)
-            {
-                throw new ArgumentOutOfRangeException("bitmapFrame.PixelWidth", bitmapFrame.PixelWidth, "Must fit in ushort.");
-            }
-
             // Only 16-bit grayscale frames are accepted; any other format throws.
-            if (bitmapFrame.Format != PixelFormats.Gray16)
+            if (!gray16)
             {
-                throw new ArgumentOutOfRangeException("bitmapFrame.Format", bitmapFrame.Format.ToString(), "The image has to be in 16-bit grayscale format.");
+                throw new ArgumentOutOfRangeException("imgtype", imgtype, "The image has to be in 16-bit grayscale format.");
             }
-
-            // The stride in 32-bit words rounds each row up to four bytes. Example: width 101 at
-            // 16 bits is 202 bytes, plus 3 is 205, shifted right by 2 is 51 words, which is 204
-            // bytes per row.
-            PFImage tempImage = new PFImage(
-                null,
-                (ushort)ImageMode.BPP16,
-                0,
-                (ushort)bitmapFrame.PixelHeight,
-                (ushort)(bitmapFrame.PixelWidth),
-                (ushort)((bitmapFrame.PixelWidth * bitmapFrame.Format.BitsPerPixel / 8 + 3) >> 2),
-                ImageChromaticity.GrayScale,
-                true);
-
-            // CopyPixels takes the stride in bytes (words times four). Pixel data is written
-            // starting HeaderLength bytes into the buffer.
-            bitmapFrame.CopyPixels(
-               tempImage.Pixels,
-               tempImage.NumLineDWords << 2,
-               (int)tempImage.HeaderLength);
 
             return tempImage;
         }
@@ -3357,17 +3334,17 @@ namespace Melravia.TwainClient
                     // The format is chosen by the lowercase extension in the file name.
                     if (fd.FileName.Contains(".jpg"))
                     {
-                        SaveFrame(image.Image.FilterImage, new JpegBitmapEncoder(), strfile, dpiX, dpiY, true);
+                        SaveFrame(image.Image.FilterImage, ImageFormat.Jpeg, strfile, dpiX, dpiY, true);
                     }
 
                     if (fd.FileName.Contains(".tiff"))
                     {
-                        SaveFrame(image.Image.FilterImage, new TiffBitmapEncoder(), strfile, dpiX, dpiY, true);
+                        SaveFrame(image.Image.FilterImage, ImageFormat.Tiff, strfile, dpiX, dpiY, true);
                     }
 
                     if (fd.FileName.Contains(".bmp"))
                     {
-                        SaveFrame(image.Image.FilterImage, new BmpBitmapEncoder(), strfile, dpiX, dpiY, true);
+                        SaveFrame(image.Image.FilterImage, ImageFormat.Bmp, strfile, dpiX, dpiY, true);
                     }
                 }
                 catch (Exception ex)
@@ -3380,43 +3357,26 @@ namespace Melravia.TwainClient
             }
         }
         public void SaveFrame(PFImage pfimage,
-            BitmapEncoder encoder,
+            ImageFormat format,
             Stream stream,
             double dpiX,
             double dpiY,
             bool raw16bit)
         {
-            // Frames are cleared so a reused encoder writes a single frame.
-            encoder.Frames.Clear();
-
-            // raw16bit selects Gray16 (two bytes per pixel) or Gray8. Both use a stride of
-            // NumLineDWords × 4 bytes, so 51 words gives 204.
-            if (raw16bit)
+            // raw16bit writes TIFF through PFImage as 16-bit grey (its rows are NumLineDWords x 4
+            // bytes apart, so 51 words gives 204); the resolution goes in pixels per metre.
+            if (raw16bit && format.Equals(ImageFormat.Tiff))
             {
-                encoder.Frames.Add(BitmapFrame.Create(
-                    BitmapSource.Create((int)pfimage.Size.W,
-                                    (int)pfimage.Size.H,
-                                    dpiX,
-                                    dpiY,
-                                    PixelFormats.Gray16,
-                                    null,
-                                    pfimage.Pixels,
-                                    pfimage.NumLineDWords << 2)));
-            }
-            else
-            {
-                encoder.Frames.Add(BitmapFrame.Create(
-                    BitmapSource.Create((int)pfimage.Size.W,
-                                    (int)pfimage.Size.H,
-                                    dpiX,
-                                    dpiY,
-                                    PixelFormats.Gray8,
-                                    null,
-                                    pfimage.Pixels,
-                                    pfimage.NumLineDWords << 2)));
+                pfimage.SaveToTiff(stream, (uint)Math.Round(dpiX / 0.0254), (uint)Math.Round(dpiY / 0.0254));
+                return;
             }
 
-            encoder.Save(stream);
+            // Otherwise 8-bit grey (the high byte of each pixel) through System.Drawing.
+            using (Bitmap bitmap = pfimage.ToBitmap(System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+            {
+                bitmap.SetResolution((float)dpiX, (float)dpiY);
+                bitmap.Save(stream, format);
+            }
         }
 
         private void pbHistStretch_Click(object sender, EventArgs e)

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.ComponentModel;
 using System.Windows.Forms;
+using SolriDor.Panoramic.WinCE;
 
 namespace Melravia.TwainClient
 {

@@ -233,7 +233,9 @@ namespace SolriDor.Panoramic.ControlModuleManager
             {
                 if (ConnectionStatus != status)
                 {
-                    ConnectionStatus = status;
+                    // An accepted connection is establishing commands until the panel's version
+                    // reply is checked in OnMessageReceived.
+                    ConnectionStatus = (status == CommCMStatus.ConnectedToCM) ? CommCMStatus.EstablishingCommands : status;
                     // Resetting the compatibility result on every connection change makes the next
                     // version reply report again, even if it matches the previous one.
                     CompatibiltyStatus = CommCMStatus.Disconnected;
@@ -1349,6 +1351,32 @@ namespace SolriDor.Panoramic.ControlModuleManager
             }
         }
 
+        /// <summary>
+        /// The panel (011) names the kV, mA and segment updates differently; these are the names
+        /// the core switch stores.
+        /// </summary>
+        static StmControlModuleUpdateType PanelUpdateType(StmControlModuleUpdateType type)
+        {
+            switch (type)
+            {
+                case StmControlModuleUpdateType.KilovoltagePeak: return StmControlModuleUpdateType.Voltage;
+                case StmControlModuleUpdateType.Miliampere: return StmControlModuleUpdateType.Current;
+                case StmControlModuleUpdateType.ServiceProcedure_kV: return StmControlModuleUpdateType.ServiceVoltage;
+                case StmControlModuleUpdateType.ServiceProcedure_mA: return StmControlModuleUpdateType.ServiceCurrent;
+                case StmControlModuleUpdateType.SegmentLeftMost:
+                case StmControlModuleUpdateType.Segment1Data: return StmControlModuleUpdateType.LeftmostSegment;
+                case StmControlModuleUpdateType.SegmentLeft:
+                case StmControlModuleUpdateType.Segment2Data: return StmControlModuleUpdateType.LeftSegment;
+                case StmControlModuleUpdateType.SegmentCenter:
+                case StmControlModuleUpdateType.Segment3Data: return StmControlModuleUpdateType.CenterSegment;
+                case StmControlModuleUpdateType.SegmentRight:
+                case StmControlModuleUpdateType.Segment4Data: return StmControlModuleUpdateType.RightSegment;
+                case StmControlModuleUpdateType.SegmentRightMost:
+                case StmControlModuleUpdateType.Segment5Data: return StmControlModuleUpdateType.RightmostSegment;
+                default: return type;
+            }
+        }
+
         // Messages from CM Driver to Stm
         public void OnSignalToStm(StmControlModuleState state)
         {
@@ -1383,6 +1411,7 @@ namespace SolriDor.Panoramic.ControlModuleManager
         /// </summary>
         public void OnSignalToStm(StmControlModuleUpdateType type, int value)
         {
+            type = PanelUpdateType(type);
             switch (type)
             {
                 case StmControlModuleUpdateType.Voltage:
@@ -1409,7 +1438,7 @@ namespace SolriDor.Panoramic.ControlModuleManager
         /// </summary>
         public void OnSignalToStm(StmControlModuleUpdateType type, bool segment)
         {
-            OnSignalToStm(type, null, null, null,
+            OnSignalToStm(PanelUpdateType(type), null, null, null,
                 null, null, null, null, segment, null, null, null, null, null);
         }
         public void OnSignalToStm(SegmentationMap map)

@@ -1,0 +1,42 @@
+// Stand-in for the panoramic sensor side of the state machine, which 013's ProductPANDevice plays
+// with a real sensor controller on the network. It answers the state machine's Open with Open and
+// Close with Closed, each answer sent from a worker thread as the sensor's own reply would be;
+// other commands get no answer.
+using System.Threading;
+using SolriDor.Panoramic.Stm;
+using SolriDor.ProductPAN;
+
+namespace SolriDor.Stubs
+{
+    public class PanSensorStandIn : IStmCommunicableToStm<StmFromSensorEventArgs>, IStmCommunicableFromStm<StmToSensorEventArgs>
+    {
+        private StmSignalInType<StmFromSensorEventArgs> toStm;
+
+        public StmSignalInType<StmFromSensorEventArgs> SignalToStmHandler
+        {
+            set { toStm = value; }
+        }
+
+        public StmSignalOutType<StmToSensorEventArgs> SignalFromStmHandler
+        {
+            get { return OnCommand; }
+        }
+
+        private void OnCommand(StmToSensorEventArgs args)
+        {
+            StmSensorState answer;
+            switch (args.CurrentCommand)
+            {
+                case StmCommandToSensor.Open:
+                    answer = StmSensorState.Open;
+                    break;
+                case StmCommandToSensor.Close:
+                    answer = StmSensorState.Closed;
+                    break;
+                default:
+                    return;
+            }
+            ThreadPool.QueueUserWorkItem(state => toStm(new StmFromSensorEventArgs { CurrentState = answer }));
+        }
+    }
+}

@@ -1295,11 +1295,17 @@ namespace SolriDor.Panoramic.ControlModuleManager
                     case StmCommandToControlModule.StopAcquisition:
                     case StmCommandToControlModule.ResetDevice:
                         break;
-                    // Unknown commands are traced as critical and not sent.
+                    // Commands with no data of their own go out by name; only unknown ones are
+                    // traced as critical and not sent.
                     default:
-                        CommCMTraceSource.TraceEvent(TraceEventType.Critical, 120,
-                            @"CurrentCommand to CM is {0}", args.CurrentCommand);
-                        return;
+                        if (args.CurrentCommand == StmCommandToControlModule.Unknown ||
+                            !Enum.IsDefined(typeof(StmCommandToControlModule), args.CurrentCommand))
+                        {
+                            CommCMTraceSource.TraceEvent(TraceEventType.Critical, 120,
+                                @"CurrentCommand to CM is {0}", args.CurrentCommand);
+                            return;
+                        }
+                        break;
                 }
                 SendMessage(sendMessage);
                 // Remembered only after a send, so a suppressed duplicate keeps the earlier

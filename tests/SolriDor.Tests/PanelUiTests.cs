@@ -200,6 +200,17 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void PreviewOpensAndItsAcceptanceGoesToStateMachine()
+        {
+            p.FromStm(new StmToControlModuleEventArgs(StmCommandToControlModule.StmPreviewCompleteHelpOn));
+            Shows(PanScreens.Preview, "scrnPreview");
+            p.Click(Screen<object>("scrnPreview"), "pbOK_Click");
+            Assert.True(PanelFixture.WaitFor(() => { lock (p.ToStm) return p.ToStm.Any(a => a.StartsWith(StmUserAction.UserAcceptsImage.ToString())); }));
+            p.FromStm(new StmToControlModuleEventArgs(StmCommandToControlModule.StmHelpModeOn));
+            Shows(PanScreens.AcquisitionScreen, "scrnAcquisition");
+        }
+
+        [Fact]
         public void StateMachineNotificationPopsUpFormMessage()
         {
             StmToControlModuleEventArgs message = new StmToControlModuleEventArgs(StmCommandToControlModule.StmRealTimeMessage);

@@ -1,4 +1,4 @@
-namespace Agent.Common
+namespace Agent.Common.Models
 {
     /// <summary>
     /// Message names exchanged with the browser.

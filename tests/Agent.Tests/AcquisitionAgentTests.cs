@@ -18,6 +18,7 @@ namespace Agent.Tests
     /// counts as SYSTEM). Both tests serve port 8844, so they share this class and run one after
     /// the other.
     /// </summary>
+    [Collection("Agent processes")]
     public class AcquisitionAgentTests : IDisposable
     {
         private readonly string _directory = Path.Combine(Path.GetTempPath(), "AcquisitionAgentTests_" + Guid.NewGuid().ToString("N"));

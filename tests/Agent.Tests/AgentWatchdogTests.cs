@@ -11,8 +11,10 @@ namespace Agent.Tests
 {
     /// <summary>
     /// Runs "Agent Watchdog.exe" under Mono in a folder of its own. As root the watchdog counts as
-    /// SYSTEM and quits, so there it runs as nobody.
+    /// SYSTEM and quits, so there it runs as nobody. The agent's mutex is one per user, so these
+    /// tests and the agent's own run one after the other.
     /// </summary>
+    [Collection("Agent processes")]
     public class AgentWatchdogTests : IDisposable
     {
         private readonly string _directory = Path.Combine(Path.GetTempPath(), "AgentWatchdogTests_" + Guid.NewGuid().ToString("N"));

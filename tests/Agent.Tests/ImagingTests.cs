@@ -1,17 +1,203 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using Acquisition_Agent;
+using Acquisition_Agent.Behaviors;
+using Agent.Common;
+using Agent.Common.Models;
+using Agent.Common.Models.Dto;
 using BitMiracle.LibTiff.Classic;
 using ImageUtility;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
+using WebSocketSharp;
+using WebSocketSharp.Server;
 using Xunit;
+using BaseAcquisitionBehavior = Agent.Common.Behaviors.AcquisitionBehavior;
 
 namespace Agent.Tests
 {
-    public class ImagingTests
+    public class ImagingTests : IDisposable
     {
+        private static readonly string SimulationImages = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SimulationImages");
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly BlockingCollection<MessageEventArgs> _received = new BlockingCollection<MessageEventArgs>();
+        private WebSocketServer _server;
+        private WebSocket _client;
+
+        public ImagingTests()
+        {
+            Directory.CreateDirectory(_folder);
+            BaseAcquisitionBehavior.SanitizeImageHandler = Acquisition_Agent.Behaviors.AcquisitionBehavior.SanitizeImage;
+            BaseAcquisitionBehavior.IniData = AgentSettings.IniData;
+            SimulationImage.InitializeSimulationImages(SimulationImages);
+        }
+
+        public void Dispose()
+        {
+            _client?.Close();
+            _server?.Stop();
+        }
+
+        [Fact]
+        public void SimulationSendsTheFirstMatchingSample()
+        {
+            Connect<SimulationBehavior>("/Simulation", null);
+            Send("BeginAcquisition", new AcquisitionParameters { Name = "Simulation", Category = "DigitalCamera", Gender = "Female" });
+
+            var (names, messages, parts) = Collect();
+            Assert.Equal(AcquiredOne, names);
+            Assert.Equal("Female", MessageBroker.Deserialize<SimulationDeviceAttributes>(messages["ImageReady"]).Gender);
+            using (var image = Image.Load<Rgb24>(parts[0]))
+            using (var sample = Image.Load<Rgb24>(Path.Combine(SimulationImages, "DigitalCamera", "portrait_Female.png")))
+            {
+                Assert.Equal(sample.Size(), image.Size());
+                Assert.InRange(Math.Abs(image[20, 30].R - sample[20, 30].R), 0, 8);
+            }
+        }
+
+        [Fact]
+        public void PhosphorPlateSimulationSendsPlatesThroughTheIniFilters()
+        {
+            SettingsUtility.WriteFilterSettings(AgentSettings.IniData, "PhosphorPlateSimulation", new FilterSettings { ApplyGamma = true, GammaAmount = 200 });
+            Connect<PhosphorPlateSimulationBehavior>("/PhosphorPlateSimulation", null);
+            Send("BeginAcquisition", new AcquisitionParameters { Name = "PhosphorPlateSimulation", Category = "PhosphorPlate", IsSingleAcquisition = true });
+
+            var (names, _, parts) = Collect();
+            Assert.Equal(AcquiredOne, names);
+            using (var image = Image.Load<L8>(parts[0]))
+            using (var sample = Image.Load<L8>(Path.Combine(SimulationImages, "PhosphorPlate", "plate.png")))
+            {
+                Assert.Equal((byte)Math.Round(255 * Math.Sqrt(sample[40, 20].PackedValue / 255.0)), image[40, 20].PackedValue);
+            }
+        }
+
+        [Fact]
+        public void SyncSendsTheOfflineImagesAndMovesThemToRecovery()
+        {
+            var syncPath = Directory.CreateDirectory(Path.Combine(_folder, "App_Data")).FullName;
+            var recoveryPath = Path.Combine(_folder, "Recovery");
+            File.Copy(Path.Combine(SimulationImages, "DigitalSensor", "sensor.png"), Path.Combine(syncPath, "offline.png"));
+            Connect<SyncBehavior>("/Sync", behavior => { behavior.SyncPath = syncPath; behavior.RecoveryPath = recoveryPath; });
+            Send("BeginAcquisition", new AcquisitionParameters { Name = "Sync", Category = "DigitalSensor" });
+
+            Assert.Equal(AcquiredOne, Collect().Names);
+            Assert.Empty(Directory.GetFiles(syncPath));
+            Assert.True(File.Exists(Path.Combine(recoveryPath, "offline.png")));
+        }
+
+        [Fact]
+        public void RecoveryKeepsEachImageFormAndReportsFilesThatAreNoImage()
+        {
+            using (var ramp = Ramp(64, 48))
+            {
+                ramp.SaveAsPng(Path.Combine(_folder, "1.png"));
+                File.WriteAllText(Path.Combine(_folder, "2.txt"), "no image");
+                ramp.SaveAsJpeg(Path.Combine(_folder, "3.jpg"));
+                File.SetLastWriteTimeUtc(Path.Combine(_folder, "2.txt"), DateTime.UtcNow.AddMinutes(1));
+                File.SetLastWriteTimeUtc(Path.Combine(_folder, "3.jpg"), DateTime.UtcNow.AddMinutes(2));
+                Connect<ImageRecoveryBehavior>("/ImageRecovery", behavior => behavior.RecoveryPath = _folder);
+                Send("BeginAcquisition", new AcquisitionParameters { Name = "Recovery", Category = "DigitalSensor" });
+
+                var (names, _, parts) = Collect();
+                Assert.Equal(new[] { "Initialized", "Armed", "Triggered", "ImageReady", "Image", "#", "Thumbnail", "#", "Error",
+                    "ImageReady", "Image", "#", "Thumbnail", "#", "Completed" }, names);
+                using (var png = Image.Load<L8>(parts[0]))
+                {
+                    Assert.Equal(ramp[33, 7], png[33, 7]);
+                }
+
+                Assert.False(BitmapHelper.IsJpegFile(parts[0]));
+                Assert.True(BitmapHelper.IsJpegFile(parts[2]));
+            }
+        }
+
+        [Fact]
+        public void CacheStoresAVolumeAndGivesItsPaths()
+        {
+            CacheBehavior.CachePath = _folder;
+            Connect<CacheBehavior>("/Cache", null);
+            Send("GetCachedVolume", new ShareImage { ImagePath = "volume.zip" });
+            Assert.Equal("VolumeNotCached", Collect("VolumeNotCached").Names.Single());
+
+            Send("CacheVolume", new ShareImage { ImagePath = "server/volume.zip", VolumePaths = new[] { "1.dcm", "2.dcm" } });
+            _client.Send(new byte[] { 1 });
+            _client.Send(new byte[] { 2 });
+            var cached = MessageBroker.Deserialize<ShareImage>(Collect("VolumeCached").Messages["VolumeCached"]);
+            Assert.Equal(new byte[] { 2 }, File.ReadAllBytes(cached.VolumePaths[1]));
+            Assert.Equal(Path.Combine(_folder, "volume"), cached.VolumeDirectory);
+        }
+
+        [Fact]
+        public void UtilityTellsTheVersion()
+        {
+            Connect<UtilityBehavior>("/Utility", null);
+            Send("GetVersion");
+            Assert.Equal(AutoUpdate.CoreVersion, Collect("Version").Messages["Version"]);
+        }
+
+        private static readonly string[] AcquiredOne =
+            { "Initialized", "Armed", "Triggered", "ImageReady", "Image", "#", "Thumbnail", "#", "Completed" };
+
+        private void Connect<T>(string path, Action<T> initialize) where T : Agent.Common.Behaviors.LoggedBehavior, new()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            _server = new WebSocketServer(IPAddress.Loopback, port, false);
+            _server.AddWebSocketService<T>(path, behavior =>
+            {
+                behavior.BehaviorName = typeof(T).Name;
+                initialize?.Invoke(behavior);
+            });
+            _server.Start();
+            _client = new WebSocket($"ws://127.0.0.1:{port}{path}");
+            _client.OnMessage += (sender, e) => _received.Add(e);
+            _client.Connect();
+        }
+
+        private void Send(string message, object data = null)
+        {
+            _client.Send(MessageBroker.Serialize(new AgentMessage { Message = message, Data = data == null ? null : MessageBroker.Serialize(data) }));
+        }
+
+        /// <summary>
+        /// The messages up to the end of the exchange; binary frames are named "#". Armed is
+        /// answered with TriggerSimulation.
+        /// </summary>
+        private (List<string> Names, Dictionary<string, string> Messages, List<byte[]> Parts) Collect(params string[] last)
+        {
+            var names = new List<string>();
+            var messages = new Dictionary<string, string>();
+            var parts = new List<byte[]>();
+            var ends = last.Length > 0 ? last : new[] { "Completed", "Cancelled" };
+            while (names.Count == 0 || !ends.Contains(names.Last()))
+            {
+                Assert.True(_received.TryTake(out var e, TimeSpan.FromSeconds(30)), "No answer after " + string.Join(", ", names));
+                if (e.IsBinary)
+                {
+                    names.Add("#");
+                    parts.Add(e.RawData);
+                    continue;
+                }
+
+                var message = MessageBroker.Deserialize<AgentMessage>(e.Data);
+                names.Add(message.Message);
+                messages[message.Message] = message.Data;
+                if (message.Message == "Armed")
+                {
+                    Send("TriggerSimulation");
+                }
+            }
+
+            return (names, messages, parts);
+        }
         private static Image<L8> Ramp(int width, int height) =>
             Image.LoadPixelData<L8>(Enumerable.Range(0, width * height).Select(i => (byte)(i % width * 255 / (width - 1))).ToArray(), width, height);
 

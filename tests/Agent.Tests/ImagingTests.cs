@@ -141,6 +141,15 @@ namespace Agent.Tests
             Assert.Equal(AutoUpdate.CoreVersion, Collect("Version").Messages["Version"]);
         }
 
+        [Fact]
+        public void UniversalToothNumbersAndEpochDatesConvert()
+        {
+            Assert.Equal(new[] { 18, 11, 21, 28, 38, 31, 41, 48, 55, 61, 75, 85 },
+                new[] { "1", "8", "9", "16", "17", "24", "25", "32", "A", "F", "K", "T" }.Select(GalneZo.Common.ToothUtility.UsaToFdi));
+            Assert.Throws<ArgumentOutOfRangeException>(() => GalneZo.Common.ToothUtility.UsaToFdi("33"));
+            Assert.Equal(new DateTime(1980, 2, 29), GalneZo.Common.DateTimeExtensions.ToDateTimeFromEpochMilliseconds(320630400000L));
+        }
+
         private static readonly string[] AcquiredOne =
             { "Initialized", "Armed", "Triggered", "ImageReady", "Image", "#", "Thumbnail", "#", "Completed" };
 

@@ -17,7 +17,7 @@ namespace SolriDor.Tests
     /// The TWAIN client (022): PTwain shown as its host shows it, acquiring from a bench sensor
     /// that answers captures with a 6 x 4 ramp and parameter reads with fixed exposure values.
     /// </summary>
-    [Collection("MelraviaData")]
+    [Collection("TwainClient")]
     public class TwainClientTests : IDisposable
     {
         private readonly string temp = Path.Combine(Path.GetTempPath(), "TwainClientTests", Guid.NewGuid().ToString("N"));
@@ -118,6 +118,23 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void SequenceAcquiresUntilStopped()
+        {
+            Call("pbAcquireSequence_Click", twain, EventArgs.Empty);
+            Pump(() => twain.NumImages >= 2);
+
+            Call("pbStop_Click", twain, EventArgs.Empty);
+            Assert.False((bool)Get("AcquisitionInProgress"));
+            Assert.Null(Get("acquisitionThread"));
+
+            // At most the capture already under way still arrives.
+            int count = twain.NumImages;
+            Thread.Sleep(500);
+            Application.DoEvents();
+            Assert.InRange(twain.NumImages, count, count + 1);
+        }
+
+        [Fact]
         public void TreatmentsRebuildTheImageFromTheOriginalAndFlipSurvivesUndo()
         {
             ImgContainer image = Acquire();
@@ -202,8 +219,17 @@ namespace SolriDor.Tests
         }
 
         /// <summary>
-        /// A sensor on the bench: a capture gives a 6 x 4 image whose pixel (x, y) is
-        /// 1000 (x + 6 y); kV, mA and PROJECTION read as 70, 7 and PA.
+        /// Run alone: the data folder is set for the whole process, and Mono's WinForms fails when
+        /// another test starts it on another thread at the same time.
+        /// </summary>
+        [CollectionDefinition("TwainClient", DisableParallelization = true)]
+        public class Alone
+        {
+        }
+
+        /// <summary>
+        /// A sensor on the bench: a capture gives, 100 ms later, a 6 x 4 image whose pixel (x, y)
+        /// is 1000 (x + 6 y); kV, mA and PROJECTION read as 70, 7 and PA.
         /// </summary>
         private class BenchSensor : DeviceBase
         {
@@ -223,7 +249,12 @@ namespace SolriDor.Tests
                 }
                 PDSImage image = new PDSImage();
                 image.FilterImage = new PFImage(pixels, 16, 0, 4, 6, 3, ImageChromaticity.GrayScale, false);
-                Send(new DeviceMessage { IsImage = true, IsCorrect = true, IsImageCompleted = true, PdsImage = image });
+                // The exposure takes a moment, so the image comes from another thread.
+                ThreadPool.QueueUserWorkItem(delegate
+                {
+                    Thread.Sleep(100);
+                    Send(new DeviceMessage { IsImage = true, IsCorrect = true, IsImageCompleted = true, PdsImage = image });
+                });
                 return CommandResult.SUCCESS;
             }
 

@@ -1,0 +1,336 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Agent.Common;
+using Agent.Common.Models;
+using WebSocketSharp;
+using Xunit;
+
+namespace Agent.Tests
+{
+    [CollectionDefinition("Acquisition Agent with device stand-ins", DisableParallelization = true)]
+    public class WrappersCollection : ICollectionFixture<WrappersTests.RunningAgent>
+    {
+    }
+
+    /// <summary>
+    /// The device and program endpoints of the running agent (port 8844) against the stand-ins
+    /// in stubs/, through a WebSocket client as the browser uses them. The agent runs from a
+    /// folder of its own, as nobody when root, with an INI that points the vendor settings into
+    /// that folder; it runs alone, as the agent start tests also serve port 8844.
+    /// </summary>
+    [Collection("Acquisition Agent with device stand-ins")]
+    public class WrappersTests
+    {
+        private readonly RunningAgent _agent;
+
+        public WrappersTests(RunningAgent agent)
+        {
+            _agent = agent;
+        }
+
+        [Theory]
+        [InlineData("ScanX", "SCANX-STANDIN")]
+        [InlineData("CarestreamCS7600", null)]
+        [InlineData("Gxps500", "STANDIN-7")]
+        [InlineData("SoProPsPix", "PSPIX-STANDIN")]
+        [InlineData("DigoraOptime", "DSD-STANDIN-4")]
+        [InlineData("VistaScan", "VS-STANDIN-0001")]
+        [InlineData("KavoSeOne", null)]
+        public void PhosphorPlateScansOnePlate(string device, string serialNumber)
+        {
+            AssertImageAcquired(Acquire("/PhosphorPlate", device, "PhosphorPlate"), serialNumber);
+        }
+
+        [Fact]
+        public void ScanXRefusesACategoryItHasNoModeFor()
+        {
+            Assert.Equal("Error", Acquire("/PhosphorPlate", "ScanX", "IntraoralCamera").Single().Message);
+        }
+
+        [Theory]
+        [InlineData("Owandy", 32)]
+        [InlineData("KavoDevices", 16)]
+        public void ConeBeamSendsTheVolumeAsDicomFiles(string device, int files)
+        {
+            var answers = Acquire("/ConeBeam", device, "ThreeDeeVolume");
+
+            Assert.Equal(new[] { "Initialized", "Armed", "Triggered", "ImageReady", "Volume" }, answers.Take(5).Select(a => a.Message));
+            Assert.Equal($"{{\"Files\":{files},\"Compressed\":false}}", answers[4].Data);
+            Assert.Equal(files + 1, answers.Count(a => a.Message == Binary));
+            Assert.Equal("Completed", answers.Last().Message);
+        }
+
+        [Fact]
+        public void TwainAcquiresFromTheSourceTheHelperLists()
+        {
+            var answers = Acquire("/Twain", "Stand-in Scanner", "DigitalSensor");
+
+            AssertImageAcquired(answers, null);
+            Assert.Contains("\"SourceName\":\"Stand-in Scanner\"", answers[3].Data);
+        }
+
+        [Theory]
+        [InlineData("RomexisSoftware", "\"BridgeKey\":\"1000\"")]
+        [InlineData("DexisSoftware", "\"BridgeKey\":\"DEXIS\"")]
+        [InlineData("SidexisSoftware", "\"BridgeKey\":\"")]
+        public void SoftwareBridgeImportsTheProgramsNewImage(string program, string bridgeKey)
+        {
+            var answers = Acquire("/SoftwareBridge", program, "DigitalSensor");
+
+            AssertImageAcquired(answers, null);
+            Assert.Contains(bridgeKey, answers[3].Data);
+        }
+
+        [Fact]
+        public void SidexisNeedsTheDateOfBirth()
+        {
+            var answer = Acquire("/SoftwareBridge", "SidexisSoftware", "DigitalSensor", null).Single();
+
+            Assert.Equal("Error", answer.Message);
+            Assert.Contains("SIDEXIS requires a patient date of birth!", answer.Data);
+        }
+
+        [Theory]
+        [InlineData("SidexisSoftware", "A|1234|Doe|John|01.01.1980|77")]
+        [InlineData("DexisSoftware", "DA0001234|Doe|John|")]
+        public void SoftwareBridgeOpensTheImageInTheProgram(string program, string patient)
+        {
+            var received = _agent.Connect("/SoftwareBridge");
+            _agent.Send("OpenImage", OpenImage(program, "77"));
+
+            Assert.Equal("ImageOpened", RunningAgent.Next(received).Message);
+            Assert.True(RunningAgent.WaitFor(() => File.ReadLines(Path.Combine(_agent.Directory, "Patients.txt")).Any(line => line.StartsWith(patient))), patient);
+        }
+
+        [Fact]
+        public void RomexisReportsAnImageItDoesNotHold()
+        {
+            var received = _agent.Connect("/SoftwareBridge");
+            _agent.Send("OpenImage", OpenImage("RomexisSoftware", "999"));
+
+            var answer = RunningAgent.Next(received);
+            Assert.Equal("Error", answer.Message);
+            Assert.Contains("Romexis bridge call Dx", answer.Data);
+        }
+
+        [Theory]
+        [InlineData("Romexis", "tmp/PmBridge/patients.txt", "4321|Roe|Ann|19800101")]
+        [InlineData("Dexis", "Patients.txt", "DA0004321|Roe|Ann|")]
+        public void BridgePatientHandsThePatientToTheProgram(string bridge, string patientLog, string patient)
+        {
+            var received = _agent.Connect("/Bridge");
+            _agent.Send("BridgePatient", new BridgePatientParameters
+            {
+                Bridge = bridge, PatientId = 4321, LastName = "Roe", FirstName = "Ann", DateOfBirth = 315532800000, Gender = "Female"
+            });
+
+            Assert.Equal("PatientBridged", RunningAgent.Next(received).Message);
+            Assert.True(RunningAgent.WaitFor(() => File.ReadLines(Path.Combine(_agent.Directory, patientLog)).Any(line => line.StartsWith(patient))), patient);
+        }
+
+        [Theory]
+        [InlineData("Handy", "HDY0001")]
+        [InlineData("DCAir", null)]
+        [InlineData("AgentNative", "AGN-STANDIN-01")]
+        [InlineData("OwandySensor", null)]
+        [InlineData("IRayPluto", "PLUTO-STANDIN")]
+        [InlineData("Sirona", "SIRONA-STANDIN")]
+        [InlineData("Schick", "CDR-STANDIN")]
+        [InlineData("GxPictureSensor", "STANDIN-1")]
+        public void IntraoralSensorTakesOneExposure(string device, string serialNumber)
+        {
+            var answers = Acquire("/IntraoralSensor", device, "DigitalSensor");
+
+            // A sensor may send one preview (message and its binary) before the image.
+            var preview = answers.FindIndex(a => a.Message == "PreviewImage");
+            if (preview >= 0)
+            {
+                answers.RemoveRange(preview, 2);
+            }
+
+            AssertImageAcquired(answers, serialNumber);
+        }
+
+        [Theory]
+        [InlineData("Planmeca", "Panoramic", "PM-STANDIN-0001")]
+        [InlineData("Gxdp700", "Cephalometric", "STANDIN-6")]
+        public void DigitalPanCephTakesOneImage(string device, string category, string serialNumber)
+        {
+            AssertImageAcquired(Acquire("/DigitalPanCeph", device, category), serialNumber);
+        }
+
+        private const string Binary = "<binary>";
+
+        private static void AssertImageAcquired(IList<AgentMessage> answers, string serialNumber)
+        {
+            Assert.True(answers.Last().Message != "Error", answers.Last().Data);
+            Assert.Equal(new[] { "Initialized", "Armed", "Triggered", "ImageReady", "Image", Binary, "Thumbnail", Binary, "Completed" },
+                answers.Select(a => a.Message));
+            Assert.Equal(serialNumber, MessageBroker.Deserialize<DeviceAttributes>(answers[3].Data).SerialNumber);
+            Assert.Equal(answers[4].Data, answers[5].Data);
+        }
+
+        private static OpenImage OpenImage(string program, string bridgeKey)
+        {
+            return new OpenImage
+            {
+                Name = program, BridgeKey = bridgeKey, PreferredPatientId = "1234", LastName = "Doe", FirstName = "John", DateOfBirth = 315532800000, Gender = "Male"
+            };
+        }
+
+        private List<AgentMessage> Acquire(string endpoint, string device, string category, long? dateOfBirth = 315532800000)
+        {
+            var received = _agent.Connect(endpoint);
+            _agent.Send("BeginAcquisition", new AcquisitionParameters
+            {
+                Name = device, Category = category, IsSingleAcquisition = true, IsImageAcquisition = true, PatientId = "1234",
+                PreferredPatientId = "1234", FirstName = "John", LastName = "Doe", DateOfBirth = dateOfBirth, Gender = "Male"
+            });
+
+            var answers = new List<AgentMessage>();
+            do
+            {
+                answers.Add(RunningAgent.Next(received));
+            }
+            while (answers.Last().Message != "Completed" && answers.Last().Message != "Error");
+
+            return answers;
+        }
+
+        /// <summary>The agent process, started once for these tests.</summary>
+        public sealed class RunningAgent : IDisposable
+        {
+            private readonly bool _isRoot = Environment.UserName == "root";
+            private readonly Process _process;
+            private WebSocket _client;
+
+            public RunningAgent()
+            {
+                Directory = Path.Combine(Path.GetTempPath(), "WrappersTests_" + Guid.NewGuid().ToString("N"));
+                CopyFolder(AppDomain.CurrentDomain.BaseDirectory, Directory);
+                foreach (var folder in new[] { "home", "tmp", "Correction", "Pluto", "Images" })
+                {
+                    System.IO.Directory.CreateDirectory(Path.Combine(Directory, folder));
+                }
+
+                File.WriteAllText(Path.Combine(Directory, "Pluto", "calib.ini"), "[else]\nCfg_ChamferingLength=40\n");
+                File.WriteAllText(Path.Combine(Directory, "Agent.mbx"), string.Empty);
+                WriteIni();
+                var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
+                if (_isRoot && File.Exists(xauthority))
+                {
+                    File.Copy(xauthority, Path.Combine(Directory, "xauth"));
+                }
+
+                Run("chmod", $"-R a+rwX \"{Directory}\"").WaitForExit();
+                var mono = $"mono \"{Path.Combine(Directory, "Acquisition Agent.exe")}\"";
+                _process = _isRoot ? Run("setpriv", "--reuid=65534 --regid=65534 --clear-groups " + mono) : Run("sh", $"-c '{mono}'");
+            }
+
+            public string Directory { get; }
+
+            public void Dispose()
+            {
+                _client?.Close();
+                if (!_process.HasExited)
+                {
+                    _process.Kill();
+                }
+
+                _process.WaitForExit(10000);
+                System.IO.Directory.Delete(Directory, true);
+            }
+
+            public BlockingCollection<AgentMessage> Connect(string endpoint)
+            {
+                _client?.Close();
+                var received = new BlockingCollection<AgentMessage>();
+                _client = new WebSocket("ws://127.0.0.1:8844" + endpoint);
+                _client.OnMessage += (sender, e) => received.Add(e.IsText
+                    ? MessageBroker.Deserialize<AgentMessage>(e.Data)
+                    : new AgentMessage { Message = Binary, Data = e.RawData.Length.ToString() });
+                var deadline = DateTime.UtcNow.AddSeconds(60);
+                while (_client.ReadyState != WebSocketState.Open && DateTime.UtcNow < deadline)
+                {
+                    _client.Connect();
+                    if (_client.ReadyState != WebSocketState.Open)
+                    {
+                        Thread.Sleep(500);
+                    }
+                }
+
+                Assert.True(_client.ReadyState == WebSocketState.Open, "agent not listening");
+                return received;
+            }
+
+            public void Send(string message, object data)
+            {
+                _client.Send(MessageBroker.Serialize(new AgentMessage { Message = message, Data = MessageBroker.Serialize(data) }));
+            }
+
+            /// <summary>True once the condition holds, polling for up to ten seconds.</summary>
+            public static bool WaitFor(Func<bool> condition)
+            {
+                var deadline = DateTime.UtcNow.AddSeconds(10);
+                while (!condition() && DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(200);
+                }
+
+                return condition();
+            }
+
+            public static AgentMessage Next(BlockingCollection<AgentMessage> received)
+            {
+                Assert.True(received.TryTake(out var message, TimeSpan.FromSeconds(60)), "no answer");
+                return message;
+            }
+
+            private void WriteIni()
+            {
+                string correction = Path.Combine(Directory, "Correction");
+                File.WriteAllText(Path.Combine(Directory, "Acquisition Agent.ini"), string.Join("\n",
+                    "[Nci]", "NciLibraryPath=" + Path.Combine(Directory, "libNCI.so"),
+                    "[Handy]", "HandyCorrectionFilePath=" + correction,
+                    "[DCAir]", "DCAirCorrectionFilePath=" + correction,
+                    "[Dexis]", "DexisCorrectionFilePath=" + correction, "DexisApplicationPath=" + Directory, "DexisImagesPath=" + Path.Combine(Directory, "Images"),
+                    "[IRayPluto]", "IRayPlutoWorkDirectory=" + Path.Combine(Directory, "Pluto"),
+                    "[Sidexis]", "SidexisPath=" + Directory, "SlidaMailboxPath=" + Directory, "SlidaMailboxFile=Slida.mbx",
+                    "AgentMailboxPath=" + Directory, "AgentMailboxFile=Agent.mbx", string.Empty));
+            }
+
+            private static void CopyFolder(string source, string target)
+            {
+                System.IO.Directory.CreateDirectory(target);
+                foreach (var file in System.IO.Directory.GetFiles(source))
+                {
+                    File.Copy(file, Path.Combine(target, Path.GetFileName(file)));
+                }
+
+                foreach (var folder in System.IO.Directory.GetDirectories(source))
+                {
+                    CopyFolder(folder, Path.Combine(target, Path.GetFileName(folder)));
+                }
+            }
+
+            private Process Run(string fileName, string arguments)
+            {
+                var startInfo = new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, WorkingDirectory = Directory };
+                startInfo.EnvironmentVariables["HOME"] = Path.Combine(Directory, "home");
+                startInfo.EnvironmentVariables["TMPDIR"] = Path.Combine(Directory, "tmp");
+                startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
+                if (_isRoot)
+                {
+                    startInfo.EnvironmentVariables["XAUTHORITY"] = Path.Combine(Directory, "xauth");
+                }
+
+                return Process.Start(startInfo);
+            }
+        }
+    }
+}

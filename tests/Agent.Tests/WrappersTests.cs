@@ -87,6 +87,16 @@ namespace Agent.Tests
         }
 
         [Fact]
+        public void SoftwareBridgeImportsTheVolumeVixWinSaved()
+        {
+            var answers = Acquire("/SoftwareBridge", "VixWinSoftware", "ThreeDeeVolume");
+
+            Assert.Equal(new[] { "Initialized", "Armed", "Triggered", "ImageReady", "Volume" }, answers.Take(5).Select(a => a.Message));
+            Assert.Equal("{\"Files\":8,\"Compressed\":false}", answers[4].Data);
+            Assert.Equal("Completed", answers.Last().Message);
+        }
+
+        [Fact]
         public void SidexisNeedsTheDateOfBirth()
         {
             var answer = Acquire("/SoftwareBridge", "SidexisSoftware", "DigitalSensor", null).Single();
@@ -301,7 +311,8 @@ namespace Agent.Tests
                     "[Dexis]", "DexisCorrectionFilePath=" + correction, "DexisApplicationPath=" + Directory, "DexisImagesPath=" + Path.Combine(Directory, "Images"),
                     "[IRayPluto]", "IRayPlutoWorkDirectory=" + Path.Combine(Directory, "Pluto"),
                     "[Sidexis]", "SidexisPath=" + Directory, "SlidaMailboxPath=" + Directory, "SlidaMailboxFile=Slida.mbx",
-                    "AgentMailboxPath=" + Directory, "AgentMailboxFile=Agent.mbx", string.Empty));
+                    "AgentMailboxPath=" + Directory, "AgentMailboxFile=Agent.mbx",
+                    "[VixWin]", "VixWinSearchPatFolder=True", "VixWinVolumesPath=" + Path.Combine(Directory, "VixWin", "Volumes"), string.Empty));
             }
 
             private static void CopyFolder(string source, string target)

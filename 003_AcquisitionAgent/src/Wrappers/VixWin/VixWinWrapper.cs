@@ -10,8 +10,12 @@ namespace Acquisition_Agent.Wrappers.VixWin
     /// </summary>
     public static class VixWinWrapper
     {
+        /// <summary>
+        /// VixWin's program in the 32-bit Program Files folder; where the system has none (Linux),
+        /// the folder is taken from the current directory.
+        /// </summary>
         public static string ExecutablePath { get; set; } =
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "VixWin", "VixWin.exe");
+            Path.GetFullPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "VixWin", "VixWin.exe"));
 
         /// <summary>Returns the started process, or null when VixWin is not installed.</summary>
         public static Process StartVixWin(string patientId, string lastName, string firstName, bool acquire)

@@ -1170,6 +1170,10 @@ namespace SolriDor.Product500
             InComingMessageEventArgs e = (InComingMessageEventArgs)args;
             DeviceMessage dm = null;
             //The incoming message is not irrelative command, send back bad status
+            // Checked under the lock the send-and-register calls hold, so a reply that
+            // comes back at once still finds its command registered.
+            lock (stateLock)
+            {
             if (cmdManager.FindCommand(e.rspMsg.MessageId, e.rspMsg.Command))
             {
                 //Remove all syncronized command except capture and close, wait for heartbeat removing this time.
@@ -1193,6 +1197,7 @@ namespace SolriDor.Product500
                     MelraviaTrace.TraceError("Product500.InComingMsgHandler - Invalid: {0}, ID: {1}", e.rspMsg.Command, e.rspMsg.MessageId);
                     return;
                 }
+            }
             }
 
             try

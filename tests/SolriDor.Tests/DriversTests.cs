@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using SolriDor.Common;
+using SolriDor.Filters;
+using Xunit;
+
+namespace SolriDor.Tests
+{
+    /// <summary>
+    /// The 500, 600 and 630 drivers through MelraviaLibrary, each on its stand-in: open, status,
+    /// a parameter read and set, a capture delivered with the device's filters, a cancelled
+    /// capture, and the error when the unit is gone.
+    /// </summary>
+    [Collection("MelraviaData")]
+    public class DriversTests : IDisposable
+    {
+        // The stand-ins expose 16383; the device files' Gamma 50 filter makes it 8779.
+        private const int Filtered = 8779;
+        private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "melravia-drivers-" + Guid.NewGuid().ToString("N"));
+        private readonly BlockingCollection<DeviceMessage> messages = new BlockingCollection<DeviceMessage>();
+        private readonly MelraviaLibrary library;
+
+        public DriversTests()
+        {
+            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, dataDirectory);
+            Environment.SetEnvironmentVariable("XRAY630_PLUGGED", null);
+            Directory.CreateDirectory(Path.Combine(dataDirectory, "Devices"));
+            library = new MelraviaLibrary();
+            library.SendDeviceMessageEvent += (sender, e) => messages.Add(e.SrvMessage);
+        }
+
+        public void Dispose()
+        {
+            library.Dispose();
+            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
+            Environment.SetEnvironmentVariable("XRAY630_PLUGGED", null);
+            try { Directory.Delete(dataDirectory, true); } catch (IOException) { }
+        }
+
+        /// <summary>The 500 stand-in unit on this machine, once it listens.</summary>
+        private static Process StartUnit()
+        {
+            Process unit = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "P500Unit.exe") + "\" 127.0.0.1 104 3000")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true
+            });
+            unit.StandardOutput.ReadLine();
+            return unit;
+        }
+
+        private void WriteDevice(string family, string attributes)
+        {
+            File.WriteAllText(Path.Combine(dataDirectory, "Devices", "Sensor" + family + ".xml"),
+                "<Configuration><Device><Attribute Name=\"Sensor" + family + "\"/><Attribute Family=\"" + family + "\"/>" +
+                "<Attribute Description=\"\"/><Attribute Manufacture=\"Melravia\"/>" + attributes + "</Device>" +
+                "<Action><Attribute Name=\"!Default\" Sequence=\"Default\"/></Action>" +
+                "<Filter Name=\"Default\"><Filter Name=\"Gamma\" Gamma=\"50\"/></Filter></Configuration>");
+        }
+
+        private DeviceMessage WaitFor(Func<DeviceMessage, bool> match, int seconds = 30)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            DeviceMessage message;
+            while (messages.TryTake(out message, TimeSpan.FromSeconds(seconds) - watch.Elapsed))
+            {
+                if (match(message))
+                    return message;
+            }
+            throw new TimeoutException("No such device message");
+        }
+
+        private void CaptureDeliversFilteredImage()
+        {
+            Assert.Equal(MelraviaLibraryErrorCode.Success, library.SendCapture(ImageMode.ANIMAGE));
+            PFImage image = WaitFor(m => m.IsImage && m.IsImageCompleted && m.PdsImage.FilterImage != null).PdsImage.FilterImage;
+            Assert.InRange(image.GetPixel((ushort)(image.Width / 2), (ushort)(image.Height / 2)), Filtered - 2, Filtered + 2);
+        }
+
+        [Fact]
+        public void Product500WorksOnItsUnitAndReportsItsLoss()
+        {
+            WriteDevice("500", "<Attribute UnitAddress=\"127.0.0.1\"/><Attribute SubnetMask=\"255.255.255.0\"/><Attribute Gateway=\"127.0.0.1\"/>");
+            Process unit = StartUnit();
+            try
+            {
+                Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("Sensor500"));
+                WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.DEVICE_READY);
+                Assert.Equal("500000000001", library.CurrentDevice.SerialNumber);
+
+                library.SendSetParam("XRayTimeout", "30");
+                Assert.Equal("30", WaitFor(m => m.Command == "SETPARAM").ParamValue);
+                library.SendGetParam("XRayTimeout");
+                Assert.Equal("30", WaitFor(m => m.Command == "GETPARAM" && m.ParamName == "XRayTimeout").ParamValue);
+
+                CaptureDeliversFilteredImage();
+
+                // The heartbeat sends the capture within a round; the unit exposes for 3 s.
+                library.SendCapture(ImageMode.ANIMAGE);
+                Thread.Sleep(2000);
+                library.SendCancelCapture();
+                DeviceMessage closed = WaitFor(m => m.Command != "STATUS");
+                Assert.Equal("CLOSE", closed.Command);
+                Assert.False(closed.IsImage);
+            }
+            finally
+            {
+                unit.Kill();
+                unit.WaitForExit();
+            }
+            Assert.Contains("internal ERROR", WaitFor(m => m.Status == DeviceStatusType.DEVICE_ARRIVING).Text);
+        }
+
+        private void UsbSensorWorksOnTheSdk(string family)
+        {
+            WriteDevice(family, "<Attribute XRayTimeout=\"20\"/><Attribute CalBypass=\"True\"/><Attribute VerticalFlip=\"False\"/>");
+            Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("Sensor" + family));
+            WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.Opened);
+
+            library.SendSetParam("CUSTFIELD1", "Room 2");
+            library.SendGetParam("CUSTFIELD1");
+            Assert.Equal("Room 2", WaitFor(m => m.Command == "GETPARAM").ParamValue);
+
+            CaptureDeliversFilteredImage();
+
+            library.SendCapture(ImageMode.ANIMAGE);
+            WaitFor(m => m.Status == DeviceStatusType.XRayOn);
+            library.SendCancelCapture();
+            Assert.Equal(DeviceStatusType.ImageCancelled, WaitFor(m => m.Command != "STATUS").Status);
+
+            Environment.SetEnvironmentVariable("XRAY630_PLUGGED", "0");
+            WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.Closed);
+        }
+
+        [Fact]
+        public void Product630WorksOnTheSdkAndReportsTheUnpluggedSensor()
+        {
+            UsbSensorWorksOnTheSdk("630");
+        }
+
+        [Fact]
+        public void Product600WorksOnTheSdkAndReportsTheUnpluggedSensor()
+        {
+            UsbSensorWorksOnTheSdk("600");
+        }
+    }
+}

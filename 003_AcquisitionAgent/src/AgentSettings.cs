@@ -1099,10 +1099,10 @@ namespace Acquisition_Agent
         }
 
         [SettingSection("iTero")]
-        [SettingDefault("")]
-        public static string iTeroAccountId
+        [SettingDefault("-1")]
+        public static int iTeroAccountId
         {
-            get { return (string) ReadPropertyValue("iTeroAccountId"); }
+            get { return (int) ReadPropertyValue("iTeroAccountId"); }
             set { WritePropertyValue("iTeroAccountId", value); }
         }
 

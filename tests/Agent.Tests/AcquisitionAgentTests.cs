@@ -27,10 +27,13 @@ namespace Agent.Tests
         public AcquisitionAgentTests()
         {
             Directory.CreateDirectory(Path.Combine(_directory, "home"));
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory)
-                         .Where(path => path.EndsWith(".dll") || path.EndsWith(".ico") || path.EndsWith("Acquisition Agent.exe")))
+            // The agent's folder as built: its libraries, icon, samples and stand-in programs.
+            var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (var file in Directory.GetFiles(baseDirectory, "*", SearchOption.AllDirectories))
             {
-                File.Copy(file, Path.Combine(_directory, Path.GetFileName(file)));
+                var target = Path.Combine(_directory, file.Substring(baseDirectory.Length).TrimStart(Path.DirectorySeparatorChar));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
             }
 
             File.WriteAllText(Path.Combine(_directory, "Acquisition Agent.ini"), "[General]\nEnableSimulationDevices=True\n[Devices]\nFileImport=False\n");

@@ -48,6 +48,10 @@ namespace SolriDor
 
         static public string UNKNOWN { get { return SensorUniqueID.IdType.UNKNOWN_ID.Value; } }
 
+        /// <summary>Sensor types of the panoramic unit (indexes of SC_Sensor's sensor table).</summary>
+        public const ushort PANORAMIC_SENSOR = 1;
+        public const ushort DEMO_SENSOR = 5;
+
         public string ID
         {
             get { return base.ID.Value; }

@@ -2740,59 +2740,59 @@ namespace SolriDor.ProductPAN
                         {
                             case 0:
                                 this.pandevice.SensorBypass = true;
-                                this.pandevice.SensorBypassState = SolriDor.Panoramic.Stm.StmSensorState.Unknown;
+                                this.pandevice.SensorBypassState = SolriDor.ProductPAN.StmSensorState.Unknown;
                                 return;
 
                             case 1:
                                 this.pandevice.SensorBypass = true;
-                                this.pandevice.SensorBypassState = SolriDor.Panoramic.Stm.StmSensorState.Offline;
+                                this.pandevice.SensorBypassState = SolriDor.ProductPAN.StmSensorState.Offline;
                                 return;
 
                             case 2:
                                 this.pandevice.SensorBypass = true;
-                                this.pandevice.SensorBypassState = SolriDor.Panoramic.Stm.StmSensorState.Idle;
+                                this.pandevice.SensorBypassState = SolriDor.ProductPAN.StmSensorState.Idle;
                                 return;
 
                             case 3:
                                 this.pandevice.SensorBypass = true;
-                                this.pandevice.SensorBypassState = SolriDor.Panoramic.Stm.StmSensorState.Clear;
+                                this.pandevice.SensorBypassState = SolriDor.ProductPAN.StmSensorState.Clear;
                                 return;
 
                             case 4:
                                 this.pandevice.SensorBypass = true;
-                                this.pandevice.SensorBypassState = SolriDor.Panoramic.Stm.StmSensorState.WaitXRay;
+                                this.pandevice.SensorBypassState = SolriDor.ProductPAN.StmSensorState.WaitXRay;
                                 return;
 
                             case 5:
                                 this.pandevice.SensorBypass = true;
-                                this.pandevice.SensorBypassState = SolriDor.Panoramic.Stm.StmSensorState.Processing;
+                                this.pandevice.SensorBypassState = SolriDor.ProductPAN.StmSensorState.Processing;
                                 return;
 
                             case 6:
                                 this.pandevice.SensorBypass = true;
-                                this.pandevice.SensorBypassState = SolriDor.Panoramic.Stm.StmSensorState.ImageReady;
+                                this.pandevice.SensorBypassState = SolriDor.ProductPAN.StmSensorState.ImageReady;
                                 return;
 
                             case 7:
                                 this.pandevice.SensorBypass = true;
-                                this.pandevice.SensorBypassState = SolriDor.Panoramic.Stm.StmSensorState.ImageAcquired;
+                                this.pandevice.SensorBypassState = SolriDor.ProductPAN.StmSensorState.ImageAcquired;
                                 return;
 
                             case 8:
                                 this.pandevice.SensorBypass = true;
-                                this.pandevice.SensorBypassState = SolriDor.Panoramic.Stm.StmSensorState.ProcedureComplete;
+                                this.pandevice.SensorBypassState = SolriDor.ProductPAN.StmSensorState.ProcedureComplete;
                                 return;
 
                             case 9:
                                 this.pandevice.SensorBypass = true;
-                                this.pandevice.SensorBypassState = SolriDor.Panoramic.Stm.StmSensorState.ProcedureFailed;
+                                this.pandevice.SensorBypassState = SolriDor.ProductPAN.StmSensorState.ProcedureFailed;
                                 return;
 
                             case 10:
                                 this.pandevice.SensorBypass = true;
                                 // The "SensorError" entry maps to the Error member of the state
                                 // enum.
-                                this.pandevice.SensorBypassState = SolriDor.Panoramic.Stm.StmSensorState.Error;
+                                this.pandevice.SensorBypassState = SolriDor.ProductPAN.StmSensorState.Error;
                                 return;
                         }
                     }
@@ -2932,7 +2932,7 @@ namespace SolriDor.ProductPAN
             // Enqueues the register command with no linger time. The sensor command loop consumes
             // the queue.
             StmToSensorEventArgs args = new StmToSensorEventArgs();
-            args.CurrentCommand = SolriDor.Panoramic.Stm.StmCommandToSensor.SET_CXB_REG;
+            args.CurrentCommand = SolriDor.ProductPAN.StmCommandToSensor.SET_CXB_REG;
             args.CommandLingerTime = 0;
             this.pandevice.commandQueue.Enqueue(args);
         }
@@ -2940,7 +2940,7 @@ namespace SolriDor.ProductPAN
         private void button2_Click(object sender, EventArgs e)
         {
             StmToSensorEventArgs args = new StmToSensorEventArgs();
-            args.CurrentCommand = SolriDor.Panoramic.Stm.StmCommandToSensor.SET_CXB_REG;
+            args.CurrentCommand = SolriDor.ProductPAN.StmCommandToSensor.SET_CXB_REG;
             args.CommandLingerTime = 0;
             this.pandevice.commandQueue.Enqueue(args);
         }

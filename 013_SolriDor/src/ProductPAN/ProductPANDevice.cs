@@ -12,7 +12,7 @@ using SolriDor;
 using SolriDor.Common;
 using SolriDor.Generics;
 using SolriDor.Filters;
-using SolriDor.Filters.CalibrationStorage;
+using static SolriDor.Filters.CalibrationStorage;
 using SolriDor.Panoramic.SensorController;
 using SolriDor.Panoramic.Stm;
 using SolriDor.Panoramic.Rtc;
@@ -495,7 +495,7 @@ namespace SolriDor.ProductPAN
             base.Description = "Pan Server";
             base.TargetResolution = 6;
             base.MaxResolution = 6;
-            this.DeviceSensor = new SC_Sensor(SDK.Common.Rules.MelraviaDirectory + "Sensors\\" + this.Product + "\\");
+            this.DeviceSensor = new SC_Sensor(Path.Combine(Rules.MelraviaDirectory, "Sensors", this.Product));
             this.DeviceSensor.CurrentType = IdValueData<ushort>.UNKNOWN;
             base.Threshold = PanoramicConfiguration.PanServerProperties.ExposureThreshold;
             ImageCorrectionType = (ImageCorrection)PanoramicConfiguration.PanServerProperties.CorrectionType;
@@ -1103,7 +1103,7 @@ namespace SolriDor.ProductPAN
                         break;
 
                     case StmCommandToSensor.TerminateSensorSubsystem:
-                        COMInterop.Server.Program.RestartRequired = true;
+                        RestartRequired = true;
                         PanDeviceTraceSource.TraceEvent(TraceEventType.Information, 5050, "Server shutdown requested");
                         break;
                 }
@@ -1113,40 +1113,13 @@ namespace SolriDor.ProductPAN
 
         public static PFImage LoadImage(Stream stream, String imgtype)
         {
-            System.Windows.Media.Imaging.BitmapFrame BitmapFrame = null;
-            switch (imgtype)
-            {
-                case "TIFF":
-                    System.Windows.Media.Imaging.TiffBitmapDecoder decoder = new
-                            System.Windows.Media.Imaging.TiffBitmapDecoder(
-                                stream,
-                                System.Windows.Media.Imaging.BitmapCreateOptions.PreservePixelFormat,
-                                System.Windows.Media.Imaging.BitmapCacheOption.Default);
-                    BitmapFrame = decoder.Frames[0];
-                    break;
-            }
-            if (BitmapFrame.PixelHeight > 0xffff)
-            {
-                throw new ArgumentOutOfRangeException("bitmapFrame.PixelHeight",
-                    BitmapFrame.PixelHeight, "Must fit in ushort.");
-            }
-            if (BitmapFrame.PixelWidth > 0xffff)
-            {
-                throw new ArgumentOutOfRangeException("bitmapFrame.PixelWidth",
-                    BitmapFrame.PixelWidth, "Must fit in ushort.");
-            }
-            if (BitmapFrame.Format != System.Windows.Media.PixelFormats.Gray16)
+            // PFImage reads TIFF with LibTiff (no WPF decoder).
+            PFImage outputImage = new PFImage(stream, imgtype);
+            if (outputImage.NumBitsPerPixel != 16)
             {
                 throw new ArgumentOutOfRangeException("bitmapFrame.Format",
-                    BitmapFrame.Format.ToString(), "The image has to be in 16-bit grayscale format.");
+                    outputImage.NumBitsPerPixel, "The image has to be in 16-bit grayscale format.");
             }
-
-            PFImage outputImage = new PFImage(null, 16, 0,
-                (ushort)BitmapFrame.PixelHeight, (ushort)BitmapFrame.PixelWidth,
-                (ushort)((BitmapFrame.PixelWidth * BitmapFrame.Format.BitsPerPixel / 8 + 3) / 4),
-                ImageChromaticity.GRAY_IMAGE, true);
-            BitmapFrame.CopyPixels(
-                 outputImage.Pixels, outputImage.NumLineDWords * 4, (int)outputImage.HeaderLength);
             return outputImage;
         }
 
@@ -1323,7 +1296,7 @@ namespace SolriDor.ProductPAN
                                 this.DeviceSensor.CurrentType = (ushort)SensorUniqueID.PANORAMIC_SENSOR;
                                 this.DeviceSensor.CurrentSensorID = lds.MessageId;
                                 this.SerialNumber = lds.MessageId;
-                                isSensorCalibrated = LoadCalFile(SDK.Common.Rules.MelraviaDirectory + "Sensors\\" + this.Product + "\\",
+                                isSensorCalibrated = LoadCalFile(Path.Combine(Rules.MelraviaDirectory, "Sensors", this.Product),
                                     this.SerialNumber, this.DeviceSensor.CurrentType, ref SensorCal, ref SensorSetup);
                                 imageAECProfile = new AECData[this.DeviceSensor.Height];
                                 for (int i = 0; i < imageAECProfile.Length; i++)
@@ -1549,7 +1522,7 @@ namespace SolriDor.ProductPAN
                                         this.DeviceSensor.CurrentType = (ushort)SensorUniqueID.PANORAMIC_SENSOR;
                                         this.DeviceSensor.CurrentSensorID = this.SerialNumber;
                                         this.SerialNumber = this.SerialNumber;
-                                        isSensorCalibrated = LoadCalFile(SDK.Common.Rules.MelraviaDirectory + "Sensors\\" + this.Product + "\\",
+                                        isSensorCalibrated = LoadCalFile(Path.Combine(Rules.MelraviaDirectory, "Sensors", this.Product),
                                             this.SerialNumber, this.DeviceSensor.CurrentType, ref SensorCal, ref SensorSetup);
                                     }
                                 }
@@ -1763,7 +1736,7 @@ namespace SolriDor.ProductPAN
 
                             if (SensorCal.numcalpoints == numcalpoints)
                             {
-                                SaveCalFile(SDK.Common.Rules.MelraviaDirectory + "Sensors\\" + this.Product + "\\",
+                                SaveCalFile(Path.Combine(Rules.MelraviaDirectory, "Sensors", this.Product),
                                     this.SerialNumber, this.DeviceSensor.CurrentType, SensorCal);
                                 IsSensorCalibrated = true;
                             }
@@ -1802,7 +1775,7 @@ namespace SolriDor.ProductPAN
                                 }
                                 if (SensorCal.numcalpoints == numcalpoints && SensorCal.gainprofile[0].gaincorr != null)
                                 {
-                                    SaveCalFile(SDK.Common.Rules.MelraviaDirectory + "Sensors\\" + this.Product + "\\",
+                                    SaveCalFile(Path.Combine(Rules.MelraviaDirectory, "Sensors", this.Product),
                                         this.SerialNumber, this.DeviceSensor.CurrentType, SensorCal);
                                     IsSensorCalibrated = true;
                                     this.SetState(StmSensorState.SignalCompleted);
@@ -2308,7 +2281,7 @@ namespace SolriDor.ProductPAN
         private string GetCalFilePath(string path, string prefix)
         {
             string baseDir = Path.GetFullPath(path).TrimEnd('\\', '/');
-            string file = Path.GetFullPath(path + "\\" + prefix + this.SerialNumber + "_CAL.dat");
+            string file = Path.GetFullPath(Path.Combine(path, prefix + this.SerialNumber + "_CAL.dat"));
             if (!string.Equals(Path.GetDirectoryName(file), baseDir, StringComparison.OrdinalIgnoreCase))
                 throw new ArgumentException("invalid serial number");
             return file;
@@ -3285,7 +3258,7 @@ namespace SolriDor.ProductPAN
         public PFImage Helper_ApplyFilter(PFImage img, string FilterFileName, string Seq)
         {
             PFImage clone = new PFImage(img);
-            String filterfilename = SDK.Common.Rules.MelraviaDevicesDirectory + FilterFileName + ".xml";
+            String filterfilename = Rules.MelraviaDevicesDirectory + FilterFileName + ".xml";
             preFilters = new FilterEngine(filterfilename, Seq);
             base.PreFilters.ApplyAllFilters(clone);
             return clone;
@@ -3331,6 +3304,78 @@ namespace SolriDor.ProductPAN
 
         }
 
+        public override CommandResult DeviceCaptureClose()
+        {
+            if (SensorController == null) return CommandResult.COMMAND_RESULT_FAILED;
+            return SensorController.DeviceCaptureClose();
+        }
+
+        public override CommandResult DeviceGet(ImageMode picMode)
+        {
+            if (SensorController == null) return CommandResult.COMMAND_RESULT_FAILED;
+            return SensorController.DeviceGet(picMode);
+        }
+
+        // The panoramic sensor has one resolution.
+        public override CommandResult DeviceSetResolution(Resolution res)
+        {
+            return CommandResult.COMMAND_RESULT_SUCCESS;
+        }
+
+        public override CommandResult DeviceConfigureSensors(object owner)
+        {
+            return CommandResult.COMMAND_RESULT_FAILED;
+        }
+
+        /// <summary>
+        /// Reads the first attribute of each child of Device (Name, Family, Description,
+        /// Manufacture); the panoramic unit's own settings come from PanoramicConfiguration.
+        /// </summary>
+        public override bool ConfigurationRead(string fileName)
+        {
+            try
+            {
+                foreach (System.Xml.XmlNode node in Rules.Utilities.__GetXmlNodeList(fileName))
+                {
+                    if (XmlManager.GetAttributeValue(node, "Name") != null) this.Name = XmlManager.GetAttributeValue(node, "Name");
+                    else if (XmlManager.GetAttributeValue(node, "Family") != null) this.Product = XmlManager.GetAttributeValue(node, "Family");
+                    else if (XmlManager.GetAttributeValue(node, "Description") != null) this.Description = XmlManager.GetAttributeValue(node, "Description");
+                    else if (XmlManager.GetAttributeValue(node, "Manufacture") != null) this.Manufacture = XmlManager.GetAttributeValue(node, "Manufacture");
+                }
+            }
+            catch (Exception ex)
+            {
+                MelraviaTrace.TraceWarning("ProductPAN.ConfigurationRead Exception: " + ex.Message);
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Writes the device file Devices/&lt;name&gt;.xml with the device's name, family, description
+        /// and manufacturer.
+        /// </summary>
+        public override void ConfigurationSave(string fileName)
+        {
+            try
+            {
+                Directory.CreateDirectory(ConfigurationFilePath);
+                System.Xml.XmlDocument doc = XmlManager.CreateXmlDocument();
+                System.Xml.XmlNode device = doc.AppendChild(doc.CreateElement("Configuration")).AppendChild(doc.CreateElement("Device"));
+                string[,] attributes = { { "Name", fileName }, { "Family", Product }, { "Description", Description }, { "Manufacture", Manufacture } };
+                for (int i = 0; i < attributes.GetLength(0); i++)
+                {
+                    System.Xml.XmlAttribute attribute = doc.CreateAttribute(attributes[i, 0]);
+                    attribute.Value = attributes[i, 1] ?? "";
+                    device.AppendChild(doc.CreateElement("Attribute")).Attributes.Append(attribute);
+                }
+                doc.Save(ConfigurationFilePath + fileName + ".xml");
+            }
+            catch (Exception ex)
+            {
+                MelraviaTrace.TraceWarning("ProductPAN.ConfigurationSave Exception: " + ex.Message);
+            }
+        }
+
         public void ResetSensor()
         {
             SignalToStm(StmSensorState.On, StmSensorError.NoError);
@@ -3359,7 +3404,7 @@ namespace SolriDor.ProductPAN
 
         public void ReloadCalibrationFiles()
         {
-            isSensorCalibrated = LoadCalFile(SDK.Common.Rules.MelraviaDirectory + "Sensors\\" + this.Product + "\\",
+            isSensorCalibrated = LoadCalFile(Path.Combine(Rules.MelraviaDirectory, "Sensors", this.Product),
                 this.SerialNumber, this.DeviceSensor.CurrentType, ref SensorCal, ref SensorSetup);
         }
 
@@ -3647,6 +3692,12 @@ namespace SolriDor.ProductPAN
             set { shutdownStatus = value; }
         }
         public event ShutdownEventHandler ShutdownHandler;
+
+        /// <summary>
+        /// Set when the state machine asks for the sensor subsystem to terminate; the PAN server
+        /// then closes and restarts (Program.RestartRequired).
+        /// </summary>
+        public static bool RestartRequired { get; set; }
         #endregion
 
         public struct AECData

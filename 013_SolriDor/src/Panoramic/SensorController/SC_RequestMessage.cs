@@ -180,8 +180,8 @@ namespace SolriDor.Panoramic.SensorController
             if (Command.Equals(SCCommand.GETPARAM))
             {
                 //get param message
-                end = SC_Message.P500RequestHeader.CMD + Command + P500MessageDelimiter.CR + P500MessageDelimiter.LF
-                        + SC_Message.P500RequestHeader.NAME + ParamName + P500MessageDelimiter.CR + P500MessageDelimiter.LF;
+                end = P500RequestHeader.CMD + Command + P500MessageDelimiter.CR + P500MessageDelimiter.LF
+                        + P500RequestHeader.NAME + ParamName + P500MessageDelimiter.CR + P500MessageDelimiter.LF;
             }
             else if (Command.Equals(SCCommand.GET) || Command.Equals(SCCommand.CAPTURE))
             {
@@ -205,21 +205,21 @@ namespace SolriDor.Panoramic.SensorController
                     pMode = 0x40000000.ToString();
                 }
                 //get or capture message
-                 end = SC_Message.P500RequestHeader.CMD + Command + P500MessageDelimiter.CR + P500MessageDelimiter.LF
-                        + SC_Message.P500RequestHeader.MODE + pMode + P500MessageDelimiter.CR + P500MessageDelimiter.LF;
+                 end = P500RequestHeader.CMD + Command + P500MessageDelimiter.CR + P500MessageDelimiter.LF
+                        + P500RequestHeader.MODE + pMode + P500MessageDelimiter.CR + P500MessageDelimiter.LF;
             }
             else if (Command.Equals(SCCommand.SETPARAM))
             {
                  // A null ParamName or ParamValue concatenates as an empty string, so the NAME or
                  // VALUE line is still sent, with nothing after the tag.
-                 end = SC_Message.P500RequestHeader.CMD + Command + P500MessageDelimiter.CR + P500MessageDelimiter.LF
+                 end = P500RequestHeader.CMD + Command + P500MessageDelimiter.CR + P500MessageDelimiter.LF
                         + P500RequestHeader.NAME + ParamName  + P500MessageDelimiter.CR + P500MessageDelimiter.LF +
                         P500RequestHeader.VALUE + ParamValue  + P500MessageDelimiter.CR + P500MessageDelimiter.LF;
             }
             else 
             {
                 //else
-                end = SC_Message.P500RequestHeader.CMD + Command + P500MessageDelimiter.CR + P500MessageDelimiter.LF;
+                end = P500RequestHeader.CMD + Command + P500MessageDelimiter.CR + P500MessageDelimiter.LF;
             }
             
 			// Each line ends with CR then LF, and the header comes first, so the message always

@@ -14,7 +14,7 @@ using SolriDor.Panoramic.Stm;
 namespace SolriDor.Panoramic.SensorController
 {
 	#region P500Session
-	public class SC_Session : SolriDor.Panoramic.Stm.IP500Session
+	public class SC_Session : SolriDor.Panoramic.SensorController.IP500Session
 	{
 		#region Dispose
 		private bool disposed = false;
@@ -117,7 +117,7 @@ namespace SolriDor.Panoramic.SensorController
             set { ipLocalPort = value; }
         }
 
-		private string captureSessionID = SolriDor.Panoramic.Stm.SC_Message.EMPTY_MSG;
+		private string captureSessionID = SC_Message.EMPTY_MSG;
 		public string CaptureSessionID
 		{
 			get { return captureSessionID; }

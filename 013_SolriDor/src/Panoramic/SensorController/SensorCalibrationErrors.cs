@@ -11,6 +11,8 @@ namespace SolriDor.Panoramic.SensorController
         StorageNotFound = 3,
         StorageCorrupted = 4,
         MissingCalibrationFiles = 5,
-        Unknown = 6
+        Unknown = 6,
+        Success = 7,
+        CalibrationFailure = 8
     }
 }

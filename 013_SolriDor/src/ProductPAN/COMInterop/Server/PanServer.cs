@@ -1,0 +1,260 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization.Formatters.Soap;
+using System.Threading;
+using System.Windows.Forms;
+using SolriDor.Common;
+using SolriDor.Filters;
+using SolriDor.ProductPAN;
+using SolriDor.Stubs;
+
+namespace SolriDor.ProductPAN.COMInterop.Server
+{
+    /// <summary>
+    /// The PAN server's window: it opens the panoramic device (which brings up the state machine,
+    /// the real-time link, the control-module manager, the panel UI and the sensor controller),
+    /// lists the device's messages, hands them to the thin clients that connect on port 899
+    /// (MelraviaLibrary's RDP client, SOAP DeviceMessages both ways), and on closing shows the
+    /// exit screen while the device shuts its parts down. When the state machine asks for the
+    /// sensor subsystem to terminate, the server closes and Program restarts it.
+    /// </summary>
+    public class PanServer : Form
+    {
+        /// <summary>Thin-client port (MelraviaLibrary.ClientListener connects to it).</summary>
+        public const int ClientPort = 899;
+
+        /// <summary>Set while the server runs; set (signalled) when it closes.</summary>
+        public static EventWaitHandle ewh;
+
+        private readonly ProductPANDevice device;
+        private readonly ListBox messages = new ListBox();
+        private readonly List<TcpClient> clients = new List<TcpClient>();
+        private readonly System.Windows.Forms.Timer restartTimer = new System.Windows.Forms.Timer();
+        private TcpListener listener;
+        private ExitScreen exitScreen;
+        private readonly List<IDisposable> standIns = new List<IDisposable>();
+
+        public PanServer()
+        {
+            Text = "Pan Server";
+            ClientSize = new System.Drawing.Size(480, 240);
+            messages.Dock = DockStyle.Fill;
+            messages.HorizontalScrollbar = true;
+            Controls.Add(messages);
+
+            ewh = new EventWaitHandle(false, EventResetMode.ManualReset);
+            PanoramicConfiguration.InitializeDefaultConfiguration();
+            PanoramicConfiguration.ReadConfiguration();
+            if (IPAddress.IsLoopback(PanComm.IPSensorControllerPan))
+            {
+                standIns.Add(new SensorControllerStandIn(new IPEndPoint(PanComm.IPSensorControllerPan, PanComm.SensorControllerPanPort)));
+            }
+            if (IPAddress.IsLoopback(PanComm.IPRealTimeController))
+            {
+                PanoramicConfiguration.PanCommProperties.RealTimeControllerAddress = "127.0.0.2";
+            }
+
+            device = new ProductPANDevice(this);
+            device.DeviceMessageEvent += OnDeviceMessage;
+            device.ShutdownHandler += OnShutdownProgress;
+
+            restartTimer.Interval = 500;
+            restartTimer.Tick += (s, e) => { if (ProductPANDevice.RestartRequired) { Program.RestartRequired = true; Close(); } };
+        }
+
+        /// <summary>The device this server runs.</summary>
+        public ProductPANDevice Device
+        {
+            get { return device; }
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            ProductPANDevice.RestartRequired = false;
+            StartStandIns();
+            Show(string.Format("Open: {0}", device.DeviceOpen()));
+            StartControlPanel();
+            try
+            {
+                listener = new TcpListener(IPAddress.Any, ClientPort);
+                listener.Start();
+                new Thread(AcceptClients) { IsBackground = true, Name = "PanServer clients" }.Start();
+            }
+            catch (SocketException ex)
+            {
+                Show("Thin-client port " + ClientPort + ": " + ex.Message);
+            }
+            restartTimer.Start();
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            restartTimer.Stop();
+            ewh.Set();
+            if (listener != null) listener.Stop();
+            lock (clients)
+            {
+                foreach (TcpClient client in clients) client.Close();
+                clients.Clear();
+            }
+            exitScreen = new ExitScreen();
+            exitScreen.Show();
+            Application.DoEvents();
+            device.DeviceClose();
+            exitScreen.SetProgress("");
+            Application.DoEvents();
+            exitScreen.Close();
+            device.DeviceMessageEvent -= OnDeviceMessage;
+            foreach (IDisposable standIn in standIns) standIn.Dispose();
+            base.OnFormClosing(e);
+        }
+
+        /// <summary>
+        /// The unit's devices that the configuration puts on this machine are played by the
+        /// stand-ins in stubs/ (as 011's Program does for the panel UI alone). The real-time link
+        /// binds its port on every address and does not share it, so the stand-in controller
+        /// answers on 127.0.0.2 and binds (sharing) just after the link's bind, before the link's
+        /// first packet: a packet to a port nobody holds would break the link.
+        /// </summary>
+        private void StartStandIns()
+        {
+            if (IPAddress.IsLoopback(PanComm.IPRealTimeController))
+            {
+                IPEndPoint controller = new IPEndPoint(PanComm.IPRealTimeController, PanComm.RealTimePort);
+                new Thread(() =>
+                {
+                    Stopwatch waited = Stopwatch.StartNew();
+                    while (!LinkBound(controller.Port) && waited.ElapsedMilliseconds < 20000) Thread.Sleep(1);
+                    lock (standIns) standIns.Add(new RealTimeControllerStandIn(controller));
+                }) { IsBackground = true, Name = "Real-time controller stand-in start" }.Start();
+            }
+        }
+
+        /// <summary>True once a socket holds the UDP port on every address (Linux's socket table).</summary>
+        private static bool LinkBound(int port)
+        {
+            try
+            {
+                return System.IO.File.ReadAllText("/proc/net/udp").Contains(" 00000000:" + port.ToString("X4") + " ");
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        private void StartControlPanel()
+        {
+            if (IPAddress.IsLoopback(PanComm.IPControlModule))
+            {
+                standIns.Add(new ControlPanelStandIn(new IPEndPoint(PanComm.IPControlModule, PanComm.ControlModulePort)));
+            }
+        }
+
+        private void OnDeviceMessage(object sender, DeviceMessageArgs args)
+        {
+            DeviceMessage message = args.SrvMessage;
+            if (message == null) return;
+            Show(string.Format("{0} {1} {2} {3}{4}", message.Command, message.Status, message.ParamName, message.Text,
+                message.IsImage && message.PdsImage != null && message.PdsImage.FilterImage != null
+                    ? string.Format(" image {0}x{1}", message.PdsImage.FilterImage.Size.W, message.PdsImage.FilterImage.Size.H) : ""));
+            lock (clients)
+            {
+                SoapFormatter formatter = new SoapFormatter();
+                foreach (TcpClient client in clients.ToArray())
+                {
+                    try
+                    {
+                        formatter.Serialize(client.GetStream(), message);
+                    }
+                    catch (Exception ex)
+                    {
+                        MelraviaTrace.TraceWarning("PanServer: client dropped: " + ex.Message);
+                        client.Close();
+                        clients.Remove(client);
+                    }
+                }
+            }
+        }
+
+        private void OnShutdownProgress(string progress)
+        {
+            if (exitScreen != null && exitScreen.IsHandleCreated) exitScreen.SetProgress(progress);
+        }
+
+        private void Show(string text)
+        {
+            if (!IsHandleCreated)
+            {
+                messages.Items.Add(text);
+                return;
+            }
+            BeginInvoke(new MethodInvoker(() => messages.Items.Add(text)));
+        }
+
+        private void AcceptClients()
+        {
+            while (!ewh.WaitOne(0))
+            {
+                TcpClient client;
+                try
+                {
+                    client = listener.AcceptTcpClient();
+                }
+                catch (SocketException)
+                {
+                    return;
+                }
+                catch (ObjectDisposedException)
+                {
+                    return;
+                }
+                lock (clients) clients.Add(client);
+                new Thread(() => ServeClient(client)) { IsBackground = true, Name = "PanServer client" }.Start();
+            }
+        }
+
+        /// <summary>
+        /// Carries out a thin client's requests (Open, Close, Acquire, CancelAcquisition,
+        /// Configure) on the device; the device's answers go back through OnDeviceMessage.
+        /// </summary>
+        private void ServeClient(TcpClient client)
+        {
+            SoapFormatter formatter = new SoapFormatter();
+            try
+            {
+                NetworkStream stream = client.GetStream();
+                while (!ewh.WaitOne(0))
+                {
+                    DeviceMessage request = (DeviceMessage)formatter.Deserialize(stream);
+                    Show("Client: " + request.Command);
+                    switch (request.Command)
+                    {
+                        case "Open":
+                            device.DeviceOpen();
+                            break;
+                        case "Acquire":
+                            device.DeviceCapture(ImageMode.Raw);
+                            break;
+                        case "CancelAcquisition":
+                            device.DeviceCaptureCancel();
+                            break;
+                        case "Configure":
+                            BeginInvoke(new MethodInvoker(() => device.DeviceConfigure(this)));
+                            break;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                MelraviaTrace.TraceWarning("PanServer: client closed: " + ex.Message);
+            }
+            lock (clients) clients.Remove(client);
+            client.Close();
+        }
+    }
+}

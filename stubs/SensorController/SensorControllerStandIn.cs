@@ -1,0 +1,295 @@
+// Stand-in for the panoramic unit's sensor controller, the network peer of 013's SC_Controller
+// and SC_Session. Requests arrive one per TCP connection as CRLF lines (ID=, IP=, PORT=, CMD=,
+// then NAME=/VAL= or MODE=); the session writes, reads once and closes, so each request is
+// acknowledged at once and its reply is sent by connecting back to IP:PORT with ID=/CMD=/LEN=
+// lines and a body (STATE=/ERR=, NAME=/VALUE=, or for CAPTURE and GET a 16-bit BMP with
+// big-endian pixels, written in chunks). A heartbeat (CMD=HEARTBEAT, ID= the serial number,
+// STATE=/ERR=/SENSOR=/TIMESTAMP=) goes out over UDP every HeartbeatInterval ms to the session's
+// heartbeat port (the unit's port): to the multicast group the unit uses, or, the loopback-safe
+// setting, straight to the PC address of the last request (HeartbeatAddress = null).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace SolriDor.Stubs
+{
+    public class SensorControllerStandIn : IDisposable
+    {
+        /// <summary>Image width (columns), height (rows) and the columns of the dark gap between the sensor's halves.</summary>
+        public const int Width = 1680, Height = 320, GapStart = 772, GapEnd = 838;
+
+        private readonly TcpListener listener;
+        private readonly Thread acceptor, heartbeat;
+        private readonly UdpClient udp = new UdpClient(AddressFamily.InterNetwork);
+        private readonly int port;
+        private readonly object unitLock = new object();
+        private readonly Dictionary<string, string> parameters = new Dictionary<string, string>
+        {
+            { "PreviewZoom", "6" }, { "HardwareVersion", "1.0.0.1" }, { "SerialNumber", "PAN000001" },
+            { "ExposureThreshold", "0" }, { "XRayTimeout", "970" }, { "MaxIntegrationTime", "0" }
+        };
+        private volatile bool stopping;
+        private string state = "IDLE";
+        private int captureNumber;
+        private byte[] lastImage;
+        private IPAddress pc = IPAddress.Loopback;
+
+        /// <summary>Multicast group of the heartbeat; null sends it to the PC's address.</summary>
+        public IPAddress HeartbeatAddress { get; set; }
+
+        public int HeartbeatInterval { get; set; } = 1000;
+
+        /// <summary>Time between a CAPTURE and its image (the exposure).</summary>
+        public int ExposureTime { get; set; } = 1000;
+
+        /// <summary>Pixel value of the exposed area (the dark gap reads a quarter of it).</summary>
+        public int Exposure { get; set; } = 12000;
+
+        /// <summary>Commands received, in order.</summary>
+        public readonly List<string> Commands = new List<string>();
+
+        public SensorControllerStandIn(IPEndPoint local)
+        {
+            port = local.Port;
+            listener = new TcpListener(local);
+            listener.Start();
+            acceptor = new Thread(Accept) { IsBackground = true, Name = "Sensor controller stand-in" };
+            acceptor.Start();
+            heartbeat = new Thread(Heartbeat) { IsBackground = true, Name = "Sensor controller stand-in heartbeat" };
+            heartbeat.Start();
+        }
+
+        public string Parameter(string name)
+        {
+            lock (unitLock) return parameters.ContainsKey(name) ? parameters[name] : null;
+        }
+
+        private void Accept()
+        {
+            while (!stopping)
+            {
+                try
+                {
+                    TcpClient client = listener.AcceptTcpClient();
+                    ThreadPool.QueueUserWorkItem(_ => Serve(client));
+                }
+                catch (Exception)
+                {
+                    if (stopping) return;
+                }
+            }
+        }
+
+        private void Serve(TcpClient client)
+        {
+            Dictionary<string, string> request = new Dictionary<string, string>();
+            using (client)
+            {
+                NetworkStream stream = client.GetStream();
+                client.ReceiveTimeout = 300;
+                StringBuilder text = new StringBuilder();
+                byte[] buffer = new byte[1024];
+                try
+                {
+                    // Reads until the request's last line (CMD=, then its NAME=/VAL=/MODE= lines).
+                    while (!Complete(text.ToString()))
+                    {
+                        int read = stream.Read(buffer, 0, buffer.Length);
+                        if (read <= 0) break;
+                        text.Append(Encoding.ASCII.GetString(buffer, 0, read));
+                    }
+                }
+                catch (IOException)
+                {
+                }
+                foreach (string line in text.ToString().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    int equal = line.IndexOf('=');
+                    if (equal > 0) request[line.Substring(0, equal)] = line.Substring(equal + 1);
+                }
+                // A connection without a request is the session testing that the unit is there.
+                if (!request.ContainsKey("CMD") || !request.ContainsKey("IP") || !request.ContainsKey("PORT")) return;
+                byte[] ack = Encoding.ASCII.GetBytes("OK\r\n");
+                try { stream.Write(ack, 0, ack.Length); } catch (IOException) { }
+            }
+            lock (unitLock)
+            {
+                Commands.Add(request["CMD"] + (request.ContainsKey("NAME") ? " " + request["NAME"] : ""));
+                IPAddress address;
+                if (IPAddress.TryParse(request["IP"], out address)) pc = address;
+            }
+            try
+            {
+                Handle(request);
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("Sensor controller stand-in: reply failed: " + e.Message);
+            }
+        }
+
+        private static bool Complete(string text)
+        {
+            int cmd = text.IndexOf("CMD=", StringComparison.Ordinal);
+            if (cmd < 0) return false;
+            string rest = text.Substring(cmd);
+            string command = rest.Split('\r', '\n')[0].Substring(4);
+            int lines = command == "SETPARAM" ? 3 : command == "GETPARAM" || command == "GET" || command == "CAPTURE" ? 2 : 1;
+            int ends = 0;
+            for (int at = rest.IndexOf('\n'); at >= 0; at = rest.IndexOf('\n', at + 1)) ends++;
+            return ends >= lines;
+        }
+
+        private void Handle(Dictionary<string, string> request)
+        {
+            string id = request.ContainsKey("ID") ? request["ID"] : "";
+            string name = request.ContainsKey("NAME") ? request["NAME"] : "";
+            switch (request["CMD"])
+            {
+                case "STATUS":
+                    lock (unitLock) Reply(request, id, "STATUS", Text("STATE=" + state, "ERR=0: 0", "SENSOR=1"));
+                    break;
+                case "CLOSE":
+                case "CANCELCAPTURE":
+                case "RESET":
+                    lock (unitLock)
+                    {
+                        captureNumber++;
+                        state = "IDLE";
+                    }
+                    Reply(request, id, "CLOSE", Text("STATE=IDLE", "ERR=0: 0"));
+                    break;
+                case "GETPARAM":
+                    lock (unitLock)
+                    {
+                        if (parameters.ContainsKey(name))
+                            Reply(request, id, "GETPARAM", Text("NAME=" + name, "VALUE=" + parameters[name]));
+                        else
+                            Reply(request, id, "GETPARAM", Text("NAME=" + name, "ERR=2: unknown parameter"));
+                    }
+                    break;
+                case "SETPARAM":
+                    lock (unitLock) parameters[name] = request.ContainsKey("VAL") ? request["VAL"] : "";
+                    Reply(request, id, "SETPARAM", Text("NAME=" + name, "VALUE=" + parameters[name]));
+                    break;
+                case "GET":
+                    byte[] image;
+                    lock (unitLock) image = lastImage;
+                    Reply(request, id, "GET", image ?? Text("STATE=IDLE", "ERR=2: no image"));
+                    break;
+                case "CAPTURE":
+                    int number;
+                    lock (unitLock)
+                    {
+                        number = ++captureNumber;
+                        state = "WAITXRAY";
+                    }
+                    // The exposure: a CLOSE or RESET meanwhile cancels this capture.
+                    Thread.Sleep(ExposureTime);
+                    lock (unitLock)
+                    {
+                        if (number != captureNumber) return;
+                        state = "PROCESSING";
+                        lastImage = Bitmap(request.ContainsKey("MODE") ? long.Parse(request["MODE"]) : 0);
+                    }
+                    Reply(request, id, "CAPTURE", lastImage);
+                    lock (unitLock)
+                    {
+                        if (number == captureNumber) state = "IDLE";
+                    }
+                    break;
+                default:
+                    Reply(request, id, request["CMD"], Text("STATE=" + state, "ERR=2: unknown command"));
+                    break;
+            }
+        }
+
+        private static byte[] Text(params string[] lines)
+        {
+            return Encoding.ASCII.GetBytes(string.Join("\r\n", lines) + "\r\n");
+        }
+
+        /// <summary>
+        /// The exposure as a 16-bit BMP (big-endian pixels, rows top-down): a left-to-right ramp
+        /// of the exposure level, a quarter of it in the gap columns; MODE 0 (no power) is dark.
+        /// </summary>
+        private byte[] Bitmap(long mode)
+        {
+            int stride = (Width * 2 + 3) / 4 * 4, offset = 54;
+            byte[] bmp = new byte[offset + stride * Height];
+            Encoding.ASCII.GetBytes("BM").CopyTo(bmp, 0);
+            BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
+            BitConverter.GetBytes(offset).CopyTo(bmp, 10);
+            BitConverter.GetBytes(40).CopyTo(bmp, 14);
+            BitConverter.GetBytes(Width).CopyTo(bmp, 18);
+            BitConverter.GetBytes(Height).CopyTo(bmp, 22);
+            BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
+            BitConverter.GetBytes((short)16).CopyTo(bmp, 28);
+            BitConverter.GetBytes(stride * Height).CopyTo(bmp, 34);
+            BitConverter.GetBytes(10416).CopyTo(bmp, 38);
+            BitConverter.GetBytes(10416).CopyTo(bmp, 42);
+            int level = mode == 0 ? Exposure / 40 : Exposure;
+            for (int y = 0; y < Height; y++)
+                for (int x = 0; x < Width; x++)
+                {
+                    int value = level / 2 + level * x / (2 * Width);
+                    if (x >= GapStart && x <= GapEnd) value /= 4;
+                    int at = offset + y * stride + x * 2;
+                    bmp[at] = (byte)(value >> 8);
+                    bmp[at + 1] = (byte)value;
+                }
+            return bmp;
+        }
+
+        /// <summary>Connects back to the session's listener and sends one reply, the body in chunks.</summary>
+        private void Reply(Dictionary<string, string> request, string id, string command, byte[] body)
+        {
+            using (TcpClient client = new TcpClient(request["IP"], int.Parse(request["PORT"])))
+            {
+                NetworkStream stream = client.GetStream();
+                byte[] header = Encoding.ASCII.GetBytes("ID=" + id + "\r\nCMD=" + command + "\r\nLEN=" + body.Length + "\r\n");
+                stream.Write(header, 0, header.Length);
+                for (int at = 0; at < body.Length; at += 65536)
+                {
+                    stream.Write(body, at, Math.Min(65536, body.Length - at));
+                    stream.Flush();
+                }
+            }
+        }
+
+        private void Heartbeat()
+        {
+            while (!stopping)
+            {
+                try
+                {
+                    string body;
+                    IPAddress to;
+                    lock (unitLock)
+                    {
+                        body = "STATE=" + state + "\r\nERR=0: 0\r\nSENSOR=1\r\nTIMESTAMP=" + DateTime.Now.Ticks + "\r\n";
+                        to = HeartbeatAddress ?? pc;
+                        body = "ID=" + parameters["SerialNumber"] + "\r\nCMD=HEARTBEAT\r\nLEN=" + body.Length + "\r\n" + body;
+                    }
+                    byte[] datagram = Encoding.ASCII.GetBytes(body);
+                    udp.Send(datagram, datagram.Length, new IPEndPoint(to, port));
+                }
+                catch (Exception)
+                {
+                }
+                Thread.Sleep(HeartbeatInterval);
+            }
+        }
+
+        public void Dispose()
+        {
+            stopping = true;
+            listener.Stop();
+            udp.Close();
+        }
+    }
+}

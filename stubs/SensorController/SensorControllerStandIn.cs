@@ -216,10 +216,12 @@ namespace SolriDor.Stubs
         /// <summary>
         /// The exposure as a 16-bit BMP (big-endian pixels, rows top-down): a left-to-right ramp
         /// of the exposure level, a quarter of it in the gap columns; MODE 0 (no power) is dark.
+        /// The pixels start at 1078 (a palette's room after the header): the session takes the
+        /// first 256 bytes of a reply at once and reads the rest of the image header after them.
         /// </summary>
         private byte[] Bitmap(long mode)
         {
-            int stride = (Width * 2 + 3) / 4 * 4, offset = 54;
+            int stride = (Width * 2 + 3) / 4 * 4, offset = 1078;
             byte[] bmp = new byte[offset + stride * Height];
             Encoding.ASCII.GetBytes("BM").CopyTo(bmp, 0);
             BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);

@@ -2162,6 +2162,7 @@ namespace SolriDor.ProductPAN
             {
                 if (path != "")
                 {
+                    Directory.CreateDirectory(path);
                     FileStream fs;
                     if (type == (ushort)SensorUniqueID.PANORAMIC_SENSOR)
                     {
@@ -2212,7 +2213,7 @@ namespace SolriDor.ProductPAN
                     {
                         fs = new FileStream(GetCalFilePath(path, "C"), FileMode.Open, FileAccess.Read, FileShare.None);
                     }
-                    object obj = sf.Deserialize(fs);
+                    object obj = SoapEnvelope.Deserialize(sf, fs);
                     sensorcal = new SENSOR_CAL();
                     SENSOR_CAL sensorcaltemp = (SENSOR_CAL)obj;
 
@@ -2242,7 +2243,7 @@ namespace SolriDor.ProductPAN
                         try
                         {
                             //Additional Sensor info
-                            obj = sf.Deserialize(fs);
+                            obj = SoapEnvelope.Deserialize(sf, fs);
                             SENSOR_SETUP tempsenssetup = new SENSOR_SETUP();
                             tempsenssetup = (SENSOR_SETUP)obj;
 

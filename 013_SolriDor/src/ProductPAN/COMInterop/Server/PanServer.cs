@@ -128,7 +128,7 @@ namespace SolriDor.ProductPAN.COMInterop.Server
                 new Thread(() =>
                 {
                     Stopwatch waited = Stopwatch.StartNew();
-                    while (!LinkBound(controller.Port) && waited.ElapsedMilliseconds < 20000) Thread.Sleep(1);
+                    while (!LinkBound(controller.Port) && waited.ElapsedMilliseconds < 20000) Thread.Yield();
                     lock (standIns) standIns.Add(new RealTimeControllerStandIn(controller));
                 }) { IsBackground = true, Name = "Real-time controller stand-in start" }.Start();
             }
@@ -230,7 +230,7 @@ namespace SolriDor.ProductPAN.COMInterop.Server
                 NetworkStream stream = client.GetStream();
                 while (!ewh.WaitOne(0))
                 {
-                    DeviceMessage request = (DeviceMessage)formatter.Deserialize(stream);
+                    DeviceMessage request = (DeviceMessage)formatter.Deserialize(SoapEnvelope.Read(stream));
                     Show("Client: " + request.Command);
                     switch (request.Command)
                     {

@@ -1,0 +1,108 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using SolriDor.Filters;
+using SolriDor.ProductPAN;
+using SolriDor.Stubs;
+using Xunit;
+
+namespace SolriDor.Tests
+{
+    /// <summary>
+    /// The PAN server's device (013): ProductPANDevice opened as the PAN server opens it, with
+    /// the sensor controller played by the stand-in in stubs/SensorController; and its
+    /// calibration file.
+    /// </summary>
+    [Collection("Panoramic")]
+    public class PanServerTests
+    {
+        private static int port = 43000 + Process.GetCurrentProcess().Id % 1000 * 10;
+
+        [Fact]
+        public void Acquisition_CorrectedImageIsDeliveredThroughDeviceMessageEvent()
+        {
+            PanoramicConfiguration.InitializeDefaultConfiguration();
+            PanoramicConfiguration.PanCommProperties.SensorControllerPort = ++port;
+            PanoramicConfiguration.PanCommProperties.RealTimePort = ++port;
+            PanoramicConfiguration.PanCommProperties.ControlModulePort = ++port;
+            PanoramicConfiguration.PanCommProperties.RealTimeControllerAddress = "127.0.0.2";
+            string data = Path.Combine(Path.GetTempPath(), "PanServerTests" + port);
+            Environment.SetEnvironmentVariable("MELRAVIA_DATA", data);
+
+            using (SensorControllerStandIn unit = new SensorControllerStandIn(new IPEndPoint(IPAddress.Loopback, PanComm.SensorControllerPanPort)))
+            {
+                ProductPANDevice device = new ProductPANDevice();
+                DeviceMessage image = null;
+                ManualResetEvent arrived = new ManualResetEvent(false);
+                device.DeviceMessageEvent += (sender, args) =>
+                {
+                    if (args.SrvMessage != null && args.SrvMessage.IsImage && args.SrvMessage.IsImageCompleted)
+                    {
+                        image = args.SrvMessage;
+                        arrived.Set();
+                    }
+                };
+                try
+                {
+                    Assert.Equal(CommandResult.COMMAND_RESULT_SUCCESS, device.DeviceOpen());
+                    // The sensor is set up (parameters read and written) once its heartbeat is seen.
+                    Stopwatch watch = Stopwatch.StartNew();
+                    while (device.DeviceCapture(ImageMode.Raw) != CommandResult.COMMAND_RESULT_SUCCESS && watch.ElapsedMilliseconds < 40000)
+                        Thread.Sleep(500);
+
+                    Assert.True(arrived.WaitOne(20000), string.Join(",", unit.Commands));
+                    Assert.Equal("PAN000001", device.SerialNumber);
+                    Assert.Contains("CAPTURE", unit.Commands);
+                    Assert.NotNull(image.PdsImage.FilterImage);
+                    Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
+                    Assert.Equal(300, image.PdsImage.DpiX);
+                }
+                finally
+                {
+                    device.DeviceClose();
+                }
+            }
+        }
+
+        [Fact]
+        public void Calibration_SavedFileLoadsBackEqual()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "PanServerTests" + ++port, "Sensors", "PAN");
+            ProductPANDevice device = new ProductPANDevice();
+            device.SerialNumber = "PAN000002";
+            SENSOR_CAL cal = new SENSOR_CAL
+            {
+                numcalpoints = 2, gapstart = 772, gapend = 838, numblemishes = 1, blemish = new[] { 10.0, 20.5 },
+                gainprofile = new[]
+                {
+                    new GAIN_PROFILE { targetgain = 1000, gaincorr = new[] { 1.25, 0.75 }, tileaverage = new[] { 30.0, 31.5, 32 } },
+                    new GAIN_PROFILE { targetgain = 4000, gaincorr = new[] { 1.5, 0.5 }, tileaverage = new[] { 40.0 } },
+                },
+            };
+
+            device.SaveCalFile(folder, "PAN000002", SensorUniqueID.PANORAMIC_SENSOR, cal);
+
+            Assert.True(File.Exists(Path.Combine(folder, "PPAN000002_CAL.dat")));
+            SENSOR_CAL loaded = new SENSOR_CAL();
+            SENSOR_SETUP setup = new SENSOR_SETUP();
+            Assert.True(device.LoadCalFile(folder, "PAN000002", SensorUniqueID.PANORAMIC_SENSOR, ref loaded, ref setup));
+            Assert.Equal(new object[] { "PAN000002", SensorUniqueID.PANORAMIC_SENSOR, (ushort)772, (ushort)838, 2, 1 },
+                new object[] { loaded.serialnum, loaded.sensortype, loaded.gapstart, loaded.gapend, loaded.numcalpoints, loaded.numblemishes });
+            Assert.Equal(cal.blemish, loaded.blemish);
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(cal.gainprofile[i].targetgain, loaded.gainprofile[i].targetgain);
+                Assert.Equal(cal.gainprofile[i].gaincorr, loaded.gainprofile[i].gaincorr);
+                Assert.Equal(cal.gainprofile[i].tileaverage, loaded.gainprofile[i].tileaverage);
+            }
+            Assert.Equal(1, setup.CalFileVersion);
+            Assert.Equal(setup.CalibrationID, device.CalibrationTimestamp.ToString("yyyyMMddHHmmss"));
+
+            // A file made for another sensor is not taken.
+            Assert.False(device.LoadCalFile(folder, "PAN000003", SensorUniqueID.PANORAMIC_SENSOR, ref loaded, ref setup));
+        }
+    }
+}

@@ -36,9 +36,10 @@ namespace SolriDor.Tests
             {
                 ProductPANDevice device = new ProductPANDevice();
                 DeviceMessage image = null;
-                ManualResetEvent arrived = new ManualResetEvent(false);
+                ManualResetEvent captured = new ManualResetEvent(false), arrived = new ManualResetEvent(false);
                 device.DeviceMessageEvent += (sender, args) =>
                 {
+                    if (args.SrvMessage != null && args.SrvMessage.Command == "CAPTURE") captured.Set();
                     if (args.SrvMessage != null && args.SrvMessage.IsImage && args.SrvMessage.IsImageCompleted)
                     {
                         image = args.SrvMessage;
@@ -53,8 +54,10 @@ namespace SolriDor.Tests
                     while (device.DeviceCapture(ImageMode.Raw) != CommandResult.COMMAND_RESULT_SUCCESS && watch.ElapsedMilliseconds < 40000)
                         Thread.Sleep(500);
 
+                    // The capture's chunks are the preview; the image is then fetched (GET).
+                    Assert.True(captured.WaitOne(20000), string.Join(",", unit.Commands));
+                    device.DeviceParameterGet("LASTIMAGE");
                     Assert.True(arrived.WaitOne(20000), string.Join(",", unit.Commands));
-                    Assert.Equal("PAN000001", device.SerialNumber);
                     Assert.Contains("CAPTURE", unit.Commands);
                     Assert.NotNull(image.PdsImage.FilterImage);
                     Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);

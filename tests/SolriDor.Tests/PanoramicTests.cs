@@ -286,6 +286,8 @@ namespace SolriDor.Tests
 
             // The step moves the wands: pending, acknowledged, ready again; the scan may start.
             cm.OnSignalToStm(StmUserAction.Completed);
+            // The procedure confirms the step to the panel once more before the controller moves.
+            Assert.True(Until(() => { lock (panel) return panel.Count(c => c.Equals(MaintenanceMessageCode.MaintenanceReady)) >= 2; }), Describe());
             controller.Moving = true;
             Assert.True(WaitForCommand(panel, MaintenanceMessageCode.StartWandsScan), Describe());
             Assert.False(controller.Moving);

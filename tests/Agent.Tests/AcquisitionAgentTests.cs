@@ -18,6 +18,7 @@ namespace Agent.Tests
     /// counts as SYSTEM). Both tests serve port 8844, so they share this class and run one after
     /// the other.
     /// </summary>
+    [Collection("Agent processes")]
     public class AcquisitionAgentTests : IDisposable
     {
         private readonly string _directory = Path.Combine(Path.GetTempPath(), "AcquisitionAgentTests_" + Guid.NewGuid().ToString("N"));
@@ -26,10 +27,13 @@ namespace Agent.Tests
         public AcquisitionAgentTests()
         {
             Directory.CreateDirectory(Path.Combine(_directory, "home"));
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory)
-                         .Where(path => path.EndsWith(".dll") || path.EndsWith(".ico") || path.EndsWith("Acquisition Agent.exe")))
+            // The agent's folder as built: its libraries, icon, samples and stand-in programs.
+            var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (var file in Directory.GetFiles(baseDirectory, "*", SearchOption.AllDirectories))
             {
-                File.Copy(file, Path.Combine(_directory, Path.GetFileName(file)));
+                var target = Path.Combine(_directory, file.Substring(baseDirectory.Length).TrimStart(Path.DirectorySeparatorChar));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
             }
 
             File.WriteAllText(Path.Combine(_directory, "Acquisition Agent.ini"), "[General]\nEnableSimulationDevices=True\n[Devices]\nFileImport=False\n");

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Acquisition_Agent;
 using Acquisition_Agent.Behaviors;
 using Agent.Common;
@@ -26,9 +27,8 @@ namespace Agent.Tests
     {
         private static readonly string SimulationImages = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SimulationImages");
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        private readonly BlockingCollection<MessageEventArgs> _received = new BlockingCollection<MessageEventArgs>();
         private WebSocketServer _server;
-        private WebSocket _client;
+        private AgentClient _client;
 
         public ImagingTests()
         {
@@ -40,7 +40,7 @@ namespace Agent.Tests
 
         public void Dispose()
         {
-            _client?.Close();
+            _client?.Dispose();
             _server?.Stop();
         }
 
@@ -48,9 +48,9 @@ namespace Agent.Tests
         public void SimulationSendsTheFirstMatchingSample()
         {
             Connect<SimulationBehavior>("/Simulation", null);
-            Send("BeginAcquisition", new AcquisitionParameters { Name = "Simulation", Category = "DigitalCamera", Gender = "Female" });
+            _client.Send("BeginAcquisition", new AcquisitionParameters { Name = "Simulation", Category = "DigitalCamera", Gender = "Female" });
 
-            var (names, messages, parts) = Collect();
+            var (names, messages, parts) = _client.Collect();
             Assert.Equal(AcquiredOne, names);
             Assert.Equal("Female", MessageBroker.Deserialize<SimulationDeviceAttributes>(messages["ImageReady"]).Gender);
             using (var image = Image.Load<Rgb24>(parts[0]))
@@ -66,9 +66,9 @@ namespace Agent.Tests
         {
             SettingsUtility.WriteFilterSettings(AgentSettings.IniData, "PhosphorPlateSimulation", new FilterSettings { ApplyGamma = true, GammaAmount = 200 });
             Connect<PhosphorPlateSimulationBehavior>("/PhosphorPlateSimulation", null);
-            Send("BeginAcquisition", new AcquisitionParameters { Name = "PhosphorPlateSimulation", Category = "PhosphorPlate", IsSingleAcquisition = true });
+            _client.Send("BeginAcquisition", new AcquisitionParameters { Name = "PhosphorPlateSimulation", Category = "PhosphorPlate", IsSingleAcquisition = true });
 
-            var (names, _, parts) = Collect();
+            var (names, _, parts) = _client.Collect();
             Assert.Equal(AcquiredOne, names);
             using (var image = Image.Load<L8>(parts[0]))
             using (var sample = Image.Load<L8>(Path.Combine(SimulationImages, "PhosphorPlate", "plate.png")))
@@ -84,9 +84,9 @@ namespace Agent.Tests
             var recoveryPath = Path.Combine(_folder, "Recovery");
             File.Copy(Path.Combine(SimulationImages, "DigitalSensor", "sensor.png"), Path.Combine(syncPath, "offline.png"));
             Connect<SyncBehavior>("/Sync", behavior => { behavior.SyncPath = syncPath; behavior.RecoveryPath = recoveryPath; });
-            Send("BeginAcquisition", new AcquisitionParameters { Name = "Sync", Category = "DigitalSensor" });
+            _client.Send("BeginAcquisition", new AcquisitionParameters { Name = "Sync", Category = "DigitalSensor" });
 
-            Assert.Equal(AcquiredOne, Collect().Names);
+            Assert.Equal(AcquiredOne, _client.Collect().Names);
             Assert.Empty(Directory.GetFiles(syncPath));
             Assert.True(File.Exists(Path.Combine(recoveryPath, "offline.png")));
         }
@@ -102,9 +102,9 @@ namespace Agent.Tests
                 File.SetLastWriteTimeUtc(Path.Combine(_folder, "2.txt"), DateTime.UtcNow.AddMinutes(1));
                 File.SetLastWriteTimeUtc(Path.Combine(_folder, "3.jpg"), DateTime.UtcNow.AddMinutes(2));
                 Connect<ImageRecoveryBehavior>("/ImageRecovery", behavior => behavior.RecoveryPath = _folder);
-                Send("BeginAcquisition", new AcquisitionParameters { Name = "Recovery", Category = "DigitalSensor" });
+                _client.Send("BeginAcquisition", new AcquisitionParameters { Name = "Recovery", Category = "DigitalSensor" });
 
-                var (names, _, parts) = Collect();
+                var (names, _, parts) = _client.Collect();
                 Assert.Equal(new[] { "Initialized", "Armed", "Triggered", "ImageReady", "Image", "#", "Thumbnail", "#", "Error",
                     "ImageReady", "Image", "#", "Thumbnail", "#", "Completed" }, names);
                 using (var png = Image.Load<L8>(parts[0]))
@@ -122,13 +122,13 @@ namespace Agent.Tests
         {
             CacheBehavior.CachePath = _folder;
             Connect<CacheBehavior>("/Cache", null);
-            Send("GetCachedVolume", new ShareImage { ImagePath = "volume.zip" });
-            Assert.Equal("VolumeNotCached", Collect("VolumeNotCached").Names.Single());
+            _client.Send("GetCachedVolume", new ShareImage { ImagePath = "volume.zip" });
+            Assert.Equal("VolumeNotCached", _client.Collect("VolumeNotCached").Names.Single());
 
-            Send("CacheVolume", new ShareImage { ImagePath = "server/volume.zip", VolumePaths = new[] { "1.dcm", "2.dcm" } });
+            _client.Send("CacheVolume", new ShareImage { ImagePath = "server/volume.zip", VolumePaths = new[] { "1.dcm", "2.dcm" } });
             _client.Send(new byte[] { 1 });
             _client.Send(new byte[] { 2 });
-            var cached = MessageBroker.Deserialize<ShareImage>(Collect("VolumeCached").Messages["VolumeCached"]);
+            var cached = MessageBroker.Deserialize<ShareImage>(_client.Collect("VolumeCached").Messages["VolumeCached"]);
             Assert.Equal(new byte[] { 2 }, File.ReadAllBytes(cached.VolumePaths[1]));
             Assert.Equal(Path.Combine(_folder, "volume"), cached.VolumeDirectory);
         }
@@ -137,8 +137,8 @@ namespace Agent.Tests
         public void UtilityTellsTheVersion()
         {
             Connect<UtilityBehavior>("/Utility", null);
-            Send("GetVersion");
-            Assert.Equal(AutoUpdate.CoreVersion, Collect("Version").Messages["Version"]);
+            _client.Send("GetVersion");
+            Assert.Equal(AutoUpdate.CoreVersion, _client.Collect("Version").Messages["Version"]);
         }
 
         [Fact]
@@ -166,47 +166,9 @@ namespace Agent.Tests
                 initialize?.Invoke(behavior);
             });
             _server.Start();
-            _client = new WebSocket($"ws://127.0.0.1:{port}{path}");
-            _client.OnMessage += (sender, e) => _received.Add(e);
-            _client.Connect();
+            _client = new AgentClient($"ws://127.0.0.1:{port}{path}");
         }
 
-        private void Send(string message, object data = null)
-        {
-            _client.Send(MessageBroker.Serialize(new AgentMessage { Message = message, Data = data == null ? null : MessageBroker.Serialize(data) }));
-        }
-
-        /// <summary>
-        /// The messages up to the end of the exchange; binary frames are named "#". Armed is
-        /// answered with TriggerSimulation.
-        /// </summary>
-        private (List<string> Names, Dictionary<string, string> Messages, List<byte[]> Parts) Collect(params string[] last)
-        {
-            var names = new List<string>();
-            var messages = new Dictionary<string, string>();
-            var parts = new List<byte[]>();
-            var ends = last.Length > 0 ? last : new[] { "Completed", "Cancelled" };
-            while (names.Count == 0 || !ends.Contains(names.Last()))
-            {
-                Assert.True(_received.TryTake(out var e, TimeSpan.FromSeconds(30)), "No answer after " + string.Join(", ", names));
-                if (e.IsBinary)
-                {
-                    names.Add("#");
-                    parts.Add(e.RawData);
-                    continue;
-                }
-
-                var message = MessageBroker.Deserialize<AgentMessage>(e.Data);
-                names.Add(message.Message);
-                messages[message.Message] = message.Data;
-                if (message.Message == "Armed")
-                {
-                    Send("TriggerSimulation");
-                }
-            }
-
-            return (names, messages, parts);
-        }
         private static Image<L8> Ramp(int width, int height) =>
             Image.LoadPixelData<L8>(Enumerable.Range(0, width * height).Select(i => (byte)(i % width * 255 / (width - 1))).ToArray(), width, height);
 
@@ -281,5 +243,68 @@ namespace Agent.Tests
                 Assert.Equal(new byte[] { 0, 10, 100, 255 }, Enumerable.Range(0, 4).Select(x => image[x, 1].PackedValue));
             }
         }
+    }
+
+    /// <summary>
+    /// The browser's side of an endpoint: sends AgentMessages and collects the answers.
+    /// </summary>
+    internal sealed class AgentClient : IDisposable
+    {
+        private readonly BlockingCollection<MessageEventArgs> _received = new BlockingCollection<MessageEventArgs>();
+        private readonly WebSocket _socket;
+
+        /// <summary>Connects, trying for up to a minute while the agent starts.</summary>
+        public AgentClient(string url)
+        {
+            _socket = new WebSocket(url);
+            _socket.OnMessage += (sender, e) => _received.Add(e);
+            for (var deadline = DateTime.UtcNow.AddMinutes(1); _socket.ReadyState != WebSocketState.Open && DateTime.UtcNow < deadline; Thread.Sleep(500))
+            {
+                _socket.Connect();
+            }
+
+            Assert.Equal(WebSocketState.Open, _socket.ReadyState);
+        }
+
+        public void Send(string message, object data = null)
+        {
+            _socket.Send(MessageBroker.Serialize(new AgentMessage { Message = message, Data = data == null ? null : MessageBroker.Serialize(data) }));
+        }
+
+        public void Send(byte[] data) => _socket.Send(data);
+
+        /// <summary>
+        /// The messages up to the end of the exchange; binary frames are named "#". Armed is
+        /// answered with TriggerSimulation.
+        /// </summary>
+        public (List<string> Names, Dictionary<string, string> Messages, List<byte[]> Parts) Collect(params string[] last)
+        {
+            var names = new List<string>();
+            var messages = new Dictionary<string, string>();
+            var parts = new List<byte[]>();
+            var ends = last.Length > 0 ? last : new[] { "Completed", "Cancelled" };
+            while (names.Count == 0 || !ends.Contains(names.Last()))
+            {
+                Assert.True(_received.TryTake(out var e, TimeSpan.FromSeconds(30)), "No answer after " + string.Join(", ", names));
+                if (e.IsBinary)
+                {
+                    names.Add("#");
+                    parts.Add(e.RawData);
+                    continue;
+                }
+
+                var message = MessageBroker.Deserialize<AgentMessage>(e.Data);
+                names.Add(message.Message);
+                messages[message.Message] = message.Data;
+                if (message.Message == "Armed")
+                {
+                    Send("TriggerSimulation");
+                }
+            }
+
+            return (names, messages, parts);
+        }
+
+        public void Dispose() => _socket.Close();
     }
 }

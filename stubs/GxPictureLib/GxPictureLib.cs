@@ -70,7 +70,11 @@ namespace AxGxPictureLib
         public AxGxPictureCtrl()
         {
             Directory.CreateDirectory(ImageFolder);
+            // Under Mono with MONO_IOMAP the files named "C:\VixTemp\..." are opened as
+            // "C:/VixTemp/...", while the folder itself is listed under its plain name; both exist.
+            Directory.CreateDirectory(ImageFolder.Replace('\\', '/'));
         }
+
         private short _position;
         private Timer _plateTimer;
 
@@ -93,7 +97,19 @@ namespace AxGxPictureLib
             _selected = (GxAcqusitionSource)source;
             _plateTimer?.Dispose();
             _plateTimer = new Timer { Interval = 1000 };
-            _plateTimer.Tick += (sender, e) => StartAcquisition();
+            _plateTimer.Tick += (sender, e) =>
+            {
+                // A failed scan of the reader leaves the host running, as the control's own does.
+                try
+                {
+                    StartAcquisition();
+                }
+                catch (IOException)
+                {
+                    _plateTimer?.Dispose();
+                    _plateTimer = null;
+                }
+            };
             _plateTimer.Start();
         }
 
@@ -103,7 +119,9 @@ namespace AxGxPictureLib
             _plateTimer?.Dispose();
             _plateTimer = null;
             _position++;
-            string path = Path.Combine(ImageFolder, $"GxPicture_{Guid.NewGuid():N}.png");
+            // Named as the control names its files (Windows separators), so that the file lands in
+            // the folder the host lists under the same name.
+            string path = ImageFolder + "\\" + $"GxPicture_{Guid.NewGuid():N}.png";
             using (var bitmap = new Bitmap(640, 800, PixelFormat.Format24bppRgb))
             {
                 for (int y = 0; y < bitmap.Height; y++)

@@ -238,6 +238,11 @@ namespace Agent.Tests
                 }
 
                 Run("chmod", $"-R a+rwX \"{Directory}\"").WaitForExit();
+                // The DSD software's data folder, which its installation leaves writable for everyone.
+                var dsdFolder = System.IO.Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Acquisition Agent", "DSD"));
+                Run("chmod", $"-R a+rwX \"{dsdFolder.Parent.FullName}\"").WaitForExit();
+                // Another agent still serving port 8844 would take these requests.
+                Assert.True(WaitFor(IsPortFree, 120), "port 8844 in use");
                 var mono = $"mono \"{Path.Combine(Directory, "Acquisition Agent.exe")}\"";
                 _process = _isRoot ? Run("setpriv", "--reuid=65534 --regid=65534 --clear-groups " + mono) : Run("sh", $"-c '{mono}'");
             }
@@ -265,7 +270,7 @@ namespace Agent.Tests
                     ? MessageBroker.Deserialize<AgentMessage>(e.Data)
                     : new AgentMessage { Message = Binary, Data = e.RawData.Length.ToString() });
                 var deadline = DateTime.UtcNow.AddSeconds(60);
-                while (_client.ReadyState != WebSocketState.Open && DateTime.UtcNow < deadline)
+                while (_client.ReadyState != WebSocketState.Open && DateTime.UtcNow < deadline && !_process.HasExited)
                 {
                     _client.Connect();
                     if (_client.ReadyState != WebSocketState.Open)
@@ -283,10 +288,10 @@ namespace Agent.Tests
                 _client.Send(MessageBroker.Serialize(new AgentMessage { Message = message, Data = MessageBroker.Serialize(data) }));
             }
 
-            /// <summary>True once the condition holds, polling for up to ten seconds.</summary>
-            public static bool WaitFor(Func<bool> condition)
+            /// <summary>True once the condition holds, polling for up to the given seconds.</summary>
+            public static bool WaitFor(Func<bool> condition, int seconds = 10)
             {
-                var deadline = DateTime.UtcNow.AddSeconds(10);
+                var deadline = DateTime.UtcNow.AddSeconds(seconds);
                 while (!condition() && DateTime.UtcNow < deadline)
                 {
                     Thread.Sleep(200);
@@ -299,6 +304,21 @@ namespace Agent.Tests
             {
                 Assert.True(received.TryTake(out var message, TimeSpan.FromSeconds(60)), "no answer");
                 return message;
+            }
+
+            private static bool IsPortFree()
+            {
+                try
+                {
+                    var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 8844);
+                    listener.Start();
+                    listener.Stop();
+                    return true;
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                    return false;
+                }
             }
 
             private void WriteIni()

@@ -137,7 +137,7 @@ namespace Acquisition_Agent.Wrappers.DSD
             }
 
             // Ensures the shared data folder exists before the scanner writes its files to it.
-            var basePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Acquisition Agent\DSD");
+            var basePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Acquisition Agent", "DSD");
 
             Directory.CreateDirectory(basePath);
 
@@ -153,7 +153,7 @@ namespace Acquisition_Agent.Wrappers.DSD
 
             _isImageReady = false;
 
-            var basePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Acquisition Agent\DSD");
+            var basePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Acquisition Agent", "DSD");
             // Captured images go to a fixed bitmap file, which GetImage later reads back.
             var result = _dsd.axDsd.SetImageStore(Path.Combine(basePath, "DSD.bmp"));
             if (result != SoS_OK)

@@ -3,7 +3,7 @@
 // Agent.mbx. N (patient) and A (open image) records are appended to Patients.txt beside it
 // (type|card id|last|first|birth date|image number); for each X (acquisition) record it "takes"
 // one plain generated image a second later, <image number>.png beside it, and answers with an M
-// (image transfer) record naming that file. It exits ten seconds after its last record.
+// (image transfer) record naming that file. It exits three seconds after its last record.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -21,7 +21,7 @@ namespace Sidexis4
         private static int Main()
         {
             DateTime lastRecord = DateTime.Now;
-            while (DateTime.Now - lastRecord < TimeSpan.FromSeconds(10))
+            while (DateTime.Now - lastRecord < TimeSpan.FromSeconds(3))
             {
                 Thread.Sleep(200);
                 foreach (List<string> record in ReadRecords(Path.Combine(Folder, "Slida.mbx")))

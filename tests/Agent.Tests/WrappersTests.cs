@@ -258,7 +258,18 @@ namespace Agent.Tests
                 }
 
                 _process.WaitForExit(10000);
-                System.IO.Directory.Delete(Directory, true);
+                // Programs the agent started may still be closing in the folder.
+                for (var i = 0; i < 10 && System.IO.Directory.Exists(Directory); i++)
+                {
+                    try
+                    {
+                        System.IO.Directory.Delete(Directory, true);
+                    }
+                    catch (IOException)
+                    {
+                        Thread.Sleep(1000);
+                    }
+                }
             }
 
             public BlockingCollection<AgentMessage> Connect(string endpoint)

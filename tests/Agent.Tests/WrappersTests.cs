@@ -74,6 +74,15 @@ namespace Agent.Tests
             Assert.Contains("\"SourceName\":\"Stand-in Scanner\"", answers[3].Data);
         }
 
+        [Fact]
+        public void IntraoralCameraReportsTheJoystickButton()
+        {
+            var received = _agent.Connect("/IntraoralCamera");
+            _agent.Send("BeginAcquisition", new AcquisitionParameters { Name = "GenericIntraoralCamera", Category = "IntraoralCamera" });
+
+            Assert.Equal("ButtonOne", RunningAgent.Next(received).Message);
+        }
+
         [Theory]
         [InlineData("RomexisSoftware", "\"BridgeKey\":\"1000\"")]
         [InlineData("DexisSoftware", "\"BridgeKey\":\"DEXIS\"")]
@@ -336,6 +345,7 @@ namespace Agent.Tests
             {
                 string correction = Path.Combine(Directory, "Correction");
                 File.WriteAllText(Path.Combine(Directory, "Acquisition Agent.ini"), string.Join("\n",
+                    "[General]", "UseJoyForGeneric=True", "JoyNum=0",
                     "[Nci]", "NciLibraryPath=" + Path.Combine(Directory, "libNCI.so"),
                     "[Handy]", "HandyCorrectionFilePath=" + correction,
                     "[DCAir]", "DCAirCorrectionFilePath=" + correction,

@@ -47,7 +47,7 @@ namespace SolriDor.Wizard
             // With DHCP the address fields are locked and hold fixed values. OnWizardNext skips
             // the subnet and gateway checks for DHCP, but still copies these values onto the
             // device.
-            if (Wizard.ConnectionType == DeviceConnectionType.DHCP)
+            if (Wizard.ConnectionType == DeviceConnectionType.DynamicIP)
             {
                 textBoxIPAddress.Enabled = false;
                 textBoxIPAddress.Text = "192.168.100.190";
@@ -110,12 +110,12 @@ namespace SolriDor.Wizard
                 return null;
             }
 
-            if (Wizard.ConnectionType != DeviceConnectionType.DHCP && !ValidateAddress(textBoxSubnetMask.Text))
+            if (Wizard.ConnectionType != DeviceConnectionType.DynamicIP && !ValidateAddress(textBoxSubnetMask.Text))
             {
                 MessageBox.Show(Rules.GetString("DEVICE_INVALID_SUBNET"), Rules.ApplicationTitle);
                 return null;
             }
-            if (Wizard.ConnectionType != DeviceConnectionType.DHCP && !ValidateAddress(textBoxGateway.Text))
+            if (Wizard.ConnectionType != DeviceConnectionType.DynamicIP && !ValidateAddress(textBoxGateway.Text))
             {
                 MessageBox.Show(Rules.GetString("DEVICE_INVALID_GATEWAY"), Rules.ApplicationTitle);
                 return null;
@@ -300,7 +300,7 @@ namespace SolriDor.Wizard
                 IPAddress iPAddress;
                 // For DHCP the address box holds the fixed value from OnSetActive, so only static
                 // addresses are parsed.
-                if (Wizard.ConnectionType != DeviceConnectionType.DHCP && (!IPAddress.TryParse(textBoxIPAddress.Text, out iPAddress)))
+                if (Wizard.ConnectionType != DeviceConnectionType.DynamicIP && (!IPAddress.TryParse(textBoxIPAddress.Text, out iPAddress)))
                 {
                     MessageBox.Show(Rules.GetString("DEVICE_INVALID_IP") + "\n" + Rules.GetString("DEVICE_CONTACT_ADMIN_FOR_HELP"), Rules.ApplicationTitle);
                     return;
@@ -354,8 +354,8 @@ namespace SolriDor.Wizard
             string[] deviceList = Directory.GetFiles(Rules.MelraviaDevicesDirectory);
             // Every file is loaded as XML, and each /Configuration/Device/Attribute node whose
             // Name attribute equals the entered text raises a message. The comparison is
-            // case-sensitive, several matches show several messages, and e.Cancel is not set, so
-            // focus is requested but leaving the box is not blocked.
+            // case-sensitive, several matches show several messages, and leaving the box is
+            // blocked.
             foreach (string device in deviceList)
             {
                 XmlDocument xmlDocument = Common.XmlManager.CreateXmlDocument();
@@ -367,6 +367,7 @@ namespace SolriDor.Wizard
                     {
                         MessageBox.Show(Rules.GetString("DEVICE_NAME_IN_USE"), Rules.ApplicationTitle);
                         textBoxName.Focus();
+                        e.Cancel = true;
                     }
                 }
             }

@@ -67,7 +67,7 @@ namespace SolriDor.Wizard
         #region AddNew Fields
         private SolriDor.Product500.Product500Device mpse = null;
         private SolriDor.Product600.Product600Device pr600 = null;
-        private SolriDor.ProductPANWrapper.ProductPANDevice prPAN = null;
+        private SolriDor.ProductPAN.ProductPANDevice prPAN = null;
         #endregion
 
         #region AddNew Properties
@@ -133,7 +133,7 @@ namespace SolriDor.Wizard
         /// <summary>
         /// Gets and Sets the Product PAN instance
         /// </summary>
-        public SolriDor.ProductPANWrapper.ProductPANDevice PrPAN
+        public SolriDor.ProductPAN.ProductPANDevice PrPAN
         {
             get { return prPAN; }
             set { prPAN = value; }

@@ -9,7 +9,7 @@ namespace SolriDor.Wizard
 	using SolriDor.Common;
 	using Product500;
 	using Product600;
-	using ProductPANWrapper;
+	using ProductPAN;
 
 	/// <summary>
 	/// AddNew_Step2.
@@ -294,12 +294,12 @@ namespace SolriDor.Wizard
 				list = xmlDoc.SelectNodes("/Configuration/Device/Attribute");
 				foreach(XmlNode nav in list)
 				{
-					// Exact, case-sensitive match against each Name attribute. A duplicate only
-					// shows a message, once per matching node; e.Cancel stays false, so neither
-					// leaving the box nor Next is blocked by it.
+					// Exact, case-sensitive match against each Name attribute. A duplicate shows a
+					// message, once per matching node, and keeps the focus in the box.
 					if( XmlManager.GetAttributeValue( nav, "Name" ) != null && XmlManager.GetAttributeValue( nav, "Name" ).Equals( textBoxName.Text ) )
 					{
 						MessageBox.Show( Rules.GetString( "DEVICE_NAME_IN_USE" ), Rules.ApplicationTitle );
+						e.Cancel = true;
 					}
 				}
 			}

@@ -56,22 +56,22 @@ namespace SolriDor.Wizard
             switch (className)
             {
                 case "500":
-                    rValue = typeof(SDK.Product500.Product500Device);
+                    rValue = DriverType("SolriDor.Product500.Product500Device");
                     break;
                 case "600":
-                    rValue = typeof(SDK.Product600.Product600Device);
+                    rValue = DriverType("SolriDor.Product600.Product600Device");
                     break;
                 case "PAN":
-                    rValue = typeof(SDK.ProductPANWrapper.ProductPANDevice);
+                    rValue = DriverType("SolriDor.ProductPAN.ProductPANDevice");
                     break;
                 case "630":
-                    rValue = typeof(SDK.Product630.Product630Device);
+                    rValue = DriverType("SolriDor.Product630.Product630Device");
                     break;
                 default:
                     // The TWAIN entry is matched against a localized resource string rather than a
                     // literal, so it follows the string returned by Rules.
                     if (className == Rules.GetString("TWAIN_SELECT_DEVICE"))
-                        rValue = typeof(SDK.ProductTwain.TwainDevice);
+                        rValue = DriverType("SolriDor.ProductTwain.TwainDevice");
                     else
                         rValue = null;
                     break;
@@ -79,6 +79,15 @@ namespace SolriDor.Wizard
 
             return rValue;
 
+        }
+
+        /// <summary>
+        /// The drivers are named, as in the SolriDor library's catalog: a class that is not in
+        /// the driver assembly gives null, like an unknown family.
+        /// </summary>
+        private static System.Type DriverType(string fullName)
+        {
+            return typeof(DeviceBase).Assembly.GetType(fullName, false);
         }
 
         /// <summary>

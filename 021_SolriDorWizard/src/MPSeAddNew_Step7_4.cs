@@ -40,6 +40,7 @@ namespace SolriDor.Wizard
 			this.Wizard.Update();
 
 			((AddNew_Device)this.Wizard).Mpse.RemoveAllDeviceMessageHandler();
+			((AddNew_Device)this.Wizard).Mpse.DeviceMessageEvent += new DeviceMessageHandler( MyMessageHandler );
 
 			((AddNew_Device)this.Wizard).Mpse.ConfigurationSave();
 

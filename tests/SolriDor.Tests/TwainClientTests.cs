@@ -22,18 +22,39 @@ namespace SolriDor.Tests
     {
         private readonly string temp = Path.Combine(Path.GetTempPath(), "TwainClientTests", Guid.NewGuid().ToString("N"));
         private readonly string storage;
-        private readonly PTwain twain;
+        private PTwain twain;
 
         public TwainClientTests()
         {
             storage = Path.Combine(temp, "Unprocessed");
             Directory.CreateDirectory(storage);
             Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, temp);
+        }
 
+        public void Dispose()
+        {
+            // A requested transfer lets the window close without asking about the images.
+            if (twain != null && !twain.IsDisposed)
+            {
+                Set("TransferInProgress", true);
+                twain.Close();
+                twain.Dispose();
+            }
+            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
+            Directory.Delete(temp, true);
+        }
+
+        private void Open()
+        {
             twain = new PTwain();
             twain.ImageStoragePath = storage;
             twain.ShowTwain();
             Pump(() => twain.Visible);
+        }
+
+        private void OpenOnTheBench()
+        {
+            Open();
 
             // The library's own relay hands the sensor's messages to PTwain, as after SelectDevice.
             MelraviaLibrary library = twain.DeviceClient;
@@ -42,19 +63,6 @@ namespace SolriDor.Tests
             sensor.DeviceMessageEvent += (DeviceMessageHandler)Delegate.CreateDelegate(typeof(DeviceMessageHandler), library,
                 typeof(MelraviaLibrary).GetMethod("OnDeviceMessage", BindingFlags.Instance | BindingFlags.NonPublic));
             library.IsArmRequired = true;
-        }
-
-        public void Dispose()
-        {
-            // A requested transfer lets the window close without asking about the images.
-            if (!twain.IsDisposed)
-            {
-                Set("TransferInProgress", true);
-                twain.Close();
-                twain.Dispose();
-            }
-            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
-            Directory.Delete(temp, true);
         }
 
         private static void Pump(Func<bool> done)
@@ -87,7 +95,7 @@ namespace SolriDor.Tests
         {
             int count = twain.NumImages;
             Call("pbAcquire_Click", twain, EventArgs.Empty);
-            Pump(() => twain.NumImages == count + 1 && !(bool)Get("AcquisitionInProgress") && twain.pImage[count].Projection != "");
+            Pump(() => twain.NumImages == count + 1 && !(bool)Get("AcquisitionInProgress"));
             return twain.pImage[count];
         }
 
@@ -97,8 +105,28 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void TheDeviceFoundAtStartIsSelectedAndItsSensorAcquires()
+        {
+            // A 600 sensor, which runs on the stand-in of its vendor's SDK (stubs/XRaySdk630).
+            Directory.CreateDirectory(Rules.MelraviaDevicesDirectory);
+            File.WriteAllText(Path.Combine(Rules.MelraviaDevicesDirectory, "Sensor600.xml"),
+                "<Configuration><Device><Attribute Name=\"Sensor600\"/><Attribute Family=\"600\"/><Attribute Description=\"\"/>" +
+                "<Attribute Manufacture=\"Melravia\"/><Attribute XRayTimeout=\"20\"/><Attribute CalBypass=\"True\"/></Device>" +
+                "<Action><Attribute Name=\"!Default\" Sequence=\"Default\"/></Action><Filter Name=\"Default\"/></Configuration>");
+
+            Open();
+            Pump(() => twain.DeviceConfig.Name == "Sensor600");
+            Assert.True(twain.DeviceClient.IsArmRequired);
+
+            ImgContainer image = Acquire();
+            Assert.True(image.Image.ImageWidth > 1);
+            Assert.Single(Directory.GetFiles(storage));
+        }
+
+        [Fact]
         public void AcquisitionKeepsTheImageWithItsExposureUntilItIsDiscarded()
         {
+            OpenOnTheBench();
             ImgContainer image = Acquire();
 
             Assert.Equal(1, twain.CurrImage);
@@ -120,6 +148,7 @@ namespace SolriDor.Tests
         [Fact]
         public void SequenceAcquiresUntilStopped()
         {
+            OpenOnTheBench();
             Call("pbAcquireSequence_Click", twain, EventArgs.Empty);
             Pump(() => twain.NumImages >= 2);
 
@@ -137,6 +166,7 @@ namespace SolriDor.Tests
         [Fact]
         public void TreatmentsRebuildTheImageFromTheOriginalAndFlipSurvivesUndo()
         {
+            OpenOnTheBench();
             ImgContainer image = Acquire();
             TrackBar gamma = (TrackBar)Get("tbGamma");
 
@@ -162,6 +192,7 @@ namespace SolriDor.Tests
         [Fact]
         public void SavedTiffDropsBackAsTheSameImageAndOnlySixteenBitGreyIsTaken()
         {
+            OpenOnTheBench();
             ImgContainer image = Acquire();
             string tiff = Path.Combine(temp, "saved.tif");
             string colour = Path.Combine(temp, "colour.tif");
@@ -184,6 +215,7 @@ namespace SolriDor.Tests
         [Fact]
         public void TheHostGetsTheCurrentImageThenAllAndTheEndOfTransfer()
         {
+            OpenOnTheBench();
             Acquire();
 
             Call("pbGetImage_Click", twain, EventArgs.Empty);
@@ -203,6 +235,7 @@ namespace SolriDor.Tests
         [Fact]
         public void NotesAndZoomWindowsReportToTheirImage()
         {
+            OpenOnTheBench();
             ImgContainer image = Acquire();
 
             Call("OnNotePadClick", twain, null);

@@ -1,3 +1,4 @@
+using Agent.Common;
 using Agent.Common.Behaviors;
 using Agent.Common.Models;
 using Acquisition_Agent.Models;

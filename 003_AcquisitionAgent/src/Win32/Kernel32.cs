@@ -83,8 +83,22 @@ namespace Acquisition_Agent.Win32
         [return: MarshalAs(UnmanagedType.Bool)]
         public static extern bool GenerateConsoleCtrlEvent(CtrlTypes dwCtrlEvent, uint dwProcessGroupId);
 
-        [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
-        public static extern IntPtr LoadLibraryEx(string lpFileName, IntPtr hReservedNull, LoadLibraryFlags dwFlags);
+        /// <summary>
+        /// Loads a library so that the imports naming it bind to this file. On Linux, Mono binds
+        /// imports to lib&lt;name&gt;.so by itself; the library is opened with dlopen to check it.
+        /// </summary>
+        public static IntPtr LoadLibraryEx(string lpFileName, IntPtr hReservedNull, LoadLibraryFlags dwFlags)
+        {
+            return IsWindows ? NativeLoadLibraryEx(lpFileName, hReservedNull, dwFlags) : dlopen(lpFileName, RTLD_NOW);
+        }
+
+        private const int RTLD_NOW = 2;
+
+        [DllImport("kernel32.dll", EntryPoint = "LoadLibraryEx", SetLastError = true, CharSet = CharSet.Unicode)]
+        private static extern IntPtr NativeLoadLibraryEx(string lpFileName, IntPtr hReservedNull, LoadLibraryFlags dwFlags);
+
+        [DllImport("libdl.so.2")]
+        private static extern IntPtr dlopen(string fileName, int flags);
 
         [DllImport("kernel32.dll", CharSet = CharSet.Auto)]
         public static extern uint GetShortPathName(string lpszLongPath, StringBuilder lpszShortPath, int cchBuffer);

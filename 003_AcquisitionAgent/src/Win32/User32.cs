@@ -130,14 +130,31 @@ namespace Acquisition_Agent.Win32
         [DllImport("user32.dll", EntryPoint = "SendMessage", CharSet = CharSet.Auto)]
         private static extern IntPtr NativeSendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
 
-        [DllImport("user32.dll")]
-        public static extern bool AllowSetForegroundWindow(int dwProcessId);
+        /// <summary>
+        /// Linux has no foreground lock: any process may bring its window to the front.
+        /// </summary>
+        public static bool AllowSetForegroundWindow(int dwProcessId)
+        {
+            return !Kernel32.IsWindows || NativeAllowSetForegroundWindow(dwProcessId);
+        }
+
+        [DllImport("user32.dll", EntryPoint = "AllowSetForegroundWindow")]
+        private static extern bool NativeAllowSetForegroundWindow(int dwProcessId);
 
         [DllImport("user32.dll", SetLastError = true, CharSet = CharSet.Auto)]
         public static extern IntPtr FindWindow(string lpClassName, string lpWindowName);
 
-        [DllImport("user32.dll")]
-        public static extern bool IsWindowVisible(IntPtr hWnd);
+        /// <summary>
+        /// On Linux (Mono) a process reports no main window handle, so no such window counts as
+        /// visible.
+        /// </summary>
+        public static bool IsWindowVisible(IntPtr hWnd)
+        {
+            return Kernel32.IsWindows ? NativeIsWindowVisible(hWnd) : hWnd != IntPtr.Zero;
+        }
+
+        [DllImport("user32.dll", EntryPoint = "IsWindowVisible")]
+        private static extern bool NativeIsWindowVisible(IntPtr hWnd);
 
         /// <summary>
         /// The few Xlib calls the Linux paths use, on the display named by DISPLAY.

@@ -80,13 +80,42 @@ namespace SolriDor.Common
         /// </summary>
         public static bool CheckProcess(string processName, int count)
         {
-            Process[] processes = Process.GetProcessesByName(processName);
-            foreach (Process process in processes)
+            // Mono's GetProcessesByName misses names with dots (SolriDor.Panoramic.Server), so
+            // the names are compared here.
+            int found = 0;
+            foreach (Process process in Process.GetProcesses())
             {
+                try
+                {
+                    if (string.Equals(process.ProcessName, processName, StringComparison.OrdinalIgnoreCase) || RunsAssembly(process.Id, processName)) found++;
+                }
+                catch (InvalidOperationException)
+                {
+                }
                 process.Dispose();
             }
 
-            return processes.Length >= count;
+            return found >= count;
+        }
+
+        /// <summary>
+        /// Under Mono another process running a program shows as mono-sgen; its command line
+        /// (Linux) names the program.
+        /// </summary>
+        private static bool RunsAssembly(int id, string processName)
+        {
+            string cmdline = Path.Combine("/proc", id.ToString(CultureInfo.InvariantCulture), "cmdline");
+            if (Environment.OSVersion.Platform != PlatformID.Unix || !File.Exists(cmdline)) return false;
+            try
+            {
+                string[] args = File.ReadAllText(cmdline).Split('\0');
+                return args.Length > 1 && args[0].Contains("mono") && Array.Exists(args, a =>
+                    string.Equals(Path.GetFileName(a), processName + ".exe", StringComparison.OrdinalIgnoreCase));
+            }
+            catch (IOException)
+            {
+                return false;
+            }
         }
 
         private static string SensorsDirectory(string product)

@@ -22,7 +22,7 @@ namespace SolriDor.Tests
         private static int port = 43000 + Process.GetCurrentProcess().Id % 1000 * 10;
 
         [Fact]
-        public void Acquisition_CorrectedImageIsDeliveredThroughDeviceMessageEvent()
+        public void Acquisition_ImageReachesTheLibraryClientThroughDeviceMessageEvent()
         {
             PanoramicConfiguration.InitializeDefaultConfiguration();
             PanoramicConfiguration.PanCommProperties.SensorControllerPort = ++port;
@@ -30,14 +30,17 @@ namespace SolriDor.Tests
             PanoramicConfiguration.PanCommProperties.ControlModulePort = ++port;
             PanoramicConfiguration.PanCommProperties.RealTimeControllerAddress = "127.0.0.2";
             string data = Path.Combine(Path.GetTempPath(), "PanServerTests" + port);
-            Environment.SetEnvironmentVariable("MELRAVIA_DATA", data);
+            Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, data);
+            Directory.CreateDirectory(Path.Combine(data, "Devices"));
+            File.WriteAllText(Path.Combine(data, "Devices", "PanServer.xml"),
+                "<Configuration><Device><Attribute Name=\"PanServer\"/><Attribute Family=\"PAN\"/><Attribute Description=\"Pan Server\"/><Attribute Manufacture=\"Melravia\"/></Device></Configuration>");
 
             using (SensorControllerStandIn unit = new SensorControllerStandIn(new IPEndPoint(IPAddress.Loopback, PanComm.SensorControllerPanPort)))
+            using (MelraviaLibrary library = new MelraviaLibrary())
             {
-                ProductPANDevice device = new ProductPANDevice();
                 DeviceMessage image = null;
                 ManualResetEvent captured = new ManualResetEvent(false), arrived = new ManualResetEvent(false);
-                device.DeviceMessageEvent += (sender, args) =>
+                library.SendDeviceMessageEvent += (sender, args) =>
                 {
                     if (args.SrvMessage != null && args.SrvMessage.Command == "CAPTURE") captured.Set();
                     if (args.SrvMessage != null && args.SrvMessage.IsImage && args.SrvMessage.IsImageCompleted)
@@ -48,24 +51,26 @@ namespace SolriDor.Tests
                 };
                 try
                 {
-                    Assert.Equal(CommandResult.COMMAND_RESULT_SUCCESS, device.DeviceOpen());
-                    // The sensor is set up (parameters read and written) once its heartbeat is seen.
+                    Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("PanServer"));
+                    ProductPANDevice device = Assert.IsType<ProductPANDevice>(library.CurrentDevice);
+                    // The library does not arm a PAN device (the unit does); the sensor takes a
+                    // capture once its heartbeat has been seen and it is set up.
                     Stopwatch watch = Stopwatch.StartNew();
                     while (device.DeviceCapture(ImageMode.Raw) != CommandResult.COMMAND_RESULT_SUCCESS && watch.ElapsedMilliseconds < 40000)
                         Thread.Sleep(500);
 
                     // The capture's chunks are the preview; the image is then fetched (GET).
                     Assert.True(captured.WaitOne(20000), string.Join(",", unit.Commands));
-                    device.DeviceParameterGet("LASTIMAGE");
+                    library.SendGetParam("LASTIMAGE");
                     Assert.True(arrived.WaitOne(20000), string.Join(",", unit.Commands));
-                    Assert.Contains("CAPTURE", unit.Commands);
-                    Assert.NotNull(image.PdsImage.FilterImage);
+                    Assert.Equal(new[] { "CAPTURE", "GET" }, unit.Commands.Where(c => c == "CAPTURE" || c == "GET"));
                     Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
                     Assert.Equal(300, image.PdsImage.DpiX);
                 }
                 finally
                 {
-                    device.DeviceClose();
+                    library.CurrentDeviceClose();
+                    Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
                 }
             }
         }

@@ -495,7 +495,7 @@ namespace SolriDor.ProductPAN
             base.Description = "Pan Server";
             base.TargetResolution = 6;
             base.MaxResolution = 6;
-            this.DeviceSensor = new SC_Sensor(Path.Combine(Rules.MelraviaDirectory, "Sensors", this.Product));
+            this.DeviceSensor = new SC_Sensor(Path.Combine(Rules.MelraviaDirectory, "Sensors", this.Product) + Path.DirectorySeparatorChar);
             this.DeviceSensor.CurrentType = IdValueData<ushort>.UNKNOWN;
             base.Threshold = PanoramicConfiguration.PanServerProperties.ExposureThreshold;
             ImageCorrectionType = (ImageCorrection)PanoramicConfiguration.PanServerProperties.CorrectionType;

@@ -214,6 +214,8 @@ namespace SolriDor.ProductPAN.COMInterop.Server
                     return;
                 }
                 lock (clients) clients.Add(client);
+                // An imaging client is there: the state machine may arm the sensor.
+                device.IsPanConnected = true;
                 new Thread(() => ServeClient(client)) { IsBackground = true, Name = "PanServer client" }.Start();
             }
         }
@@ -253,7 +255,11 @@ namespace SolriDor.ProductPAN.COMInterop.Server
             {
                 MelraviaTrace.TraceWarning("PanServer: client closed: " + ex.Message);
             }
-            lock (clients) clients.Remove(client);
+            lock (clients)
+            {
+                clients.Remove(client);
+                device.IsPanConnected = clients.Count > 0;
+            }
             client.Close();
         }
     }

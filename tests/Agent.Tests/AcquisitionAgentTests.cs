@@ -3,6 +3,8 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.CodeDom.Compiler;
 using System.Threading;
 using Agent.Common;
@@ -44,6 +46,9 @@ namespace Agent.Tests
             }
 
             Run("chmod", $"-R a+rwX \"{_directory}\"").WaitForExit();
+
+            // An agent of an earlier test may still be closing; a second one would not serve.
+            Assert.True(WaitFor(IsPortFree, 120), "port 8844 in use");
         }
 
         public void Dispose()
@@ -119,7 +124,11 @@ namespace Agent.Tests
             var driver = _isRoot
                 ? Run("setpriv", $"--reuid=65534 --regid=65534 --clear-groups mono \"{Path.Combine(_directory, "PreferencesDriver.exe")}\"")
                 : Run("mono", $"\"{Path.Combine(_directory, "PreferencesDriver.exe")}\"");
-            Assert.True(driver.WaitForExit(60000), "Preferences still open");
+            if (!driver.WaitForExit(60000))
+            {
+                driver.Kill();
+                Assert.Fail("Preferences still open");
+            }
 
             Assert.Equal("tabs=7 saved=True", File.ReadAllText(Path.Combine(_directory, "driver.txt")));
             Assert.Contains("EnableSimulationDevices = False", File.ReadAllText(Path.Combine(_directory, "Acquisition Agent.ini")));
@@ -176,6 +185,24 @@ static class PreferencesDriver {
             }
 
             return Process.Start(startInfo);
+        }
+
+        private static bool IsPortFree()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 8844);
+            try
+            {
+                listener.Start();
+                return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
 
         private static bool WaitFor(Func<bool> condition, int seconds)

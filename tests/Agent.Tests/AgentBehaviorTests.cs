@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Concurrent;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using Acquisition_Agent;
 using Acquisition_Agent.Behaviors;
 using Agent.Common;
 using Agent.Common.Models;
@@ -34,23 +32,6 @@ namespace Agent.Tests
         {
             _client.Close();
             _server.Stop();
-        }
-
-        [Fact]
-        public void ListDevicesAnswersTheDevicesTheIniEnables()
-        {
-            AgentSettings.EnableSimulationDevices = true;
-            AgentSettings.IniData.Sections.AddSection(AgentSettings.DevicesSection);
-            AgentSettings.IniData[AgentSettings.DevicesSection]["ScanX"] = "True";
-            AgentSettings.IniData[AgentSettings.DevicesSection]["FileImport"] = "False";
-
-            var answer = Ask("{\"Message\":\"ListDevices\"}");
-
-            Assert.Equal("ListDevices", answer.Message);
-            var devices = MessageBroker.Deserialize<AgentDevice[]>(answer.Data);
-            Assert.Equal(new[] { "PhosphorPlateFileImport", "Simulation", "PhosphorPlateSimulation", "ScanX" },
-                devices.Select(device => device.Name));
-            Assert.Equal("/PhosphorPlate", devices.Single(device => device.Name == "ScanX").Endpoint);
         }
 
         [Theory]

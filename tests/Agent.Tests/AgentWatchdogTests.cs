@@ -114,6 +114,8 @@ namespace Agent.Tests
             };
             startInfo.EnvironmentVariables["HOME"] = Path.Combine(_directory, "home");
             startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // The mutexes' lock files lie in the temp folder: one of the test's own.
+            startInfo.EnvironmentVariables["TMPDIR"] = Path.Combine(_directory, "home");
             if (_isRoot)
             {
                 startInfo.EnvironmentVariables["XAUTHORITY"] = Path.Combine(_directory, "xauth");

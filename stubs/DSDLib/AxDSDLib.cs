@@ -1,6 +1,6 @@
 // Stand-in for the Instrumentarium/Soredex DSD ActiveX control (AxDSDLib host of DSDLib). No
 // scanner exists here: ActivateScan writes a plain generated 8-bit grayscale bitmap to the image
-// store and raises EndOfImage; the settings dialog is a plain message box.
+// store and raises EndOfImage; the settings dialog is a plain window.
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -84,7 +84,12 @@ namespace AxDSDLib
 
         public int ActivateSetup(int show)
         {
-            MessageBox.Show($"DSD stand-in: scanner type {_scannerType}, no settings.", "DSD Setup");
+            using (var form = new Form { Text = "DSD Setup", Width = 300, Height = 120, StartPosition = FormStartPosition.CenterScreen })
+            {
+                form.Controls.Add(new Label { Text = $"Stand-in scanner type {_scannerType}: no settings.", Left = 10, Top = 10, Width = 260 });
+                form.ShowDialog();
+            }
+
             return SoS_OK;
         }
 

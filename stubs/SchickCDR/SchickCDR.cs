@@ -1,6 +1,6 @@
 // Stand-in for the Schick CDR COM type libraries (CDRXrayLib acquisition control, CDRDATALib
 // image objects, CDRImageProcessLib "Processus Maximus"). No sensor exists here: an acquisition
-// fills the image with a plain generated grayscale picture; the properties dialog is a message box.
+// fills the image with a plain generated grayscale picture; the properties dialog is a plain window.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -72,7 +72,15 @@ namespace CDRXrayLib
         public bool AutoAccept { get; set; }
         public bool AutoAcquire { get; set; }
 
-        public void ShowPropertiesDialog() => MessageBox.Show("Schick CDR stand-in: no sensor settings.", "CDR Properties");
+        /// <summary>A plain properties window: the stand-in sensor has no settings.</summary>
+        public void ShowPropertiesDialog()
+        {
+            using (var form = new Form { Text = "CDR Properties", Width = 300, Height = 120, StartPosition = FormStartPosition.CenterScreen })
+            {
+                form.Controls.Add(new Label { Text = "Stand-in CDR sensor: no settings.", Left = 10, Top = 10, Width = 260 });
+                form.ShowDialog();
+            }
+        }
 
         /// <summary>1 once an image was acquired, else 0.</summary>
         public int GetImageStatus() => _status;

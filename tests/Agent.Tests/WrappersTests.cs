@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -7,6 +8,7 @@ using System.Linq;
 using System.Threading;
 using Agent.Common;
 using Agent.Common.Models;
+using Microsoft.CSharp;
 using WebSocketSharp;
 using Xunit;
 
@@ -15,6 +17,66 @@ namespace Agent.Tests
     [CollectionDefinition("Acquisition Agent with device stand-ins", DisableParallelization = true)]
     public class WrappersCollection : ICollectionFixture<WrappersTests.RunningAgent>
     {
+    }
+
+    [CollectionDefinition("Vendor settings dialogs", DisableParallelization = true)]
+    public class VendorDialogsCollection
+    {
+    }
+
+    /// <summary>
+    /// The Preferences buttons of the vendor settings: a small program beside the agent opens
+    /// Preferences over the agent's own MainForm, presses each button and closes the dialog that
+    /// opens, noting its title.
+    /// </summary>
+    [Collection("Vendor settings dialogs")]
+    public class VendorSettingsButtonsTests
+    {
+        [Fact]
+        public void EachVendorSettingsButtonOpensItsDialog()
+        {
+            using (var agent = new WrappersTests.RunningAgent(false))
+            {
+                var parameters = new CompilerParameters(new[] { "System.dll", "System.Core.dll", "System.Windows.Forms.dll",
+                    Path.Combine(agent.Directory, "Acquisition Agent.exe") }, Path.Combine(agent.Directory, "ButtonsDriver.exe"))
+                {
+                    GenerateExecutable = true
+                };
+                var results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, ButtonsDriver);
+                Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
+
+                Assert.True(agent.Start("ButtonsDriver.exe").WaitForExit(120000), "dialogs still open");
+
+                Assert.Equal("CDR Properties|DSD Setup|DSD Setup|XDR Sensor Settings|iTero Settings|e2v Sensor Settings",
+                    File.ReadAllText(Path.Combine(agent.Directory, "driver.txt")));
+            }
+        }
+
+        private const string ButtonsDriver = @"
+using System; using System.Collections.Generic; using System.IO; using System.Linq; using System.Windows.Forms; using Acquisition_Agent;
+static class ButtonsDriver {
+    static void Main() {
+        var mainForm = new MainForm(false);
+        typeof(Program).GetProperty(""MainForm"").SetValue(null, mainForm);
+        var buttons = new Queue<string>(new[] { ""buttonSchickSettings"", ""buttonOptimeSettings"", ""buttonOpSettings"", ""buttonXDRSettings"", ""buttonITeroSettings"", ""buttonE2VSettings"" });
+        var opened = new List<string>();
+        PreferencesDialog dialog = null;
+        var timer = new Timer { Interval = 500 };
+        timer.Tick += (s, e) => {
+            var open = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != mainForm && f != dialog && f.Visible);
+            if (open != null) { opened.Add(open.Text); open.Close(); return; }
+            if (dialog == null) { dialog = new PreferencesDialog(); dialog.Show(); return; }
+            if (buttons.Count == 0) { timer.Stop(); File.WriteAllText(Path.Combine(Application.StartupPath, ""driver.txt""), string.Join(""|"", opened)); mainForm.Close(); return; }
+            var button = (Button)dialog.Controls.Find(buttons.Dequeue(), true).Single();
+            Control page = button;
+            while (!(page is TabPage)) page = page.Parent;
+            ((TabControl)page.Parent).SelectedTab = (TabPage)page;
+            dialog.BeginInvoke(new Action(button.PerformClick));
+        };
+        mainForm.Shown += (s, e) => timer.Start();
+        Application.Run(mainForm);
+    }
+}";
     }
 
     /// <summary>
@@ -228,7 +290,12 @@ namespace Agent.Tests
             private readonly Process _process;
             private WebSocket _client;
 
-            public RunningAgent()
+            public RunningAgent() : this(true)
+            {
+            }
+
+            /// <summary>Prepares the agent's folder, and starts the agent when asked.</summary>
+            public RunningAgent(bool startAgent)
             {
                 Directory = Path.Combine(Path.GetTempPath(), "WrappersTests_" + Guid.NewGuid().ToString("N"));
                 CopyFolder(AppDomain.CurrentDomain.BaseDirectory, Directory);
@@ -252,21 +319,31 @@ namespace Agent.Tests
                 Run("chmod", $"-R a+rwX \"{dsdFolder.Parent.FullName}\"").WaitForExit();
                 // Another agent still serving port 8844 would take these requests.
                 Assert.True(WaitFor(IsPortFree, 120), "port 8844 in use");
-                var mono = $"mono \"{Path.Combine(Directory, "Acquisition Agent.exe")}\"";
-                _process = _isRoot ? Run("setpriv", "--reuid=65534 --regid=65534 --clear-groups " + mono) : Run("sh", $"-c '{mono}'");
+                if (startAgent)
+                {
+                    _process = Start("Acquisition Agent.exe");
+                }
             }
 
             public string Directory { get; }
 
+            /// <summary>Runs a program of the folder under Mono, as nobody when root.</summary>
+            public Process Start(string program)
+            {
+                Run("chmod", $"-R a+rwX \"{Directory}\"").WaitForExit();
+                var mono = $"mono \"{Path.Combine(Directory, program)}\"";
+                return _isRoot ? Run("setpriv", "--reuid=65534 --regid=65534 --clear-groups " + mono) : Run("sh", $"-c '{mono}'");
+            }
+
             public void Dispose()
             {
                 _client?.Close();
-                if (!_process.HasExited)
+                if (_process != null && !_process.HasExited)
                 {
                     _process.Kill();
                 }
 
-                _process.WaitForExit(10000);
+                _process?.WaitForExit(10000);
                 // Programs the agent started may still be closing in the folder.
                 for (var i = 0; i < 10 && System.IO.Directory.Exists(Directory); i++)
                 {

@@ -295,7 +295,7 @@ static class ButtonsDriver {
             }
 
             /// <summary>Prepares the agent's folder, and starts the agent when asked.</summary>
-            public RunningAgent(bool startAgent)
+            internal RunningAgent(bool startAgent)
             {
                 Directory = Path.Combine(Path.GetTempPath(), "WrappersTests_" + Guid.NewGuid().ToString("N"));
                 CopyFolder(AppDomain.CurrentDomain.BaseDirectory, Directory);

@@ -258,6 +258,17 @@ namespace Acquisition_Agent
             set { WritePropertyValue("ApplyDexisDeviceFilter", value); }
         }
 
+        /// <summary>
+        /// The DTX Studio Bridge service, on this machine.
+        /// </summary>
+        [SettingSection("DtxStudio")]
+        [SettingDefault("http://localhost:4433")]
+        public static string DtxBridgeUrl
+        {
+            get { return (string) ReadPropertyValue("DtxBridgeUrl"); }
+            set { WritePropertyValue("DtxBridgeUrl", value); }
+        }
+
         [SettingSection("Dexis")]
         [SettingDefault("")]
         public static string DexisApplicationPath

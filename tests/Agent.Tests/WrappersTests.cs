@@ -145,6 +145,12 @@ static class ButtonsDriver {
             Assert.Equal("ButtonOne", RunningAgent.Next(received).Message);
         }
 
+        [Fact]
+        public void LegacyIntraoralCameraTakesTheDtxStudioImage()
+        {
+            AssertImageAcquired(Acquire("/LegacyIntraoralCamera", "DexisDexcam4", "IntraoralCamera"), "DTX-STANDIN");
+        }
+
         [Theory]
         [InlineData("RomexisSoftware", "\"BridgeKey\":\"1000\"")]
         [InlineData("DexisSoftware", "\"BridgeKey\":\"DEXIS\"")]
@@ -288,6 +294,8 @@ static class ButtonsDriver {
         {
             private readonly bool _isRoot = Environment.UserName == "root";
             private readonly Process _process;
+            private readonly Process _dtxBridge;
+            private readonly string _dtxBridgeUrl;
             private WebSocket _client;
 
             public RunningAgent() : this(true)
@@ -305,6 +313,10 @@ static class ButtonsDriver {
                 }
 
                 File.WriteAllText(Path.Combine(Directory, "Pluto", "calib.ini"), "[else]\nCfg_ChamferingLength=40\n");
+                var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                listener.Start();
+                _dtxBridgeUrl = $"http://127.0.0.1:{((System.Net.IPEndPoint)listener.LocalEndpoint).Port}";
+                listener.Stop();
                 File.WriteAllText(Path.Combine(Directory, "Agent.mbx"), string.Empty);
                 WriteIni();
                 var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
@@ -321,6 +333,8 @@ static class ButtonsDriver {
                 Assert.True(WaitFor(IsPortFree, 120), "port 8844 in use");
                 if (startAgent)
                 {
+                    // The DTX Studio Bridge service runs beside the agent, on the address its INI names.
+                    _dtxBridge = Run("mono", $"\"{Path.Combine(Directory, "DtxStudioBridge.exe")}\" {_dtxBridgeUrl}/");
                     _process = Start("Acquisition Agent.exe");
                 }
             }
@@ -344,6 +358,10 @@ static class ButtonsDriver {
                 }
 
                 _process?.WaitForExit(10000);
+                if (_dtxBridge != null && !_dtxBridge.HasExited)
+                {
+                    _dtxBridge.Kill();
+                }
                 // Programs the agent started may still be closing in the folder.
                 for (var i = 0; i < 10 && System.IO.Directory.Exists(Directory); i++)
                 {
@@ -423,6 +441,7 @@ static class ButtonsDriver {
                 string correction = Path.Combine(Directory, "Correction");
                 File.WriteAllText(Path.Combine(Directory, "Acquisition Agent.ini"), string.Join("\n",
                     "[General]", "UseJoyForGeneric=True", "JoyNum=0",
+                    "[DtxStudio]", "DtxBridgeUrl=" + _dtxBridgeUrl,
                     "[Nci]", "NciLibraryPath=" + Path.Combine(Directory, "libNCI.so"),
                     "[Handy]", "HandyCorrectionFilePath=" + correction,
                     "[DCAir]", "DCAirCorrectionFilePath=" + correction,

@@ -18,10 +18,10 @@ namespace Acquisition_Agent.Wrappers.DtxStudioBridge
     public class DtxClient
     {
         /// <summary>
-        /// The service address is fixed to the local machine on port 4433, the same port
-        /// IsServiceAvailable probes.
+        /// The service address (AgentSettings.DtxBridgeUrl, by default the local machine on port
+        /// 4433), the same host and port IsServiceAvailable probes.
         /// </summary>
-        private const string Url = "http://localhost:4433";
+        private static string Url => AgentSettings.DtxBridgeUrl;
         private string _authorizationToken;
         private string _messageEndPoint;
         private DtxContracts.Device _device;
@@ -29,7 +29,7 @@ namespace Acquisition_Agent.Wrappers.DtxStudioBridge
         private bool _isReserved;
 
         /// <summary>
-        /// Checks whether DTX Studio Bridge service is available (TCP port 4433 is open).
+        /// Checks whether DTX Studio Bridge service is available (its TCP port is open).
         /// </summary>
         /// <returns>True when the service is available; otherwise, false.</returns>
         public static bool IsServiceAvailable()
@@ -40,7 +40,8 @@ namespace Acquisition_Agent.Wrappers.DtxStudioBridge
             {
                 try
                 {
-                    client.Connect("localhost", 4433);
+                    var url = new Uri(Url);
+                    client.Connect(url.Host, url.Port);
                 }
                 catch (Exception)
                 {

@@ -15,8 +15,8 @@ namespace Acquisition_Agent.Wrappers.OppWebAPI
     /// </summary>
     public class OPPWebAPIClient : IDisposable
     {
-        /// <summary>The service address, the DTX Studio service on this machine.</summary>
-        public static string Url { get; set; } = "http://localhost:4433";
+        /// <summary>The service address: the DTX Studio service on this machine.</summary>
+        private static string Url => AgentSettings.DtxBridgeUrl;
 
         private readonly HttpClient _httpClient = new HttpClient();
         private string _messageEndPoint;

@@ -1,0 +1,164 @@
+// Stand-in for the DTX Studio Bridge service: DtxStudioBridge.exe <address>, e.g.
+// http://127.0.0.1:4433/. There is no camera here. It answers the connect handshake (any
+// bearer token), lists one intraoral camera (IOCAMERA, serial DTX-STANDIN), reserves and
+// releases it, and after an acquire request reports one plain generated 640 x 480 image on the
+// long poll a second later (imageReady.notification); the image is served as PNG. Polls without
+// news answer keepAlive.notification after 20 seconds.
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Web.Script.Serialization;
+
+namespace DtxStudioBridge
+{
+    internal static class Program
+    {
+        private static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
+        private static readonly object Lock = new object();
+        private static string _address;
+        private static DateTime? _imageAt;
+        private static int _imageNumber;
+
+        private static int Main(string[] args)
+        {
+            if (args.Length != 1)
+            {
+                return 1;
+            }
+
+            _address = args[0].TrimEnd('/') + "/";
+            var listener = new HttpListener();
+            listener.Prefixes.Add(_address);
+            listener.Start();
+            while (true)
+            {
+                HttpListenerContext context = listener.GetContext();
+                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+            }
+        }
+
+        private static void Answer(HttpListenerContext context)
+        {
+            try
+            {
+                string path = context.Request.Url.AbsolutePath.Trim('/');
+                if (path.StartsWith("images/"))
+                {
+                    Send(context, "image/png", Image());
+                    return;
+                }
+
+                object answer = path == "poll" ? Poll() : Message(path, new StreamReader(context.Request.InputStream).ReadToEnd());
+                Send(context, "application/json", Encoding.UTF8.GetBytes(Json.Serialize(answer)));
+            }
+            catch (Exception exception)
+            {
+                context.Response.StatusCode = 500;
+                Send(context, "text/plain", Encoding.UTF8.GetBytes(exception.Message));
+            }
+        }
+
+        private static object Message(string path, string body)
+        {
+            dynamic request = Json.DeserializeObject(body);
+            string operation = request["message"]["operation"];
+            string contract = request["message"]["contract"];
+            object message;
+            switch (operation)
+            {
+                case "challenge.request":
+                    message = new { contract, operation = "challenge.response", returnCode = 0, challenge = Guid.NewGuid().ToString("N") };
+                    break;
+                case "connect.request":
+                    message = new { contract, operation = "connect.response", returnCode = 0, messageURL = _address + "messages" };
+                    break;
+                case "deviceList.request":
+                    message = new
+                    {
+                        contract, operation = "deviceList.response", returnCode = 0,
+                        devices = new[] { new { deviceType = "IOCAMERA", id = "iocamera-1", manufacturerName = "DTX stand-in", modelName = "Intraoral camera", serialNumber = "DTX-STANDIN" } }
+                    };
+                    break;
+                case "reserve.request":
+                    message = new { contract, operation = "reserve.response", returnCode = 0, pollURL = _address + "poll" };
+                    break;
+                case "pendingImages.request":
+                    message = new { contract, operation = "pendingImages.response", returnCode = 0, images = new object[0] };
+                    break;
+                case "acquire.request":
+                    lock (Lock)
+                    {
+                        _imageAt = DateTime.Now.AddSeconds(1);
+                    }
+
+                    message = new { contract, operation = "acquire.response", returnCode = 0 };
+                    break;
+                case "release.request":
+                    message = new { contract, operation = "release.response", returnCode = 0 };
+                    break;
+                default:
+                    message = new { contract, operation, returnCode = 1, returnMessage = "Unknown operation." };
+                    break;
+            }
+
+            return new { header = new { version = 1 }, message };
+        }
+
+        /// <summary>Waits up to 20 seconds for the acquired image.</summary>
+        private static object Poll()
+        {
+            DateTime until = DateTime.Now.AddSeconds(20);
+            while (DateTime.Now < until)
+            {
+                lock (Lock)
+                {
+                    if (_imageAt.HasValue && DateTime.Now >= _imageAt.Value)
+                    {
+                        _imageAt = null;
+                        _imageNumber++;
+                        var image = new
+                        {
+                            id = "image-" + _imageNumber, deviceId = "iocamera-1", size = new { width = 640, height = 480 },
+                            imagerPixelSpacing = new { row = 0.05, column = 0.05 }, URL = _address + $"images/{_imageNumber}.png"
+                        };
+                        return new { header = new { version = 1 }, message = new { contract = "device.iocamera", operation = "imageReady.notification", returnCode = 0, image } };
+                    }
+                }
+
+                Thread.Sleep(100);
+            }
+
+            return new { header = new { version = 1 }, message = new { contract = "device.iocamera", operation = "keepAlive.notification", returnCode = 0 } };
+        }
+
+        private static byte[] Image()
+        {
+            using (var bitmap = new Bitmap(640, 480, PixelFormat.Format24bppRgb))
+            using (var stream = new MemoryStream())
+            {
+                for (int y = 0; y < bitmap.Height; y++)
+                {
+                    for (int x = 0; x < bitmap.Width; x++)
+                    {
+                        bitmap.SetPixel(x, y, Color.FromArgb(200 - y / 4, 120 + x / 8, 110 + (x + y) / 20));
+                    }
+                }
+
+                bitmap.Save(stream, ImageFormat.Png);
+                return stream.ToArray();
+            }
+        }
+
+        private static void Send(HttpListenerContext context, string type, byte[] body)
+        {
+            context.Response.ContentType = type;
+            context.Response.ContentLength64 = body.Length;
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
+        }
+    }
+}

@@ -72,7 +72,30 @@ namespace Acquisition_Agent.Behaviors
             Device("SidexisSoftware", "/SoftwareBridge", BridgeCategories),
             Device("VatechSoftware", "/SoftwareBridge", BridgeCategories),
             Device("VixWinSoftware", "/SoftwareBridge", BridgeCategories),
-            Device("iTeroSoftware", "/SoftwareBridge", AgentCategory.ThreeDeeModel)
+            Device("iTeroSoftware", "/SoftwareBridge", AgentCategory.ThreeDeeModel),
+            Device("AgentNative", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("Acuity", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("CARINA", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("ClioPrime", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("DCAir", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("Dexis", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("Duo", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("EzSensor", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("GEM", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("GxPictureSensor", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("Handy", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("IRayPluto", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("OwandySensor", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("Schick", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("Sirona", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("VisualixEhd", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("VisualixGxs", "/IntraoralSensor", AgentCategory.DigitalSensor),
+            Device("DigeXam", "/DigitalPanCeph", AgentCategory.Panoramic, AgentCategory.Cephalometric),
+            Device("GxPicture", "/DigitalPanCeph", AgentCategory.Panoramic, AgentCategory.Cephalometric),
+            Device("Gxdp300", "/DigitalPanCeph", AgentCategory.Panoramic, AgentCategory.Cephalometric),
+            Device("Gxdp700", "/DigitalPanCeph", AgentCategory.Panoramic, AgentCategory.Cephalometric),
+            Device("Orthoralix", "/DigitalPanCeph", AgentCategory.Panoramic, AgentCategory.Cephalometric),
+            Device("Planmeca", "/DigitalPanCeph", AgentCategory.Panoramic, AgentCategory.Cephalometric)
         };
 
         /// <summary>

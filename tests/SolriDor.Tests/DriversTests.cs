@@ -42,9 +42,9 @@ namespace SolriDor.Tests
         }
 
         /// <summary>The 500 stand-in unit on this machine, once it listens.</summary>
-        private static Process StartUnit()
+        private static Process StartUnit(string address)
         {
-            Process unit = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "P500Unit.exe") + "\" 127.0.0.1 104 3000")
+            Process unit = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "P500Unit.exe") + "\" " + address + " 104 3000")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
@@ -84,8 +84,11 @@ namespace SolriDor.Tests
         [Fact]
         public void Product500WorksOnItsUnitAndReportsItsLoss()
         {
-            WriteDevice("500", "<Attribute UnitAddress=\"127.0.0.1\"/><Attribute SubnetMask=\"255.255.255.0\"/><Attribute Gateway=\"127.0.0.1\"/>");
-            Process unit = StartUnit();
+            // A loopback address of its own, so the unit's fixed port is free whatever else runs here.
+            Random random = new Random();
+            string address = "127.0." + random.Next(1, 255) + "." + random.Next(2, 255);
+            WriteDevice("500", "<Attribute UnitAddress=\"" + address + "\"/><Attribute SubnetMask=\"255.0.0.0\"/><Attribute Gateway=\"127.0.0.1\"/>");
+            Process unit = StartUnit(address);
             try
             {
                 Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("Sensor500"));

@@ -1,7 +1,5 @@
-using System;
 using System.Drawing;
 using System.Windows.Forms;
-using SolriDor.Panoramic.ControlModuleManager;
 
 namespace SolriDor.Panoramic.WinCE
 {
@@ -9,80 +7,17 @@ namespace SolriDor.Panoramic.WinCE
     /// Service page for ServiceProcedure.TestTouch: each touch is marked where it lands and its position shown.
     /// Finish tells the control module and returns to the service screen.
     /// </summary>
-    public class srvc_TouchTest_1 : UserControl, IServiceScreen
+    public class srvc_TouchTest_1 : srvc_ProcedurePage
     {
-        private Label lblTitle;
-        private Label lblStatus;
-        private PanButton panbuttonFinish;
-
-        public srvc_TouchTest_1()
+        public srvc_TouchTest_1() : base("srvc_TouchTest_1", "Touch Test", ServiceProcedure.TestTouch)
         {
-            this.SuspendLayout();
-            this.BackColor = Color.Black;
-            this.Name = "srvc_TouchTest_1";
-            this.Size = new Size(800, 480);
-
-            this.lblTitle = new Label();
-            this.lblTitle.Font = new Font("Tahoma", 16F, FontStyle.Bold);
-            this.lblTitle.ForeColor = Color.White;
-            this.lblTitle.Location = new Point(20, 10);
-            this.lblTitle.Size = new Size(600, 32);
-            this.lblTitle.Text = "Touch Test";
-
-            this.lblStatus = new Label();
-            this.lblStatus.Font = new Font("Tahoma", 14F, FontStyle.Regular);
-            this.lblStatus.ForeColor = Color.SteelBlue;
-            this.lblStatus.Location = new Point(20, 416);
-            this.lblStatus.Size = new Size(600, 52);
-
-            this.panbuttonFinish = new PanButton();
-            this.panbuttonFinish.BackColor = Color.Black;
-            this.panbuttonFinish.ForeColor = Color.White;
-            this.panbuttonFinish.Image = VTouchCommon.ImageButtonStandard;
-            this.panbuttonFinish.ImagePressed = VTouchCommon.ImageButtonStandardPressed;
-            this.panbuttonFinish.Location = new Point(660, 416);
-            this.panbuttonFinish.Name = "panbuttonFinish";
-            this.panbuttonFinish.Selected = true;
-            this.panbuttonFinish.Size = new Size(130, 52);
-            this.panbuttonFinish.Text = "Finish";
-            this.panbuttonFinish.Click += new EventHandler(this.panbuttonFinish_Click);
-
-            this.Controls.Add(this.lblTitle);
-            this.Controls.Add(this.lblStatus);
-            this.Controls.Add(this.panbuttonFinish);
             this.MouseDown += new MouseEventHandler(this.OnTouch);
-            this.ResumeLayout(false);
         }
 
         public srvc_TouchTest_1(Control parent, DockStyle style) : this()
         {
             Parent = parent;
             Dock = style;
-        }
-
-        public void StartProcedure()
-        {
-            lblStatus.Text = Translator.GetString("SERVICE_STATUS_PROC_START");
-        }
-
-        private void panbuttonFinish_Click(object sender, EventArgs e)
-        {
-            CMManager.ControlModule.SendMessage("ServiceFinishProcedure=" + ServiceProcedure.TestTouch);
-            ServiceMessageArgs args = new ServiceMessageArgs();
-            args.Command = ServiceCommand.FinishProcedure;
-            args.Procedure = ServiceProcedure.TestTouch;
-            Service.FireServiceMessage(this, args);
-        }
-
-        public void OnStmServiceMessage(object sender, StmServiceMessageArgs args)
-        {
-            lblStatus.Text = Translator.GetString(args.StmParameters.MaintenanceMessageCode);
-        }
-
-        public void OnServiceMessage(object sender, ServiceMessageArgs args)
-        {
-            if (args.Command == ServiceCommand.FinishProcedure)
-                lblStatus.Text = Translator.GetString("SERVICE_STATUS_PROC_END");
         }
 
         private void OnTouch(object sender, MouseEventArgs e)

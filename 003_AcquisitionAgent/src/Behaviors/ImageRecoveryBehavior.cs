@@ -19,11 +19,16 @@ namespace Acquisition_Agent.Behaviors
     {
         public string RecoveryPath { get; set; }
 
+        /// <summary>
+        /// The device name a BeginAcquisition must carry; SyncBehavior serves "Sync".
+        /// </summary>
+        protected virtual string DeviceName => "Recovery";
+
         protected override void BeginAcquisition(AcquisitionParameters parameters)
         {
-            if (parameters.Name == "Recovery")
+            if (parameters.Name == DeviceName)
             {
-                RunAcquisitionTask(AcquireRecoveryImages);
+                RunAcquisitionTask(AcquireImages);
             }
             else
             {
@@ -31,7 +36,7 @@ namespace Acquisition_Agent.Behaviors
             }
         }
 
-        private void AcquireRecoveryImages(AcquisitionParameters parameters, CancellationToken cancellationToken)
+        protected virtual void AcquireImages(AcquisitionParameters parameters, CancellationToken cancellationToken)
         {
             SendImages(RecoveryPath, parameters, cancellationToken, null);
         }

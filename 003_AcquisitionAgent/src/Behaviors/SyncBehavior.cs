@@ -13,19 +13,9 @@ namespace Acquisition_Agent.Behaviors
     {
         public string SyncPath { get; set; }
 
-        protected override void BeginAcquisition(AcquisitionParameters parameters)
-        {
-            if (parameters.Name == "Sync")
-            {
-                RunAcquisitionTask(AcquireOfflineImages);
-            }
-            else
-            {
-                Error(string.Format("Unknown device name: {0} in {1} BeginAcquisition.", parameters.Name, BehaviorName));
-            }
-        }
+        protected override string DeviceName => "Sync";
 
-        private void AcquireOfflineImages(AcquisitionParameters parameters, CancellationToken cancellationToken)
+        protected override void AcquireImages(AcquisitionParameters parameters, CancellationToken cancellationToken)
         {
             SendImages(SyncPath, parameters, cancellationToken, file =>
             {

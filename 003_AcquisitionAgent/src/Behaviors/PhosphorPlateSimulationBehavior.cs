@@ -11,27 +11,12 @@ namespace Acquisition_Agent.Behaviors
     /// Simulates a phosphor plate scanner on /PhosphorPlateSimulation: once armed, every plate fed
     /// in (a TriggerSimulation message, or TriggerWait without one) is scanned and sent, the
     /// matching samples taken in turn, until the acquisition is cancelled, or
-    /// after the first plate for a single acquisition.
+    /// after the first plate for a single acquisition. The TriggerSimulation flag is
+    /// RandomizedSimulationBehavior's; its own acquisition is not used here.
     /// </summary>
-    public class PhosphorPlateSimulationBehavior : AcquisitionBehavior
+    public class PhosphorPlateSimulationBehavior : RandomizedSimulationBehavior
     {
         private const int TriggerWait = 10000;
-
-        private readonly object _locker = new object();
-
-        private bool _triggerSimulation;
-
-        protected override void OnMessage(AgentMessage agentMessage)
-        {
-            base.OnMessage(agentMessage);
-            if (agentMessage.Message == AgentMessageType.TriggerSimulation)
-            {
-                lock (_locker)
-                {
-                    _triggerSimulation = true;
-                }
-            }
-        }
 
         protected override void BeginAcquisition(AcquisitionParameters parameters)
         {

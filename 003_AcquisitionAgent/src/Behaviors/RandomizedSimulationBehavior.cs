@@ -24,7 +24,7 @@ namespace Acquisition_Agent.Behaviors
 
         private const int TriggerWait = 10000;
 
-        private bool _triggerSimulation;
+        protected bool _triggerSimulation;
 
         /// <summary>
         /// A TriggerSimulation message ends the trigger wait early; the flag is shared with the
@@ -186,6 +186,6 @@ namespace Acquisition_Agent.Behaviors
         /// <summary>
         /// Guards _triggerSimulation between OnMessage and the trigger polling loop.
         /// </summary>
-        private readonly object _locker = new object();
+        protected readonly object _locker = new object();
     }
 }

@@ -21,14 +21,10 @@ namespace Agent.Tests
     /// the other.
     /// </summary>
     [Collection("Agent processes")]
-    public class AcquisitionAgentTests : IDisposable
+    public class AcquisitionAgentTests : ProgramFolderTest, IDisposable
     {
-        private readonly string _directory = Path.Combine(Path.GetTempPath(), "AcquisitionAgentTests_" + Guid.NewGuid().ToString("N"));
-        private readonly bool _isRoot = Environment.UserName == "root";
-
-        public AcquisitionAgentTests()
+        public AcquisitionAgentTests() : base("AcquisitionAgentTests")
         {
-            Directory.CreateDirectory(Path.Combine(_directory, "home"));
             // The agent's folder as built: its libraries, icon, samples and stand-in programs.
             var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
             foreach (var file in Directory.GetFiles(baseDirectory, "*", SearchOption.AllDirectories))
@@ -39,13 +35,7 @@ namespace Agent.Tests
             }
 
             File.WriteAllText(Path.Combine(_directory, "Acquisition Agent.ini"), "[General]\nEnableSimulationDevices=True\n[Devices]\nFileImport=False\n");
-            var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
-            if (_isRoot && File.Exists(xauthority))
-            {
-                File.Copy(xauthority, Path.Combine(_directory, "xauth"));
-            }
-
-            Run("chmod", $"-R a+rwX \"{_directory}\"").WaitForExit();
+            OpenFolder();
 
             // An agent of an earlier test may still be closing; a second one would not serve.
             Assert.True(WaitFor(IsPortFree, 120), "port 8844 in use");
@@ -164,30 +154,7 @@ static class PreferencesDriver {
     }
 }";
 
-        private Process StartAgent(string arguments)
-        {
-            var mono = $"mono \"{Path.Combine(_directory, "Acquisition Agent.exe")}\" {arguments}";
-            return _isRoot ? Run("setpriv", "--reuid=65534 --regid=65534 --clear-groups " + mono) : Run("sh", $"-c '{mono}'");
-        }
-
-        private Process Run(string fileName, string arguments)
-        {
-            var startInfo = new ProcessStartInfo(fileName, arguments)
-            {
-                UseShellExecute = false,
-                WorkingDirectory = _directory
-            };
-            startInfo.EnvironmentVariables["HOME"] = Path.Combine(_directory, "home");
-            startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
-            // The mutexes' lock files lie in the temp folder: one of the test's own.
-            startInfo.EnvironmentVariables["TMPDIR"] = Path.Combine(_directory, "home");
-            if (_isRoot)
-            {
-                startInfo.EnvironmentVariables["XAUTHORITY"] = Path.Combine(_directory, "xauth");
-            }
-
-            return Process.Start(startInfo);
-        }
+        private Process StartAgent(string arguments) => StartProgram("Acquisition Agent.exe", arguments);
 
         private static bool IsPortFree()
         {
@@ -205,22 +172,6 @@ static class PreferencesDriver {
             {
                 listener.Stop();
             }
-        }
-
-        private static bool WaitFor(Func<bool> condition, int seconds)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > deadline)
-                {
-                    return false;
-                }
-
-                Thread.Sleep(500);
-            }
-
-            return true;
         }
     }
 }

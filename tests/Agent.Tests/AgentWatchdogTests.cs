@@ -15,14 +15,10 @@ namespace Agent.Tests
     /// tests and the agent's own run one after the other.
     /// </summary>
     [Collection("Agent processes")]
-    public class AgentWatchdogTests : IDisposable
+    public class AgentWatchdogTests : ProgramFolderTest, IDisposable
     {
-        private readonly string _directory = Path.Combine(Path.GetTempPath(), "AgentWatchdogTests_" + Guid.NewGuid().ToString("N"));
-        private readonly bool _isRoot = Environment.UserName == "root";
-
-        public AgentWatchdogTests()
+        public AgentWatchdogTests() : base("AgentWatchdogTests")
         {
-            Directory.CreateDirectory(Path.Combine(_directory, "home"));
             foreach (var file in new[] { "Agent Watchdog.exe", "Agent.Common.dll", "BitFactory.Logging.dll", "INIFileParser.dll", "IconGreen.ico", "IconYellow.ico", "IconRed.ico" })
             {
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(_directory, file));
@@ -38,14 +34,7 @@ namespace Agent.Tests
                 " System.IO.File.WriteAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, \"started.txt\"), System.Diagnostics.Process.GetCurrentProcess().Id.ToString());" +
                 " System.Threading.Thread.Sleep(60000); } } }");
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
-
-            var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
-            if (_isRoot && File.Exists(xauthority))
-            {
-                File.Copy(xauthority, Path.Combine(_directory, "xauth"));
-            }
-
-            Run("chmod", $"-R a+rwX \"{_directory}\"").WaitForExit();
+            OpenFolder();
         }
 
         public void Dispose()
@@ -99,52 +88,13 @@ namespace Agent.Tests
             }
         }
 
-        private Process StartWatchdog(string arguments)
-        {
-            var mono = $"mono \"{Path.Combine(_directory, "Agent Watchdog.exe")}\" {arguments}";
-            return _isRoot ? Run("setpriv", "--reuid=65534 --regid=65534 --clear-groups " + mono) : Run("sh", $"-c '{mono}'");
-        }
-
-        private Process Run(string fileName, string arguments)
-        {
-            var startInfo = new ProcessStartInfo(fileName, arguments)
-            {
-                UseShellExecute = false,
-                WorkingDirectory = _directory
-            };
-            startInfo.EnvironmentVariables["HOME"] = Path.Combine(_directory, "home");
-            startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
-            // The mutexes' lock files lie in the temp folder: one of the test's own.
-            startInfo.EnvironmentVariables["TMPDIR"] = Path.Combine(_directory, "home");
-            if (_isRoot)
-            {
-                startInfo.EnvironmentVariables["XAUTHORITY"] = Path.Combine(_directory, "xauth");
-            }
-
-            return Process.Start(startInfo);
-        }
+        private Process StartWatchdog(string arguments) => StartProgram("Agent Watchdog.exe", arguments);
 
         private string ReadLog()
         {
             var home = Path.Combine(_directory, "home");
             return string.Concat(Directory.GetFiles(home, "Agent Watchdog_*.txt", SearchOption.AllDirectories)
                 .Select(path => File.ReadAllText(path)));
-        }
-
-        private static bool WaitFor(Func<bool> condition, int seconds)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > deadline)
-                {
-                    return false;
-                }
-
-                Thread.Sleep(250);
-            }
-
-            return true;
         }
     }
 }

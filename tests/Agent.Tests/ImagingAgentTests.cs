@@ -21,14 +21,12 @@ namespace Agent.Tests
     /// agent's file dialogs with the paths in pick.txt, as the user would pick them.
     /// </summary>
     [Collection("Agent processes")]
-    public class ImagingAgentTests : IDisposable
+    public class ImagingAgentTests : ProgramFolderTest, IDisposable
     {
-        private readonly string _directory = Path.Combine(Path.GetTempPath(), "ImagingAgentTests_" + Guid.NewGuid().ToString("N"));
         private readonly string _files;
-        private readonly bool _isRoot = Environment.UserName == "root";
         private readonly Process _agent;
 
-        public ImagingAgentTests()
+        public ImagingAgentTests() : base("ImagingAgentTests")
         {
             _files = Path.Combine(_directory, "files");
             var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
@@ -39,7 +37,6 @@ namespace Agent.Tests
                 File.Copy(file, target, true);
             }
 
-            Directory.CreateDirectory(Path.Combine(_directory, "home"));
             Directory.CreateDirectory(Path.Combine(_directory, "Downloads"));
             // The dialogs open in the folder of the files to pick.
             Directory.CreateDirectory(_files);
@@ -50,21 +47,13 @@ namespace Agent.Tests
                 File.Copy(Path.Combine(_directory, "SimulationImages", sample), Path.Combine(_files, Path.GetFileName(sample)));
             }
 
-            var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
-            if (_isRoot && File.Exists(xauthority))
-            {
-                File.Copy(xauthority, Path.Combine(_directory, "xauth"));
-            }
-
             var agentAssembly = new[] { "Acquisition Agent.exe", "Acquisition Agent.dll" }.Select(name => Path.Combine(_directory, name)).First(File.Exists);
             var parameters = new CompilerParameters(new[] { "System.dll", "System.Core.dll", "System.Windows.Forms.dll", agentAssembly },
                 Path.Combine(_directory, "ImportDriver.exe")) { GenerateExecutable = true };
             var results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, ImportDriver);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
-            Run("chmod", $"-R a+rwX \"{_directory}\"").WaitForExit();
-
-            var driver = $"mono \"{Path.Combine(_directory, "ImportDriver.exe")}\"";
-            _agent = _isRoot ? Run("setpriv", "--reuid=65534 --regid=65534 --clear-groups " + driver) : Run("sh", $"-c '{driver}'");
+            OpenFolder();
+            _agent = StartProgram("ImportDriver.exe", string.Empty);
         }
 
         public void Dispose()
@@ -194,22 +183,5 @@ static class ImportDriver {
         Application.Run(mainForm);
     }
 }";
-
-        private Process Run(string fileName, string arguments)
-        {
-            var startInfo = new ProcessStartInfo(fileName, arguments)
-            {
-                UseShellExecute = false,
-                WorkingDirectory = _directory
-            };
-            startInfo.EnvironmentVariables["HOME"] = Path.Combine(_directory, "home");
-            startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
-            if (_isRoot)
-            {
-                startInfo.EnvironmentVariables["XAUTHORITY"] = Path.Combine(_directory, "xauth");
-            }
-
-            return Process.Start(startInfo);
-        }
     }
 }

@@ -6,7 +6,7 @@ using System.Threading;
 namespace Agent.Tests
 {
     /// <summary>
-    /// What AcquisitionAgentTests and AgentWatchdogTests share: a folder of the test's own with
+    /// What AcquisitionAgentTests, AgentWatchdogTests and ImagingAgentTests share: a folder of the test's own with
     /// its home (also the temp folder, where the mutexes' lock files lie), and its programs run
     /// under Mono, as nobody when root (whom Mono counts as SYSTEM).
     /// </summary>

@@ -264,7 +264,7 @@ namespace SolriDor.Tests
         /// A sensor on the bench: a capture gives, 100 ms later, a 6 x 4 image whose pixel (x, y)
         /// is 1000 (x + 6 y); kV, mA and PROJECTION read as 70, 7 and PA.
         /// </summary>
-        private class BenchSensor : DeviceBase
+        private class BenchSensor : IdleTestDevice
         {
             public override event DeviceMessageHandler DeviceMessageEvent;
 
@@ -297,21 +297,6 @@ namespace SolriDor.Tests
                 Send(new DeviceMessage { Command = "GETPARAM", ParamName = param, ParamValue = value });
                 return CommandResult.SUCCESS;
             }
-
-            public override bool ConfigurationRead(string fileName) { return true; }
-            public override void ConfigurationSave(string fileName) { }
-            public override void HeartbeatEventHandler() { }
-            public override CommandResult DeviceStatus() { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceCaptureClose() { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceGet(ImageMode picMode) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceCaptureCancel() { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceParameterSet(string param, string value) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceReset() { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceSetResolution(Resolution res) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceSetSaturatedPixelValue(float spv) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceConfigure(object owner) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceConfigureSensors(object owner) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceOpen() { return CommandResult.SUCCESS; }
         }
     }
 }

@@ -17,20 +17,10 @@ namespace SolriDor.Tests
     /// do not run at the same time.
     /// </summary>
     [Collection("MelraviaData")]
-    public class CommonTests : IDisposable
+    public class CommonTests : MelraviaDataTest
     {
-        private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "melravia-common-" + Guid.NewGuid().ToString("N"));
-
-        public CommonTests()
+        public CommonTests() : base("common")
         {
-            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, dataDirectory);
-            Directory.CreateDirectory(Path.Combine(dataDirectory, "Devices"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
-            Directory.Delete(dataDirectory, true);
         }
 
         [Fact]

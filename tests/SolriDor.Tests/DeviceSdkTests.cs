@@ -13,20 +13,10 @@ namespace SolriDor.Tests
     /// selection errors, through MelraviaLibrary and the Win32 wrapper.
     /// </summary>
     [Collection("MelraviaData")]
-    public class DeviceSdkTests : IDisposable
+    public class DeviceSdkTests : MelraviaDataTest
     {
-        private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "melravia-sdk-" + Guid.NewGuid().ToString("N"));
-
-        public DeviceSdkTests()
+        public DeviceSdkTests() : base("sdk")
         {
-            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, dataDirectory);
-            Directory.CreateDirectory(Path.Combine(dataDirectory, "Devices"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
-            Directory.Delete(dataDirectory, true);
         }
 
         private void PlaceDevice(string fileName, string deviceAttributes)

@@ -14,20 +14,10 @@ namespace SolriDor.Tests
     /// of PFImage, and the rules the filters rest on.
     /// </summary>
     [Collection("MelraviaData")]
-    public class FiltersTests : IDisposable
+    public class FiltersTests : MelraviaDataTest
     {
-        private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "melravia-filters-" + Guid.NewGuid().ToString("N"));
-
-        public FiltersTests()
+        public FiltersTests() : base("filters")
         {
-            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, dataDirectory);
-            Directory.CreateDirectory(Path.Combine(dataDirectory, "Devices"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
-            Directory.Delete(dataDirectory, true);
         }
 
         /// <summary>A 16-bit image whose rows are padded to whole dwords (width 7: 8 pixels a row).</summary>

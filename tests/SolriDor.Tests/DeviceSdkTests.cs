@@ -13,20 +13,10 @@ namespace SolriDor.Tests
     /// selection errors, through MelraviaLibrary and the Win32 wrapper.
     /// </summary>
     [Collection("MelraviaData")]
-    public class DeviceSdkTests : IDisposable
+    public class DeviceSdkTests : MelraviaDataTest
     {
-        private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "melravia-sdk-" + Guid.NewGuid().ToString("N"));
-
-        public DeviceSdkTests()
+        public DeviceSdkTests() : base("sdk")
         {
-            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, dataDirectory);
-            Directory.CreateDirectory(Path.Combine(dataDirectory, "Devices"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
-            Directory.Delete(dataDirectory, true);
         }
 
         private void PlaceDevice(string fileName, string deviceAttributes)
@@ -110,28 +100,13 @@ namespace SolriDor.Tests
         }
 
         /// <summary>A device class for the factory: it records what it was asked to read.</summary>
-        public class ProductTestDevice : DeviceBase
+        public class ProductTestDevice : IdleTestDevice
         {
             public string ReadFrom;
 
             public ProductTestDevice(string xmlFileName) : base(xmlFileName) { }
 
             public override bool ConfigurationRead(string fileName) { ReadFrom = fileName; return true; }
-            public override void ConfigurationSave(string fileName) { }
-            public override void HeartbeatEventHandler() { }
-            public override CommandResult DeviceStatus() { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceCaptureClose() { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceCapture(ImageMode picMode) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceGet(ImageMode picMode) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceCaptureCancel() { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceParameterSet(string param, string value) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceParameterGet(string param) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceReset() { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceSetResolution(Resolution res) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceSetSaturatedPixelValue(float spv) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceConfigure(object owner) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceConfigureSensors(object owner) { return CommandResult.SUCCESS; }
-            public override CommandResult DeviceOpen() { return CommandResult.SUCCESS; }
         }
     }
 }

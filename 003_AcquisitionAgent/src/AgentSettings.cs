@@ -269,6 +269,39 @@ namespace Acquisition_Agent
             set { WritePropertyValue("DtxBridgeUrl", value); }
         }
 
+        /// <summary>
+        /// The J. Morita i-Dixel service, on this machine.
+        /// </summary>
+        [SettingSection("JMorita")]
+        [SettingDefault("http://localhost:8077/idixel")]
+        public static string IDixelServiceUrl
+        {
+            get { return (string) ReadPropertyValue("IDixelServiceUrl"); }
+            set { WritePropertyValue("IDixelServiceUrl", value); }
+        }
+
+        /// <summary>
+        /// The Vatech EzBridge service, on this machine.
+        /// </summary>
+        [SettingSection("Vatech")]
+        [SettingDefault("http://localhost:8099/ezbridge")]
+        public static string EzBridgeServiceUrl
+        {
+            get { return (string) ReadPropertyValue("EzBridgeServiceUrl"); }
+            set { WritePropertyValue("EzBridgeServiceUrl", value); }
+        }
+
+        /// <summary>
+        /// The EzBridge program; empty for its place under Program Files (x86)\VATECH\EzBridge.
+        /// </summary>
+        [SettingSection("Vatech")]
+        [SettingDefault("")]
+        public static string EzBridgePath
+        {
+            get { return (string) ReadPropertyValue("EzBridgePath"); }
+            set { WritePropertyValue("EzBridgePath", value); }
+        }
+
         [SettingSection("Dexis")]
         [SettingDefault("")]
         public static string DexisApplicationPath

@@ -155,6 +155,7 @@ static class ButtonsDriver {
         [InlineData("RomexisSoftware", "\"BridgeKey\":\"1000\"")]
         [InlineData("DexisSoftware", "\"BridgeKey\":\"DEXIS\"")]
         [InlineData("SidexisSoftware", "\"BridgeKey\":\"")]
+        [InlineData("JMoritaSoftware", "\"BridgeKey\":\"IDX1\"")]
         public void SoftwareBridgeImportsTheProgramsNewImage(string program, string bridgeKey)
         {
             var answers = Acquire("/SoftwareBridge", program, "DigitalSensor");
@@ -294,8 +295,8 @@ static class ButtonsDriver {
         {
             private readonly bool _isRoot = Environment.UserName == "root";
             private readonly Process _process;
-            private readonly Process _dtxBridge;
-            private readonly string _dtxBridgeUrl;
+            private readonly List<Process> _services = new List<Process>();
+            private readonly string _dtxBridgeUrl = LoopbackUrl(), _iDixelUrl = LoopbackUrl() + "/idixel";
             private WebSocket _client;
 
             public RunningAgent() : this(true)
@@ -313,10 +314,6 @@ static class ButtonsDriver {
                 }
 
                 File.WriteAllText(Path.Combine(Directory, "Pluto", "calib.ini"), "[else]\nCfg_ChamferingLength=40\n");
-                var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-                listener.Start();
-                _dtxBridgeUrl = $"http://127.0.0.1:{((System.Net.IPEndPoint)listener.LocalEndpoint).Port}";
-                listener.Stop();
                 File.WriteAllText(Path.Combine(Directory, "Agent.mbx"), string.Empty);
                 WriteIni();
                 var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
@@ -333,8 +330,9 @@ static class ButtonsDriver {
                 Assert.True(WaitFor(IsPortFree, 120), "port 8844 in use");
                 if (startAgent)
                 {
-                    // The DTX Studio Bridge service runs beside the agent, on the address its INI names.
-                    _dtxBridge = Run("mono", $"\"{Path.Combine(Directory, "DtxStudioBridge.exe")}\" {_dtxBridgeUrl}/");
+                    // The vendor services run beside the agent, on the addresses its INI names.
+                    _services.Add(Run("mono", $"\"{Path.Combine(Directory, "DtxStudioBridge.exe")}\" {_dtxBridgeUrl}/"));
+                    _services.Add(Run("mono", $"\"{Path.Combine(Directory, "IDixelService.exe")}\" {_iDixelUrl}/"));
                     _process = Start("Acquisition Agent.exe");
                 }
             }
@@ -358,9 +356,9 @@ static class ButtonsDriver {
                 }
 
                 _process?.WaitForExit(10000);
-                if (_dtxBridge != null && !_dtxBridge.HasExited)
+                foreach (var service in _services.Where(s => !s.HasExited))
                 {
-                    _dtxBridge.Kill();
+                    service.Kill();
                 }
                 // Programs the agent started may still be closing in the folder.
                 for (var i = 0; i < 10 && System.IO.Directory.Exists(Directory); i++)
@@ -421,6 +419,15 @@ static class ButtonsDriver {
                 return message;
             }
 
+            private static string LoopbackUrl()
+            {
+                var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                listener.Start();
+                var url = $"http://127.0.0.1:{((System.Net.IPEndPoint)listener.LocalEndpoint).Port}";
+                listener.Stop();
+                return url;
+            }
+
             private static bool IsPortFree()
             {
                 try
@@ -442,6 +449,7 @@ static class ButtonsDriver {
                 File.WriteAllText(Path.Combine(Directory, "Acquisition Agent.ini"), string.Join("\n",
                     "[General]", "UseJoyForGeneric=True", "JoyNum=0",
                     "[DtxStudio]", "DtxBridgeUrl=" + _dtxBridgeUrl,
+                    "[JMorita]", "IDixelServiceUrl=" + _iDixelUrl,
                     "[Nci]", "NciLibraryPath=" + Path.Combine(Directory, "libNCI.so"),
                     "[Handy]", "HandyCorrectionFilePath=" + correction,
                     "[DCAir]", "DCAirCorrectionFilePath=" + correction,

@@ -34,8 +34,8 @@ namespace Acquisition_Agent.Wrappers.IDixel
             public string ExportFolder { get; set; }
         }
 
-        /// <summary>The i-Dixel service address (on this machine).</summary>
-        public static string ServiceUrl { get; set; } = "http://localhost:8077/idixel";
+        /// <summary>The i-Dixel service address (AgentSettings.IDixelServiceUrl, on this machine).</summary>
+        private static string ServiceUrl => AgentSettings.IDixelServiceUrl.TrimEnd('/');
 
         public static string ImageFolderPath => Path.Combine(Path.GetTempPath(), "IDixelImages");
 

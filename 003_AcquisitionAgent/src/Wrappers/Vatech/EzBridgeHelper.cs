@@ -37,10 +37,13 @@ namespace Acquisition_Agent.Wrappers.Vatech
             public EzBridgeImageResult Image { get; set; }
         }
 
-        public static string ServiceUrl { get; set; } = "http://localhost:8099/ezbridge";
+        /// <summary>The EzBridge service address (AgentSettings.EzBridgeServiceUrl, on this machine).</summary>
+        private static string ServiceUrl => AgentSettings.EzBridgeServiceUrl.TrimEnd('/');
 
-        public static string ExecutablePath { get; set; } =
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "VATECH", "EzBridge", "EzBridge.exe");
+        /// <summary>The EzBridge program (AgentSettings.EzBridgePath, else its place under Program Files).</summary>
+        private static string ExecutablePath => string.IsNullOrEmpty(AgentSettings.EzBridgePath)
+            ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), "VATECH", "EzBridge", "EzBridge.exe")
+            : AgentSettings.EzBridgePath;
 
         public static void CreatePatient(AcquisitionParameters parameters, CancellationToken cancellationToken)
         {

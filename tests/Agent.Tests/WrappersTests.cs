@@ -156,6 +156,7 @@ static class ButtonsDriver {
         [InlineData("DexisSoftware", "\"BridgeKey\":\"DEXIS\"")]
         [InlineData("SidexisSoftware", "\"BridgeKey\":\"")]
         [InlineData("JMoritaSoftware", "\"BridgeKey\":\"IDX1\"")]
+        [InlineData("VatechSoftware", ".png\"")]
         public void SoftwareBridgeImportsTheProgramsNewImage(string program, string bridgeKey)
         {
             var answers = Acquire("/SoftwareBridge", program, "DigitalSensor");
@@ -296,7 +297,7 @@ static class ButtonsDriver {
             private readonly bool _isRoot = Environment.UserName == "root";
             private readonly Process _process;
             private readonly List<Process> _services = new List<Process>();
-            private readonly string _dtxBridgeUrl = LoopbackUrl(), _iDixelUrl = LoopbackUrl() + "/idixel";
+            private readonly string _dtxBridgeUrl = LoopbackUrl(), _iDixelUrl = LoopbackUrl() + "/idixel", _ezBridgeUrl = LoopbackUrl() + "/ezbridge";
             private WebSocket _client;
 
             public RunningAgent() : this(true)
@@ -333,6 +334,7 @@ static class ButtonsDriver {
                     // The vendor services run beside the agent, on the addresses its INI names.
                     _services.Add(Run("mono", $"\"{Path.Combine(Directory, "DtxStudioBridge.exe")}\" {_dtxBridgeUrl}/"));
                     _services.Add(Run("mono", $"\"{Path.Combine(Directory, "IDixelService.exe")}\" {_iDixelUrl}/"));
+                    _services.Add(Start("EzBridge.exe", $"--service {_ezBridgeUrl}/"));
                     _process = Start("Acquisition Agent.exe");
                 }
             }
@@ -340,10 +342,10 @@ static class ButtonsDriver {
             public string Directory { get; }
 
             /// <summary>Runs a program of the folder under Mono, as nobody when root.</summary>
-            public Process Start(string program)
+            public Process Start(string program, string arguments = "")
             {
                 Run("chmod", $"-R a+rwX \"{Directory}\"").WaitForExit();
-                var mono = $"mono \"{Path.Combine(Directory, program)}\"";
+                var mono = $"mono \"{Path.Combine(Directory, program)}\" {arguments}";
                 return _isRoot ? Run("setpriv", "--reuid=65534 --regid=65534 --clear-groups " + mono) : Run("sh", $"-c '{mono}'");
             }
 
@@ -450,6 +452,7 @@ static class ButtonsDriver {
                     "[General]", "UseJoyForGeneric=True", "JoyNum=0",
                     "[DtxStudio]", "DtxBridgeUrl=" + _dtxBridgeUrl,
                     "[JMorita]", "IDixelServiceUrl=" + _iDixelUrl,
+                    "[Vatech]", "EzBridgeServiceUrl=" + _ezBridgeUrl, "EzBridgePath=" + Path.Combine(Directory, "EzBridge.exe"),
                     "[Nci]", "NciLibraryPath=" + Path.Combine(Directory, "libNCI.so"),
                     "[Handy]", "HandyCorrectionFilePath=" + correction,
                     "[DCAir]", "DCAirCorrectionFilePath=" + correction,

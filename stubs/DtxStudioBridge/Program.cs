@@ -4,10 +4,19 @@
 // releases it, and after an acquire request reports one plain generated 640 x 480 image on the
 // long poll a second later (imageReady.notification); the image is served as PNG. Polls without
 // news answer keepAlive.notification after 20 seconds.
+// The OPP patient operations on the same message address: updatePatient.request selects the
+// patient (created with createIfMissing, else returnCode 2 for an unknown one; noted in
+// DtxPatients.txt beside this program), images.request lists the patient's images,
+// ctData.request and surfaces.request list no scans (no CT unit or scanner here),
+// acquire.request of the "acquisition" contract adds one image to the patient a second later,
+// and viewImage.request opens one of the patient's images (noted in DtxPatients.txt; returnCode 2
+// for an image the patient does not have).
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -19,6 +28,8 @@ namespace DtxStudioBridge
     {
         private static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
         private static readonly object Lock = new object();
+        private static readonly Dictionary<string, List<string>> PatientImages = new Dictionary<string, List<string>>();
+        private static readonly string PatientLog = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DtxPatients.txt");
         private static string _address;
         private static DateTime? _imageAt;
         private static int _imageNumber;
@@ -68,6 +79,11 @@ namespace DtxStudioBridge
             string operation = request["message"]["operation"];
             string contract = request["message"]["contract"];
             object message;
+            if (contract == "patient" || contract == "acquisition" || contract == "viewer")
+            {
+                return new { header = new { version = 1 }, message = PatientMessage(request["message"]) };
+            }
+
             switch (operation)
             {
                 case "challenge.request":
@@ -106,6 +122,59 @@ namespace DtxStudioBridge
             }
 
             return new { header = new { version = 1 }, message };
+        }
+
+        /// <summary>The OPP web API operations, on the patients' images kept here.</summary>
+        private static object PatientMessage(Dictionary<string, object> request)
+        {
+            string contract = (string)request["contract"], operation = (string)request["operation"], response = operation.Replace(".request", ".response");
+            var patient = request.ContainsKey("patient") ? (Dictionary<string, object>)request["patient"] : null;
+            string patientId = (string)(patient != null ? patient["id"] : request["patientId"]);
+            lock (Lock)
+            {
+                if (!PatientImages.ContainsKey(patientId ?? string.Empty))
+                {
+                    if (operation != "updatePatient.request" || !(bool)request["createIfMissing"])
+                    {
+                        return new { contract, operation = response, returnCode = 2, returnMessage = "Unknown patient." };
+                    }
+
+                    PatientImages[patientId] = new List<string>();
+                }
+
+                List<string> images = PatientImages[patientId];
+                switch (operation)
+                {
+                    case "updatePatient.request":
+                        File.AppendAllText(PatientLog, $"{patientId}|{patient["lastName"]}|{patient["firstName"]}|{patient["birthdate"]}\n");
+                        return new { contract, operation = response, returnCode = 0 };
+                    case "images.request":
+                        return new { contract, operation = response, returnCode = 0, images = images.Select(id => new { id, URL = _address + $"images/{id}.png", toothNumbers = new int[0] }).ToArray() };
+                    case "ctData.request":
+                    case "surfaces.request":
+                        return new { contract, operation = response, returnCode = 0, scans = new object[0] };
+                    case "acquire.request":
+                        ThreadPool.QueueUserWorkItem(_ =>
+                        {
+                            Thread.Sleep(1000);
+                            lock (Lock)
+                            {
+                                images.Add("opp-" + ++_imageNumber);
+                            }
+                        });
+                        return new { contract, operation = response, returnCode = 0 };
+                    case "viewImage.request":
+                        if (!images.Contains((string)request["imageId"]))
+                        {
+                            return new { contract, operation = response, returnCode = 2, returnMessage = "Unknown image." };
+                        }
+
+                        File.AppendAllText(PatientLog, $"{patientId}|view|{request["imageId"]}\n");
+                        return new { contract, operation = response, returnCode = 0 };
+                    default:
+                        return new { contract, operation = response, returnCode = 1, returnMessage = "Unknown operation." };
+                }
+            }
         }
 
         /// <summary>Waits up to 20 seconds for the acquired image.</summary>

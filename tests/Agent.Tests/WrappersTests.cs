@@ -157,6 +157,7 @@ static class ButtonsDriver {
         [InlineData("SidexisSoftware", "\"BridgeKey\":\"")]
         [InlineData("JMoritaSoftware", "\"BridgeKey\":\"IDX1\"")]
         [InlineData("VatechSoftware", ".png\"")]
+        [InlineData("DtxStudioSoftware", "\"BridgeKey\":\"opp-")]
         public void SoftwareBridgeImportsTheProgramsNewImage(string program, string bridgeKey)
         {
             var answers = Acquire("/SoftwareBridge", program, "DigitalSensor");

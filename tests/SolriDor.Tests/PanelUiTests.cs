@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using SolriDor.Common;
 using SolriDor.Panoramic.ControlModuleManager;
 using SolriDor.Panoramic.Stm;
 using SolriDor.Panoramic.WinCE;
@@ -29,8 +31,12 @@ namespace SolriDor.Tests
         public readonly List<string> ToStm = new List<string>();
         private readonly Thread ui;
 
+        private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "melravia-panel-" + Guid.NewGuid().ToString("N"));
+
         public PanelFixture()
         {
+            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, dataDirectory);
+            Directory.CreateDirectory(dataDirectory);
             PanoramicConfiguration.InitializeDefaultConfiguration();
             PanoramicConfiguration.PanCommProperties.ControlModulePort = 43000 + Process.GetCurrentProcess().Id % 1000;
             Cm = new CMManager();
@@ -103,10 +109,12 @@ namespace SolriDor.Tests
             Do(() => Form.Close());
             ui.Join(20000);
             Panel.Dispose();
+            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
+            Directory.Delete(dataDirectory, true);
         }
     }
 
-    [Collection("Panoramic")]
+    [Collection("MelraviaData")]
     public class PanelUiTests : IClassFixture<PanelFixture>
     {
         private readonly PanelFixture p;

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using SolriDor.Common;
 using SolriDor.Panoramic.ControlModuleManager;
 using SolriDor.Panoramic.Rtc;
 using SolriDor.Panoramic.Stm;
@@ -19,7 +21,7 @@ namespace SolriDor.Tests
     /// control-module manager (010), whose panel handlers the test sets as 011's FormMain does;
     /// the sensor side is played by the test.
     /// </summary>
-    [Collection("Panoramic")]
+    [Collection("MelraviaData")]
     public class PanoramicTests : IDisposable
     {
         /// <summary>Plays one side (sensor or control module) of the state machine.</summary>
@@ -44,8 +46,12 @@ namespace SolriDor.Tests
         /// <summary>Commands the panel handler got from the control-module manager.</summary>
         private readonly List<object> panel = new List<object>();
 
+        private readonly string dataDirectory = Path.Combine(Path.GetTempPath(), "melravia-pan-" + Guid.NewGuid().ToString("N"));
+
         public PanoramicTests()
         {
+            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, dataDirectory);
+            Directory.CreateDirectory(dataDirectory);
             PanoramicConfiguration.InitializeDefaultConfiguration();
             PanoramicConfiguration.ReadConfiguration();
             // A second loopback address for the controller: the link binds the same port on all
@@ -104,6 +110,8 @@ namespace SolriDor.Tests
             cm.TerminateManager(done);
             done.WaitOne(10000, false);
             controller.Dispose();
+            Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
+            Directory.Delete(dataDirectory, true);
         }
 
         private void Sensor(StmSensorState state)

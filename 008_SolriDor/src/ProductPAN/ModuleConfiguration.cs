@@ -271,7 +271,7 @@ namespace SolriDor.ProductPAN
                 // XmlDocument.Save overwrites the whole file. It throws if the Melravia folder
                 // under common application data does not exist; that exception is swallowed, so
                 // nothing is saved and the caller is not told.
-                doc.Save(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString() + @"\Melravia\controlmodule.config");
+                doc.Save(Path.Combine(Common.Rules.MelraviaDirectory, "controlmodule.config"));
             }
             catch
             {
@@ -293,7 +293,7 @@ namespace SolriDor.ProductPAN
                 string filename = "";
 
                 // Must be the same path that Save writes to.
-                filename = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString() + @"\Melravia\controlmodule.config";
+                filename = Path.Combine(Common.Rules.MelraviaDirectory, "controlmodule.config");
 
                 // With no file, every setting keeps its field initializer or the value last set in
                 // memory.

@@ -26,10 +26,11 @@ namespace SolriDor.ProductPAN
         {
             get
             {
-                // The device file is in the machine-wide common application data folder. On
+                // The device file is in the Melravia data folder (MELRAVIA_DATA, else common
+                // application data). On
                 // Windows this usually resolves to something like
                 // C:\ProgramData\Melravia\Panoramic.device.
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Melravia", "Panoramic.device");
+                return Path.Combine(Common.Rules.MelraviaDirectory, "Panoramic.device");
             }
         }
 
@@ -42,7 +43,7 @@ namespace SolriDor.ProductPAN
             {
                 // The registration file is in a subfolder of the same common application data
                 // folder, separate from the device file.
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Melravia", "VantageTrust", "VantageTrust.xml");
+                return Path.Combine(Common.Rules.MelraviaDirectory, "VantageTrust", "VantageTrust.xml");
             }
         }
 

@@ -1051,7 +1051,7 @@ namespace SolriDor.ProductPAN
 
                 // The same path is rebuilt in Load. Changing one without the other makes settings
                 // save but never load back.
-                doc.Save(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString() + "\\Melravia\\Vantage\\VantageTouch.config");
+                doc.Save(Path.Combine(Common.Rules.MelraviaDirectory, "Vantage", "VantageTouch.config"));
             }
             catch
             {
@@ -1072,7 +1072,7 @@ namespace SolriDor.ProductPAN
                 // This path must stay identical to the one built in Save. CommonApplicationData is
                 // shared by all users, so one file holds the settings for every account on the
                 // machine.
-                vantageTouchConfiFilePath = System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData).ToString() + "\\Melravia\\Vantage\\VantageTouch.config";
+                vantageTouchConfiFilePath = Path.Combine(Common.Rules.MelraviaDirectory, "Vantage", "VantageTouch.config");
                 if (File.Exists(vantageTouchConfiFilePath))
                 {
                     // MoveToContent puts the reader on ModuleConfiguration, and each Read then

@@ -18,11 +18,8 @@ namespace Acquisition_Agent.Behaviors
     /// (the files' paths here, as /Share's ShareImage takes them) or "VolumeNotCached".
     /// "ClearCache" empties a temporary cache and answers "CacheCleared".
     /// </summary>
-    public class CacheBehavior : LoggedBehavior
+    public class CacheBehavior : VolumeFilesBehavior
     {
-        private ShareImage _pendingVolume;
-        private readonly List<byte[]> _pendingFiles = new List<byte[]>();
-
         public static string CachePath { get; set; }
 
         public static bool IsTemporaryCache { get; set; }
@@ -32,14 +29,15 @@ namespace Acquisition_Agent.Behaviors
             switch (agentMessage.Message)
             {
                 case "CacheVolume":
-                    _pendingVolume = MessageBroker.Deserialize<ShareImage>(agentMessage.Data);
-                    _pendingFiles.Clear();
-                    if (_pendingVolume?.VolumePaths == null || _pendingVolume.VolumePaths.Length == 0 || string.IsNullOrEmpty(_pendingVolume.ImagePath))
+                    var volume = MessageBroker.Deserialize<ShareImage>(agentMessage.Data);
+                    if (volume?.VolumePaths == null || volume.VolumePaths.Length == 0 || string.IsNullOrEmpty(volume.ImagePath))
                     {
-                        _pendingVolume = null;
+                        ExpectVolumeFiles(null);
                         Error($"CacheVolume in {BehaviorName} names no volume.");
+                        break;
                     }
 
+                    ExpectVolumeFiles(volume);
                     break;
                 case "GetCachedVolume":
                     SendCachedVolume(MessageBroker.Deserialize<ShareImage>(agentMessage.Data)?.ImagePath);
@@ -64,22 +62,8 @@ namespace Acquisition_Agent.Behaviors
             }
         }
 
-        protected override void OnBinary(byte[] data)
+        protected override void OnVolumeFiles(ShareImage volume, byte[][] files)
         {
-            if (_pendingVolume == null)
-            {
-                base.OnBinary(data);
-                return;
-            }
-
-            _pendingFiles.Add(data);
-            if (_pendingFiles.Count < _pendingVolume.VolumePaths.Length)
-            {
-                return;
-            }
-
-            var volume = _pendingVolume;
-            _pendingVolume = null;
             var directory = VolumeDirectory(volume.ImagePath);
             if (Directory.Exists(directory))
             {
@@ -87,12 +71,11 @@ namespace Acquisition_Agent.Behaviors
             }
 
             Directory.CreateDirectory(directory);
-            for (var i = 0; i < _pendingFiles.Count; i++)
+            for (var i = 0; i < files.Length; i++)
             {
-                File.WriteAllBytes(Path.Combine(directory, Path.GetFileName(volume.VolumePaths[i])), _pendingFiles[i]);
+                File.WriteAllBytes(Path.Combine(directory, Path.GetFileName(volume.VolumePaths[i])), files[i]);
             }
 
-            _pendingFiles.Clear();
             SendCachedVolume(volume.ImagePath);
         }
 

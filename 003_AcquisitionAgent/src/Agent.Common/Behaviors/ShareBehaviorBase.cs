@@ -13,11 +13,8 @@ namespace Agent.Common.Behaviors
     /// it, one binary frame each in the order of VolumePaths; they are stored under SharePath (a
     /// single file at its top, several in a folder named after ImagePath) before ShareImage runs.
     /// </summary>
-    public abstract class ShareBehaviorBase : LoggedBehavior
+    public abstract class ShareBehaviorBase : VolumeFilesBehavior
     {
-        private ShareImage _pendingShareImage;
-        private readonly List<byte[]> _pendingFiles = new List<byte[]>();
-
         public string SharePath { get; set; }
 
         protected override void OnMessage(AgentMessage agentMessage)
@@ -41,29 +38,14 @@ namespace Agent.Common.Behaviors
                         return;
                     }
 
-                    _pendingShareImage = shareImage;
-                    _pendingFiles.Clear();
+                    ExpectVolumeFiles(shareImage);
                     break;
             }
         }
 
-        protected override void OnBinary(byte[] data)
+        protected override void OnVolumeFiles(ShareImage shareImage, byte[][] files)
         {
-            if (_pendingShareImage == null)
-            {
-                base.OnBinary(data);
-                return;
-            }
-
-            _pendingFiles.Add(data);
-            if (_pendingFiles.Count < _pendingShareImage.VolumePaths.Length)
-            {
-                return;
-            }
-
-            var shareImage = _pendingShareImage;
-            _pendingShareImage = null;
-            StoreVolume(shareImage);
+            StoreVolume(shareImage, files);
             ShareImage(shareImage);
         }
 
@@ -71,10 +53,10 @@ namespace Agent.Common.Behaviors
 
         protected abstract void ShareImage(ShareImage shareImage);
 
-        private void StoreVolume(ShareImage shareImage)
+        private void StoreVolume(ShareImage shareImage, byte[][] files)
         {
             var directory = SharePath;
-            if (_pendingFiles.Count > 1)
+            if (files.Length > 1)
             {
                 var name = Path.GetFileNameWithoutExtension(shareImage.ImagePath ?? string.Empty);
                 directory = Path.Combine(SharePath, string.IsNullOrEmpty(name) ? Guid.NewGuid().ToString("N") : name);
@@ -86,14 +68,12 @@ namespace Agent.Common.Behaviors
             }
 
             Directory.CreateDirectory(directory);
-            for (var i = 0; i < _pendingFiles.Count; i++)
+            for (var i = 0; i < files.Length; i++)
             {
                 var path = Path.Combine(directory, Path.GetFileName(shareImage.VolumePaths[i]));
-                File.WriteAllBytes(path, _pendingFiles[i]);
+                File.WriteAllBytes(path, files[i]);
                 shareImage.VolumePaths[i] = path;
             }
-
-            _pendingFiles.Clear();
         }
     }
 }

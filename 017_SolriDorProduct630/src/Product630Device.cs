@@ -2114,6 +2114,7 @@ namespace SolriDor.Product630
 
                 if (result)
                 {
+                    DevMsg.Status = Status;
                     // m_deviceMessageHandler is not checked for null here. A
                     // NullReferenceException is caught below and reported as a failed get.
                     foreach (DeviceMessageHandler h in m_deviceMessageHandler.GetInvocationList())

@@ -226,8 +226,8 @@ namespace SolriDor.Tests
         private void ToAcquisitionSetup()
         {
             Assert.True(WaitFor(StmDriverState.Safe));
-            // The panel reports its start-up done (011's name for the state machine's Init_Done).
-            cm.OnSignalToStm(StmControlModuleState.CmInitializedSoftDone);
+            // The panel reports its connection (011's name for the state machine's Init_Done).
+            cm.OnSignalToStm(StmControlModuleState.CmInitializedConnected);
             // The controller's idle makes the state machine open the sensor.
             Assert.True(WaitForCommand(sensor.Received, StmCommandToSensor.Open), "sensor got " + string.Join(",", sensor.Received));
             Assert.True(WaitFor(StmDriverState.AcquisitionSetup, () => Sensor(StmSensorState.Open)), Describe());

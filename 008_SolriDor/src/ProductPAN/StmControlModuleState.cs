@@ -61,7 +61,7 @@ namespace SolriDor.ProductPAN
         Finished = 48,
         Front = 49,
         Init = CmConnected,
-        Init_Done = CmInitializedSoftDone,
+        Init_Done = CmInitializedConnected,
         Init_Error = 50,
         Init_Idle = 51,
         MotorError = 52,

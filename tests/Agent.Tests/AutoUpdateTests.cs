@@ -35,7 +35,7 @@ namespace Agent.Tests
                 });
 
                 Assert.Equal(expected, AutoUpdate.PerformCurrentAutoUpdateCheck($"http://127.0.0.1:{port}/updates"));
-                serve.Wait();
+                Assert.True(serve.Wait(30000), "the update check asked nothing");
             }
         }
     }

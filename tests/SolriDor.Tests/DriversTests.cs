@@ -49,7 +49,7 @@ namespace SolriDor.Tests
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             });
-            unit.StandardOutput.ReadLine();
+            Assert.True(unit.StandardOutput.ReadLineAsync().Wait(30000), "unit not listening");
             return unit;
         }
 

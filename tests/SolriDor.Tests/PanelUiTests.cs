@@ -45,7 +45,7 @@ namespace SolriDor.Tests
             ui = new Thread(() => { Form = new FormMain(); IntPtr handle = Form.Handle; ready.Set(); Application.Run(Form); });
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
-            ready.WaitOne();
+            Assert.True(ready.WaitOne(60000), "panel form not created");
             Cm.RunManager();
             Panel = new ControlPanelStandIn(new IPEndPoint(IPAddress.Loopback, PanComm.ControlModulePort));
             Assert.True(WaitFor(() => Panel.Received.Any(m => m.StartsWith("$StartupSynchronize"))), "panel not synchronized");
@@ -61,7 +61,9 @@ namespace SolriDor.Tests
 
         public void Do(Action action)
         {
-            Form.Invoke(action);
+            IAsyncResult done = Form.BeginInvoke(action);
+            Assert.True(done.AsyncWaitHandle.WaitOne(60000), "panel UI thread busy");
+            Form.EndInvoke(done);
         }
 
         /// <summary>Runs a control's private handler (e.g. btnClose_Click) on the UI thread.</summary>

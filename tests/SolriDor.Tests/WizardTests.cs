@@ -159,6 +159,7 @@ namespace SolriDor.Tests
             wizard.Mpse.UnitAddress = "127.0.0.1";
             while (wizard.CurrentPage.Name != "AddNew_StepFinal")
             {
+                Assert.True(pages.Count < 40, string.Join(",", pages));
                 pages.Add(wizard.CurrentPage.Name);
                 if (wizard.CurrentPage.Name == "PageNetworkProperties_1")
                 {

@@ -1,7 +1,11 @@
 // Stand-in for DirectShowLib (DirectShow COM binding). No DirectShow exists here: it offers one
-// plain video input device, "Stand-in Camera", whose renderer hands out a generated RGB frame as a
-// DIB. Only the types and members the Acquisition Agent calls are declared.
+// plain video input device, "Stand-in Camera" (a capture and a preview pin, no still pin), whose
+// renderer hands out a generated RGB frame as a DIB; the graph connects and disconnects pins.
+// Only the types and members the Acquisition Agent calls are declared. Its objects are COM
+// objects to the runtime, as DirectShow's are, so that Marshal.ReleaseComObject takes them (see
+// ComObject).
 using System;
+using System.Linq;
 using System.Runtime.InteropServices;
 
 namespace DirectShowLib
@@ -173,6 +177,37 @@ namespace DirectShowLib
     public interface IBasicVideo { int GetCurrentImage(ref int pBufferSize, IntPtr pDIBImage); }
     public interface ISpecifyPropertyPages { int GetPages(out DsCAUUID pPages); }
 
+    /// <summary>
+    /// DirectShow's objects are COM objects, and the agent hands them to Marshal.ReleaseComObject,
+    /// which takes only objects the runtime counts as COM objects: those of a class derived from a
+    /// ComImport class. Each class below derives from it through StandInObject and gets its COM
+    /// identity (a plain IUnknown) from the creation callback its static constructor registers
+    /// through ComIdentity.Register; its members stay the managed ones.
+    /// </summary>
+    [ComImport, Guid("ca092df0-bbf5-492c-a89f-5c42ea6a4466")]
+    public class ComObject
+    {
+    }
+
+    /// <summary>The one class that calls ComObject's constructor (Mono warns once when it does).</summary>
+    public abstract class StandInObject : ComObject
+    {
+    }
+
+    internal static class ComIdentity
+    {
+        /// <summary>Called from a class's static constructor: its objects get a plain IUnknown.</summary>
+        internal static void Register()
+        {
+            ExtensibleClassFactory.RegisterObjectCreationCallback(aggregator => Marshal.GetIUnknownForObject(new Identity()));
+        }
+
+        [ComVisible(true)]
+        public class Identity
+        {
+        }
+    }
+
     /// <summary>Moniker of a device; binding it gives the device's capture filter.</summary>
     public class DsMoniker
     {
@@ -181,7 +216,7 @@ namespace DirectShowLib
 
         public void BindToObject(object pbc, object pmkToLeft, ref Guid riidResult, out object ppvResult)
         {
-            ppvResult = new StandInFilter(_name);
+            ppvResult = new StandInFilter(_name, (PinDirection.Output, PinCategory.Capture), (PinDirection.Output, PinCategory.Preview));
         }
     }
 
@@ -200,33 +235,151 @@ namespace DirectShowLib
         public void Dispose() { }
     }
 
-    /// <summary>A filter with no pins: the capture filter, decoders and renderers of the stand-in.</summary>
-    public class StandInFilter : IBaseFilter
+    /// <summary>A pin of a stand-in filter: its direction, category and the pin it is connected to.</summary>
+    public class StandInPin : StandInObject, IPin
     {
-        public string Name { get; }
-        public StandInFilter(string name) { Name = name; }
+        public const int VFW_E_NOT_CONNECTED = unchecked((int)0x80040209);
 
-        public int EnumPins(out IEnumPins ppEnum)
+        static StandInPin() => ComIdentity.Register();
+
+        internal StandInPin(StandInFilter filter, PinDirection direction, Guid category, string name)
         {
-            ppEnum = new NoPins();
-            return 0;
+            Filter = filter;
+            Direction = direction;
+            Category = category;
+            Name = name;
         }
 
-        private class NoPins : IEnumPins
+        internal StandInFilter Filter { get; }
+        internal PinDirection Direction { get; }
+        internal Guid Category { get; }
+        internal string Name { get; }
+        internal StandInPin Connected { get; set; }
+
+        public int ConnectedTo(out IPin ppPin)
         {
-            public int Next(int cPins, IPin[] ppPins, IntPtr pcFetched) => 1;
-            public int Reset() => 0;
+            ppPin = Connected;
+            return Connected == null ? VFW_E_NOT_CONNECTED : 0;
+        }
+
+        public int QueryPinInfo(out PinInfo pInfo)
+        {
+            pInfo = new PinInfo { filter = Filter, dir = Direction, name = Name };
+            return 0;
         }
     }
 
-    public class FilterGraph : IFilterGraph2, IMediaControl, IMediaEventEx
+    /// <summary>
+    /// The capture filter, decoders and renderers of the stand-in: a name and pins, by default one
+    /// input and one output.
+    /// </summary>
+    public class StandInFilter : StandInObject, IBaseFilter
     {
+        static StandInFilter() => ComIdentity.Register();
+
+        public StandInFilter(string name) : this(name, (PinDirection.Input, Guid.Empty), (PinDirection.Output, Guid.Empty)) { }
+
+        public StandInFilter(string name, params (PinDirection Direction, Guid Category)[] pins)
+        {
+            Name = name;
+            Pins = pins.Select((pin, i) => new StandInPin(this, pin.Direction, pin.Category, pin.Direction + " " + i)).ToArray();
+        }
+
+        public string Name { get; }
+        internal StandInPin[] Pins { get; }
+
+        public int EnumPins(out IEnumPins ppEnum)
+        {
+            ppEnum = new PinEnumerator(Pins);
+            return 0;
+        }
+
+        private class PinEnumerator : StandInObject, IEnumPins
+        {
+            static PinEnumerator() => ComIdentity.Register();
+
+            private readonly StandInPin[] _pins;
+            private int _next;
+
+            public PinEnumerator(StandInPin[] pins) { _pins = pins; }
+
+            /// <summary>Hands out the next pins; 1 (S_FALSE) when fewer than asked for were left.</summary>
+            public int Next(int cPins, IPin[] ppPins, IntPtr pcFetched)
+            {
+                int fetched = 0;
+                for (; fetched < cPins && _next < _pins.Length; fetched++)
+                {
+                    ppPins[fetched] = _pins[_next++];
+                }
+
+                if (pcFetched != IntPtr.Zero)
+                {
+                    Marshal.WriteInt32(pcFetched, fetched);
+                }
+
+                return fetched == cPins ? 0 : 1;
+            }
+
+            public int Reset()
+            {
+                _next = 0;
+                return 0;
+            }
+        }
+    }
+
+    /// <summary>The graph: connects an output pin to a free input pin, and runs, pauses and stops.</summary>
+    public class FilterGraph : StandInObject, IFilterGraph2, IMediaControl, IMediaEventEx
+    {
+        public const int VFW_E_ALREADY_CONNECTED = unchecked((int)0x80040204);
+        public const int VFW_E_INVALID_DIRECTION = unchecked((int)0x80040208);
+
+        static FilterGraph() => ComIdentity.Register();
+
         private FilterState _state;
 
         public int AddFilter(IBaseFilter pFilter, string pName) => 0;
-        public int RemoveFilter(IBaseFilter pFilter) => 0;
-        public int Disconnect(IPin ppin) => 0;
-        public int Connect(IPin ppinOut, IPin ppinIn) => ppinOut == null || ppinIn == null ? DsError.E_POINTER : 0;
+
+        /// <summary>Removing a filter disconnects its pins.</summary>
+        public int RemoveFilter(IBaseFilter pFilter)
+        {
+            foreach (var pin in ((StandInFilter)pFilter).Pins.Where(pin => pin.Connected != null))
+            {
+                pin.Connected.Connected = null;
+                pin.Connected = null;
+            }
+
+            return 0;
+        }
+
+        public int Disconnect(IPin ppin)
+        {
+            ((StandInPin)ppin).Connected = null;
+            return 0;
+        }
+
+        public int Connect(IPin ppinOut, IPin ppinIn)
+        {
+            if (!(ppinOut is StandInPin output) || !(ppinIn is StandInPin input))
+            {
+                return DsError.E_POINTER;
+            }
+
+            if (output.Direction != PinDirection.Output || input.Direction != PinDirection.Input)
+            {
+                return VFW_E_INVALID_DIRECTION;
+            }
+
+            if (output.Connected != null || input.Connected != null)
+            {
+                return VFW_E_ALREADY_CONNECTED;
+            }
+
+            output.Connected = input;
+            input.Connected = output;
+            return 0;
+        }
+
         public int Run() { _state = FilterState.Running; return 0; }
         public int Pause() { _state = FilterState.Paused; return 0; }
         public int Stop() { _state = FilterState.Stopped; return 0; }
@@ -243,8 +396,10 @@ namespace DirectShowLib
         public int SetNotifyWindow(IntPtr hwnd, int lMsg, IntPtr lInstanceData) => 0;
     }
 
-    public class CaptureGraphBuilder2 : ICaptureGraphBuilder2
+    public class CaptureGraphBuilder2 : StandInObject, ICaptureGraphBuilder2
     {
+        static CaptureGraphBuilder2() => ComIdentity.Register();
+
         public int SetFiltergraph(IGraphBuilder pfg) => 0;
 
         public int FindInterface(Guid pCategory, Guid pType, IBaseFilter pbf, Guid riid, out object ppint)
@@ -258,23 +413,50 @@ namespace DirectShowLib
 
     public class SampleGrabber : StandInFilter, ISampleGrabber
     {
+        static SampleGrabber() => ComIdentity.Register();
+
         public SampleGrabber() : base("Sample Grabber") { }
         public int SetMediaType(AMMediaType pmt) => 0;
         public int GetConnectedMediaType(AMMediaType pmt) => DsError.E_NOINTERFACE;
         public int SetCallback(ISampleGrabberCB pCallback, int whichMethodToCallback) => 0;
     }
 
-    public class SmartTee : StandInFilter { public SmartTee() : base("Smart Tee") { } }
-    public class AVIDec : StandInFilter { public AVIDec() : base("AVI Decompressor") { } }
-    public class Colour : StandInFilter { public Colour() : base("Color Space Converter") { } }
-    public class NullRenderer : StandInFilter { public NullRenderer() : base("Null Renderer") { } }
+    public class SmartTee : StandInFilter
+    {
+        static SmartTee() => ComIdentity.Register();
+
+        public SmartTee() : base("Smart Tee", (PinDirection.Input, Guid.Empty), (PinDirection.Output, PinCategory.Capture), (PinDirection.Output, PinCategory.Preview)) { }
+    }
+
+    public class AVIDec : StandInFilter
+    {
+        static AVIDec() => ComIdentity.Register();
+
+        public AVIDec() : base("AVI Decompressor") { }
+    }
+
+    public class Colour : StandInFilter
+    {
+        static Colour() => ComIdentity.Register();
+
+        public Colour() : base("Color Space Converter") { }
+    }
+
+    public class NullRenderer : StandInFilter
+    {
+        static NullRenderer() => ComIdentity.Register();
+
+        public NullRenderer() : base("Null Renderer", (PinDirection.Input, Guid.Empty)) { }
+    }
 
     /// <summary>Renderer whose current image is a generated 640x480 RGB24 gradient as a packed DIB.</summary>
     public class VideoMixingRenderer : StandInFilter, IVideoWindow, IBasicVideo
     {
         private const int Width = 640, Height = 480;
 
-        public VideoMixingRenderer() : base("Video Renderer") { }
+        static VideoMixingRenderer() => ComIdentity.Register();
+
+        public VideoMixingRenderer() : base("Video Renderer", (PinDirection.Input, Guid.Empty)) { }
 
         public int put_Owner(IntPtr owner) => 0;
         public int put_Visible(OABool visible) => 0;
@@ -318,7 +500,10 @@ namespace DirectShowLib
         }
     }
 
-    public class VideoMixingRenderer9 : VideoMixingRenderer { }
+    public class VideoMixingRenderer9 : VideoMixingRenderer
+    {
+        static VideoMixingRenderer9() => ComIdentity.Register();
+    }
 
     public class DsROTEntry : IDisposable
     {
@@ -328,8 +513,11 @@ namespace DirectShowLib
 
     public static class DsFindPin
     {
-        public static IPin ByCategory(IBaseFilter vSource, Guid pinCategory, int iIndex) => null;
-        public static IPin ByDirection(IBaseFilter vSource, PinDirection vDir, int iIndex) => null;
+        public static IPin ByCategory(IBaseFilter vSource, Guid pinCategory, int iIndex) =>
+            ((StandInFilter)vSource).Pins.Where(pin => pin.Category == pinCategory).ElementAtOrDefault(iIndex);
+
+        public static IPin ByDirection(IBaseFilter vSource, PinDirection vDir, int iIndex) =>
+            ((StandInFilter)vSource).Pins.Where(pin => pin.Direction == vDir).ElementAtOrDefault(iIndex);
     }
 
     public static class DsError

@@ -1,6 +1,6 @@
 /* Stand-in for the joystick calls of winmm.dll. There is no joystick here: one joystick (id 0)
-   is attached whose button 1 is pressed from one second after the first query until a second
-   and a half, then released; its position stays centred. joyGetPos returns 0 (JOYERR_NOERROR),
+   is attached whose button 1 is pressed from one second after the first query (the first since
+   the joysticks were last counted) until a second and a half, then released; its position stays centred. joyGetPos returns 0 (JOYERR_NOERROR),
    or 167 (JOYERR_UNPLUGGED) for another id. */
 #include <stdint.h>
 #include <time.h>
@@ -14,7 +14,11 @@ typedef struct { uint32_t wXpos, wYpos, wZpos, wButtons; } JOYINFO;
 static struct timespec firstQuery;
 static int queried;
 
-uint32_t joyGetNumDevs(void) { return 1; }
+uint32_t joyGetNumDevs(void)
+{
+    queried = 0;
+    return 1;
+}
 
 uint32_t joyGetPos(int joyId, JOYINFO *info)
 {

@@ -80,6 +80,27 @@ static class ButtonsDriver {
     }
 
     /// <summary>
+    /// A generic camera's button when the agent is set to the still pin driver and not to a
+    /// joystick; its own agent, as the setting is read at start. The still pin setting also makes
+    /// the alternate buttons the default, so button one comes as ButtonThree.
+    /// </summary>
+    [Collection("Vendor settings dialogs")]
+    public class StillPinButtonTests
+    {
+        [Fact]
+        public void GenericIntraoralCameraReportsTheStillPinButton()
+        {
+            using (var agent = new WrappersTests.RunningAgent(true, "UseStillForGeneric=True"))
+            {
+                var received = agent.Connect("/IntraoralCamera");
+                agent.Send("BeginAcquisition", new AcquisitionParameters { Name = "GenericIntraoralCamera", Category = "IntraoralCamera" });
+
+                Assert.Equal("ButtonThree", WrappersTests.RunningAgent.Next(received).Message);
+            }
+        }
+    }
+
+    /// <summary>
     /// The device and program endpoints of the running agent (port 8844) against the stand-ins
     /// in stubs/, through a WebSocket client as the browser uses them. The agent runs from a
     /// folder of its own, as nobody when root, with an INI that points the vendor settings into
@@ -136,13 +157,55 @@ static class ButtonsDriver {
             Assert.Contains("\"SourceName\":\"Stand-in Scanner\"", answers[3].Data);
         }
 
-        [Fact]
-        public void IntraoralCameraReportsTheJoystickButton()
+        [Theory]
+        [InlineData("GenericIntraoralCamera")]
+        [InlineData("DexisDexcam3")]
+        [InlineData("SoProActeon")]
+        [InlineData("DigitalDocIris")]
+        public void IntraoralCameraReportsTheCameraButton(string camera)
         {
             var received = _agent.Connect("/IntraoralCamera");
-            _agent.Send("BeginAcquisition", new AcquisitionParameters { Name = "GenericIntraoralCamera", Category = "IntraoralCamera" });
+            _agent.Send("BeginAcquisition", new AcquisitionParameters { Name = camera, Category = "IntraoralCamera" });
 
             Assert.Equal("ButtonOne", RunningAgent.Next(received).Message);
+        }
+
+        [Fact]
+        public void IntraoralCameraTunesTheCameraItWasNamed()
+        {
+            var received = _agent.Connect("/IntraoralCamera");
+            _agent.Send("BeginAcquisition", new AcquisitionParameters { Name = "Stand-in Camera", Category = "IntraoralCamera" });
+            _agent.Send("TuneCamera", null);
+
+            Assert.Equal("TuningComplete", RunningAgent.Next(received).Message);
+        }
+
+        [Fact]
+        public void LegacyCaptureDialogCapturesTheFrozenFrame()
+        {
+            var received = _agent.Connect("/LegacyIntraoralCamera");
+            _agent.Send("BeginAcquisition", new AcquisitionParameters { Name = "LegacyCaptureDevice", Category = "IntraoralCamera", IsSingleAcquisition = true });
+            var answers = new List<AgentMessage> { RunningAgent.Next(received), RunningAgent.Next(received) };
+            Assert.Equal("Armed", answers[1].Message);
+
+            // F freezes the video, a second F captures the frozen frame.
+            using (var xdotool = Process.Start(new ProcessStartInfo("xdotool", "search --sync --onlyvisible --name \"Legacy Video Capture - Stand-in Camera\" "
+                + "windowfocus --sync key --delay 500 f f") { UseShellExecute = false }))
+            {
+                if (!xdotool.WaitForExit(30000))
+                {
+                    xdotool.Kill();
+                    Assert.Fail("capture dialog not shown");
+                }
+            }
+
+            do
+            {
+                answers.Add(RunningAgent.Next(received));
+            }
+            while (answers.Last().Message != "Completed" && answers.Last().Message != "Error");
+
+            AssertImageAcquired(answers, null);
         }
 
         [Fact]
@@ -306,7 +369,7 @@ static class ButtonsDriver {
             }
 
             /// <summary>Prepares the agent's folder, and starts the agent when asked.</summary>
-            internal RunningAgent(bool startAgent)
+            internal RunningAgent(bool startAgent, string cameraButton = "UseJoyForGeneric=True")
             {
                 Directory = Path.Combine(Path.GetTempPath(), "WrappersTests_" + Guid.NewGuid().ToString("N"));
                 CopyFolder(AppDomain.CurrentDomain.BaseDirectory, Directory);
@@ -317,7 +380,7 @@ static class ButtonsDriver {
 
                 File.WriteAllText(Path.Combine(Directory, "Pluto", "calib.ini"), "[else]\nCfg_ChamferingLength=40\n");
                 File.WriteAllText(Path.Combine(Directory, "Agent.mbx"), string.Empty);
-                WriteIni();
+                WriteIni(cameraButton);
                 var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
                 if (_isRoot && File.Exists(xauthority))
                 {
@@ -446,11 +509,11 @@ static class ButtonsDriver {
                 }
             }
 
-            private void WriteIni()
+            private void WriteIni(string cameraButton)
             {
                 string correction = Path.Combine(Directory, "Correction");
                 File.WriteAllText(Path.Combine(Directory, "Acquisition Agent.ini"), string.Join("\n",
-                    "[General]", "UseJoyForGeneric=True", "JoyNum=0",
+                    "[General]", cameraButton, "JoyNum=0",
                     "[DtxStudio]", "DtxBridgeUrl=" + _dtxBridgeUrl,
                     "[JMorita]", "IDixelServiceUrl=" + _iDixelUrl,
                     "[Vatech]", "EzBridgeServiceUrl=" + _ezBridgeUrl, "EzBridgePath=" + Path.Combine(Directory, "EzBridge.exe"),

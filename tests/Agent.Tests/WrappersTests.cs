@@ -35,20 +35,32 @@ namespace Agent.Tests
         [Fact]
         public void EachVendorSettingsButtonOpensItsDialog()
         {
+            Assert.Equal("CDR Properties|DSD Setup|DSD Setup|XDR Sensor Settings|iTero Settings|e2v Sensor Settings", RunDriver(ButtonsDriver));
+        }
+
+        /// <summary>Builds the driver program in a prepared agent folder, runs it and returns what it wrote.</summary>
+        internal static string RunDriver(string source)
+        {
             using (var agent = new WrappersTests.RunningAgent(false))
             {
                 var parameters = new CompilerParameters(new[] { "System.dll", "System.Core.dll", "System.Windows.Forms.dll",
-                    Path.Combine(agent.Directory, "Acquisition Agent.exe") }, Path.Combine(agent.Directory, "ButtonsDriver.exe"))
+                    Path.Combine(agent.Directory, "Acquisition Agent.exe") }, Path.Combine(agent.Directory, "Driver.exe"))
                 {
                     GenerateExecutable = true
                 };
-                var results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, ButtonsDriver);
+                var results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source);
                 Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
 
-                Assert.True(agent.Start("ButtonsDriver.exe").WaitForExit(120000), "dialogs still open");
+                using (var driver = agent.Start("Driver.exe"))
+                {
+                    if (!driver.WaitForExit(120000))
+                    {
+                        driver.Kill();
+                        Assert.Fail("dialogs still open");
+                    }
+                }
 
-                Assert.Equal("CDR Properties|DSD Setup|DSD Setup|XDR Sensor Settings|iTero Settings|e2v Sensor Settings",
-                    File.ReadAllText(Path.Combine(agent.Directory, "driver.txt")));
+                return File.ReadAllText(Path.Combine(agent.Directory, "driver.txt"));
             }
         }
 
@@ -74,6 +86,39 @@ static class ButtonsDriver {
             dialog.BeginInvoke(new Action(button.PerformClick));
         };
         mainForm.Shown += (s, e) => timer.Start();
+        Application.Run(mainForm);
+    }
+}";
+    }
+
+    /// <summary>
+    /// The TWAIN sources that Preferences lists, from the helper's enumeration: a small program
+    /// beside the agent opens Preferences over the agent's own MainForm and notes the sources of
+    /// the TWAIN tab.
+    /// </summary>
+    [Collection("Vendor settings dialogs")]
+    public class TwainPreferencesTests
+    {
+        [Fact]
+        public void PreferencesListTheSourcesTheHelperEnumerates()
+        {
+            Assert.Equal("Stand-in Scanner", VendorSettingsButtonsTests.RunDriver(SourcesDriver));
+        }
+
+        private const string SourcesDriver = @"
+using System; using System.IO; using System.Linq; using System.Windows.Forms; using Acquisition_Agent;
+static class SourcesDriver {
+    static void Main() {
+        var mainForm = new MainForm(false);
+        typeof(Program).GetProperty(""MainForm"").SetValue(null, mainForm);
+        mainForm.Shown += (s, e) => {
+            var dialog = new PreferencesDialog();
+            dialog.Show();
+            var sources = (ComboBox)dialog.Controls.Find(""comboBoxTwainDeviceCategories"", true).Single();
+            File.WriteAllText(Path.Combine(Application.StartupPath, ""driver.txt""), string.Join(""|"", sources.Items.Cast<object>()));
+            dialog.Close();
+            mainForm.Close();
+        };
         Application.Run(mainForm);
     }
 }";

@@ -189,7 +189,10 @@ namespace DirectShowLib
     {
     }
 
-    /// <summary>The one class that calls ComObject's constructor (Mono warns once when it does).</summary>
+    /// <summary>
+    /// The one class that calls ComObject's constructor. Mono prints a harmless warning once when it
+    /// compiles that call ("cant resolve internal call to DirectShowLib.ComObject::.ctor").
+    /// </summary>
     public abstract class StandInObject : ComObject
     {
     }

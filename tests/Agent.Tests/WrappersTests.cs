@@ -35,20 +35,32 @@ namespace Agent.Tests
         [Fact]
         public void EachVendorSettingsButtonOpensItsDialog()
         {
+            Assert.Equal("CDR Properties|DSD Setup|DSD Setup|XDR Sensor Settings|iTero Settings|e2v Sensor Settings", RunDriver(ButtonsDriver));
+        }
+
+        /// <summary>Builds the driver program in a prepared agent folder, runs it and returns what it wrote.</summary>
+        internal static string RunDriver(string source)
+        {
             using (var agent = new WrappersTests.RunningAgent(false))
             {
                 var parameters = new CompilerParameters(new[] { "System.dll", "System.Core.dll", "System.Windows.Forms.dll",
-                    Path.Combine(agent.Directory, "Acquisition Agent.exe") }, Path.Combine(agent.Directory, "ButtonsDriver.exe"))
+                    Path.Combine(agent.Directory, "Acquisition Agent.exe") }, Path.Combine(agent.Directory, "Driver.exe"))
                 {
                     GenerateExecutable = true
                 };
-                var results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, ButtonsDriver);
+                var results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source);
                 Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
 
-                Assert.True(agent.Start("ButtonsDriver.exe").WaitForExit(120000), "dialogs still open");
+                using (var driver = agent.Start("Driver.exe"))
+                {
+                    if (!driver.WaitForExit(120000))
+                    {
+                        driver.Kill();
+                        Assert.Fail("dialogs still open");
+                    }
+                }
 
-                Assert.Equal("CDR Properties|DSD Setup|DSD Setup|XDR Sensor Settings|iTero Settings|e2v Sensor Settings",
-                    File.ReadAllText(Path.Combine(agent.Directory, "driver.txt")));
+                return File.ReadAllText(Path.Combine(agent.Directory, "driver.txt"));
             }
         }
 
@@ -77,6 +89,60 @@ static class ButtonsDriver {
         Application.Run(mainForm);
     }
 }";
+    }
+
+    /// <summary>
+    /// The TWAIN sources that Preferences lists, from the helper's enumeration: a small program
+    /// beside the agent opens Preferences over the agent's own MainForm and notes the sources of
+    /// the TWAIN tab.
+    /// </summary>
+    [Collection("Vendor settings dialogs")]
+    public class TwainPreferencesTests
+    {
+        [Fact]
+        public void PreferencesListTheSourcesTheHelperEnumerates()
+        {
+            Assert.Equal("Stand-in Scanner", VendorSettingsButtonsTests.RunDriver(SourcesDriver));
+        }
+
+        private const string SourcesDriver = @"
+using System; using System.IO; using System.Linq; using System.Windows.Forms; using Acquisition_Agent;
+static class SourcesDriver {
+    static void Main() {
+        var mainForm = new MainForm(false);
+        typeof(Program).GetProperty(""MainForm"").SetValue(null, mainForm);
+        mainForm.Shown += (s, e) => {
+            var dialog = new PreferencesDialog();
+            dialog.Show();
+            var sources = (ComboBox)dialog.Controls.Find(""comboBoxTwainDeviceCategories"", true).Single();
+            File.WriteAllText(Path.Combine(Application.StartupPath, ""driver.txt""), string.Join(""|"", sources.Items.Cast<object>()));
+            dialog.Close();
+            mainForm.Close();
+        };
+        Application.Run(mainForm);
+    }
+}";
+    }
+
+    /// <summary>
+    /// A generic camera's button when the agent is set to the still pin driver and not to a
+    /// joystick; its own agent, as the setting is read at start. The still pin setting also makes
+    /// the alternate buttons the default, so button one comes as ButtonThree.
+    /// </summary>
+    [Collection("Vendor settings dialogs")]
+    public class StillPinButtonTests
+    {
+        [Fact]
+        public void GenericIntraoralCameraReportsTheStillPinButton()
+        {
+            using (var agent = new WrappersTests.RunningAgent(true, "UseStillForGeneric=True"))
+            {
+                var received = agent.Connect("/IntraoralCamera");
+                agent.Send("BeginAcquisition", new AcquisitionParameters { Name = "GenericIntraoralCamera", Category = "IntraoralCamera" });
+
+                Assert.Equal("ButtonThree", WrappersTests.RunningAgent.Next(received).Message);
+            }
+        }
     }
 
     /// <summary>
@@ -136,13 +202,55 @@ static class ButtonsDriver {
             Assert.Contains("\"SourceName\":\"Stand-in Scanner\"", answers[3].Data);
         }
 
-        [Fact]
-        public void IntraoralCameraReportsTheJoystickButton()
+        [Theory]
+        [InlineData("GenericIntraoralCamera")]
+        [InlineData("DexisDexcam3")]
+        [InlineData("SoProActeon")]
+        [InlineData("DigitalDocIris")]
+        public void IntraoralCameraReportsTheCameraButton(string camera)
         {
             var received = _agent.Connect("/IntraoralCamera");
-            _agent.Send("BeginAcquisition", new AcquisitionParameters { Name = "GenericIntraoralCamera", Category = "IntraoralCamera" });
+            _agent.Send("BeginAcquisition", new AcquisitionParameters { Name = camera, Category = "IntraoralCamera" });
 
             Assert.Equal("ButtonOne", RunningAgent.Next(received).Message);
+        }
+
+        [Fact]
+        public void IntraoralCameraTunesTheCameraItWasNamed()
+        {
+            var received = _agent.Connect("/IntraoralCamera");
+            _agent.Send("BeginAcquisition", new AcquisitionParameters { Name = "Stand-in Camera", Category = "IntraoralCamera" });
+            _agent.Send("TuneCamera", null);
+
+            Assert.Equal("TuningComplete", RunningAgent.Next(received).Message);
+        }
+
+        [Fact]
+        public void LegacyCaptureDialogCapturesTheFrozenFrame()
+        {
+            var received = _agent.Connect("/LegacyIntraoralCamera");
+            _agent.Send("BeginAcquisition", new AcquisitionParameters { Name = "LegacyCaptureDevice", Category = "IntraoralCamera", IsSingleAcquisition = true });
+            var answers = new List<AgentMessage> { RunningAgent.Next(received), RunningAgent.Next(received) };
+            Assert.Equal("Armed", answers[1].Message);
+
+            // F freezes the video, a second F captures the frozen frame.
+            using (var xdotool = Process.Start(new ProcessStartInfo("xdotool", "search --sync --onlyvisible --name \"Legacy Video Capture - Stand-in Camera\" "
+                + "windowfocus --sync key --delay 500 f f") { UseShellExecute = false }))
+            {
+                if (!xdotool.WaitForExit(30000))
+                {
+                    xdotool.Kill();
+                    Assert.Fail("capture dialog not shown");
+                }
+            }
+
+            do
+            {
+                answers.Add(RunningAgent.Next(received));
+            }
+            while (answers.Last().Message != "Completed" && answers.Last().Message != "Error");
+
+            AssertImageAcquired(answers, null);
         }
 
         [Fact]
@@ -306,7 +414,7 @@ static class ButtonsDriver {
             }
 
             /// <summary>Prepares the agent's folder, and starts the agent when asked.</summary>
-            internal RunningAgent(bool startAgent)
+            internal RunningAgent(bool startAgent, string cameraButton = "UseJoyForGeneric=True")
             {
                 Directory = Path.Combine(Path.GetTempPath(), "WrappersTests_" + Guid.NewGuid().ToString("N"));
                 CopyFolder(AppDomain.CurrentDomain.BaseDirectory, Directory);
@@ -317,7 +425,7 @@ static class ButtonsDriver {
 
                 File.WriteAllText(Path.Combine(Directory, "Pluto", "calib.ini"), "[else]\nCfg_ChamferingLength=40\n");
                 File.WriteAllText(Path.Combine(Directory, "Agent.mbx"), string.Empty);
-                WriteIni();
+                WriteIni(cameraButton);
                 var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
                 if (_isRoot && File.Exists(xauthority))
                 {
@@ -446,11 +554,11 @@ static class ButtonsDriver {
                 }
             }
 
-            private void WriteIni()
+            private void WriteIni(string cameraButton)
             {
                 string correction = Path.Combine(Directory, "Correction");
                 File.WriteAllText(Path.Combine(Directory, "Acquisition Agent.ini"), string.Join("\n",
-                    "[General]", "UseJoyForGeneric=True", "JoyNum=0",
+                    "[General]", cameraButton, "JoyNum=0",
                     "[DtxStudio]", "DtxBridgeUrl=" + _dtxBridgeUrl,
                     "[JMorita]", "IDixelServiceUrl=" + _iDixelUrl,
                     "[Vatech]", "EzBridgeServiceUrl=" + _ezBridgeUrl, "EzBridgePath=" + Path.Combine(Directory, "EzBridge.exe"),

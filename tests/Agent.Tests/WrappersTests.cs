@@ -232,6 +232,9 @@ static class ButtonsDriver {
         [InlineData("Sirona", "SIRONA-STANDIN")]
         [InlineData("Schick", "CDR-STANDIN")]
         [InlineData("GxPictureSensor", "STANDIN-1")]
+        [InlineData("CARINA", "BAE-STANDIN")]
+        [InlineData("EzSensor", "EZS-STANDIN")]
+        [InlineData("Acuity", null)]
         public void IntraoralSensorTakesOneExposure(string device, string serialNumber)
         {
             var answers = Acquire("/IntraoralSensor", device, "DigitalSensor");
@@ -244,6 +247,15 @@ static class ButtonsDriver {
             }
 
             AssertImageAcquired(answers, serialNumber);
+        }
+
+        [Fact]
+        public void DexisSensorIsRefusedWithoutALicence()
+        {
+            var answer = Acquire("/IntraoralSensor", "Dexis", "DigitalSensor").Single();
+
+            Assert.Equal("Error", answer.Message);
+            Assert.Contains("Dexis sensor Initialize failed. Code: -2", answer.Data);
         }
 
         [Theory]
@@ -456,8 +468,9 @@ static class ButtonsDriver {
                     "[Vatech]", "EzBridgeServiceUrl=" + _ezBridgeUrl, "EzBridgePath=" + Path.Combine(Directory, "EzBridge.exe"),
                     "[Nci]", "NciLibraryPath=" + Path.Combine(Directory, "libNCI.so"),
                     "[Handy]", "HandyCorrectionFilePath=" + correction,
+                    "[Acuity]", "AcuityConfigDirectory=" + correction,
                     "[DCAir]", "DCAirCorrectionFilePath=" + correction,
-                    "[Dexis]", "DexisCorrectionFilePath=" + correction, "DexisApplicationPath=" + Directory, "DexisImagesPath=" + Path.Combine(Directory, "Images"),
+                    "[Dexis]", "DexisCorrectionFilePath=" + correction, "CarinaCorrectionFilePath=" + correction, "DexisApplicationPath=" + Directory, "DexisImagesPath=" + Path.Combine(Directory, "Images"),
                     "[IRayPluto]", "IRayPlutoWorkDirectory=" + Path.Combine(Directory, "Pluto"),
                     "[Sidexis]", "SidexisPath=" + Directory, "SlidaMailboxPath=" + Directory, "SlidaMailboxFile=Slida.mbx",
                     "AgentMailboxPath=" + Directory, "AgentMailboxFile=Agent.mbx",

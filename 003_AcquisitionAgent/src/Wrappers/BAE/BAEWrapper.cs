@@ -280,7 +280,12 @@ public class BAEWrapper : NativeWindow
         // runs.
         var result = fiAPI_Exit();
         CheckXrayReturn(result, nameof(fiAPI_Exit));
-        DestroyHandle();
+        // Mono's X11 driver destroys only the windows of controls; there the window is released
+        // from this wrapper instead and closes with the process.
+        if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            DestroyHandle();
+        else
+            ReleaseHandle();
     }
 
     public void EnumerateDevices()

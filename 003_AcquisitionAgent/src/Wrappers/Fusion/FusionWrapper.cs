@@ -368,7 +368,12 @@ namespace Acquisition_Agent.Wrappers.Fusion
 
             // Destroying the window stops event delivery. Initialize creates a new window if it is
             // called again.
-            DestroyHandle();
+            // Mono's X11 driver destroys only the windows of controls; there the window is released
+            // from this wrapper instead and closes with the process.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                DestroyHandle();
+            else
+                ReleaseHandle();
         }
 
         #endregion

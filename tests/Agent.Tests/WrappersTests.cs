@@ -235,6 +235,9 @@ static class ButtonsDriver {
         [InlineData("CARINA", "BAE-STANDIN")]
         [InlineData("EzSensor", "EZS-STANDIN")]
         [InlineData("Acuity", null)]
+        [InlineData("e2v", "16909060")]
+        [InlineData("Jazz", "JAZZ-STANDIN")]
+        [InlineData("Hamamatsu", "4242")]
         public void IntraoralSensorTakesOneExposure(string device, string serialNumber)
         {
             var answers = Acquire("/IntraoralSensor", device, "DigitalSensor");
@@ -328,6 +331,7 @@ static class ButtonsDriver {
                 }
 
                 File.WriteAllText(Path.Combine(Directory, "Pluto", "calib.ini"), "[else]\nCfg_ChamferingLength=40\n");
+                File.WriteAllText(Path.Combine(Directory, "Correction", "16909060.cor"), string.Empty);
                 File.WriteAllText(Path.Combine(Directory, "Agent.mbx"), string.Empty);
                 WriteIni();
                 var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
@@ -469,6 +473,7 @@ static class ButtonsDriver {
                     "[Nci]", "NciLibraryPath=" + Path.Combine(Directory, "libNCI.so"),
                     "[Handy]", "HandyCorrectionFilePath=" + correction,
                     "[Acuity]", "AcuityConfigDirectory=" + correction,
+                    "[e2v]", "e2vCorrectionPath=" + correction,
                     "[DCAir]", "DCAirCorrectionFilePath=" + correction,
                     "[Dexis]", "DexisCorrectionFilePath=" + correction, "CarinaCorrectionFilePath=" + correction, "DexisApplicationPath=" + Directory, "DexisImagesPath=" + Path.Combine(Directory, "Images"),
                     "[IRayPluto]", "IRayPlutoWorkDirectory=" + Path.Combine(Directory, "Pluto"),
@@ -496,6 +501,8 @@ static class ButtonsDriver {
                 var startInfo = new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, WorkingDirectory = Directory };
                 startInfo.EnvironmentVariables["HOME"] = Path.Combine(Directory, "home");
                 startInfo.EnvironmentVariables["TMPDIR"] = Path.Combine(Directory, "tmp");
+                // Mono's machine registry (HKEY_USERS for the Jazz settings), which nobody may create under /etc.
+                startInfo.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Directory, "registry");
                 startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
                 if (_isRoot)
                 {

@@ -138,7 +138,7 @@ namespace Acquisition_Agent.Behaviors
             {
                 Didapi.CheckDidapiReturn(nameof(Didapi.DIDAPI_get_image), Didapi.DIDAPI_get_image(buffer, 16, skipFactor, 0, 0, width, height));
 
-                using (var mask = new Image<L8>(outWidth, outHeight, new L8(255)))
+                using (var mask = new Image<L8>(outWidth, outHeight))
                 {
                     AutoExposure.Apply(buffer, mask, outWidth, outHeight, false);
                 }

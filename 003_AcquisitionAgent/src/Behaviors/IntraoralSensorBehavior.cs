@@ -1,8 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Acquisition_Agent.Models;
 using Acquisition_Agent.Win32;
@@ -11,9 +13,12 @@ using Acquisition_Agent.Wrappers.AgentNative;
 using Acquisition_Agent.Wrappers.BAE;
 using Acquisition_Agent.Wrappers.DCAir;
 using Acquisition_Agent.Wrappers.Fusion;
+using Acquisition_Agent.Wrappers.e2v;
 using Acquisition_Agent.Wrappers.GxPicture;
+using Acquisition_Agent.Wrappers.Hamamatsu;
 using Acquisition_Agent.Wrappers.Handy;
 using Acquisition_Agent.Wrappers.IRayPluto;
+using Acquisition_Agent.Wrappers.Jazz;
 using Acquisition_Agent.Wrappers.Owandy;
 using Acquisition_Agent.Wrappers.Schick;
 using Acquisition_Agent.Wrappers.Sirona;
@@ -21,6 +26,8 @@ using Acquisition_Agent.Wrappers.Vatech;
 using Agent.Common;
 using Agent.Common.Models;
 using ImageUtility;
+using JazzClientSDK_NET;
+using JazzSDKTypes;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
@@ -79,6 +86,15 @@ namespace Acquisition_Agent.Behaviors
                 case "VisualixEhd":
                 case "GxPictureSensor":
                     RunAcquisitionTask(AcquireGendex);
+                    break;
+                case "e2v":
+                    RunAcquisitionTask(AcquireE2v);
+                    break;
+                case "Jazz":
+                    RunAcquisitionTask(AcquireJazz);
+                    break;
+                case "Hamamatsu":
+                    RunAcquisitionTask(AcquireHamamatsu);
                     break;
                 default:
                     Error($"Unknown device name: {parameters.Name} in {BehaviorName} {nameof(BeginAcquisition)}.", null);
@@ -547,8 +563,7 @@ namespace Acquisition_Agent.Behaviors
         }
 
         /// <summary>
-        /// Reads the 16-bit image, auto-exposes it over the whole sensor area and keeps the high
-        /// byte of each pixel, inverted, as an 8-bit image.
+        /// Reads the 16-bit image and auto-exposes it over the whole sensor area.
         /// </summary>
         private static Image GetAgentNativeImage(AgentNativeWrapper.BinningMode binning)
         {
@@ -560,20 +575,10 @@ namespace Acquisition_Agent.Behaviors
             {
                 AgentNativeWrapper.CheckReturn(nameof(AgentNativeWrapper.GetImage), AgentNativeWrapper.GetImage(buffer, width, height, binning));
 
-                using (var mask = new Image<L8>(width, height, new L8(255)))
+                using (var mask = new Image<L8>(width, height))
                 {
-                    AutoExposure.Apply(buffer, mask, width, height, false);
+                    return ToExposedImage(buffer, mask, width, height);
                 }
-
-                var bytes = new byte[width * height * 2];
-                Marshal.Copy(buffer, bytes, 0, bytes.Length);
-                var pixels = new byte[width * height];
-                for (int i = 0; i < pixels.Length; i++)
-                {
-                    pixels[i] = (byte)(255 - bytes[i * 2 + 1]);
-                }
-
-                return Image.LoadPixelData<L8>(pixels, width, height);
             }
             finally
             {
@@ -637,6 +642,414 @@ namespace Acquisition_Agent.Behaviors
             }
 
             cancellationToken.ThrowIfCancellationRequested();
+        }
+    
+        /// <summary>
+        /// Auto-exposes the 16-bit little-endian image outside the mask's white corners and keeps
+        /// the high byte of each pixel, inverted, as an 8-bit image.
+        /// </summary>
+        private static Image<L8> ToExposedImage(IntPtr buffer, Image<L8> mask, int width, int height)
+        {
+            AutoExposure.Apply(buffer, mask, width, height, false);
+
+            var bytes = new byte[width * height * 2];
+            Marshal.Copy(buffer, bytes, 0, bytes.Length);
+            var pixels = new byte[width * height];
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                pixels[i] = (byte)(255 - bytes[i * 2 + 1]);
+            }
+
+            return Image.LoadPixelData<L8>(pixels, width, height);
+        }
+
+        /// <summary>
+        /// The e2v sensors: the first free sensor is opened and set up with the e2v dialog's
+        /// settings for its size (the 900 is size two), corrected with its file from the e2v
+        /// correction folder unless calibration is switched off, and armed for each exposure.
+        /// </summary>
+        private void AcquireE2v(AcquisitionParameters parameters, CancellationToken cancellationToken)
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+
+            const int maxDevices = 4;
+            int infoSize = Marshal.SizeOf(typeof(e2vWrapper.XRay_DEVICE_INFO));
+            IntPtr list = Marshal.AllocHGlobal(infoSize * maxDevices);
+            IntPtr device = IntPtr.Zero;
+            try
+            {
+                int count = maxDevices;
+                int result = e2vWrapper.NativeMethods.XRay_SearchDevices(list, ref count,
+                    e2vWrapper.NativeConstants.XRAY_FLAGS_ALL_SENSORS | e2vWrapper.NativeConstants.XRAY_FLAGS_FREE_DEVICES);
+                if (result != e2vWrapper.NativeConstants.XRAY_WARNING_MORE_DEVICE_FOUND)
+                {
+                    e2vWrapper.ThrowSensorExceptionForRetCode(result, nameof(e2vWrapper.NativeMethods.XRay_SearchDevices), IntPtr.Zero);
+                }
+
+                if (count == 0)
+                {
+                    throw new Exception("No sensors are connected.");
+                }
+
+                var info = (e2vWrapper.XRay_DEVICE_INFO)Marshal.PtrToStructure(list, typeof(e2vWrapper.XRay_DEVICE_INFO));
+                CheckE2v(e2vWrapper.NativeMethods.XRay_OpenDevice(info.pcDeviceName, ref device), nameof(e2vWrapper.NativeMethods.XRay_OpenDevice));
+                var sensorInfo = new e2vWrapper.XRay_SENSOR_INFO();
+                CheckE2v(e2vWrapper.NativeMethods.XRay_GetSensorInfo(device, ref sensorInfo), nameof(e2vWrapper.NativeMethods.XRay_GetSensorInfo));
+                string serialNumber = e2vWrapper.GetE2VSerial(sensorInfo.pcSerialNumber).ToString();
+
+                bool sizeTwo = info.eSensorType == e2vWrapper.tSensorType.eDemoniac900;
+                bool binned = sizeTwo ? AgentSettings.e2vSizeTwoSensorBinning : AgentSettings.e2vSizeOneSensorBinning;
+                SetE2vParameters(device, info.eSensorType, sizeTwo, binned);
+
+                if (!AgentSettings.e2vDoNotUseCalibration)
+                {
+                    string correctionFile = Directory.Exists(AgentSettings.e2vCorrectionPath)
+                        ? Directory.GetFiles(AgentSettings.e2vCorrectionPath).FirstOrDefault(f => Path.GetFileName(f).Contains(serialNumber))
+                        : null;
+                    if (correctionFile == null)
+                    {
+                        throw new Exception("Correction files are not available.");
+                    }
+
+                    CheckE2v(e2vWrapper.NativeMethods.XRay_LoadCorrectionImageFile(device, correctionFile), nameof(e2vWrapper.NativeMethods.XRay_LoadCorrectionImageFile));
+                }
+
+                int width = binned ? sensorInfo.usWidth / 2 : sensorInfo.usWidth;
+                int height = binned ? sensorInfo.usHeight / 2 : sensorInfo.usHeight;
+                CheckE2v(e2vWrapper.NativeMethods.XRay_ArmDevice(device, e2vWrapper.NativeConstants.XRAY_USB_NORMAL), nameof(e2vWrapper.NativeMethods.XRay_ArmDevice));
+
+                PollExposures(parameters, cancellationToken,
+                    () =>
+                    {
+                        int wait = e2vWrapper.NativeMethods.XRay_WaitForImage(device, 100);
+                        if (wait != e2vWrapper.NativeConstants.XRAY_ERR_TIMED_OUT)
+                        {
+                            CheckE2v(wait, nameof(e2vWrapper.NativeMethods.XRay_WaitForImage));
+                        }
+
+                        return wait == e2vWrapper.NativeConstants.XRAY_ERR_NONE;
+                    },
+                    () => GetE2vImage(device, info.eSensorType, sizeTwo, binned, width, height),
+                    () => new DeviceAttributes { SerialNumber = serialNumber },
+                    () => CheckE2v(e2vWrapper.NativeMethods.XRay_ArmDevice(device, e2vWrapper.NativeConstants.XRAY_USB_NORMAL), nameof(e2vWrapper.NativeMethods.XRay_ArmDevice)));
+            }
+            finally
+            {
+                if (device != IntPtr.Zero)
+                {
+                    e2vWrapper.NativeMethods.XRay_DisarmDevice(device);
+                    e2vWrapper.NativeMethods.XRay_CloseDevice(device);
+                }
+
+                Marshal.FreeHGlobal(list);
+            }
+
+            cancellationToken.ThrowIfCancellationRequested();
+        }
+
+        /// <summary>The device is closed in the acquisition's finally, so errors leave it open here.</summary>
+        private static void CheckE2v(int result, string function)
+        {
+            e2vWrapper.ThrowSensorExceptionForRetCode(result, function, IntPtr.Zero);
+        }
+
+        /// <summary>
+        /// Sets the integration time, binning, gain and triggering level of the sensor's size and
+        /// the X-ray trigger, keeping the sensor's other parameters.
+        /// </summary>
+        private static void SetE2vParameters(IntPtr device, e2vWrapper.tSensorType sensorType, bool sizeTwo, bool binned)
+        {
+            // The 600 and 900 parameter blocks share one layout.
+            IntPtr block = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(e2vWrapper.XRay_PARAM_DEMONIAC_600)));
+            try
+            {
+                CheckE2v(e2vWrapper.NativeMethods.XRay_GetParameters(device, block, sensorType), nameof(e2vWrapper.NativeMethods.XRay_GetParameters));
+                var settings = (e2vWrapper.XRay_PARAM_DEMONIAC_600)Marshal.PtrToStructure(block, typeof(e2vWrapper.XRay_PARAM_DEMONIAC_600));
+                settings.nIntegrationTime = sizeTwo ? AgentSettings.e2vSizeTwoSensorIntegrationTime : AgentSettings.e2vSizeOneSensorIntegrationTime;
+                settings.nBiningMode = binned ? 3 : 0;
+                settings.nGain = sizeTwo ? AgentSettings.e2vSizeTwoSensorGain : AgentSettings.e2vSizeOneSensorGain;
+                settings.nTriggeringLevel = sizeTwo ? AgentSettings.e2vSizeTwoTriggeringLevel : AgentSettings.e2vSizeOneTriggeringLevel;
+                settings.nTriggerMode = 1;
+                Marshal.StructureToPtr(settings, block, false);
+                CheckE2v(e2vWrapper.NativeMethods.XRay_SetParameters(device, block, sensorType), nameof(e2vWrapper.NativeMethods.XRay_SetParameters));
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(block);
+            }
+        }
+
+        /// <summary>
+        /// Reads the image file (16-bit pixels), corrects it through a temporary file unless
+        /// calibration is switched off, auto-exposes it outside the cut corners and applies the
+        /// size's gamma (and the size two rotation).
+        /// </summary>
+        private static Image GetE2vImage(IntPtr device, e2vWrapper.tSensorType sensorType, bool sizeTwo, bool binned, int width, int height)
+        {
+            int fileSize = 0, contextSize = 0;
+            CheckE2v(e2vWrapper.NativeMethods.XRay_GetImageFileSize(device, ref fileSize), nameof(e2vWrapper.NativeMethods.XRay_GetImageFileSize));
+            CheckE2v(e2vWrapper.NativeMethods.XRay_GetContextualDatasSize(device, ref contextSize), nameof(e2vWrapper.NativeMethods.XRay_GetContextualDatasSize));
+            if (fileSize != width * height * 2)
+            {
+                throw new Exception($"The e2v image holds {fileSize} bytes, not {width} x {height} pixels.");
+            }
+
+            IntPtr buffer = Marshal.AllocHGlobal(fileSize);
+            IntPtr context = Marshal.AllocHGlobal(Math.Max(contextSize, 1));
+            string imageFile = null;
+            try
+            {
+                CheckE2v(e2vWrapper.NativeMethods.XRay_GetImageFile(device, buffer, fileSize, context, contextSize), nameof(e2vWrapper.NativeMethods.XRay_GetImageFile));
+                if (!AgentSettings.e2vDoNotUseCalibration)
+                {
+                    var bytes = new byte[fileSize];
+                    Marshal.Copy(buffer, bytes, 0, fileSize);
+                    imageFile = Path.GetTempFileName();
+                    File.WriteAllBytes(imageFile, bytes);
+                    CheckE2v(e2vWrapper.NativeMethods.XRay_ApplyCorrectionToImage(device, imageFile, binned ? 1 : 0), nameof(e2vWrapper.NativeMethods.XRay_ApplyCorrectionToImage));
+                    bytes = File.ReadAllBytes(imageFile);
+                    Marshal.Copy(bytes, 0, buffer, Math.Min(bytes.Length, fileSize));
+                }
+
+                Image<L8> image;
+                using (var mask = e2vWrapper.CreateSensorMask(sensorType, width, height, binned))
+                {
+                    image = ToExposedImage(buffer, mask, width, height);
+                }
+
+                Imaging.Gamma(image, (sizeTwo ? AgentSettings.e2vSizeTwoSensorGamma : AgentSettings.e2vSizeOneSensorGamma) / 100d);
+                if (sizeTwo && AgentSettings.e2vSizeTwoRotate180)
+                {
+                    image.Mutate(x => x.Rotate(RotateMode.Rotate180));
+                }
+
+                return image;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+                Marshal.FreeHGlobal(context);
+                if (imageFile != null)
+                {
+                    File.Delete(imageFile);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The Jazz sensors: the first sensor is armed once per exposure; the SDK's events set the
+        /// wrapper's flags, and the image gets the processing the Jazz settings in the registry ask
+        /// for.
+        /// </summary>
+        private void AcquireJazz(AcquisitionParameters parameters, CancellationToken cancellationToken)
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+
+            CheckJazz(nameof(NativeMethods.Jazz_Initialize), NativeMethods.Jazz_Initialize());
+            try
+            {
+                CheckJazz(nameof(NativeMethods.Jazz_SetGlobalEventCallback), NativeMethods.Jazz_SetGlobalEventCallback(JazzWrapper.MyEventDelegate));
+                uint count = 0;
+                CheckJazz(nameof(NativeMethods.Jazz_GetNumberOfSensors), NativeMethods.Jazz_GetNumberOfSensors(ref count));
+                if (count == 0)
+                {
+                    throw new Exception("No sensors are connected.");
+                }
+
+                long sensor = 0;
+                CheckJazz(nameof(NativeMethods.Jazz_GetSensorHandleByIndex), NativeMethods.Jazz_GetSensorHandleByIndex(0, ref sensor));
+                var sensorInfo = new Jazz_SensorInfo();
+                CheckJazz(nameof(NativeMethods.Jazz_GetSensorInfo), NativeMethods.Jazz_GetSensorInfo(sensor, ref sensorInfo));
+
+                JazzWrapper.ResetProperties();
+                ImageOutputModes outputModes = JazzWrapper.SetJazzImageProcessing(sensor);
+                CheckJazz(nameof(NativeMethods.Jazz_SetTriggerMode), NativeMethods.Jazz_SetTriggerMode(sensor, Jazz_TriggerModes.JAZZ_ARM_ONCE));
+                try
+                {
+                    PollExposures(parameters, cancellationToken,
+                        () => JazzWrapper.IsTriggered || JazzWrapper.IsImageReady,
+                        () => JazzWrapper.IsImageReady ? GetJazzImage(sensor, outputModes) : null,
+                        () => new DeviceAttributes { SerialNumber = sensorInfo.SerialNumber },
+                        () =>
+                        {
+                            JazzWrapper.ResetProperties();
+                            CheckJazz(nameof(NativeMethods.Jazz_SetTriggerMode), NativeMethods.Jazz_SetTriggerMode(sensor, Jazz_TriggerModes.JAZZ_ARM_ONCE));
+                        });
+                }
+                finally
+                {
+                    NativeMethods.Jazz_SetTriggerMode(sensor, Jazz_TriggerModes.JAZZ_DISARMED);
+                }
+            }
+            finally
+            {
+                NativeMethods.Jazz_ClearGlobalEventCallback();
+                NativeMethods.Jazz_Close();
+            }
+
+            cancellationToken.ThrowIfCancellationRequested();
+        }
+
+        private static void CheckJazz(string function, JazzStatusCode status)
+        {
+            if (status != JazzStatusCode.JAZZ_STATUS_SUCCESS)
+            {
+                throw new Exception($"Jazz sensor {function} failed: {JazzHelper.Jazz_GetErrorMessage(status)}");
+            }
+        }
+
+        /// <summary>
+        /// Takes the next image from the sensor's queue and post-processes it to 8 bits; a
+        /// rotation by 90 or 270 degrees swaps its width and height.
+        /// </summary>
+        private static Image GetJazzImage(long sensor, ImageOutputModes outputModes)
+        {
+            var imageInfo = new Jazz_ImageInfo();
+            CheckJazz(nameof(NativeMethods.Jazz_GetNextImageInfo), NativeMethods.Jazz_GetNextImageInfo(sensor, ref imageInfo));
+
+            uint size = imageInfo.imageSize;
+            IntPtr buffer = Marshal.AllocHGlobal((int)size);
+            try
+            {
+                CheckJazz(nameof(NativeMethods.Jazz_GetNextImage), NativeMethods.Jazz_GetNextImage(sensor, buffer, ref size, outputModes));
+                byte[] pixels = JazzWrapper.JazzDoImagePostProcessing(sensor, imageInfo, buffer);
+
+                JazzImageRotateFormat rotation = JazzWrapper.GetJazzRotation();
+                bool swapped = rotation == JazzImageRotateFormat.ROTATE_90 || rotation == JazzImageRotateFormat.ROTATE_270;
+                return Image.LoadPixelData<L8>(pixels, (int)(swapped ? imageInfo.height : imageInfo.width), (int)(swapped ? imageInfo.width : imageInfo.height));
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+            }
+        }
+
+        /// <summary>USB product id of the Hamamatsu intraoral sensor interface.</summary>
+        private const ushort HamamatsuProductId = 0x0001;
+
+        /// <summary>
+        /// The Hamamatsu sensors: HPK_GetXrayImage waits for the exposure and returns the image;
+        /// it runs beside the polling, which learns of the exposure from HPK_WaitEvent and aborts
+        /// the transfer when the acquisition is cancelled. The integration parameters and the gamma
+        /// are the Hamamatsu settings.
+        /// </summary>
+        private void AcquireHamamatsu(AcquisitionParameters parameters, CancellationToken cancellationToken)
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+
+            IntPtr device = IO_API.USB_OpenDevice(HamamatsuProductId);
+            if (device == IntPtr.Zero || device == IO_API.INVALID_HANDLE_VALUE)
+            {
+                throw new Exception("No sensors are connected.");
+            }
+
+            try
+            {
+                var xrayImage = new IO_API.UnitXrayImage
+                {
+                    IntegParam = new IO_API.UnitIntegrationParameter
+                    {
+                        Xray_Incident_Threshold = (ushort)AgentSettings.HamamatsuIncidentThreshold,
+                        Xray_Integration_End_Threshold = (ushort)AgentSettings.HamamatsuIntegrationEndThreshold,
+                        Integration_Time = AgentSettings.HamamatsuIntegrationTime
+                    }
+                };
+                CheckHamamatsu(nameof(IO_API.HPK_GetSensorInformation), IO_API.HPK_GetSensorInformation(device, ref xrayImage.IntegParam, out var sensorInfo));
+                GetHamamatsuImageSize(sensorInfo.Sensor_Type, out int width, out int height);
+
+                Func<Task<byte[]>> startImage = () => Task.Run(() =>
+                {
+                    var image = new byte[width * height * 2];
+                    var request = xrayImage;
+                    CheckHamamatsu(nameof(IO_API.HPK_GetXrayImage), IO_API.HPK_GetXrayImage(device, image, out uint length, ref request));
+                    return image;
+                });
+                Task<byte[]> nextImage = startImage();
+                try
+                {
+                    PollExposures(parameters, cancellationToken,
+                        () =>
+                        {
+                            uint status = 0;
+                            IO_API.HPK_WaitEvent(device, ref status, 100, IntPtr.Zero);
+                            if ((status & (uint)IO_API.AbortEvents.CMOSUSB_EVENT_INTERNAL_ABORT) != 0)
+                            {
+                                throw new Exception("The sensor aborted the image.");
+                            }
+
+                            return (status & (uint)IO_API.ImageEvents.CMOSUSB_EVENT_IMAGE_STARTED) != 0 || nextImage.IsCompleted;
+                        },
+                        () => nextImage.IsCompleted ? GetHamamatsuImage(nextImage.Result, width, height) : null,
+                        () => new DeviceAttributes { SerialNumber = sensorInfo.Lot_Serial_No.ToString() },
+                        () => nextImage = startImage());
+                }
+                finally
+                {
+                    if (!nextImage.IsCompleted)
+                    {
+                        IO_API.HPK_AbortBulkPipe(device);
+                        nextImage.ContinueWith(t => t.Exception);
+                        nextImage.Wait(5000);
+                    }
+                }
+            }
+            finally
+            {
+                IO_API.USB_CloseDevice(device);
+            }
+
+            cancellationToken.ThrowIfCancellationRequested();
+        }
+
+        private static void CheckHamamatsu(string function, uint result)
+        {
+            if (result != 0)
+            {
+                throw new Exception($"Hamamatsu sensor {function} failed. Code: {result}");
+            }
+        }
+
+        /// <summary>The image size of the Hamamatsu sensor sizes 1 to 3, in pixels.</summary>
+        private static void GetHamamatsuImageSize(byte sensorType, out int width, out int height)
+        {
+            switch (sensorType)
+            {
+                case 1:
+                    width = 1000;
+                    height = 1500;
+                    break;
+                case 2:
+                    width = 1300;
+                    height = 1800;
+                    break;
+                case 3:
+                    width = 1700;
+                    height = 2300;
+                    break;
+                default:
+                    throw new Exception($"Unknown Hamamatsu sensor type: {sensorType}");
+            }
+        }
+
+        private static Image GetHamamatsuImage(byte[] raw, int width, int height)
+        {
+            IntPtr buffer = Marshal.AllocHGlobal(raw.Length);
+            try
+            {
+                Marshal.Copy(raw, 0, buffer, raw.Length);
+                Image<L8> image;
+                using (var mask = new Image<L8>(width, height))
+                {
+                    image = ToExposedImage(buffer, mask, width, height);
+                }
+
+                Imaging.Gamma(image, AgentSettings.HamamatsuGamma / 100d);
+                return image;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(buffer);
+            }
         }
     }
 }

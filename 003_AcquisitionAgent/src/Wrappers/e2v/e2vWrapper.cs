@@ -548,12 +548,12 @@ namespace Acquisition_Agent.Wrappers.e2v
         }
 
         /// <summary>
-        /// Intended to turn a native return code into an exception after first disarming and
-        /// closing the device. It returns early only when retCode differs from XRAY_ERR_NONE.
+        /// Turns a native return code into an exception after first disarming and closing the
+        /// device. It returns at once when retCode is XRAY_ERR_NONE.
         /// </summary>
         public static void ThrowSensorExceptionForRetCode(int retCode, string functionName, IntPtr deviceHandle)
         {
-            if (retCode != (int)Acquisition_Agent.Wrappers.e2v.e2vWrapper.NativeConstants.XRAY_ERR_NONE)
+            if (retCode == (int)Acquisition_Agent.Wrappers.e2v.e2vWrapper.NativeConstants.XRAY_ERR_NONE)
             {
                 return;
             }

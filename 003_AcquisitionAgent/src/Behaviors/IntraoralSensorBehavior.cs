@@ -924,7 +924,10 @@ namespace Acquisition_Agent.Behaviors
             }
         }
 
-        /// <summary>USB product id of the Hamamatsu intraoral sensor interface.</summary>
+        /// <summary>
+        /// USB product id of the Hamamatsu intraoral sensor interface. No file of the program names
+        /// it; the first one is taken.
+        /// </summary>
         private const ushort HamamatsuProductId = 0x0001;
 
         /// <summary>
@@ -1009,7 +1012,10 @@ namespace Acquisition_Agent.Behaviors
             }
         }
 
-        /// <summary>The image size of the Hamamatsu sensor sizes 1 to 3, in pixels.</summary>
+        /// <summary>
+        /// The image size of the Hamamatsu sensor sizes 1 to 3, in pixels. The library reports only
+        /// the size, and no file of the program names the pixel counts.
+        /// </summary>
         private static void GetHamamatsuImageSize(byte sensorType, out int width, out int height)
         {
             switch (sensorType)

@@ -340,6 +340,12 @@ static class SourcesDriver {
         [InlineData("Sirona", "SIRONA-STANDIN")]
         [InlineData("Schick", "CDR-STANDIN")]
         [InlineData("GxPictureSensor", "STANDIN-1")]
+        [InlineData("CARINA", "BAE-STANDIN")]
+        [InlineData("EzSensor", "EZS-STANDIN")]
+        [InlineData("Acuity", null)]
+        [InlineData("e2v", "16909060")]
+        [InlineData("Jazz", "JAZZ-STANDIN")]
+        [InlineData("Hamamatsu", "4242")]
         public void IntraoralSensorTakesOneExposure(string device, string serialNumber)
         {
             var answers = Acquire("/IntraoralSensor", device, "DigitalSensor");
@@ -352,6 +358,15 @@ static class SourcesDriver {
             }
 
             AssertImageAcquired(answers, serialNumber);
+        }
+
+        [Fact]
+        public void DexisSensorIsRefusedWithoutALicence()
+        {
+            var answer = Acquire("/IntraoralSensor", "Dexis", "DigitalSensor").Single();
+
+            Assert.Equal("Error", answer.Message);
+            Assert.Contains("Dexis sensor Initialize failed. Code: -2", answer.Data);
         }
 
         [Theory]
@@ -424,6 +439,7 @@ static class SourcesDriver {
                 }
 
                 File.WriteAllText(Path.Combine(Directory, "Pluto", "calib.ini"), "[else]\nCfg_ChamferingLength=40\n");
+                File.WriteAllText(Path.Combine(Directory, "Correction", "16909060.cor"), string.Empty);
                 File.WriteAllText(Path.Combine(Directory, "Agent.mbx"), string.Empty);
                 WriteIni(cameraButton);
                 var xauthority = Environment.GetEnvironmentVariable("XAUTHORITY");
@@ -564,8 +580,10 @@ static class SourcesDriver {
                     "[Vatech]", "EzBridgeServiceUrl=" + _ezBridgeUrl, "EzBridgePath=" + Path.Combine(Directory, "EzBridge.exe"),
                     "[Nci]", "NciLibraryPath=" + Path.Combine(Directory, "libNCI.so"),
                     "[Handy]", "HandyCorrectionFilePath=" + correction,
+                    "[Acuity]", "AcuityConfigDirectory=" + correction,
+                    "[e2v]", "e2vCorrectionPath=" + correction,
                     "[DCAir]", "DCAirCorrectionFilePath=" + correction,
-                    "[Dexis]", "DexisCorrectionFilePath=" + correction, "DexisApplicationPath=" + Directory, "DexisImagesPath=" + Path.Combine(Directory, "Images"),
+                    "[Dexis]", "DexisCorrectionFilePath=" + correction, "CarinaCorrectionFilePath=" + correction, "DexisApplicationPath=" + Directory, "DexisImagesPath=" + Path.Combine(Directory, "Images"),
                     "[IRayPluto]", "IRayPlutoWorkDirectory=" + Path.Combine(Directory, "Pluto"),
                     "[Sidexis]", "SidexisPath=" + Directory, "SlidaMailboxPath=" + Directory, "SlidaMailboxFile=Slida.mbx",
                     "AgentMailboxPath=" + Directory, "AgentMailboxFile=Agent.mbx",
@@ -591,6 +609,8 @@ static class SourcesDriver {
                 var startInfo = new ProcessStartInfo(fileName, arguments) { UseShellExecute = false, WorkingDirectory = Directory };
                 startInfo.EnvironmentVariables["HOME"] = Path.Combine(Directory, "home");
                 startInfo.EnvironmentVariables["TMPDIR"] = Path.Combine(Directory, "tmp");
+                // Mono's machine registry (HKEY_USERS for the Jazz settings), which nobody may create under /etc.
+                startInfo.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Directory, "registry");
                 startInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
                 if (_isRoot)
                 {

@@ -51,6 +51,7 @@ namespace SolriDor.Panoramic.WinCE
             ControlPanelStandIn panel = null;
             if (standalone)
             {
+                // It waits for the link's bind, and is up before the state machine's first packet.
                 controller = new RealTimeControllerStandIn(new IPEndPoint(PanComm.IPRealTimeController, PanComm.RealTimePort));
             }
             cmManager.RunManager();

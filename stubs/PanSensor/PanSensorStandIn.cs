@@ -1,7 +1,8 @@
 // Stand-in for the panoramic sensor side of the state machine, which 013's ProductPANDevice plays
 // with a real sensor controller on the network. It answers the state machine's Open with Open and
 // Close with Closed, each answer sent from a worker thread as the sensor's own reply would be;
-// other commands get no answer.
+// other commands get no answer. It repeats its last answer every second: the state machine sets
+// the sensor's report aside when the panel connects later, and waits for the next one.
 using System.Threading;
 using SolriDor.Panoramic.Stm;
 using SolriDor.ProductPAN;
@@ -11,6 +12,22 @@ namespace SolriDor.Stubs
     public class PanSensorStandIn : IStmCommunicableToStm<StmFromSensorEventArgs>, IStmCommunicableFromStm<StmToSensorEventArgs>
     {
         private StmSignalInType<StmFromSensorEventArgs> toStm;
+        private StmSensorState? reported;
+        private readonly Timer repeat;
+
+        public PanSensorStandIn()
+        {
+            repeat = new Timer(state => Report(), null, 1000, 1000);
+        }
+
+        private void Report()
+        {
+            StmSensorState? state = reported;
+            if (state.HasValue)
+            {
+                toStm(new StmFromSensorEventArgs { CurrentState = state.Value });
+            }
+        }
 
         public StmSignalInType<StmFromSensorEventArgs> SignalToStmHandler
         {
@@ -36,7 +53,8 @@ namespace SolriDor.Stubs
                 default:
                     return;
             }
-            ThreadPool.QueueUserWorkItem(state => toStm(new StmFromSensorEventArgs { CurrentState = answer }));
+            reported = answer;
+            ThreadPool.QueueUserWorkItem(state => Report());
         }
     }
 }

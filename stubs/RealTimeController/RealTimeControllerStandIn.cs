@@ -7,6 +7,7 @@
 // ready in Safe, the motion to the patient position, the exposure and its end, the maintenance
 // procedure's service states, and an error when one is requested.
 using System;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -87,17 +88,41 @@ namespace SolriDor.Stubs
 
         /// <summary>
         /// Answers at the controller's address. The link binds the same port on every address of
-        /// this machine, without sharing it; so the stand-in is started after the link and binds
-        /// with ReuseAddress, which the system allows only after the link's bind.
+        /// this machine, without sharing it, from its own thread a moment after it is run; a
+        /// stand-in bound first keeps it out for good. So the stand-in waits (at most 10 s) until
+        /// the link holds the port, then binds with ReuseAddress beside it.
         /// </summary>
         public RealTimeControllerStandIn(IPEndPoint local)
         {
+            Stopwatch waited = Stopwatch.StartNew();
+            while (PortIsFree(local.Port) && waited.ElapsedMilliseconds < 10000)
+            {
+                Thread.Sleep(20);
+            }
+
             socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
             socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             socket.Bind(local);
             socket.ReceiveTimeout = 500;
             receiver = new Thread(Run) { IsBackground = true, Name = "RealTimeControllerStandIn" };
             receiver.Start();
+        }
+
+        /// <summary>True while nobody holds the UDP port on every address.</summary>
+        private static bool PortIsFree(int port)
+        {
+            using (Socket probe = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                try
+                {
+                    probe.Bind(new IPEndPoint(IPAddress.Any, port));
+                    return true;
+                }
+                catch (SocketException)
+                {
+                    return false;
+                }
+            }
         }
 
         /// <summary>True when the bytes sum to 0 modulo 256.</summary>

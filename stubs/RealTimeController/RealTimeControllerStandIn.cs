@@ -39,6 +39,9 @@ namespace SolriDor.Stubs
         /// <summary>The driver states received, each change once.</summary>
         public readonly System.Collections.Generic.List<StmDriverState> DriverStates = new System.Collections.Generic.List<StmDriverState>();
 
+        /// <summary>The last valid driver-state packet received.</summary>
+        public byte[] LastCommand { get; private set; }
+
         /// <summary>Protocol version the version packet names.</summary>
         public byte AnsweredProtocolVersion { get; set; } = ProtocolVersion;
 
@@ -176,6 +179,7 @@ namespace SolriDor.Stubs
                     continue;
                 }
 
+                LastCommand = (byte[])buffer.Clone();
                 byte[] answer = Answer((StmDriverState)buffer[0], buffer);
                 if (CorruptChecksums)
                 {

@@ -251,7 +251,7 @@ namespace SolriDor.Tests
             Assert.True(Until(() => stm.LastSystemState.SensorState == StmSensorState.StopAtCurrentStandardPosition
                 && stm.LastSystemState.RealTimeState == StmRealTimeState.Ready), Describe());
             // The user starts the acquisition on the panel (011's names).
-            cm.OnSignalToStm(StmControlModuleState.CmInitializedCmReady);
+            cm.OnSignalToStm(StmControlModuleState.CmStartupSoftDone);
             cm.OnSignalToStm(StmUserAction.RFIStart);
             Assert.True(WaitFor(StmDriverState.AcquisitionMotionToEntryExit), Describe());
             Sensor(StmSensorState.Ready);
@@ -263,6 +263,21 @@ namespace SolriDor.Tests
             // The controller ends the exposure; the sensor cools down.
             Assert.True(WaitForCommand(sensor.Received, StmCommandToSensor.StopImaging), Describe());
             Assert.True(WaitFor(StmDriverState.AcquisitionSetup, () => Sensor(StmSensorState.OnAirCooling)), Describe());
+        }
+
+        [Fact]
+        public void PanelParameterChangeGoesToControllerAndIsAnswered()
+        {
+            ToAcquisitionSetup();
+            // Acquisition setup tells the panel to leave its start-up (011's name).
+            Assert.True(WaitForCommand(panel, StmCommandToControlModule.StmSoftStartupDone), Describe());
+            // The panel, showing its acquisition controls, changes projection and kV (011's names).
+            cm.OnSignalToStm(StmControlModuleState.CmStartupSoftDone);
+            cm.OnSignalToStm(ProjectionType.TMJ);
+            cm.OnSignalToStm(StmControlModuleUpdateType.KilovoltagePeak, 84);
+            cm.OnSignalToStm(StmUserAction.ScreenExposureUpdate);
+            Assert.True(Until(() => { byte[] sent = controller.LastCommand; return sent[1] == (byte)ProjectionType.TMJ && sent[2] == 84; }), Describe());
+            Assert.True(Until(() => { lock (panel) return panel.Count(c => c.Equals(StmCommandToControlModule.StmSoftStartupDone)) >= 2; }), Describe());
         }
 
         [Fact]
@@ -281,7 +296,7 @@ namespace SolriDor.Tests
             // With the generator not ready to expose, the user opens maintenance.
             controller.GeneratorReady = false;
             Thread.Sleep(600);
-            cm.OnSignalToStm(StmControlModuleState.CmInitializedCmReady);
+            cm.OnSignalToStm(StmControlModuleState.CmStartupSoftDone);
             cm.OnSignalToStm(StmUserAction.PressMaintenance);
             Assert.True(WaitFor(StmDriverState.Maintenance), Describe());
 

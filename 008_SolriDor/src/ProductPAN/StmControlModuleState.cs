@@ -17,7 +17,7 @@ namespace SolriDor.ProductPAN
 
         // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         Executing = Synchronized,
-        CmInitializedCmReady = Synchronized,
+        CmStartupSoftDone = Synchronized,
         CmPreviewHelpCmComplete = Preview,
         Disabled = Offline,
         ErrorState = Error,
@@ -34,7 +34,7 @@ namespace SolriDor.ProductPAN
         CmInitializedCmHelp = 21,
         CmInitializedConnected = 22,
         CmInitializedDisconnected = 23,
-        CmStartupSoftDone = 24,
+        CmInitializedCmReady = 24,
         ActionComplete = 25,
         Boot = 26,
         ClockSyncronizing = 27,

@@ -271,13 +271,16 @@ namespace SolriDor.Tests
             ToAcquisitionSetup();
             // Acquisition setup tells the panel to leave its start-up (011's name).
             Assert.True(WaitForCommand(panel, StmCommandToControlModule.StmSoftStartupDone), Describe());
-            // The panel, showing its acquisition controls, changes projection and kV (011's names).
+            // The panel, showing its acquisition controls, sets segments, mA and kV (011's names).
             cm.OnSignalToStm(StmControlModuleState.CmStartupSoftDone);
-            cm.OnSignalToStm(ProjectionType.TMJ);
+            cm.OnSignalToStm(new SegmentationMap { LeftMost_Segment = true, Left_Segment = true, Center_Segment = true, Right_Segment = true, RightMost_Segment = true });
+            cm.OnSignalToStm(StmControlModuleUpdateType.Miliampere, 10);
             cm.OnSignalToStm(StmControlModuleUpdateType.KilovoltagePeak, 84);
+            lock (panel) panel.Clear();
             cm.OnSignalToStm(StmUserAction.ScreenExposureUpdate);
-            Assert.True(Until(() => { byte[] sent = controller.LastCommand; return sent[1] == (byte)ProjectionType.TMJ && sent[2] == 84; }), Describe());
-            Assert.True(Until(() => { lock (panel) return panel.Count(c => c.Equals(StmCommandToControlModule.StmSoftStartupDone)) >= 2; }), Describe());
+            Assert.True(Until(() => { byte[] sent = controller.LastCommand; return sent[2] == 84 && sent[3] == 10 && sent[4] == 0x1F; }), Describe());
+            // The state machine answers with the new parameters' dosage (the panel's estimated dose).
+            Assert.True(WaitForCommand(panel, StmCommandToControlModule.StmExposureDosage), Describe());
         }
 
         [Fact]

@@ -158,6 +158,8 @@ static class ButtonsDriver {
         [InlineData("JMoritaSoftware", "\"BridgeKey\":\"IDX1\"")]
         [InlineData("VatechSoftware", ".png\"")]
         [InlineData("DtxStudioSoftware", "\"BridgeKey\":\"opp-")]
+        [InlineData("iTeroSoftware", "/viewer/5")]
+        [InlineData("PrexionSoftware", "\"PerformAutoRotate\":false")]
         public void SoftwareBridgeImportsTheProgramsNewImage(string program, string bridgeKey)
         {
             var answers = Acquire("/SoftwareBridge", program, "DigitalSensor");
@@ -167,9 +169,45 @@ static class ButtonsDriver {
         }
 
         [Fact]
-        public void SoftwareBridgeImportsTheVolumeVixWinSaved()
+        public void CarestreamOpensTheImageItAcquired()
         {
-            var answers = Acquire("/SoftwareBridge", "VixWinSoftware", "ThreeDeeVolume");
+            var answers = Acquire("/SoftwareBridge", "CarestreamSoftware", "DigitalSensor");
+            AssertImageAcquired(answers, null);
+            string image = MessageBroker.Deserialize<Acquisition_Agent.Models.SoftwareBridgeDeviceAttributes>(answers[3].Data).BridgeKey;
+
+            var received = _agent.Connect("/SoftwareBridge");
+            _agent.Send("OpenImage", OpenImage("CarestreamSoftware", image));
+            Assert.Equal("ImageOpened", RunningAgent.Next(received).Message);
+            Assert.Contains(Path.Combine("D.rvg", "D0001234", image), File.ReadAllText(Path.Combine(_agent.Directory, "Carestream", "Carestream.txt")));
+        }
+
+        [Fact]
+        public void ShadewaveImportsThePhotoOfTheSessionItOpened()
+        {
+            var answers = Acquire("/SoftwareBridge", "ShadewaveSoftware", "IntraoralCamera");
+
+            Assert.Equal(new[] { "Initialized", "Armed", "ImageReady", "Image", Binary, "Thumbnail", Binary, "Completed" }, answers.Select(a => a.Message));
+            Assert.Contains("\"BridgeKey\":\"SW", answers[2].Data);
+        }
+
+        [Theory]
+        [InlineData("DSCoreSoftware", "impression-")]
+        [InlineData("iTeroSoftware", "/viewer/5")]
+        public void SoftwareBridgeImportsTheScannedModel(string program, string bridgeKey)
+        {
+            var answers = Acquire("/SoftwareBridge", program, "ThreeDeeModel", isImageAcquisition: false);
+
+            Assert.Equal(new[] { "Initialized", "Armed", "Triggered", "ImageReady", "Model", Binary, "Thumbnail", Binary, "Completed" }, answers.Select(a => a.Message));
+            Assert.Contains(bridgeKey, answers[3].Data);
+        }
+
+        [Theory]
+        [InlineData("VixWinSoftware")]
+        [InlineData("ImageWorksSoftware")]
+        [InlineData("ActeonAisSoftware")]
+        public void SoftwareBridgeImportsTheProgramsNewVolume(string program)
+        {
+            var answers = Acquire("/SoftwareBridge", program, "ThreeDeeVolume");
 
             Assert.Equal(new[] { "Initialized", "Armed", "Triggered", "ImageReady", "Volume" }, answers.Take(5).Select(a => a.Message));
             Assert.Equal("{\"Files\":8,\"Compressed\":false}", answers[4].Data);
@@ -188,13 +226,16 @@ static class ButtonsDriver {
         [Theory]
         [InlineData("SidexisSoftware", "A|1234|Doe|John|01.01.1980|77")]
         [InlineData("DexisSoftware", "DA0001234|Doe|John|")]
-        public void SoftwareBridgeOpensTheImageInTheProgram(string program, string patient)
+        [InlineData("ShadewaveSoftware", "case|77", "ShadewavePatients.txt")]
+        [InlineData("PrexionSoftware", "open|1234", "PreXionPatients.txt")]
+        public void SoftwareBridgeOpensTheImageInTheProgram(string program, string patient, string log = "Patients.txt")
         {
             var received = _agent.Connect("/SoftwareBridge");
             _agent.Send("OpenImage", OpenImage(program, "77"));
 
             Assert.Equal("ImageOpened", RunningAgent.Next(received).Message);
-            Assert.True(RunningAgent.WaitFor(() => File.ReadLines(Path.Combine(_agent.Directory, "Patients.txt")).Any(line => line.StartsWith(patient))), patient);
+            Assert.True(RunningAgent.WaitFor(() => File.Exists(Path.Combine(_agent.Directory, log)) &&
+                File.ReadLines(Path.Combine(_agent.Directory, log)).Any(line => line.StartsWith(patient))), patient);
         }
 
         [Fact]
@@ -273,12 +314,12 @@ static class ButtonsDriver {
             };
         }
 
-        private List<AgentMessage> Acquire(string endpoint, string device, string category, long? dateOfBirth = 315532800000)
+        private List<AgentMessage> Acquire(string endpoint, string device, string category, long? dateOfBirth = 315532800000, bool isImageAcquisition = true)
         {
             var received = _agent.Connect(endpoint);
             _agent.Send("BeginAcquisition", new AcquisitionParameters
             {
-                Name = device, Category = category, IsSingleAcquisition = true, IsImageAcquisition = true, PatientId = "1234",
+                Name = device, Category = category, IsSingleAcquisition = true, IsImageAcquisition = isImageAcquisition, PatientId = "1234",
                 PreferredPatientId = "1234", FirstName = "John", LastName = "Doe", DateOfBirth = dateOfBirth, Gender = "Male"
             });
 
@@ -298,7 +339,8 @@ static class ButtonsDriver {
             private readonly bool _isRoot = Environment.UserName == "root";
             private readonly Process _process;
             private readonly List<Process> _services = new List<Process>();
-            private readonly string _dtxBridgeUrl = LoopbackUrl(), _iDixelUrl = LoopbackUrl() + "/idixel", _ezBridgeUrl = LoopbackUrl() + "/ezbridge";
+            private readonly string _dtxBridgeUrl = LoopbackUrl(), _iDixelUrl = LoopbackUrl() + "/idixel", _ezBridgeUrl = LoopbackUrl() + "/ezbridge",
+                _shadewaveUrl = LoopbackUrl(), _iTeroUrl = LoopbackUrl(), _dsCoreUrl = LoopbackUrl();
             private WebSocket _client;
 
             public RunningAgent() : this(true)
@@ -310,7 +352,8 @@ static class ButtonsDriver {
             {
                 Directory = Path.Combine(Path.GetTempPath(), "WrappersTests_" + Guid.NewGuid().ToString("N"));
                 CopyFolder(AppDomain.CurrentDomain.BaseDirectory, Directory);
-                foreach (var folder in new[] { "home", "tmp", "Correction", "Pluto", "Images" })
+                // Shared and C:/YCINC: the PreXion and OneSystem installations' folders (OneSystem's is C:\YCINC).
+                foreach (var folder in new[] { "home", "tmp", "Correction", "Pluto", "Images", "Carestream", "Shared", Path.Combine("C:", "YCINC") })
                 {
                     System.IO.Directory.CreateDirectory(Path.Combine(Directory, folder));
                 }
@@ -336,6 +379,10 @@ static class ButtonsDriver {
                     _services.Add(Run("mono", $"\"{Path.Combine(Directory, "DtxStudioBridge.exe")}\" {_dtxBridgeUrl}/"));
                     _services.Add(Run("mono", $"\"{Path.Combine(Directory, "IDixelService.exe")}\" {_iDixelUrl}/"));
                     _services.Add(Start("EzBridge.exe", $"--service {_ezBridgeUrl}/"));
+                    _services.Add(Run("mono", $"\"{Path.Combine(Directory, "ShadewaveService.exe")}\" {_shadewaveUrl}/"));
+                    _services.Add(Run("mono", $"\"{Path.Combine(Directory, "ITeroService.exe")}\" {_iTeroUrl}/ agent secret"));
+                    _services.Add(Run("mono", $"\"{Path.Combine(Directory, "DSCoreService.exe")}\" {_dsCoreUrl}/ key"));
+                    Start("AIS.exe", "--install").WaitForExit(30000);
                     _process = Start("Acquisition Agent.exe");
                 }
             }
@@ -461,6 +508,12 @@ static class ButtonsDriver {
                     "[IRayPluto]", "IRayPlutoWorkDirectory=" + Path.Combine(Directory, "Pluto"),
                     "[Sidexis]", "SidexisPath=" + Directory, "SlidaMailboxPath=" + Directory, "SlidaMailboxFile=Slida.mbx",
                     "AgentMailboxPath=" + Directory, "AgentMailboxFile=Agent.mbx",
+                    "[Carestream]", "CarestreamPatientsPath=" + Path.Combine(Directory, "Carestream"),
+                    "[Shadewave]", "ShadewaveURL=" + _shadewaveUrl,
+                    "[iTero]", "iTeroBaseUrl=" + _iTeroUrl, "iTeroOAuthBaseUrl=" + _iTeroUrl, "iTeroClientId=agent", "iTeroClientSecret=secret", "iTeroAccountId=1001", "iTeroDoctorId=D1",
+                    "[DSCore]", "DSCoreApiURL=" + _dsCoreUrl, "DSCoreAppURL=" + _dsCoreUrl + "/app", "DSCoreAPIKey=key",
+                    "[PreXion]", "PreXionApplicationPath=" + Directory, "PreXionOutputJPEGDirectory=" + Path.Combine(Directory, "Output"), "PreXionSharedFolder=" + Path.Combine(Directory, "Shared"),
+                    "[ImageWorks]", "OneRunPath=" + Path.Combine(Directory, "OneRun.exe"),
                     "[VixWin]", "VixWinSearchPatFolder=True", "VixWinVolumesPath=" + Path.Combine(Directory, "VixWin", "Volumes"), string.Empty));
             }
 

@@ -10,10 +10,12 @@ namespace Acquisition_Agent.Wrappers.ImageWorks
 {
     public static class OneSystemHelper
     {
-        const string PatientInfoFile = @"C:\YCINC\PatientInfo_EN.XML";
-        const string StatusRunningFile = @"C:\YCINC\XP81\Status\Running.lock";
-        const string StatusAcquisitionFile = @"C:\YCINC\XP81\Status\Acquisition.lock";
-        const string DicomFolderPath = @"C:\YCINC\XP81\imageData";
+        // OneSystem's fixed folder C:\YCINC (on Linux, C:/YCINC under the current directory).
+        static readonly string OneSystemPath = Path.Combine("C:" + Path.DirectorySeparatorChar, "YCINC");
+        static readonly string PatientInfoFile = Path.Combine(OneSystemPath, "PatientInfo_EN.XML");
+        static readonly string StatusRunningFile = Path.Combine(OneSystemPath, "XP81", "Status", "Running.lock");
+        static readonly string StatusAcquisitionFile = Path.Combine(OneSystemPath, "XP81", "Status", "Acquisition.lock");
+        static readonly string DicomFolderPath = Path.Combine(OneSystemPath, "XP81", "imageData");
 
         /// <summary>
         /// Overwrites the fixed patient file read by OneRun through the /patientFile argument in
@@ -75,7 +77,7 @@ namespace Acquisition_Agent.Wrappers.ImageWorks
             var process = Process.Start(new ProcessStartInfo
             {
                 FileName = filename,
-                Arguments = "/app:IwPMSBridge /patientFile:C:\\YCINC\\PatientInfo_EN.XML",
+                Arguments = "/app:IwPMSBridge /patientFile:" + PatientInfoFile,
                 CreateNoWindow = true,
                 UseShellExecute = false,
             });
@@ -110,7 +112,7 @@ namespace Acquisition_Agent.Wrappers.ImageWorks
                 // The Vol_ folder with the highest number is chosen; a name with non-numeric text
                 // after "Vol_" makes int.Parse throw.
                 var latestVolFolder = volDirectories.OrderByDescending(directory => int.Parse(directory.Split(new string[] { "Vol_" }, StringSplitOptions.None)[1])).First().ToString();
-                dicomPaths = Directory.GetFiles(Path.Combine(DicomFolderPath, safePatientId, latestVolFolder), "*.dcm", SearchOption.TopDirectoryOnly);
+                dicomPaths = Directory.GetFiles(latestVolFolder, "*.dcm", SearchOption.TopDirectoryOnly);
             }
             return dicomPaths;
         }

@@ -7,8 +7,9 @@
 // The OPP patient operations on the same message address: updatePatient.request selects the
 // patient (created with createIfMissing, else returnCode 2 for an unknown one; noted in
 // DtxPatients.txt beside this program), images.request lists the patient's images,
-// ctData.request and surfaces.request list no scans (no CT unit or scanner here),
-// acquire.request of the "acquisition" contract adds one image to the patient a second later,
+// ctData.request and surfaces.request its CT and surface scans (each with a PNG preview), and
+// acquire.request of the "acquisition" contract opens the acquisition on the kind of data last
+// listed for the patient, which gives it one new image, CT scan or surface scan a second later,
 // and viewImage.request opens one of the patient's images (noted in DtxPatients.txt; returnCode 2
 // for an image the patient does not have).
 using System;
@@ -29,6 +30,8 @@ namespace DtxStudioBridge
         private static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
         private static readonly object Lock = new object();
         private static readonly Dictionary<string, List<string>> PatientImages = new Dictionary<string, List<string>>();
+        private static readonly Dictionary<string, List<string>> PatientScans = new Dictionary<string, List<string>>();
+        private static readonly Dictionary<string, string> LastListed = new Dictionary<string, string>();
         private static readonly string PatientLog = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DtxPatients.txt");
         private static string _address;
         private static DateTime? _imageAt;
@@ -140,6 +143,7 @@ namespace DtxStudioBridge
                     }
 
                     PatientImages[patientId] = new List<string>();
+                    PatientScans[patientId] = new List<string>();
                 }
 
                 List<string> images = PatientImages[patientId];
@@ -149,17 +153,22 @@ namespace DtxStudioBridge
                         File.AppendAllText(PatientLog, $"{patientId}|{patient["lastName"]}|{patient["firstName"]}|{patient["birthdate"]}\n");
                         return new { contract, operation = response, returnCode = 0 };
                     case "images.request":
+                        LastListed[patientId] = "opp-";
                         return new { contract, operation = response, returnCode = 0, images = images.Select(id => new { id, URL = _address + $"images/{id}.png", toothNumbers = new int[0] }).ToArray() };
                     case "ctData.request":
                     case "surfaces.request":
-                        return new { contract, operation = response, returnCode = 0, scans = new object[0] };
+                        string kind = LastListed[patientId] = operation == "ctData.request" ? "ct-" : "surface-";
+                        var scans = PatientScans[patientId].Where(id => id.StartsWith(kind));
+                        return new { contract, operation = response, returnCode = 0, scans = scans.Select(id => new { id, previewURL = _address + $"images/{id}.png", toothNumbers = new int[0] }).ToArray() };
                     case "acquire.request":
+                        string listed = LastListed.TryGetValue(patientId, out string last) ? last : "opp-";
+                        List<string> taken = listed == "opp-" ? images : PatientScans[patientId];
                         ThreadPool.QueueUserWorkItem(_ =>
                         {
                             Thread.Sleep(1000);
                             lock (Lock)
                             {
-                                images.Add("opp-" + ++_imageNumber);
+                                taken.Add(listed + ++_imageNumber);
                             }
                         });
                         return new { contract, operation = response, returnCode = 0 };

@@ -205,13 +205,25 @@ static class ButtonsDriver {
         [InlineData("VixWinSoftware")]
         [InlineData("ImageWorksSoftware")]
         [InlineData("ActeonAisSoftware")]
+        [InlineData("JMoritaSoftware")]
         public void SoftwareBridgeImportsTheProgramsNewVolume(string program)
         {
-            var answers = Acquire("/SoftwareBridge", program, "ThreeDeeVolume");
+            var answers = Acquire("/SoftwareBridge", program, "ThreeDeeVolume", isImageAcquisition: false);
 
             Assert.Equal(new[] { "Initialized", "Armed", "Triggered", "ImageReady", "Volume" }, answers.Take(5).Select(a => a.Message));
             Assert.Equal("{\"Files\":8,\"Compressed\":false}", answers[4].Data);
             Assert.Equal("Completed", answers.Last().Message);
+        }
+
+        [Theory]
+        [InlineData("ThreeDeeVolume")]
+        [InlineData("ThreeDeeModel")]
+        public void DtxStudioSendsThePreviewOfTheNewScan(string category)
+        {
+            var answers = Acquire("/SoftwareBridge", "DtxStudioSoftware", category);
+
+            AssertImageAcquired(answers, null);
+            Assert.Contains("\"BridgeKey\":\"\"", answers[3].Data);
         }
 
         [Fact]
@@ -377,7 +389,8 @@ static class ButtonsDriver {
                 {
                     // The vendor services run beside the agent, on the addresses its INI names.
                     _services.Add(Run("mono", $"\"{Path.Combine(Directory, "DtxStudioBridge.exe")}\" {_dtxBridgeUrl}/"));
-                    _services.Add(Run("mono", $"\"{Path.Combine(Directory, "IDixelService.exe")}\" {_iDixelUrl}/"));
+                    // i-Dixel exports into the agent's folders, as the agent's user.
+                    _services.Add(Start("IDixelService.exe", $"{_iDixelUrl}/"));
                     _services.Add(Start("EzBridge.exe", $"--service {_ezBridgeUrl}/"));
                     _services.Add(Run("mono", $"\"{Path.Combine(Directory, "ShadewaveService.exe")}\" {_shadewaveUrl}/"));
                     _services.Add(Run("mono", $"\"{Path.Combine(Directory, "ITeroService.exe")}\" {_iTeroUrl}/ agent secret"));

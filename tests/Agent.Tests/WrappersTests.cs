@@ -182,6 +182,16 @@ static class ButtonsDriver {
         }
 
         [Fact]
+        public void CarestreamReportsAnAcquisitionTheProgramRefuses()
+        {
+            var answer = Acquire("/SoftwareBridge", "CarestreamSoftware", "ThreeDeeVolume").Last();
+
+            // Mono's Control.Invoke passes the wrapper's "TWAcquire returned: TI_UNSUPPORTED" on wrapped.
+            Assert.Equal("Error", answer.Message);
+            Assert.Contains("SoftwareBridgeBehavior", answer.Data);
+        }
+
+        [Fact]
         public void ShadewaveImportsThePhotoOfTheSessionItOpened()
         {
             var answers = Acquire("/SoftwareBridge", "ShadewaveSoftware", "IntraoralCamera");

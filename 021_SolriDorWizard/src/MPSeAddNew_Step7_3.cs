@@ -1,37 +1,11 @@
 // Missing page of the device wizard (021), between MPSeAddNew_Step7_2 (the unit has stored its network settings) and MPSeAddNew_Step7_4 (which saves the device's configuration and resets the unit).
 namespace SolriDor.Wizard
 {
-	using System.Windows.Forms;
-
 	/// <summary>
 	/// MPSeAddNew_Step7_3: the unit took its settings; Next saves the device and restarts the unit.
 	/// </summary>
-	public class MPSeAddNew_Step7_3 : SolriDor.Wizard.InteriorWizardPage
+	public class MPSeAddNew_Step7_3 : SolriDor.Wizard.InformationWizardPage
 	{
-		private Label labelInfo;
-		private System.ComponentModel.IContainer components = null;
-
-		/// <summary>
-		/// MPSeAddNew_Step7_3.
-		/// </summary>
-		public MPSeAddNew_Step7_3()
-		{
-			InitializeComponent();
-		}
-
-		/// <summary>
-		/// OnSetActive.
-		/// </summary>
-		public override bool OnSetActive()
-		{
-			if( !base.OnSetActive() )
-			{
-				return false;
-			}
-			this.Wizard.SetWizardButtons( WizardButton.Back | WizardButton.Next | WizardButton.Cancel );
-			return true;
-		}
-
 		/// <summary>
 		///  User clicked Next.
 		/// </summary>
@@ -71,55 +45,5 @@ namespace SolriDor.Wizard
 			}
 			doc.Save( filePath );
 		}
-
-		/// <summary>
-		/// Clean up any resources being used.
-		/// </summary>
-		protected override void Dispose( bool disposing )
-		{
-			if( disposing )
-			{
-				if (components != null)
-				{
-					components.Dispose();
-				}
-			}
-			base.Dispose( disposing );
-		}
-
-		/// <summary>
-		/// Required method for Designer support - do not modify
-		/// the contents of this method with the code editor.
-		/// </summary>
-		private void InitializeComponent()
-		{
-			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(MPSeAddNew_Step7_3));
-			this.labelInfo = new System.Windows.Forms.Label();
-			this.headerPanel.SuspendLayout();
-			((System.ComponentModel.ISupportInitialize)(this.headerPicture)).BeginInit();
-			this.SuspendLayout();
-			// 
-			// titleLabel
-			// 
-			resources.ApplyResources(this.titleLabel, "titleLabel");
-			// 
-			// labelInfo
-			// 
-			this.labelInfo.BackColor = System.Drawing.Color.Transparent;
-			resources.ApplyResources(this.labelInfo, "labelInfo");
-			this.labelInfo.Name = "labelInfo";
-			// 
-			// MPSeAddNew_Step7_3
-			// 
-			this.BackgroundImage = global::SolriDor.Wizard.Properties.Resources.WizardBackground;
-			this.Controls.Add(this.labelInfo);
-			this.Name = "MPSeAddNew_Step7_3";
-			this.Controls.SetChildIndex(this.headerPanel, 0);
-			this.Controls.SetChildIndex(this.headerSeparator, 0);
-			this.Controls.SetChildIndex(this.headerPicture, 0);
-			this.headerPanel.ResumeLayout(false);
-			((System.ComponentModel.ISupportInitialize)(this.headerPicture)).EndInit();
-			this.ResumeLayout(false);
-		}//InitializeComponent(method)
 	}//MPSeAddNew_Step7_3(class)
 }//SolriDor.Wizard(namespace)

@@ -34,6 +34,10 @@ namespace SolriDor.Tests
             Directory.CreateDirectory(Path.Combine(data, "Devices"));
             File.WriteAllText(Path.Combine(data, "Devices", "PanServer.xml"),
                 "<Configuration><Device><Attribute Name=\"PanServer\"/><Attribute Family=\"PAN\"/><Attribute Description=\"Pan Server\"/><Attribute Manufacture=\"Melravia\"/></Device></Configuration>");
+            // A calibration made earlier for the stand-in's sensor: the image is gain corrected with it.
+            GAIN_PROFILE flat = new GAIN_PROFILE { targetgain = 60000, gaincorr = Enumerable.Repeat(1.0, 1680).ToArray(), tileaverage = new[] { 1.0 } };
+            new ProductPANDevice { SerialNumber = "PAN000001" }.SaveCalFile(Path.Combine(data, "Sensors", "PAN"), "PAN000001", SensorUniqueID.PANORAMIC_SENSOR,
+                new SENSOR_CAL { numcalpoints = 5, gapstart = 772, gapend = 838, blemish = new double[1], gainprofile = new[] { flat, flat, flat, flat, flat } });
 
             using (SensorControllerStandIn unit = new SensorControllerStandIn(new IPEndPoint(IPAddress.Loopback, PanComm.SensorControllerPanPort)))
             using (MelraviaLibrary library = new MelraviaLibrary())
@@ -66,6 +70,8 @@ namespace SolriDor.Tests
                     Assert.Equal(new[] { "CAPTURE", "GET" }, unit.Commands.Where(c => c == "CAPTURE" || c == "GET"));
                     Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
                     Assert.Equal(300, image.PdsImage.DpiX);
+                    Assert.True(device.IsSensorCalibrated);
+                    Assert.NotNull(device.ImageSnapshot2);
                 }
                 finally
                 {

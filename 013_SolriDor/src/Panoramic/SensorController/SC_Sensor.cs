@@ -105,8 +105,9 @@ namespace SolriDor.Panoramic.SensorController {
             } catch(CalibrationStorage.InvalidStorageException ise) {
                 switch (ise.Kind) {
                 default: e = ise; break;
-                // Only identity mismatches recreate storage; every other storage failure is
-                // returned to the caller.
+                // A missing storage or an identity mismatch recreates storage in calibration mode;
+                // every other storage failure is returned to the caller.
+                case CalibrationStorage.InvalidStorageException.Failure.StorageNotFound:
                 case CalibrationStorage.InvalidStorageException.Failure.SerialNumberNotMatched:    
                 case CalibrationStorage.InvalidStorageException.Failure.SensorIdNotMatched: 
                     try {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using SolriDor.Filters;
+using SolriDor.Panoramic.Stm;
 using SolriDor.ProductPAN;
 using SolriDor.Stubs;
 using Xunit;
@@ -57,11 +58,20 @@ namespace SolriDor.Tests
                 {
                     Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("PanServer"));
                     ProductPANDevice device = Assert.IsType<ProductPANDevice>(library.CurrentDevice);
-                    // The library does not arm a PAN device (the unit does); the sensor takes a
-                    // capture once its heartbeat has been seen and it is set up.
+                    // The library does not arm a PAN device: the state machine's motion to ready
+                    // does, once the sensor's heartbeat has been seen, its calibration loaded and
+                    // an imaging client is there (the PAN server marks it).
                     Stopwatch watch = Stopwatch.StartNew();
-                    while (device.DeviceCapture(ImageMode.Raw) != CommandResult.COMMAND_RESULT_SUCCESS && watch.ElapsedMilliseconds < 40000)
-                        Thread.Sleep(500);
+                    while (!device.IsSensorCalibrated && watch.ElapsedMilliseconds < 40000)
+                        Thread.Sleep(200);
+                    device.IsPanConnected = true;
+                    StmStateManager stm = device.GetStmState();
+                    stm.ReplaceActiveState(StmAcquisitionMotionToReadyState.StateId, stm.LastSystemState.DriverState, StmSignal.Own);
+                    // The sensor answers the preparation with Ready, which the state machine waits for.
+                    watch.Restart();
+                    while (stm.LastSystemState.SensorState != StmSensorState.Ready && watch.ElapsedMilliseconds < 10000)
+                        Thread.Sleep(100);
+                    Assert.Equal(StmSensorState.Ready, stm.LastSystemState.SensorState);
 
                     // The capture's chunks are the preview; the image is then fetched (GET).
                     Assert.True(captured.WaitOne(20000), string.Join(",", unit.Commands));

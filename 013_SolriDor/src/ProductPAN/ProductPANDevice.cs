@@ -735,7 +735,7 @@ namespace SolriDor.ProductPAN
                                 break;
                             }
                             PanDeviceTraceSource.TraceEvent(TraceEventType.Verbose, 5003, "No Error detected");
-                            this.SignalToStm(StmSensorState.Status, StmSensorError.SensorReady); // keep going and arm the system...
+                            this.SignalToStm(StmSensorState.Ready, StmSensorError.SensorReady); // keep going and arm the system...
                             if (nextCommand.CurrentParameters.SegmentDelayTime != -1)
                             {
                                 ImageOffset = (ushort)nextCommand.CurrentParameters.SegmentDelayTime;

@@ -71,6 +71,7 @@ namespace SolriDor
             this.traceListener = MelraviaTraceListener.CreateInstance(FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion);
             
             this.ThinClientConnected = false;
+            this.ThinClient = this.IPConfigurationRead("ClearVision") != "";
             if (this.ThinClient)
             {
                 this.StartClientService();
@@ -1406,7 +1407,7 @@ namespace SolriDor
                         {
                             if (tcpClient.Available > 0)
                             {
-                                returnMessage = (DeviceMessage)formatter.Deserialize(tcpClientStream);
+                                returnMessage = (DeviceMessage)ProductPAN.SoapEnvelope.Deserialize(formatter, tcpClientStream);
 
                                 DeviceMessageArgs args = new DeviceMessageArgs(returnMessage);
                                 this.OnDeviceMessage(null, args);

@@ -4,9 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Windows.Forms;
 using SolriDor.Filters;
 using SolriDor.Panoramic.Stm;
 using SolriDor.ProductPAN;
+using PanServerForm = SolriDor.ProductPAN.COMInterop.Server.PanServer;
 using SolriDor.Stubs;
 using Xunit;
 
@@ -88,6 +90,65 @@ namespace SolriDor.Tests
                     library.CurrentDeviceClose();
                     Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
                 }
+            }
+        }
+
+        [Fact]
+        public void ThinClient_ReceivesThePanServersImage()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "PanServerTests" + (port += 3));
+            Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, data);
+            Directory.CreateDirectory(Path.Combine(data, "Devices"));
+            File.WriteAllText(Path.Combine(data, "Panoramic.device"), string.Format(
+                "<Panoramic><Communications><PanCommProperties SensorControllerPort=\"{0}\" RealTimePort=\"{1}\" ControlModulePort=\"{2}\"/></Communications></Panoramic>",
+                port - 2, port - 1, port));
+            // The library is a thin client when its ClearVision device names the PAN server's address.
+            File.WriteAllText(Path.Combine(data, "Devices", "ClearVision.xml"),
+                "<Configuration><Device><Attribute Name=\"ClearVision\"/><Attribute IPAddress=\"127.0.0.1\"/></Device></Configuration>");
+            PanServerForm server = null;
+            ManualResetEvent shown = new ManualResetEvent(false);
+            Thread ui = new Thread(() =>
+            {
+                server = new PanServerForm();
+                server.Shown += (sender, args) => shown.Set();
+                Application.Run(server);
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            try
+            {
+                Assert.True(shown.WaitOne(30000));
+                using (MelraviaLibrary library = new MelraviaLibrary())
+                {
+                    DeviceMessage image = null;
+                    ManualResetEvent captured = new ManualResetEvent(false), arrived = new ManualResetEvent(false);
+                    library.SendDeviceMessageEvent += (sender, args) =>
+                    {
+                        if (args.SrvMessage.Command == "CAPTURE") captured.Set();
+                        if (args.SrvMessage.IsImage && args.SrvMessage.IsImageCompleted)
+                        {
+                            image = args.SrvMessage;
+                            arrived.Set();
+                        }
+                    };
+                    // The client asks for captures until the server's sensor takes one.
+                    Stopwatch watch = Stopwatch.StartNew();
+                    while (!captured.WaitOne(1000) && watch.ElapsedMilliseconds < 40000)
+                        library.SendCapture(ImageMode.Raw);
+                    Assert.True(captured.WaitOne(0));
+                    server.Device.DeviceParameterGet("LASTIMAGE");
+                    Assert.True(arrived.WaitOne(20000));
+                    Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
+                    Assert.Equal(DateTimeKind.Local, image.PdsImage.ImageDateTime.Kind);
+                }
+            }
+            finally
+            {
+                // The server closes through its exit screen; the state machine's shutdown may take
+                // its full 40 s when the stand-ins don't report standby.
+                if (server != null) server.BeginInvoke(new MethodInvoker(server.Close));
+                Assert.True(ui.Join(60000));
+                Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
             }
         }
 

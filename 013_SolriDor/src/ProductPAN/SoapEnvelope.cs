@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Text;
+using System.Xml;
 using System.Xml.Linq;
 using SolriDor.Filters;
 
@@ -13,9 +15,9 @@ namespace SolriDor.ProductPAN
     /// <summary>
     /// Reads SOAP messages one at a time from a stream holding several (a PAN calibration file:
     /// SENSOR_CAL then SENSOR_SETUP; the PAN server's thin-client connection). Mono's
-    /// SoapFormatter reads on past the end of the first envelope, and leaves the arrays of struct
-    /// array elements (the gain profiles' gaincorr and tileaverage) null; those are then read from
-    /// the envelope itself. The format stays the SoapFormatter's.
+    /// SoapFormatter reads on past the end of the first envelope, leaves the arrays of struct
+    /// array elements (the gain profiles' gaincorr and tileaverage) null, and fails on DateTime
+    /// fields; those are then read from the envelope itself. The format stays the SoapFormatter's.
     /// </summary>
     public static class SoapEnvelope
     {
@@ -41,7 +43,26 @@ namespace SolriDor.ProductPAN
         public static object Deserialize(SoapFormatter formatter, Stream stream)
         {
             MemoryStream message = Read(stream);
-            object obj = formatter.Deserialize(message);
+            object obj;
+            try
+            {
+                obj = formatter.Deserialize(message);
+            }
+            catch (TargetInvocationException)
+            {
+                // Mono's SoapFormatter can't rebuild a DateTime field (a DeviceMessage's
+                // PDSImage.imageDateTime): it is taken out of the envelope and set afterwards.
+                XDocument envelope = XDocument.Parse(Encoding.UTF8.GetString(message.ToArray()));
+                XElement[] dates = envelope.Descendants().Where(e => e.Name.LocalName == "imageDateTime").ToArray();
+                foreach (XElement date in dates) date.Remove();
+                MemoryStream stripped = new MemoryStream();
+                envelope.Save(stripped);
+                stripped.Position = 0;
+                obj = formatter.Deserialize(stripped);
+                DeviceMessage deviceMessage = obj as DeviceMessage;
+                if (deviceMessage != null && deviceMessage.PdsImage != null && dates.Length > 0)
+                    deviceMessage.PdsImage.ImageDateTime = XmlConvert.ToDateTime(dates[0].Value, XmlDateTimeSerializationMode.RoundtripKind);
+            }
             if (!(obj is SENSOR_CAL)) return obj;
             SENSOR_CAL cal = (SENSOR_CAL)obj;
             if (cal.gainprofile == null || cal.gainprofile.All(g => g.gaincorr != null && g.tileaverage != null)) return obj;

@@ -91,6 +91,18 @@ namespace SolriDor.ProductPAN.COMInterop.Server
             restartTimer.Start();
         }
 
+        /// <summary>
+        /// Mono disables every open form while a dialog is modal, the panel's (011, on its own
+        /// thread) included, and a disabled form ignores its close; the server's close is taken
+        /// all the same.
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            const int WM_CLOSE = 0x0010;
+            if (m.Msg == WM_CLOSE) Enabled = true;
+            base.WndProc(ref m);
+        }
+
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             restartTimer.Stop();
@@ -232,7 +244,7 @@ namespace SolriDor.ProductPAN.COMInterop.Server
                 NetworkStream stream = client.GetStream();
                 while (!ewh.WaitOne(0))
                 {
-                    DeviceMessage request = (DeviceMessage)formatter.Deserialize(SoapEnvelope.Read(stream));
+                    DeviceMessage request = (DeviceMessage)SoapEnvelope.Deserialize(formatter, stream);
                     Show("Client: " + request.Command);
                     switch (request.Command)
                     {

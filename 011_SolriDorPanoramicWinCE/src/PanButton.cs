@@ -118,7 +118,9 @@ namespace SolriDor.Panoramic.WinCE
 
         ~PanButton()
         {
-            Dispose(true);
+            // From the finalizer only unmanaged state may be released: the fonts, bitmaps and the
+            // window belong to other threads (GDI+ fails on them here).
+            Dispose(false);
 
             GC.Collect();
         }

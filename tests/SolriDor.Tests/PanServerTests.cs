@@ -144,10 +144,11 @@ namespace SolriDor.Tests
             }
             finally
             {
-                // The server closes through its exit screen; the state machine's shutdown may take
-                // its full 40 s when the stand-ins don't report standby.
+                // The server closes through its exit screen; the device waits up to 40 s for the
+                // state machine and 20 s for the control module when the stand-ins and the panel
+                // don't report their shutdown.
                 if (server != null) server.BeginInvoke(new MethodInvoker(server.Close));
-                Assert.True(ui.Join(60000));
+                Assert.True(ui.Join(100000));
                 Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
             }
         }

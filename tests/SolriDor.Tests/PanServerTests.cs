@@ -4,8 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using System.Windows.Forms;
 using SolriDor.Filters;
+using SolriDor.Panoramic.Stm;
 using SolriDor.ProductPAN;
+using PanServerForm = SolriDor.ProductPAN.COMInterop.Server.PanServer;
 using SolriDor.Stubs;
 using Xunit;
 
@@ -34,6 +37,10 @@ namespace SolriDor.Tests
             Directory.CreateDirectory(Path.Combine(data, "Devices"));
             File.WriteAllText(Path.Combine(data, "Devices", "PanServer.xml"),
                 "<Configuration><Device><Attribute Name=\"PanServer\"/><Attribute Family=\"PAN\"/><Attribute Description=\"Pan Server\"/><Attribute Manufacture=\"Melravia\"/></Device></Configuration>");
+            // A calibration made earlier for the stand-in's sensor: the image is gain corrected with it.
+            GAIN_PROFILE flat = new GAIN_PROFILE { targetgain = 60000, gaincorr = Enumerable.Repeat(1.0, 1680).ToArray(), tileaverage = new[] { 1.0 } };
+            new ProductPANDevice { SerialNumber = "PAN000001" }.SaveCalFile(Path.Combine(data, "Sensors", "PAN"), "PAN000001", SensorUniqueID.PANORAMIC_SENSOR,
+                new SENSOR_CAL { numcalpoints = 5, gapstart = 772, gapend = 838, blemish = new double[1], gainprofile = new[] { flat, flat, flat, flat, flat } });
 
             using (SensorControllerStandIn unit = new SensorControllerStandIn(new IPEndPoint(IPAddress.Loopback, PanComm.SensorControllerPanPort)))
             using (MelraviaLibrary library = new MelraviaLibrary())
@@ -53,11 +60,20 @@ namespace SolriDor.Tests
                 {
                     Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("PanServer"));
                     ProductPANDevice device = Assert.IsType<ProductPANDevice>(library.CurrentDevice);
-                    // The library does not arm a PAN device (the unit does); the sensor takes a
-                    // capture once its heartbeat has been seen and it is set up.
+                    // The library does not arm a PAN device: the state machine's motion to ready
+                    // does, once the sensor's heartbeat has been seen, its calibration loaded and
+                    // an imaging client is there (the PAN server marks it).
                     Stopwatch watch = Stopwatch.StartNew();
-                    while (device.DeviceCapture(ImageMode.Raw) != CommandResult.COMMAND_RESULT_SUCCESS && watch.ElapsedMilliseconds < 40000)
-                        Thread.Sleep(500);
+                    while (!device.IsSensorCalibrated && watch.ElapsedMilliseconds < 40000)
+                        Thread.Sleep(200);
+                    device.IsPanConnected = true;
+                    StmStateManager stm = device.GetStmState();
+                    stm.ReplaceActiveState(StmAcquisitionMotionToReadyState.StateId, stm.LastSystemState.DriverState, StmSignal.Own);
+                    // The sensor answers the preparation with Ready, which the state machine waits for.
+                    watch.Restart();
+                    while (stm.LastSystemState.SensorState != StmSensorState.Ready && watch.ElapsedMilliseconds < 10000)
+                        Thread.Sleep(100);
+                    Assert.Equal(StmSensorState.Ready, stm.LastSystemState.SensorState);
 
                     // The capture's chunks are the preview; the image is then fetched (GET).
                     Assert.True(captured.WaitOne(20000), string.Join(",", unit.Commands));
@@ -66,12 +82,74 @@ namespace SolriDor.Tests
                     Assert.Equal(new[] { "CAPTURE", "GET" }, unit.Commands.Where(c => c == "CAPTURE" || c == "GET"));
                     Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
                     Assert.Equal(300, image.PdsImage.DpiX);
+                    Assert.True(device.IsSensorCalibrated);
+                    Assert.NotNull(device.ImageSnapshot2);
                 }
                 finally
                 {
                     library.CurrentDeviceClose();
                     Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
                 }
+            }
+        }
+
+        [Fact]
+        public void ThinClient_ReceivesThePanServersImage()
+        {
+            string data = Path.Combine(Path.GetTempPath(), "PanServerTests" + (port += 3));
+            Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, data);
+            Directory.CreateDirectory(Path.Combine(data, "Devices"));
+            File.WriteAllText(Path.Combine(data, "Panoramic.device"), string.Format(
+                "<Panoramic><Communications><PanCommProperties SensorControllerPort=\"{0}\" RealTimePort=\"{1}\" ControlModulePort=\"{2}\"/></Communications></Panoramic>",
+                port - 2, port - 1, port));
+            // The library is a thin client when its ClearVision device names the PAN server's address.
+            File.WriteAllText(Path.Combine(data, "Devices", "ClearVision.xml"),
+                "<Configuration><Device><Attribute Name=\"ClearVision\"/><Attribute IPAddress=\"127.0.0.1\"/></Device></Configuration>");
+            PanServerForm server = null;
+            ManualResetEvent shown = new ManualResetEvent(false);
+            Thread ui = new Thread(() =>
+            {
+                server = new PanServerForm();
+                server.Shown += (sender, args) => shown.Set();
+                Application.Run(server);
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            try
+            {
+                Assert.True(shown.WaitOne(30000));
+                using (MelraviaLibrary library = new MelraviaLibrary())
+                {
+                    DeviceMessage image = null;
+                    ManualResetEvent captured = new ManualResetEvent(false), arrived = new ManualResetEvent(false);
+                    library.SendDeviceMessageEvent += (sender, args) =>
+                    {
+                        if (args.SrvMessage.Command == "CAPTURE") captured.Set();
+                        if (args.SrvMessage.IsImage && args.SrvMessage.IsImageCompleted)
+                        {
+                            image = args.SrvMessage;
+                            arrived.Set();
+                        }
+                    };
+                    // The client asks for captures until the server's sensor takes one.
+                    Stopwatch watch = Stopwatch.StartNew();
+                    while (!captured.WaitOne(1000) && watch.ElapsedMilliseconds < 40000)
+                        library.SendCapture(ImageMode.Raw);
+                    Assert.True(captured.WaitOne(0));
+                    server.Device.DeviceParameterGet("LASTIMAGE");
+                    Assert.True(arrived.WaitOne(20000));
+                    Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
+                    Assert.Equal(DateTimeKind.Local, image.PdsImage.ImageDateTime.Kind);
+                }
+            }
+            finally
+            {
+                // The server closes through its exit screen; the device waits up to 40 s for the
+                // state machine and 20 s for the control module when the stand-ins and the panel
+                // don't report their shutdown.
+                if (server != null) server.BeginInvoke(new MethodInvoker(server.Close));
+                Assert.True(ui.Join(100000));
+                Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
             }
         }
 

@@ -117,7 +117,7 @@ namespace SolriDor.Tests
             ui.Start();
             try
             {
-                Assert.True(shown.WaitOne(30000));
+                Assert.True(shown.WaitOne(30000), "server not shown");
                 using (MelraviaLibrary library = new MelraviaLibrary())
                 {
                     DeviceMessage image = null;
@@ -135,9 +135,9 @@ namespace SolriDor.Tests
                     Stopwatch watch = Stopwatch.StartNew();
                     while (!captured.WaitOne(1000) && watch.ElapsedMilliseconds < 40000)
                         library.SendCapture(ImageMode.Raw);
-                    Assert.True(captured.WaitOne(0));
+                    Assert.True(captured.WaitOne(0), "no capture");
                     server.Device.DeviceParameterGet("LASTIMAGE");
-                    Assert.True(arrived.WaitOne(20000));
+                    Assert.True(arrived.WaitOne(20000), "no image");
                     Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
                     Assert.Equal(DateTimeKind.Local, image.PdsImage.ImageDateTime.Kind);
                 }
@@ -148,7 +148,7 @@ namespace SolriDor.Tests
                 // state machine and 20 s for the control module when the stand-ins and the panel
                 // don't report their shutdown.
                 if (server != null) server.BeginInvoke(new MethodInvoker(server.Close));
-                Assert.True(ui.Join(100000));
+                Assert.True(ui.Join(100000), "server not closed");
                 Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
             }
         }

@@ -34,7 +34,7 @@ namespace SolriDor.Panoramic.WinCE
 
             StmStateManager stm = new StmStateManager();
             CommRealTimeManager rtcManager = new CommRealTimeManager();
-            PanSensorStandIn scManager = new PanSensorStandIn();
+            PanSensorStandIn scManager = new PanSensorStandIn(stm);
             CMManager cmManager = new CMManager();
             stm.SetCommunication<StmFromRealTimeEventArgs, StmToRealTimeEventArgs>(StmSignal.FromRealTime, rtcManager, rtcManager);
             stm.SetCommunication<StmFromSensorEventArgs, StmToSensorEventArgs>(StmSignal.FromSensor, scManager, scManager);

@@ -265,6 +265,9 @@ namespace SolriDor.Stubs
                     }
 
                     return switchAnswers++ < EntryAnswers ? StmRealTimeState.EntryMoveToReadyStart : StmRealTimeState.MoveToReadyStart;
+                case StmDriverState.AcquisitionUserOptions:
+                    // The generator stays ready while the user is in the options.
+                    return StmRealTimeState.Ready;
                 case StmDriverState.AcquisitionMotionToReady:
                     return StmRealTimeState.MotionPending;
                 case StmDriverState.AcquisitionReady:

@@ -43,7 +43,7 @@ namespace SolriDor.ProductPAN
         Connecting = 30,
         ContactSeq = 31,
         ControlModuleErrorOccurred = 32,
-        ControlModuleIsReady = 33,
+        ControlModuleIsReady = CmInitializedSoftDone,
         Convert = 34,
         CriticalError = 35,
         CriticalInterrupt = 36,

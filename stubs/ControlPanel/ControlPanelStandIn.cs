@@ -1,7 +1,9 @@
 // Stand-in for the panoramic unit's touch panel, the WinCE device that connects over TCP to the
 // control-module manager (010's CommCMNetworkManager). It connects to the manager's port, speaks
 // its framing (a 4-byte little-endian length, then ASCII text), answers each "$Version=" heartbeat
-// with its own protocol version, keeps every message it receives, and sends what it is given.
+// with its own protocol version and sends its own every two seconds (the manager sends none while
+// it has other messages to send, and drops a link that is silent for 12 s), keeps every message it
+// receives, and sends what it is given.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -22,12 +24,26 @@ namespace SolriDor.Stubs
         private TcpClient client;
         private NetworkStream stream;
         private volatile bool stopping;
+        private readonly Timer heartbeat;
 
         public ControlPanelStandIn(IPEndPoint manager)
         {
             this.manager = manager;
             receiver = new Thread(Receive) { IsBackground = true, Name = "ControlPanelStandIn" };
             receiver.Start();
+            heartbeat = new Timer(state => Beat(), null, 2000, 2000);
+        }
+
+        private void Beat()
+        {
+            try
+            {
+                Send(Version);
+            }
+            catch (Exception)
+            {
+                // The link dropped; the receiver connects again.
+            }
         }
 
         public bool Connected { get { return stream != null; } }
@@ -101,6 +117,7 @@ namespace SolriDor.Stubs
         public void Dispose()
         {
             stopping = true;
+            heartbeat.Dispose();
             if (client != null) client.Close();
             receiver.Join(2000);
         }

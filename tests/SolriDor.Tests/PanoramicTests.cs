@@ -284,6 +284,26 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void PanelOptionsOpenAndCloseThroughStateMachine()
+        {
+            ToAcquisitionSetup();
+            Sensor(StmSensorState.StopAtCurrentStandardPosition);
+            Assert.True(Until(() => stm.LastSystemState.SensorState == StmSensorState.StopAtCurrentStandardPosition
+                && stm.LastSystemState.RealTimeState == StmRealTimeState.Ready), Describe());
+            // The panel's Options button while its acquisition controls are shown (011's names).
+            cm.OnSignalToStm(StmControlModuleState.CmStartupSoftDone);
+            cm.OnSignalToStm(StmUserAction.OptionsMode);
+            Assert.True(WaitFor(StmDriverState.AcquisitionUserOptions), Describe());
+            Assert.True(WaitForCommand(panel, StmCommandToControlModule.StmLimitModeOff), Describe());
+            // The sensor answers the options' initialization; the panel shows its options, then closes them.
+            Sensor(StmSensorState.GoodTransaction);
+            Assert.True(Until(() => stm.LastSystemState.SensorState == StmSensorState.GoodTransaction), Describe());
+            cm.OnSignalToStm(StmControlModuleState.CmInitializedSoftDone);
+            cm.OnSignalToStm(StmUserAction.SetupExit);
+            Assert.True(WaitFor(StmDriverState.AcquisitionSetup), Describe());
+        }
+
+        [Fact]
         public void ControllerErrorGoesToSafe()
         {
             ToAcquisitionSetup();

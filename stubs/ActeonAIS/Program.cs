@@ -14,12 +14,12 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using StandIns.Shared;
 
 namespace ActeonAIS
 {
     internal static class Program
     {
-        private const int Size = 64, Slices = 8;
         private static readonly string Store = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AIS");
 
         private static int Main(string[] args)
@@ -131,51 +131,12 @@ namespace ActeonAIS
             string patientFolder = Directory.CreateDirectory(Path.Combine(Store, patientId)).FullName;
             string imageId = $"{patientId}-{Directory.GetDirectories(patientFolder).Length + 1}", temp = Path.Combine(Store, "." + imageId);
             Directory.CreateDirectory(temp);
-            for (int slice = 0; slice < Slices; slice++)
+            for (int slice = 0; slice < CtSlice.Slices; slice++)
             {
-                File.WriteAllBytes(Path.Combine(temp, $"CT{slice + 1:D3}.dcm"), Slice(patientId, slice));
+                File.WriteAllBytes(Path.Combine(temp, $"CT{slice + 1:D3}.dcm"), CtSlice.Write(patientId, null, slice, 24, 1600, 60));
             }
 
             Directory.Move(temp, Path.Combine(patientFolder, imageId));
-        }
-
-        /// <summary>One 16-bit CT slice of a sphere, implicit VR little endian without a preamble.</summary>
-        private static byte[] Slice(string id, int slice)
-        {
-            var stream = new MemoryStream();
-            var writer = new BinaryWriter(stream);
-            Text(writer, 0x0008, 0x0060, "CT");
-            Text(writer, 0x0010, 0x0020, id);
-            Text(writer, 0x0020, 0x0013, (slice + 1).ToString());
-            Element(writer, 0x0028, 0x0002, BitConverter.GetBytes((ushort)1));
-            Text(writer, 0x0028, 0x0004, "MONOCHROME2");
-            foreach (var value in new[] { new[] { 0x0010, Size }, new[] { 0x0011, Size }, new[] { 0x0100, 16 }, new[] { 0x0101, 16 }, new[] { 0x0102, 15 }, new[] { 0x0103, 0 } })
-            {
-                Element(writer, 0x0028, value[0], BitConverter.GetBytes((ushort)value[1]));
-            }
-
-            var voxels = new byte[Size * Size * 2];
-            for (int i = 0; i < Size * Size; i++)
-            {
-                int dx = i % Size - Size / 2, dy = i / Size - Size / 2, dz = (slice - Slices / 2) * 4;
-                BitConverter.GetBytes((ushort)(dx * dx + dy * dy + dz * dz < 24 * 24 ? 1600 : 60)).CopyTo(voxels, i * 2);
-            }
-
-            Element(writer, 0x7FE0, 0x0010, voxels);
-            return stream.ToArray();
-        }
-
-        private static void Text(BinaryWriter writer, int group, int element, string value)
-        {
-            Element(writer, group, element, Encoding.ASCII.GetBytes(value.Length % 2 == 1 ? value + " " : value));
-        }
-
-        private static void Element(BinaryWriter writer, int group, int element, byte[] value)
-        {
-            writer.Write((ushort)group);
-            writer.Write((ushort)element);
-            writer.Write(value.Length);
-            writer.Write(value);
         }
     }
 }

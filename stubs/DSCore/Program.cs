@@ -9,22 +9,21 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
-using System.Web.Script.Serialization;
+using StandIns.Shared;
+using static StandIns.Shared.LoopbackService;
 
 namespace DSCore
 {
     internal static class Program
     {
-        private static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
         private static readonly object Lock = new object();
         private static readonly List<Dictionary<string, object>> Patients = new List<Dictionary<string, object>>();
         private static readonly List<Dictionary<string, object>> Impressions = new List<Dictionary<string, object>>();
-        private static readonly string Log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DSCorePatients.txt");
+        private static readonly PatientsLog Log = new PatientsLog("DSCorePatients.txt");
         private static string _address, _apiKey;
 
         private static int Main(string[] args)
@@ -36,14 +35,8 @@ namespace DSCore
 
             _address = args[0].TrimEnd('/') + "/";
             _apiKey = args[1];
-            var listener = new HttpListener();
-            listener.Prefixes.Add(_address);
-            listener.Start();
-            while (true)
-            {
-                HttpListenerContext context = listener.GetContext();
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
-            }
+            Run(_address, Answer);
+            return 0;
         }
 
         private static void Answer(HttpListenerContext context)
@@ -54,12 +47,12 @@ namespace DSCore
                 string path = request.Url.AbsolutePath.Trim('/');
                 if (!path.StartsWith("v1beta/"))
                 {
-                    File.AppendAllText(Log, $"app|{request.Url}\n");
-                    Send(context, 200, "text/html", Encoding.UTF8.GetBytes("<html><body>DS Core</body></html>"));
+                    Log.Note($"app|{request.Url}");
+                    Send(context, 200, "text/html", "<html><body>DS Core</body></html>");
                 }
                 else if (request.Headers["x-api-key"] != _apiKey)
                 {
-                    Send(context, 401, "application/json", Encoding.UTF8.GetBytes("{\"message\":\"Invalid API key.\"}"));
+                    Send(context, 401, "application/json", "{\"message\":\"Invalid API key.\"}");
                 }
                 else if (path == "v1beta/fhir/Patient" && request.HttpMethod == "POST")
                 {
@@ -84,20 +77,20 @@ namespace DSCore
                     int number = int.Parse(path.Split('/')[2]);
                     if (number > Impressions.Count || (fileType != "STL" && fileType != "PLY"))
                     {
-                        Send(context, 404, "text/plain", Encoding.UTF8.GetBytes("Not found."));
+                        Send(context, 404, "text/plain", "Not found.");
                         return;
                     }
 
-                    Send(context, 200, "application/zip", Zip($"impression-{number}.{fileType.ToLower()}", fileType == "STL" ? Stl() : Ply()));
+                    Send(context, 200, "application/zip", OneFileZip.Make($"impression-{number}.{fileType.ToLower()}", fileType == "STL" ? Stl() : Ply()));
                 }
                 else
                 {
-                    Send(context, 404, "text/plain", Encoding.UTF8.GetBytes("Not found."));
+                    Send(context, 404, "text/plain", "Not found.");
                 }
             }
             catch (Exception exception)
             {
-                Send(context, 500, "text/plain", Encoding.UTF8.GetBytes(exception.Message));
+                Send(context, 500, "text/plain", exception.Message);
             }
         }
 
@@ -126,7 +119,7 @@ namespace DSCore
                 };
                 Patients.Add(patient);
                 var name = (Dictionary<string, object>)((System.Collections.IEnumerable)request["name"]).Cast<object>().First();
-                File.AppendAllText(Log, $"{patient["id"]}|{name["family"]}|{((System.Collections.IEnumerable)name["given"]).Cast<object>().First()}|{request["birthDate"]}\n");
+                Log.Note($"{patient["id"]}|{name["family"]}|{((System.Collections.IEnumerable)name["given"]).Cast<object>().First()}|{request["birthDate"]}");
                 Scan((string)patient["id"]);
                 return patient;
             }
@@ -149,20 +142,6 @@ namespace DSCore
                     });
                 }
             });
-        }
-
-        private static byte[] Zip(string name, byte[] data)
-        {
-            using (var stream = new MemoryStream())
-            {
-                using (var archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
-                using (var entry = archive.CreateEntry(name).Open())
-                {
-                    entry.Write(data, 0, data.Length);
-                }
-
-                return stream.ToArray();
-            }
         }
 
         /// <summary>A square pyramid, 10 mm wide.</summary>
@@ -188,20 +167,6 @@ namespace DSCore
             ply.Append(string.Concat(Corners.Select(c => $"{c[0]} {c[1]} {c[2]}\n")));
             ply.Append(string.Concat(Faces.Select(f => $"3 {f[0]} {f[1]} {f[2]}\n")));
             return Encoding.ASCII.GetBytes(ply.ToString());
-        }
-
-        private static void SendJson(HttpListenerContext context, object answer)
-        {
-            Send(context, 200, "application/json", Encoding.UTF8.GetBytes(Json.Serialize(answer)));
-        }
-
-        private static void Send(HttpListenerContext context, int status, string type, byte[] body)
-        {
-            context.Response.StatusCode = status;
-            context.Response.ContentType = type;
-            context.Response.ContentLength64 = body.Length;
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
         }
     }
 }

@@ -19,20 +19,19 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Threading;
-using System.Web.Script.Serialization;
+using StandIns.Shared;
+using static StandIns.Shared.LoopbackService;
 
 namespace DtxStudioBridge
 {
     internal static class Program
     {
-        private static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
         private static readonly object Lock = new object();
         private static readonly Dictionary<string, List<string>> PatientImages = new Dictionary<string, List<string>>();
         private static readonly Dictionary<string, List<string>> PatientScans = new Dictionary<string, List<string>>();
         private static readonly Dictionary<string, string> LastListed = new Dictionary<string, string>();
-        private static readonly string PatientLog = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DtxPatients.txt");
+        private static readonly PatientsLog PatientLog = new PatientsLog("DtxPatients.txt");
         private static string _address;
         private static DateTime? _imageAt;
         private static int _imageNumber;
@@ -45,14 +44,8 @@ namespace DtxStudioBridge
             }
 
             _address = args[0].TrimEnd('/') + "/";
-            var listener = new HttpListener();
-            listener.Prefixes.Add(_address);
-            listener.Start();
-            while (true)
-            {
-                HttpListenerContext context = listener.GetContext();
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
-            }
+            Run(_address, Answer);
+            return 0;
         }
 
         private static void Answer(HttpListenerContext context)
@@ -62,17 +55,16 @@ namespace DtxStudioBridge
                 string path = context.Request.Url.AbsolutePath.Trim('/');
                 if (path.StartsWith("images/"))
                 {
-                    Send(context, "image/png", Image());
+                    Send(context, 200, "image/png", Image());
                     return;
                 }
 
                 object answer = path == "poll" ? Poll() : Message(path, new StreamReader(context.Request.InputStream).ReadToEnd());
-                Send(context, "application/json", Encoding.UTF8.GetBytes(Json.Serialize(answer)));
+                SendJson(context, answer);
             }
             catch (Exception exception)
             {
-                context.Response.StatusCode = 500;
-                Send(context, "text/plain", Encoding.UTF8.GetBytes(exception.Message));
+                Send(context, 500, "text/plain", exception.Message);
             }
         }
 
@@ -150,7 +142,7 @@ namespace DtxStudioBridge
                 switch (operation)
                 {
                     case "updatePatient.request":
-                        File.AppendAllText(PatientLog, $"{patientId}|{patient["lastName"]}|{patient["firstName"]}|{patient["birthdate"]}\n");
+                        PatientLog.Note($"{patientId}|{patient["lastName"]}|{patient["firstName"]}|{patient["birthdate"]}");
                         return new { contract, operation = response, returnCode = 0 };
                     case "images.request":
                         LastListed[patientId] = "opp-";
@@ -178,7 +170,7 @@ namespace DtxStudioBridge
                             return new { contract, operation = response, returnCode = 2, returnMessage = "Unknown image." };
                         }
 
-                        File.AppendAllText(PatientLog, $"{patientId}|view|{request["imageId"]}\n");
+                        PatientLog.Note($"{patientId}|view|{request["imageId"]}");
                         return new { contract, operation = response, returnCode = 0 };
                     default:
                         return new { contract, operation = response, returnCode = 1, returnMessage = "Unknown operation." };
@@ -215,28 +207,7 @@ namespace DtxStudioBridge
 
         private static byte[] Image()
         {
-            using (var bitmap = new Bitmap(640, 480, PixelFormat.Format24bppRgb))
-            using (var stream = new MemoryStream())
-            {
-                for (int y = 0; y < bitmap.Height; y++)
-                {
-                    for (int x = 0; x < bitmap.Width; x++)
-                    {
-                        bitmap.SetPixel(x, y, Color.FromArgb(200 - y / 4, 120 + x / 8, 110 + (x + y) / 20));
-                    }
-                }
-
-                bitmap.Save(stream, ImageFormat.Png);
-                return stream.ToArray();
-            }
-        }
-
-        private static void Send(HttpListenerContext context, string type, byte[] body)
-        {
-            context.Response.ContentType = type;
-            context.Response.ContentLength64 = body.Length;
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
+            return GeneratedImage.Make(640, 480, ImageFormat.Png, (x, y) => Color.FromArgb(200 - y / 4, 120 + x / 8, 110 + (x + y) / 20));
         }
     }
 }

@@ -16,18 +16,17 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Threading;
-using System.Web.Script.Serialization;
+using StandIns.Shared;
+using static StandIns.Shared.LoopbackService;
 
 namespace EzBridge
 {
     internal static class Program
     {
         private const string ThumbnailSuffix = ".thm.png";
-        private static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
         private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EzBridgeData");
-        private static readonly string Log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EzBridgePatients.txt");
+        private static readonly PatientsLog Log = new PatientsLog("EzBridgePatients.txt");
 
         private static int Main(string[] args)
         {
@@ -55,7 +54,7 @@ namespace EzBridge
 
             if (args[2] == "/V" && args.Length == 4 && File.Exists(Path.Combine(PatientFolder(args[1]), Path.GetFileName(args[3]))))
             {
-                File.AppendAllText(Log, $"{args[1]}|view|{args[3]}\n");
+                Log.Note($"{args[1]}|view|{args[3]}");
                 return 0;
             }
 
@@ -70,22 +69,15 @@ namespace EzBridge
         private static void Serve(string address)
         {
             Directory.CreateDirectory(Data);
-            var listener = new HttpListener();
-            listener.Prefixes.Add(address.TrimEnd('/') + "/");
-            listener.Start();
             string root = new Uri(address).AbsolutePath.Trim('/');
-            while (true)
-            {
-                HttpListenerContext context = listener.GetContext();
-                ThreadPool.QueueUserWorkItem(_ => Answer(context, root));
-            }
+            Run(address, context => Answer(context, root));
         }
 
         private static void Answer(HttpListenerContext context, string root)
         {
             try
             {
-                string[] path = context.Request.Url.AbsolutePath.Trim('/').Substring(root.Length).Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
+                string[] path = Parts(context, root);
                 string method = context.Request.HttpMethod;
                 if (method == "GET" && path.Length == 2 && path[0] == "files")
                 {
@@ -95,14 +87,14 @@ namespace EzBridge
                 else
                 {
                     object answer = Request(method, path, new StreamReader(context.Request.InputStream).ReadToEnd());
-                    Send(context, answer == null ? 404 : 200, "application/json", Encoding.UTF8.GetBytes(answer == null ? "{}" : Json.Serialize(answer)));
+                    Send(context, answer == null ? 404 : 200, "application/json", answer == null ? "{}" : Json.Serialize(answer));
                 }
             }
             catch (Exception exception)
             {
                 try
                 {
-                    Send(context, 500, "text/plain", Encoding.UTF8.GetBytes(exception.Message));
+                    Send(context, 500, "text/plain", exception.Message);
                 }
                 catch (ObjectDisposedException)
                 {
@@ -128,7 +120,7 @@ namespace EzBridge
                 }
 
                 Directory.CreateDirectory(PatientFolder(patientId));
-                File.AppendAllText(Log, $"{patientId}|{patient["LastName"]}|{patient["FirstName"]}|{patient["BirthDate"]}|{patient["Gender"]}\n");
+                Log.Note($"{patientId}|{patient["LastName"]}|{patient["FirstName"]}|{patient["BirthDate"]}|{patient["Gender"]}");
                 return new { Result = 0 };
             }
 
@@ -161,30 +153,11 @@ namespace EzBridge
 
         private static byte[] Image(int width, int height)
         {
-            using (var bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb))
-            using (var stream = new MemoryStream())
+            return GeneratedImage.Make(width, height, ImageFormat.Png, (x, y) =>
             {
-                for (int y = 0; y < height; y++)
-                {
-                    for (int x = 0; x < width; x++)
-                    {
-                        int level = 40 + (x * 150 / width + y * 60 / height);
-                        bitmap.SetPixel(x, y, Color.FromArgb(level, level, level));
-                    }
-                }
-
-                bitmap.Save(stream, ImageFormat.Png);
-                return stream.ToArray();
-            }
-        }
-
-        private static void Send(HttpListenerContext context, int status, string type, byte[] body)
-        {
-            context.Response.StatusCode = status;
-            context.Response.ContentType = type;
-            context.Response.ContentLength64 = body.Length;
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
+                int level = 40 + (x * 150 / width + y * 60 / height);
+                return Color.FromArgb(level, level, level);
+            });
         }
     }
 }

@@ -14,17 +14,16 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Threading;
-using System.Web.Script.Serialization;
+using StandIns.Shared;
+using static StandIns.Shared.LoopbackService;
 
 namespace IDixelService
 {
     internal static class Program
     {
-        private static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
         private static readonly Dictionary<string, List<string>> Images = new Dictionary<string, List<string>>();
-        private static readonly string Log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "IDixelPatients.txt");
+        private static readonly PatientsLog Log = new PatientsLog("IDixelPatients.txt");
         private static int _imageNumber;
 
         private static int Main(string[] args)
@@ -34,29 +33,23 @@ namespace IDixelService
                 return 1;
             }
 
-            var listener = new HttpListener();
-            listener.Prefixes.Add(args[0].TrimEnd('/') + "/");
-            listener.Start();
             string root = new Uri(args[0]).AbsolutePath.Trim('/');
-            while (true)
-            {
-                HttpListenerContext context = listener.GetContext();
-                ThreadPool.QueueUserWorkItem(_ => Answer(context, root));
-            }
+            Run(args[0], context => Answer(context, root));
+            return 0;
         }
 
         private static void Answer(HttpListenerContext context, string root)
         {
             try
             {
-                string[] path = context.Request.Url.AbsolutePath.Trim('/').Substring(root.Length).Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
+                string[] path = Parts(context, root);
                 string method = context.Request.HttpMethod;
                 lock (Images)
                 {
                     if (method == "PUT" && path.Length == 2 && path[0] == "patients")
                     {
                         var patient = (Dictionary<string, object>)Json.DeserializeObject(new StreamReader(context.Request.InputStream).ReadToEnd());
-                        File.AppendAllText(Log, $"{path[1]}|{patient["LastName"]}|{patient["FirstName"]}|{patient["BirthDate"]}\n");
+                        Log.Note($"{path[1]}|{patient["LastName"]}|{patient["FirstName"]}|{patient["BirthDate"]}");
                         if (!Images.ContainsKey(path[1]))
                         {
                             Images[path[1]] = new List<string>();
@@ -79,7 +72,7 @@ namespace IDixelService
                     }
                     else if (method == "POST" && path.Length == 5 && path[0] == "patients" && path[4] == "open" && Images.ContainsKey(path[1]) && Images[path[1]].Contains(path[3]))
                     {
-                        File.AppendAllText(Log, $"{path[1]}|open|{path[3]}\n");
+                        Log.Note($"{path[1]}|open|{path[3]}");
                         Send(context, 200, "application/json", "{}");
                     }
                     else
@@ -122,9 +115,9 @@ namespace IDixelService
         {
             string uid = "1.2.392.200036.9163." + imageId.Substring(3), temp = Path.Combine(Path.GetDirectoryName(exportFolder.TrimEnd('/')), "." + uid);
             Directory.CreateDirectory(temp);
-            for (int slice = 0; slice < 8; slice++)
+            for (int slice = 0; slice < CtSlice.Slices; slice++)
             {
-                File.WriteAllBytes(Path.Combine(temp, $"CT{slice + 1:D3}.dcm"), Slice(patientId, slice));
+                File.WriteAllBytes(Path.Combine(temp, $"CT{slice + 1:D3}.dcm"), CtSlice.Write(patientId, null, slice, 22, 1700, 70));
             }
 
             Directory.Move(temp, Path.Combine(exportFolder, uid));
@@ -137,72 +130,13 @@ namespace IDixelService
             File.WriteAllText(Path.Combine(exportFolder, uid + ".ini"), $"[Patient]\r\nID={patientId}\r\n[Image]\r\nUID={uid}\r\n");
         }
 
-        /// <summary>One 16-bit CT slice (64 x 64) of a sphere, implicit VR little endian without a preamble.</summary>
-        private static byte[] Slice(string id, int slice)
-        {
-            var stream = new MemoryStream();
-            var writer = new BinaryWriter(stream);
-            Text(writer, 0x0008, 0x0060, "CT");
-            Text(writer, 0x0010, 0x0020, id);
-            Text(writer, 0x0020, 0x0013, (slice + 1).ToString());
-            Element(writer, 0x0028, 0x0002, BitConverter.GetBytes((ushort)1));
-            Text(writer, 0x0028, 0x0004, "MONOCHROME2");
-            foreach (var value in new[] { new[] { 0x0010, 64 }, new[] { 0x0011, 64 }, new[] { 0x0100, 16 }, new[] { 0x0101, 16 }, new[] { 0x0102, 15 }, new[] { 0x0103, 0 } })
-            {
-                Element(writer, 0x0028, value[0], BitConverter.GetBytes((ushort)value[1]));
-            }
-
-            var voxels = new byte[64 * 64 * 2];
-            for (int i = 0; i < 64 * 64; i++)
-            {
-                int dx = i % 64 - 32, dy = i / 64 - 32, dz = (slice - 4) * 4;
-                BitConverter.GetBytes((ushort)(dx * dx + dy * dy + dz * dz < 22 * 22 ? 1700 : 70)).CopyTo(voxels, i * 2);
-            }
-
-            Element(writer, 0x7FE0, 0x0010, voxels);
-            return stream.ToArray();
-        }
-
-        private static void Text(BinaryWriter writer, int group, int element, string value)
-        {
-            Element(writer, group, element, Encoding.ASCII.GetBytes(value.Length % 2 == 1 ? value + " " : value));
-        }
-
-        private static void Element(BinaryWriter writer, int group, int element, byte[] value)
-        {
-            writer.Write((ushort)group);
-            writer.Write((ushort)element);
-            writer.Write(value.Length);
-            writer.Write(value);
-        }
-
         private static byte[] Image()
         {
-            using (var bitmap = new Bitmap(400, 300, PixelFormat.Format24bppRgb))
-            using (var stream = new MemoryStream())
+            return GeneratedImage.Make(400, 300, ImageFormat.Png, (x, y) =>
             {
-                for (int y = 0; y < bitmap.Height; y++)
-                {
-                    for (int x = 0; x < bitmap.Width; x++)
-                    {
-                        int level = (x * 255 / bitmap.Width + y * 255 / bitmap.Height) / 2;
-                        bitmap.SetPixel(x, y, Color.FromArgb(level, level, level));
-                    }
-                }
-
-                bitmap.Save(stream, ImageFormat.Png);
-                return stream.ToArray();
-            }
-        }
-
-        private static void Send(HttpListenerContext context, int status, string type, string body)
-        {
-            byte[] bytes = Encoding.UTF8.GetBytes(body);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = type;
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+                int level = (x * 255 / 400 + y * 255 / 300) / 2;
+                return Color.FromArgb(level, level, level);
+            });
         }
     }
 }

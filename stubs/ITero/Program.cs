@@ -13,25 +13,24 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
 using System.Web;
-using System.Web.Script.Serialization;
+using StandIns.Shared;
+using static StandIns.Shared.LoopbackService;
 
 namespace ITero
 {
     internal static class Program
     {
         private const int AccountId = 1001;
-        private static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
         private static readonly object Lock = new object();
         private static readonly HashSet<string> Codes = new HashSet<string>(), Tokens = new HashSet<string>();
         private static readonly Dictionary<string, int> Orders = new Dictionary<string, int>();
         private static readonly HashSet<int> Completed = new HashSet<int>();
-        private static readonly string Log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ITeroPatients.txt");
+        private static readonly PatientsLog Log = new PatientsLog("ITeroPatients.txt");
         private static string _address, _clientId, _clientSecret;
         private static int _orderNumber = 5000;
 
@@ -45,14 +44,8 @@ namespace ITero
             _address = args[0].TrimEnd('/') + "/";
             _clientId = args[1];
             _clientSecret = args[2];
-            var listener = new HttpListener();
-            listener.Prefixes.Add(_address);
-            listener.Start();
-            while (true)
-            {
-                HttpListenerContext context = listener.GetContext();
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
-            }
+            Run(_address, Answer);
+            return 0;
         }
 
         private static void Answer(HttpListenerContext context)
@@ -72,7 +65,7 @@ namespace ITero
                 }
                 else if (path.StartsWith("viewer/"))
                 {
-                    File.AppendAllText(Log, $"view|{path.Substring(7)}\n");
+                    Log.Note($"view|{path.Substring(7)}");
                     Send(context, 200, "text/html", "<html><body>iTero viewer</body></html>");
                 }
                 else if (!path.StartsWith("api/third-party/"))
@@ -145,7 +138,7 @@ namespace ITero
                         orderId = ++_orderNumber;
                         rxId = "RX" + orderId;
                         Orders[rxId] = orderId;
-                        File.AppendAllText(Log, $"{request["PatientChartNumber"]}|{request["PatientLastName"]}|{request["PatientFirstName"]}|{request["DateOfBirth"]}|{request["DoctorId"]}\n");
+                        Log.Note($"{request["PatientChartNumber"]}|{request["PatientLastName"]}|{request["PatientFirstName"]}|{request["DateOfBirth"]}|{request["DoctorId"]}");
                     }
 
                     ThreadPool.QueueUserWorkItem(_ =>
@@ -182,8 +175,7 @@ namespace ITero
                         }
                     }
 
-                    context.Response.ContentType = "application/zip";
-                    Send(context, Zip(orderId, parts[4] == "IDE"));
+                    Send(context, 200, "application/zip", Zip(orderId, parts[4] == "IDE"));
                     return;
                 default:
                     Send(context, 404, "text/plain", "Not found.");
@@ -218,17 +210,7 @@ namespace ITero
         /// <summary>The scan's asset: a cube model (IDE) or a screen capture.</summary>
         private static byte[] Zip(int orderId, bool model)
         {
-            using (var stream = new MemoryStream())
-            {
-                using (var archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
-                using (var entry = archive.CreateEntry(model ? $"{orderId}.stl" : $"{orderId}_capture.png").Open())
-                {
-                    byte[] data = model ? Cube() : Capture();
-                    entry.Write(data, 0, data.Length);
-                }
-
-                return stream.ToArray();
-            }
+            return OneFileZip.Make(model ? $"{orderId}.stl" : $"{orderId}_capture.png", model ? Cube() : Capture());
         }
 
         private static byte[] Cube()
@@ -254,39 +236,7 @@ namespace ITero
 
         private static byte[] Capture()
         {
-            using (var bitmap = new Bitmap(320, 240, PixelFormat.Format24bppRgb))
-            using (var stream = new MemoryStream())
-            {
-                for (int y = 0; y < bitmap.Height; y++)
-                {
-                    for (int x = 0; x < bitmap.Width; x++)
-                    {
-                        bitmap.SetPixel(x, y, Color.FromArgb(240 - y / 2, 200 - x / 4, 200));
-                    }
-                }
-
-                bitmap.Save(stream, ImageFormat.Png);
-                return stream.ToArray();
-            }
-        }
-
-        private static void SendJson(HttpListenerContext context, object answer)
-        {
-            Send(context, 200, "application/json", Json.Serialize(answer));
-        }
-
-        private static void Send(HttpListenerContext context, int status, string type, string text)
-        {
-            context.Response.StatusCode = status;
-            context.Response.ContentType = type;
-            Send(context, Encoding.UTF8.GetBytes(text));
-        }
-
-        private static void Send(HttpListenerContext context, byte[] body)
-        {
-            context.Response.ContentLength64 = body.Length;
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
+            return GeneratedImage.Make(320, 240, ImageFormat.Png, (x, y) => Color.FromArgb(240 - y / 2, 200 - x / 4, 200));
         }
     }
 }

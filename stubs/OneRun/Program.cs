@@ -9,9 +9,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using System.Xml;
+using StandIns.Shared;
 
 namespace OneRun
 {
@@ -19,7 +19,6 @@ namespace OneRun
     {
         private static readonly string Status = Path.Combine("C:" + Path.DirectorySeparatorChar, "YCINC", "XP81", "Status"),
             ImageData = Path.Combine("C:" + Path.DirectorySeparatorChar, "YCINC", "XP81", "imageData");
-        private const int Size = 64, Slices = 8;
 
         private static int Main(string[] args)
         {
@@ -47,54 +46,14 @@ namespace OneRun
             int volume = Directory.Exists(folder) ? Directory.GetDirectories(folder).Length + 1 : 1;
             string volumeFolder = Path.Combine(folder, "Vol_" + volume);
             Directory.CreateDirectory(volumeFolder);
-            for (int slice = 0; slice < Slices; slice++)
+            for (int slice = 0; slice < CtSlice.Slices; slice++)
             {
-                File.WriteAllBytes(Path.Combine(volumeFolder, $"CT{slice + 1:D3}.dcm"), Slice(id, name, slice));
+                File.WriteAllBytes(Path.Combine(volumeFolder, $"CT{slice + 1:D3}.dcm"), CtSlice.Write(id, name.Replace(' ', '^'), slice, 20, 1800, 80));
             }
 
             File.Delete(acquisition);
             File.Delete(running);
             return 0;
-        }
-
-        /// <summary>One 16-bit CT slice of a sphere, implicit VR little endian without a preamble.</summary>
-        private static byte[] Slice(string id, string name, int slice)
-        {
-            var stream = new MemoryStream();
-            var writer = new BinaryWriter(stream);
-            Text(writer, 0x0008, 0x0060, "CT");
-            Text(writer, 0x0010, 0x0010, name.Replace(' ', '^'));
-            Text(writer, 0x0010, 0x0020, id);
-            Text(writer, 0x0020, 0x0013, (slice + 1).ToString());
-            Element(writer, 0x0028, 0x0002, BitConverter.GetBytes((ushort)1));
-            Text(writer, 0x0028, 0x0004, "MONOCHROME2");
-            foreach (var value in new[] { new[] { 0x0010, Size }, new[] { 0x0011, Size }, new[] { 0x0100, 16 }, new[] { 0x0101, 16 }, new[] { 0x0102, 15 }, new[] { 0x0103, 0 } })
-            {
-                Element(writer, 0x0028, value[0], BitConverter.GetBytes((ushort)value[1]));
-            }
-
-            var voxels = new byte[Size * Size * 2];
-            for (int i = 0; i < Size * Size; i++)
-            {
-                int dx = i % Size - Size / 2, dy = i / Size - Size / 2, dz = (slice - Slices / 2) * 4;
-                BitConverter.GetBytes((ushort)(dx * dx + dy * dy + dz * dz < 20 * 20 ? 1800 : 80)).CopyTo(voxels, i * 2);
-            }
-
-            Element(writer, 0x7FE0, 0x0010, voxels);
-            return stream.ToArray();
-        }
-
-        private static void Text(BinaryWriter writer, int group, int element, string value)
-        {
-            Element(writer, group, element, Encoding.ASCII.GetBytes(value.Length % 2 == 1 ? value + " " : value));
-        }
-
-        private static void Element(BinaryWriter writer, int group, int element, byte[] value)
-        {
-            writer.Write((ushort)group);
-            writer.Write((ushort)element);
-            writer.Write(value.Length);
-            writer.Write(value);
         }
     }
 }

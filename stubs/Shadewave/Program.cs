@@ -13,18 +13,17 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Threading;
-using System.Web.Script.Serialization;
+using StandIns.Shared;
+using static StandIns.Shared.LoopbackService;
 
 namespace Shadewave
 {
     internal static class Program
     {
-        private static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
         private static readonly object Lock = new object();
         private static readonly Dictionary<string, List<string>> Sessions = new Dictionary<string, List<string>>();
-        private static readonly string Log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ShadewavePatients.txt");
+        private static readonly PatientsLog Log = new PatientsLog("ShadewavePatients.txt");
         private static string _address;
         private static int _caseNumber;
 
@@ -36,14 +35,8 @@ namespace Shadewave
             }
 
             _address = args[0].TrimEnd('/') + "/";
-            var listener = new HttpListener();
-            listener.Prefixes.Add(_address);
-            listener.Start();
-            while (true)
-            {
-                HttpListenerContext context = listener.GetContext();
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
-            }
+            Run(_address, Answer);
+            return 0;
         }
 
         private static void Answer(HttpListenerContext context)
@@ -57,29 +50,27 @@ namespace Shadewave
                         var request = Json.Deserialize<Dictionary<string, object>>(new StreamReader(context.Request.InputStream).ReadToEnd());
                         var parameters = ((System.Collections.IEnumerable)request["parameters"]).Cast<string>().ToArray();
                         object answer = (string)request["methodName"] == "createSession" ? CreateSession(parameters) : GetImages(parameters[0]);
-                        Send(context, "application/json", Encoding.UTF8.GetBytes(Json.Serialize(answer)));
+                        SendJson(context, answer);
                         return;
                     case "session":
                         OpenSession(path[1]);
-                        Send(context, "text/html", Encoding.UTF8.GetBytes("<html><body>Shadewave session</body></html>"));
+                        Send(context, 200, "text/html", "<html><body>Shadewave session</body></html>");
                         return;
                     case "case":
-                        File.AppendAllText(Log, $"case|{path[1]}\n");
-                        Send(context, "text/html", Encoding.UTF8.GetBytes($"<html><body>Shadewave case {path[1]}</body></html>"));
+                        Log.Note($"case|{path[1]}");
+                        Send(context, 200, "text/html", $"<html><body>Shadewave case {path[1]}</body></html>");
                         return;
                     case "images":
-                        Send(context, "image/jpeg", Photo());
+                        Send(context, 200, "image/jpeg", Photo());
                         return;
                     default:
-                        context.Response.StatusCode = 404;
-                        Send(context, "text/plain", Encoding.UTF8.GetBytes("Not found."));
+                        Send(context, 404, "text/plain", "Not found.");
                         return;
                 }
             }
             catch (Exception exception)
             {
-                context.Response.StatusCode = 500;
-                Send(context, "text/plain", Encoding.UTF8.GetBytes(exception.Message));
+                Send(context, 500, "text/plain", exception.Message);
             }
         }
 
@@ -94,7 +85,7 @@ namespace Shadewave
             lock (Lock)
             {
                 Sessions[token] = new List<string>();
-                File.AppendAllText(Log, $"{parameters[1]}|{parameters[3]}|{parameters[2]}\n");
+                Log.Note($"{parameters[1]}|{parameters[3]}|{parameters[2]}");
             }
 
             return new { ErrorCode = "0", Data = new { Token = token, Url = _address + "session/" + token } };
@@ -143,28 +134,7 @@ namespace Shadewave
 
         private static byte[] Photo()
         {
-            using (var bitmap = new Bitmap(400, 300, PixelFormat.Format24bppRgb))
-            using (var stream = new MemoryStream())
-            {
-                for (int y = 0; y < bitmap.Height; y++)
-                {
-                    for (int x = 0; x < bitmap.Width; x++)
-                    {
-                        bitmap.SetPixel(x, y, Color.FromArgb(230 - y / 6, 220 - y / 5, 190 - x / 10));
-                    }
-                }
-
-                bitmap.Save(stream, ImageFormat.Jpeg);
-                return stream.ToArray();
-            }
-        }
-
-        private static void Send(HttpListenerContext context, string type, byte[] body)
-        {
-            context.Response.ContentType = type;
-            context.Response.ContentLength64 = body.Length;
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
+            return GeneratedImage.Make(400, 300, ImageFormat.Jpeg, (x, y) => Color.FromArgb(230 - y / 6, 220 - y / 5, 190 - x / 10));
         }
     }
 }

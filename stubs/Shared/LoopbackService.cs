@@ -1,0 +1,54 @@
+// Shared code of the stand-ins (stubs/): the HTTP service on this machine that the web-service
+// stand-ins (Shadewave, DtxStudioBridge, DSCore, ITero, IDixelService, EzBridge) run, and its answers.
+using System;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Web.Script.Serialization;
+
+namespace StandIns.Shared
+{
+    internal static class LoopbackService
+    {
+        public static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
+
+        /// <summary>Listens on the address and answers each request on a pool thread; never returns.</summary>
+        public static void Run(string address, Action<HttpListenerContext> answer)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add(address.TrimEnd('/') + "/");
+            listener.Start();
+            while (true)
+            {
+                HttpListenerContext context = listener.GetContext();
+                ThreadPool.QueueUserWorkItem(_ => answer(context));
+            }
+        }
+
+        /// <summary>The request's path below the service's own path (root), split and unescaped.</summary>
+        public static string[] Parts(HttpListenerContext context, string root)
+        {
+            return context.Request.Url.AbsolutePath.Trim('/').Substring(root.Length).Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
+        }
+
+        public static void SendJson(HttpListenerContext context, object answer)
+        {
+            Send(context, 200, "application/json", Json.Serialize(answer));
+        }
+
+        public static void Send(HttpListenerContext context, int status, string type, string text)
+        {
+            Send(context, status, type, Encoding.UTF8.GetBytes(text));
+        }
+
+        public static void Send(HttpListenerContext context, int status, string type, byte[] body)
+        {
+            context.Response.StatusCode = status;
+            context.Response.ContentType = type;
+            context.Response.ContentLength64 = body.Length;
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
+        }
+    }
+}

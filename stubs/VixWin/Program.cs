@@ -6,8 +6,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
+using StandIns.Shared;
+using static StandIns.Shared.ExplicitVrDicom;
 
 namespace VixWin
 {
@@ -51,21 +52,8 @@ namespace VixWin
         private static void WriteSlice(string path, string patientId, string patientName, string series, int slice)
         {
             string uid = $"2.25.{series}{slice + 1}";
-            using (var writer = new BinaryWriter(File.Create(path)))
+            ExplicitVrDicom.Write(path, "1.2.840.10008.5.1.4.1.1.2", uid, writer =>
             {
-                writer.Write(new byte[128]);
-                writer.Write(Encoding.ASCII.GetBytes("DICM"));
-                var meta = new MemoryStream();
-                using (var metaWriter = new BinaryWriter(meta))
-                {
-                    Element(metaWriter, 0x0002, 0x0001, "OB", new byte[] { 0, 1 });
-                    Text(metaWriter, 0x0002, 0x0002, "UI", "1.2.840.10008.5.1.4.1.1.2");
-                    Text(metaWriter, 0x0002, 0x0003, "UI", uid);
-                    Text(metaWriter, 0x0002, 0x0010, "UI", "1.2.840.10008.1.2.1");
-                }
-
-                Element(writer, 0x0002, 0x0000, "UL", BitConverter.GetBytes(meta.ToArray().Length));
-                writer.Write(meta.ToArray());
                 Text(writer, 0x0008, 0x0016, "UI", "1.2.840.10008.5.1.4.1.1.2");
                 Text(writer, 0x0008, 0x0018, "UI", uid);
                 Text(writer, 0x0008, 0x0060, "CS", "CT");
@@ -95,37 +83,7 @@ namespace VixWin
                 }
 
                 Element(writer, 0x7FE0, 0x0010, "OW", voxels);
-            }
-        }
-
-        private static void Text(BinaryWriter writer, ushort group, ushort element, string vr, string value)
-        {
-            byte[] bytes = Encoding.ASCII.GetBytes(value ?? string.Empty);
-            if (bytes.Length % 2 == 1)
-            {
-                Array.Resize(ref bytes, bytes.Length + 1);
-                bytes[bytes.Length - 1] = vr == "UI" ? (byte)0 : (byte)' ';
-            }
-
-            Element(writer, group, element, vr, bytes);
-        }
-
-        private static void Element(BinaryWriter writer, ushort group, ushort element, string vr, byte[] value)
-        {
-            writer.Write(group);
-            writer.Write(element);
-            writer.Write(Encoding.ASCII.GetBytes(vr));
-            if (vr == "OB" || vr == "OW")
-            {
-                writer.Write((ushort)0);
-                writer.Write(value.Length);
-            }
-            else
-            {
-                writer.Write((ushort)value.Length);
-            }
-
-            writer.Write(value);
+            });
         }
     }
 }

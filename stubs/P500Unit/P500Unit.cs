@@ -10,21 +10,18 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using StandIns.Shared;
 
 namespace P500Unit
 {
     public static class Program
     {
         const int Width = 462, Height = 684, PixelsPerMeter = 22727, Exposure = 16383;
-        static readonly object unitLock = new object();
-        static readonly Dictionary<string, string> parameters = new Dictionary<string, string>
+        static readonly SensorUnit unit = new SensorUnit(new Dictionary<string, string>
         {
             { "XRayTimeout", "20" }, { "HardwareVersion", "16909060" }, { "SerialNumber", "500000000001" },
             { "HostID", "P500Unit" }, { "HostIP", "127.0.0.1" }, { "NetMask", "255.255.255.0" }, { "Gateway", "127.0.0.1" }
-        };
-        static string state = "IDLE";
-        static int captureNumber;
-        static byte[] lastImage;
+        }, 50000, Bitmap, name => SensorUnit.Text("STATE=" + unit.State, "ERR=2: unknown parameter " + name));
 
         public static void Main(string[] args)
         {
@@ -61,86 +58,12 @@ namespace P500Unit
             Console.WriteLine("{0} {1}", request["CMD"], request.ContainsKey("NAME") ? request["NAME"] : "");
             try
             {
-                Handle(request, exposureMs);
+                unit.Handle(request, exposureMs);
             }
             catch (Exception e)
             {
                 Console.WriteLine("reply failed: " + e.Message);
             }
-        }
-
-        static void Handle(Dictionary<string, string> request, int exposureMs)
-        {
-            string id = request.ContainsKey("ID") ? request["ID"] : "";
-            string name = request.ContainsKey("NAME") ? request["NAME"] : "";
-            switch (request["CMD"])
-            {
-                case "STATUS":
-                    lock (unitLock)
-                        Reply(request, id, "STATUS", Text("STATE=" + state, "ERR=0: 0", "SENSOR=1"));
-                    break;
-                case "CLOSE":
-                case "CANCELCAPTURE":
-                case "RESET":
-                    lock (unitLock)
-                    {
-                        captureNumber++;
-                        state = "IDLE";
-                    }
-                    Reply(request, id, "CLOSE", Text("STATE=IDLE", "ERR=0: 0"));
-                    break;
-                case "GETPARAM":
-                    lock (unitLock)
-                    {
-                        if (parameters.ContainsKey(name))
-                            Reply(request, id, "GETPARAM", Text("NAME=" + name, "VALUE=" + parameters[name]));
-                        else
-                            Reply(request, id, "GETPARAM", Text("STATE=" + state, "ERR=2: unknown parameter " + name));
-                    }
-                    break;
-                case "SETPARAM":
-                    lock (unitLock)
-                        parameters[name] = request.ContainsKey("VAL") ? request["VAL"] : "";
-                    Reply(request, id, "SETPARAM", Text("NAME=" + name, "VALUE=" + parameters[name]));
-                    break;
-                case "GET":
-                    byte[] image;
-                    lock (unitLock)
-                        image = lastImage;
-                    Reply(request, id, "GET", image ?? Text("STATE=IDLE", "ERR=2: no image"));
-                    break;
-                case "CAPTURE":
-                    int number;
-                    lock (unitLock)
-                    {
-                        number = ++captureNumber;
-                        state = "WAITXRAY";
-                    }
-                    // The exposure: a CLOSE or RESET meanwhile cancels this capture.
-                    Thread.Sleep(exposureMs);
-                    lock (unitLock)
-                    {
-                        if (number != captureNumber)
-                            return;
-                        state = "PROCESSING";
-                        lastImage = Bitmap(request.ContainsKey("MODE") ? long.Parse(request["MODE"]) : 0);
-                    }
-                    Reply(request, id, "CAPTURE", lastImage);
-                    lock (unitLock)
-                    {
-                        if (number == captureNumber)
-                            state = "IDLE";
-                    }
-                    break;
-                default:
-                    Reply(request, id, request["CMD"], Text("STATE=" + state, "ERR=2: unknown command"));
-                    break;
-            }
-        }
-
-        static byte[] Text(params string[] lines)
-        {
-            return Encoding.ASCII.GetBytes(string.Join("\r\n", lines) + "\r\n");
         }
 
         /// <summary>
@@ -183,22 +106,6 @@ namespace P500Unit
                     }
                 }
             return bmp;
-        }
-
-        /// <summary>Connects back to the driver's listener and sends one reply.</summary>
-        static void Reply(Dictionary<string, string> request, string id, string command, byte[] body)
-        {
-            using (TcpClient client = new TcpClient(request["IP"], int.Parse(request["PORT"])))
-            {
-                NetworkStream stream = client.GetStream();
-                byte[] header = Encoding.ASCII.GetBytes("ID=" + id + "\r\nCMD=" + command + "\r\nLEN=" + body.Length + "\r\n");
-                stream.Write(header, 0, header.Length);
-                for (int at = 0; at < body.Length; at += 50000)
-                {
-                    stream.Write(body, at, Math.Min(50000, body.Length - at));
-                    stream.Flush();
-                }
-            }
         }
     }
 }

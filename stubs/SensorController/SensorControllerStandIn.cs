@@ -14,6 +14,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using StandIns.Shared;
 
 namespace SolriDor.Stubs
 {
@@ -26,16 +27,8 @@ namespace SolriDor.Stubs
         private readonly Thread acceptor, heartbeat;
         private readonly UdpClient udp = new UdpClient(AddressFamily.InterNetwork);
         private readonly int port;
-        private readonly object unitLock = new object();
-        private readonly Dictionary<string, string> parameters = new Dictionary<string, string>
-        {
-            { "PreviewZoom", "6" }, { "HardwareVersion", "1.0.0.1" }, { "SerialNumber", "PAN000001" },
-            { "ExposureThreshold", "0" }, { "XRayTimeout", "970" }, { "MaxIntegrationTime", "0" }
-        };
+        private readonly SensorUnit unit;
         private volatile bool stopping;
-        private string state = "IDLE";
-        private int captureNumber;
-        private byte[] lastImage;
         private IPAddress pc = IPAddress.Loopback;
 
         /// <summary>Multicast group of the heartbeat; null sends it to the PC's address.</summary>
@@ -54,6 +47,11 @@ namespace SolriDor.Stubs
 
         public SensorControllerStandIn(IPEndPoint local)
         {
+            unit = new SensorUnit(new Dictionary<string, string>
+            {
+                { "PreviewZoom", "6" }, { "HardwareVersion", "1.0.0.1" }, { "SerialNumber", "PAN000001" },
+                { "ExposureThreshold", "0" }, { "XRayTimeout", "970" }, { "MaxIntegrationTime", "0" }
+            }, 65536, Bitmap, name => SensorUnit.Text("NAME=" + name, "ERR=2: unknown parameter"));
             port = local.Port;
             listener = new TcpListener(local);
             listener.Start();
@@ -65,7 +63,7 @@ namespace SolriDor.Stubs
 
         public string Parameter(string name)
         {
-            lock (unitLock) return parameters.ContainsKey(name) ? parameters[name] : null;
+            lock (unit.Lock) return unit.Parameters.ContainsKey(name) ? unit.Parameters[name] : null;
         }
 
         private void Accept()
@@ -116,7 +114,7 @@ namespace SolriDor.Stubs
                 byte[] ack = Encoding.ASCII.GetBytes("OK\r\n");
                 try { stream.Write(ack, 0, ack.Length); } catch (IOException) { }
             }
-            lock (unitLock)
+            lock (unit.Lock)
             {
                 Commands.Add(request["CMD"] + (request.ContainsKey("NAME") ? " " + request["NAME"] : ""));
                 IPAddress address;
@@ -124,7 +122,7 @@ namespace SolriDor.Stubs
             }
             try
             {
-                Handle(request);
+                unit.Handle(request, ExposureTime);
             }
             catch (Exception e)
             {
@@ -142,75 +140,6 @@ namespace SolriDor.Stubs
             int ends = 0;
             for (int at = rest.IndexOf('\n'); at >= 0; at = rest.IndexOf('\n', at + 1)) ends++;
             return ends >= lines;
-        }
-
-        private void Handle(Dictionary<string, string> request)
-        {
-            string id = request.ContainsKey("ID") ? request["ID"] : "";
-            string name = request.ContainsKey("NAME") ? request["NAME"] : "";
-            switch (request["CMD"])
-            {
-                case "STATUS":
-                    lock (unitLock) Reply(request, id, "STATUS", Text("STATE=" + state, "ERR=0: 0", "SENSOR=1"));
-                    break;
-                case "CLOSE":
-                case "CANCELCAPTURE":
-                case "RESET":
-                    lock (unitLock)
-                    {
-                        captureNumber++;
-                        state = "IDLE";
-                    }
-                    Reply(request, id, "CLOSE", Text("STATE=IDLE", "ERR=0: 0"));
-                    break;
-                case "GETPARAM":
-                    lock (unitLock)
-                    {
-                        if (parameters.ContainsKey(name))
-                            Reply(request, id, "GETPARAM", Text("NAME=" + name, "VALUE=" + parameters[name]));
-                        else
-                            Reply(request, id, "GETPARAM", Text("NAME=" + name, "ERR=2: unknown parameter"));
-                    }
-                    break;
-                case "SETPARAM":
-                    lock (unitLock) parameters[name] = request.ContainsKey("VAL") ? request["VAL"] : "";
-                    Reply(request, id, "SETPARAM", Text("NAME=" + name, "VALUE=" + parameters[name]));
-                    break;
-                case "GET":
-                    byte[] image;
-                    lock (unitLock) image = lastImage;
-                    Reply(request, id, "GET", image ?? Text("STATE=IDLE", "ERR=2: no image"));
-                    break;
-                case "CAPTURE":
-                    int number;
-                    lock (unitLock)
-                    {
-                        number = ++captureNumber;
-                        state = "WAITXRAY";
-                    }
-                    // The exposure: a CLOSE or RESET meanwhile cancels this capture.
-                    Thread.Sleep(ExposureTime);
-                    lock (unitLock)
-                    {
-                        if (number != captureNumber) return;
-                        state = "PROCESSING";
-                        lastImage = Bitmap(request.ContainsKey("MODE") ? long.Parse(request["MODE"]) : 0);
-                    }
-                    Reply(request, id, "CAPTURE", lastImage);
-                    lock (unitLock)
-                    {
-                        if (number == captureNumber) state = "IDLE";
-                    }
-                    break;
-                default:
-                    Reply(request, id, request["CMD"], Text("STATE=" + state, "ERR=2: unknown command"));
-                    break;
-            }
-        }
-
-        private static byte[] Text(params string[] lines)
-        {
-            return Encoding.ASCII.GetBytes(string.Join("\r\n", lines) + "\r\n");
         }
 
         /// <summary>
@@ -247,22 +176,6 @@ namespace SolriDor.Stubs
             return bmp;
         }
 
-        /// <summary>Connects back to the session's listener and sends one reply, the body in chunks.</summary>
-        private void Reply(Dictionary<string, string> request, string id, string command, byte[] body)
-        {
-            using (TcpClient client = new TcpClient(request["IP"], int.Parse(request["PORT"])))
-            {
-                NetworkStream stream = client.GetStream();
-                byte[] header = Encoding.ASCII.GetBytes("ID=" + id + "\r\nCMD=" + command + "\r\nLEN=" + body.Length + "\r\n");
-                stream.Write(header, 0, header.Length);
-                for (int at = 0; at < body.Length; at += 65536)
-                {
-                    stream.Write(body, at, Math.Min(65536, body.Length - at));
-                    stream.Flush();
-                }
-            }
-        }
-
         private void Heartbeat()
         {
             while (!stopping)
@@ -271,11 +184,11 @@ namespace SolriDor.Stubs
                 {
                     string body;
                     IPAddress to;
-                    lock (unitLock)
+                    lock (unit.Lock)
                     {
-                        body = "STATE=" + state + "\r\nERR=0: 0\r\nSENSOR=1\r\nTIMESTAMP=" + DateTime.Now.Ticks + "\r\n";
+                        body = "STATE=" + unit.State + "\r\nERR=0: 0\r\nSENSOR=1\r\nTIMESTAMP=" + DateTime.Now.Ticks + "\r\n";
                         to = HeartbeatAddress ?? pc;
-                        body = "ID=" + parameters["SerialNumber"] + "\r\nCMD=HEARTBEAT\r\nLEN=" + body.Length + "\r\n" + body;
+                        body = "ID=" + unit.Parameters["SerialNumber"] + "\r\nCMD=HEARTBEAT\r\nLEN=" + body.Length + "\r\n" + body;
                     }
                     byte[] datagram = Encoding.ASCII.GetBytes(body);
                     udp.Send(datagram, datagram.Length, new IPEndPoint(to, port));

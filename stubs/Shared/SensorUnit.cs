@@ -1,0 +1,121 @@
+// Shared code of the stand-ins (stubs/): the sensor unit's command protocol, as the P500Unit
+// (the 015 driver's 500 network unit) and SensorController (013's panoramic sensor controller)
+// stand-ins answer it. Each reply is sent by connecting back to the request's IP:PORT with
+// ID=/CMD=/LEN= lines and a body, written in chunks.
+using System;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace StandIns.Shared
+{
+    internal sealed class SensorUnit
+    {
+        public readonly object Lock = new object();
+        public readonly Dictionary<string, string> Parameters;
+        private readonly int chunk;
+        private readonly Func<long, byte[]> bitmap;
+        private readonly Func<string, byte[]> unknownParameter;
+        private int captureNumber;
+        private byte[] lastImage;
+
+        /// <param name="bitmap">The image of a capture in the given MODE.</param>
+        /// <param name="unknownParameter">The answer to a GETPARAM of a parameter the unit does not have.</param>
+        public SensorUnit(Dictionary<string, string> parameters, int chunk, Func<long, byte[]> bitmap, Func<string, byte[]> unknownParameter)
+        {
+            Parameters = parameters;
+            this.chunk = chunk;
+            this.bitmap = bitmap;
+            this.unknownParameter = unknownParameter;
+        }
+
+        /// <summary>IDLE, WAITXRAY or PROCESSING; read it under the lock.</summary>
+        public string State { get; private set; } = "IDLE";
+
+        public void Handle(Dictionary<string, string> request, int exposureMs)
+        {
+            string id = request.ContainsKey("ID") ? request["ID"] : "";
+            string name = request.ContainsKey("NAME") ? request["NAME"] : "";
+            switch (request["CMD"])
+            {
+                case "STATUS":
+                    lock (Lock) Reply(request, id, "STATUS", Text("STATE=" + State, "ERR=0: 0", "SENSOR=1"));
+                    break;
+                case "CLOSE":
+                case "CANCELCAPTURE":
+                case "RESET":
+                    lock (Lock)
+                    {
+                        captureNumber++;
+                        State = "IDLE";
+                    }
+                    Reply(request, id, "CLOSE", Text("STATE=IDLE", "ERR=0: 0"));
+                    break;
+                case "GETPARAM":
+                    lock (Lock)
+                    {
+                        if (Parameters.ContainsKey(name))
+                            Reply(request, id, "GETPARAM", Text("NAME=" + name, "VALUE=" + Parameters[name]));
+                        else
+                            Reply(request, id, "GETPARAM", unknownParameter(name));
+                    }
+                    break;
+                case "SETPARAM":
+                    lock (Lock) Parameters[name] = request.ContainsKey("VAL") ? request["VAL"] : "";
+                    Reply(request, id, "SETPARAM", Text("NAME=" + name, "VALUE=" + Parameters[name]));
+                    break;
+                case "GET":
+                    byte[] image;
+                    lock (Lock) image = lastImage;
+                    Reply(request, id, "GET", image ?? Text("STATE=IDLE", "ERR=2: no image"));
+                    break;
+                case "CAPTURE":
+                    int number;
+                    lock (Lock)
+                    {
+                        number = ++captureNumber;
+                        State = "WAITXRAY";
+                    }
+                    // The exposure: a CLOSE or RESET meanwhile cancels this capture.
+                    Thread.Sleep(exposureMs);
+                    lock (Lock)
+                    {
+                        if (number != captureNumber) return;
+                        State = "PROCESSING";
+                        lastImage = bitmap(request.ContainsKey("MODE") ? long.Parse(request["MODE"]) : 0);
+                    }
+                    Reply(request, id, "CAPTURE", lastImage);
+                    lock (Lock)
+                    {
+                        if (number == captureNumber) State = "IDLE";
+                    }
+                    break;
+                default:
+                    Reply(request, id, request["CMD"], Text("STATE=" + State, "ERR=2: unknown command"));
+                    break;
+            }
+        }
+
+        public static byte[] Text(params string[] lines)
+        {
+            return Encoding.ASCII.GetBytes(string.Join("\r\n", lines) + "\r\n");
+        }
+
+        /// <summary>Connects back to the request's listener and sends one reply, the body in chunks.</summary>
+        private void Reply(Dictionary<string, string> request, string id, string command, byte[] body)
+        {
+            using (TcpClient client = new TcpClient(request["IP"], int.Parse(request["PORT"])))
+            {
+                NetworkStream stream = client.GetStream();
+                byte[] header = Encoding.ASCII.GetBytes("ID=" + id + "\r\nCMD=" + command + "\r\nLEN=" + body.Length + "\r\n");
+                stream.Write(header, 0, header.Length);
+                for (int at = 0; at < body.Length; at += chunk)
+                {
+                    stream.Write(body, at, Math.Min(chunk, body.Length - at));
+                    stream.Flush();
+                }
+            }
+        }
+    }
+}

@@ -9,6 +9,7 @@
 #include <string.h>
 #include <time.h>
 #include <unistd.h>
+#include "../Shared/DicomPart10.h"
 
 #define PLATE_W 400
 #define PLATE_H 560
@@ -77,25 +78,11 @@ static void WritePlate(const char *path)
     fclose(f);
 }
 
-static void Element(FILE *f, uint16_t group, uint16_t element, const char *vr, const void *value, uint32_t length)
-{
-    uint32_t padded = length + (length & 1);
-    Put16(f, group); Put16(f, element); fwrite(vr, 1, 2, f);
-    if (!strcmp(vr, "OB") || !strcmp(vr, "OW")) { Put16(f, 0); Put32(f, padded); } else Put16(f, (uint16_t)padded);
-    fwrite(value, 1, length, f);
-    if (length & 1) fputc(!strcmp(vr, "UI") || !strcmp(vr, "OB") ? 0 : ' ', f);
-}
-static void Text(FILE *f, uint16_t g, uint16_t e, const char *vr, const char *v) { Element(f, g, e, vr, v, (uint32_t)strlen(v)); }
-static void UShort(FILE *f, uint16_t g, uint16_t e, uint16_t v) { Element(f, g, e, "US", &v, 2); }
-
 /* One DICOM CT slice (explicit VR little endian) of a sphere. */
 static void WriteSlice(const char *path, const char *seriesUid, int slice)
 {
     static uint16_t voxels[VOL * VOL];
     char uid[128], number[16], position[48];
-    uint8_t preamble[128] = {0}, version[2] = {0, 1};
-    uint32_t groupLength = 0;
-    long start, end;
     int x, y;
     FILE *f = fopen(path, "wb");
     if (!f) return;
@@ -105,15 +92,7 @@ static void WriteSlice(const char *path, const char *seriesUid, int slice)
             voxels[y * VOL + x] = (uint16_t)(dx * dx + dy * dy + dz * dz < 20 * 20 ? 2500 : 200);
         }
     snprintf(uid, sizeof uid, "%s.%d", seriesUid, slice + 1);
-    fwrite(preamble, 1, 128, f); fwrite("DICM", 1, 4, f);
-    Element(f, 0x0002, 0x0000, "UL", &groupLength, 4);
-    start = ftell(f);
-    Element(f, 0x0002, 0x0001, "OB", version, 2);
-    Text(f, 0x0002, 0x0002, "UI", "1.2.840.10008.5.1.4.1.1.2");
-    Text(f, 0x0002, 0x0003, "UI", uid);
-    Text(f, 0x0002, 0x0010, "UI", "1.2.840.10008.1.2.1");
-    end = ftell(f); groupLength = (uint32_t)(end - start);
-    fseek(f, start - 4, SEEK_SET); Put32(f, groupLength); fseek(f, end, SEEK_SET);
+    BeginCtFile(f, uid);
     Text(f, 0x0008, 0x0016, "UI", "1.2.840.10008.5.1.4.1.1.2");
     Text(f, 0x0008, 0x0018, "UI", uid);
     Text(f, 0x0008, 0x0060, "CS", "CT");
@@ -125,15 +104,7 @@ static void WriteSlice(const char *path, const char *seriesUid, int slice)
     Text(f, 0x0020, 0x0013, "IS", number);
     snprintf(position, sizeof position, "0\\0\\%.1f", slice * 0.4);
     Text(f, 0x0020, 0x0032, "DS", position);
-    UShort(f, 0x0028, 0x0002, 1);
-    Text(f, 0x0028, 0x0004, "CS", "MONOCHROME2");
-    UShort(f, 0x0028, 0x0010, VOL);
-    UShort(f, 0x0028, 0x0011, VOL);
-    Text(f, 0x0028, 0x0030, "DS", "0.4\\0.4");
-    UShort(f, 0x0028, 0x0100, 16);
-    UShort(f, 0x0028, 0x0101, 16);
-    UShort(f, 0x0028, 0x0102, 15);
-    UShort(f, 0x0028, 0x0103, 0);
+    PixelModule(f, VOL, "0.4\\0.4");
     Element(f, 0x7FE0, 0x0010, "OW", voxels, sizeof voxels);
     fclose(f);
 }

@@ -7,6 +7,7 @@
 #include <stdio.h>
 #include <string.h>
 #include <sys/stat.h>
+#include "../Shared/DicomPart10.h"
 
 #define SIZE 128
 #define SLICES 32
@@ -73,56 +74,14 @@ int PanOw3D_GetImageOrVolume(IMaxImageInfo *info)
     return 1;
 }
 
-/* --- a minimal DICOM Part 10 writer (explicit VR little endian) --- */
-static void Element(FILE *f, uint16_t group, uint16_t element, const char *vr, const void *value, uint32_t length)
-{
-    static const uint8_t zero = 0;
-    uint32_t padded = length + (length & 1);
-    fwrite(&group, 2, 1, f);
-    fwrite(&element, 2, 1, f);
-    fwrite(vr, 1, 2, f);
-    if (!strcmp(vr, "OB") || !strcmp(vr, "OW") || !strcmp(vr, "UN")) {
-        uint16_t reserved = 0;
-        fwrite(&reserved, 2, 1, f);
-        fwrite(&padded, 4, 1, f);
-    } else {
-        uint16_t shortLength = (uint16_t)padded;
-        fwrite(&shortLength, 2, 1, f);
-    }
-    fwrite(value, 1, length, f);
-    if (length & 1) fwrite(!strcmp(vr, "UI") || !strcmp(vr, "OB") ? &zero : (const uint8_t *)" ", 1, 1, f);
-}
-
-static void Text(FILE *f, uint16_t group, uint16_t element, const char *vr, const char *value)
-{
-    Element(f, group, element, vr, value ? value : "", value ? (uint32_t)strlen(value) : 0);
-}
-
-static void UShort(FILE *f, uint16_t group, uint16_t element, uint16_t value) { Element(f, group, element, "US", &value, 2); }
-
 static int WriteSlice(const VolumeDicomInfo *v, int slice, const char *path)
 {
     char sopUid[96], number[16], position[64];
-    uint8_t preamble[128] = {0}, version[2] = {0, 1};
-    uint32_t groupLength = 0;
-    long groupStart, groupEnd;
     FILE *f = fopen(path, "wb");
     if (!f) return 0;
 
     snprintf(sopUid, sizeof sopUid, "%s.%d", v->MediaStorageSOPInstanceUID ? v->MediaStorageSOPInstanceUID : "2.25.1", slice + 1);
-    fwrite(preamble, 1, 128, f);
-    fwrite("DICM", 1, 4, f);
-    Element(f, 0x0002, 0x0000, "UL", &groupLength, 4);
-    groupStart = ftell(f);
-    Element(f, 0x0002, 0x0001, "OB", version, 2);
-    Text(f, 0x0002, 0x0002, "UI", "1.2.840.10008.5.1.4.1.1.2");
-    Text(f, 0x0002, 0x0003, "UI", sopUid);
-    Text(f, 0x0002, 0x0010, "UI", "1.2.840.10008.1.2.1");
-    groupEnd = ftell(f);
-    groupLength = (uint32_t)(groupEnd - groupStart);
-    fseek(f, groupStart - 4, SEEK_SET);
-    fwrite(&groupLength, 4, 1, f);
-    fseek(f, groupEnd, SEEK_SET);
+    BeginCtFile(f, sopUid);
 
     Text(f, 0x0008, 0x0016, "UI", "1.2.840.10008.5.1.4.1.1.2");
     Text(f, 0x0008, 0x0018, "UI", sopUid);
@@ -146,15 +105,7 @@ static int WriteSlice(const VolumeDicomInfo *v, int slice, const char *path)
     Text(f, 0x0020, 0x0032, "DS", position);
     Text(f, 0x0020, 0x0037, "DS", "1\\0\\0\\0\\1\\0");
     Text(f, 0x0020, 0x0052, "UI", v->FrameOfReferenceUID);
-    UShort(f, 0x0028, 0x0002, 1);
-    Text(f, 0x0028, 0x0004, "CS", "MONOCHROME2");
-    UShort(f, 0x0028, 0x0010, SIZE);
-    UShort(f, 0x0028, 0x0011, SIZE);
-    Text(f, 0x0028, 0x0030, "DS", "0.2\\0.2");
-    UShort(f, 0x0028, 0x0100, 16);
-    UShort(f, 0x0028, 0x0101, 16);
-    UShort(f, 0x0028, 0x0102, 15);
-    UShort(f, 0x0028, 0x0103, 0);
+    PixelModule(f, SIZE, "0.2\\0.2");
     Element(f, 0x7FE0, 0x0010, "OW", voxels[slice], SIZE * SIZE * 2);
     fclose(f);
     return 1;

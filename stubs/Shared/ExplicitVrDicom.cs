@@ -30,6 +30,24 @@ namespace StandIns.Shared
             }
         }
 
+        /// <summary>The image pixel module of 16-bit pixels; the pixel spacing only when one is given.</summary>
+        public static void PixelModule(BinaryWriter writer, int rows, int columns, string spacing)
+        {
+            Element(writer, 0x0028, 0x0002, "US", BitConverter.GetBytes((ushort)1));
+            Text(writer, 0x0028, 0x0004, "CS", "MONOCHROME2");
+            Element(writer, 0x0028, 0x0010, "US", BitConverter.GetBytes((ushort)rows));
+            Element(writer, 0x0028, 0x0011, "US", BitConverter.GetBytes((ushort)columns));
+            if (spacing != null)
+            {
+                Text(writer, 0x0028, 0x0030, "DS", spacing);
+            }
+
+            Element(writer, 0x0028, 0x0100, "US", BitConverter.GetBytes((ushort)16));
+            Element(writer, 0x0028, 0x0101, "US", BitConverter.GetBytes((ushort)16));
+            Element(writer, 0x0028, 0x0102, "US", BitConverter.GetBytes((ushort)15));
+            Element(writer, 0x0028, 0x0103, "US", BitConverter.GetBytes((ushort)0));
+        }
+
         public static void Text(BinaryWriter writer, ushort group, ushort element, string vr, string value)
         {
             byte[] bytes = Encoding.ASCII.GetBytes(value ?? string.Empty);

@@ -61,15 +61,7 @@ namespace VixWin
                 Text(writer, 0x0010, 0x0020, "LO", patientId);
                 Text(writer, 0x0020, 0x000E, "UI", "2.25." + series);
                 Text(writer, 0x0020, 0x0013, "IS", (slice + 1).ToString());
-                Element(writer, 0x0028, 0x0002, "US", BitConverter.GetBytes((ushort)1));
-                Text(writer, 0x0028, 0x0004, "CS", "MONOCHROME2");
-                Element(writer, 0x0028, 0x0010, "US", BitConverter.GetBytes((ushort)Size));
-                Element(writer, 0x0028, 0x0011, "US", BitConverter.GetBytes((ushort)Size));
-                Text(writer, 0x0028, 0x0030, "DS", "0.3\\0.3");
-                Element(writer, 0x0028, 0x0100, "US", BitConverter.GetBytes((ushort)16));
-                Element(writer, 0x0028, 0x0101, "US", BitConverter.GetBytes((ushort)16));
-                Element(writer, 0x0028, 0x0102, "US", BitConverter.GetBytes((ushort)15));
-                Element(writer, 0x0028, 0x0103, "US", BitConverter.GetBytes((ushort)0));
+                PixelModule(writer, Size, Size, "0.3\\0.3");
                 var voxels = new byte[Size * Size * 2];
                 for (int y = 0; y < Size; y++)
                 {

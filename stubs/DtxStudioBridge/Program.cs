@@ -181,28 +181,22 @@ namespace DtxStudioBridge
         /// <summary>Waits up to 20 seconds for the acquired image.</summary>
         private static object Poll()
         {
-            DateTime until = DateTime.Now.AddSeconds(20);
-            while (DateTime.Now < until)
+            return LongPoll(Lock, () =>
             {
-                lock (Lock)
+                if (_imageAt.HasValue && DateTime.Now >= _imageAt.Value)
                 {
-                    if (_imageAt.HasValue && DateTime.Now >= _imageAt.Value)
+                    _imageAt = null;
+                    _imageNumber++;
+                    var image = new
                     {
-                        _imageAt = null;
-                        _imageNumber++;
-                        var image = new
-                        {
-                            id = "image-" + _imageNumber, deviceId = "iocamera-1", size = new { width = 640, height = 480 },
-                            imagerPixelSpacing = new { row = 0.05, column = 0.05 }, URL = _address + $"images/{_imageNumber}.png"
-                        };
-                        return new { header = new { version = 1 }, message = new { contract = "device.iocamera", operation = "imageReady.notification", returnCode = 0, image } };
-                    }
+                        id = "image-" + _imageNumber, deviceId = "iocamera-1", size = new { width = 640, height = 480 },
+                        imagerPixelSpacing = new { row = 0.05, column = 0.05 }, URL = _address + $"images/{_imageNumber}.png"
+                    };
+                    return new { header = new { version = 1 }, message = new { contract = "device.iocamera", operation = "imageReady.notification", returnCode = 0, image } };
                 }
 
-                Thread.Sleep(100);
-            }
-
-            return new { header = new { version = 1 }, message = new { contract = "device.iocamera", operation = "keepAlive.notification", returnCode = 0 } };
+                return null;
+            }) ?? new { header = new { version = 1 }, message = new { contract = "device.iocamera", operation = "keepAlive.notification", returnCode = 0 } };
         }
 
         private static byte[] Image()

@@ -92,14 +92,7 @@ namespace EzBridge
             }
             catch (Exception exception)
             {
-                try
-                {
-                    Send(context, 500, "text/plain", exception.Message);
-                }
-                catch (ObjectDisposedException)
-                {
-                    // The listener has answered already.
-                }
+                SendError(context, exception);
             }
         }
 

@@ -83,14 +83,7 @@ namespace IDixelService
             }
             catch (Exception exception)
             {
-                try
-                {
-                    Send(context, 500, "text/plain", exception.Message);
-                }
-                catch (ObjectDisposedException)
-                {
-                    // The listener has answered already.
-                }
+                SendError(context, exception);
             }
         }
 

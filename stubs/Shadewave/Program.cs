@@ -109,27 +109,21 @@ namespace Shadewave
 
         private static object GetImages(string token)
         {
-            DateTime until = DateTime.Now.AddSeconds(20);
-            while (DateTime.Now < until)
+            return LongPoll(Lock, () =>
             {
-                lock (Lock)
+                if (!Sessions.ContainsKey(token))
                 {
-                    if (!Sessions.ContainsKey(token))
-                    {
-                        return new { ErrorCode = "3" };
-                    }
-
-                    if (Sessions[token].Count > 0)
-                    {
-                        var images = Sessions[token].Select(c => new { Url = _address + $"images/{token}/{c}.jpg", CaseUrl = _address + "case/" + c }).ToArray();
-                        return new { ErrorCode = "0", Data = new { ImageList = images } };
-                    }
+                    return new { ErrorCode = "3" };
                 }
 
-                Thread.Sleep(100);
-            }
+                if (Sessions[token].Count > 0)
+                {
+                    var images = Sessions[token].Select(c => new { Url = _address + $"images/{token}/{c}.jpg", CaseUrl = _address + "case/" + c }).ToArray();
+                    return new { ErrorCode = "0", Data = new { ImageList = images } };
+                }
 
-            return new { ErrorCode = "1" };
+                return null;
+            }) ?? new { ErrorCode = "1" };
         }
 
         private static byte[] Photo()

@@ -26,10 +26,44 @@ namespace StandIns.Shared
             }
         }
 
+        /// <summary>A long poll: asks for the answer under the lock every 100 ms for up to 20 seconds; null when there is none by then.</summary>
+        public static object LongPoll(object gate, Func<object> answer)
+        {
+            DateTime until = DateTime.Now.AddSeconds(20);
+            while (DateTime.Now < until)
+            {
+                lock (gate)
+                {
+                    object found = answer();
+                    if (found != null)
+                    {
+                        return found;
+                    }
+                }
+
+                Thread.Sleep(100);
+            }
+
+            return null;
+        }
+
         /// <summary>The request's path below the service's own path (root), split and unescaped.</summary>
         public static string[] Parts(HttpListenerContext context, string root)
         {
             return context.Request.Url.AbsolutePath.Trim('/').Substring(root.Length).Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
+        }
+
+        /// <summary>Answers 500 with the exception's message, unless the response is gone already.</summary>
+        public static void SendError(HttpListenerContext context, Exception exception)
+        {
+            try
+            {
+                Send(context, 500, "text/plain", exception.Message);
+            }
+            catch (ObjectDisposedException)
+            {
+                // The listener has answered already.
+            }
         }
 
         public static void SendJson(HttpListenerContext context, object answer)

@@ -75,20 +75,8 @@ namespace P500Unit
             bool gray8 = (mode & 0x20000000) != 0;
             int scale = (mode & 0x40000000) != 0 ? 2 : 1;
             int width = Width / scale, height = Height / scale, bits = gray8 ? 8 : 16;
-            int stride = (width * bits / 8 + 3) / 4 * 4;
             int offset = 54 + (gray8 ? 1024 : 0);
-            byte[] bmp = new byte[offset + stride * height];
-            Encoding.ASCII.GetBytes("BM").CopyTo(bmp, 0);
-            BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
-            BitConverter.GetBytes(offset).CopyTo(bmp, 10);
-            BitConverter.GetBytes(40).CopyTo(bmp, 14);
-            BitConverter.GetBytes(width).CopyTo(bmp, 18);
-            BitConverter.GetBytes(height).CopyTo(bmp, 22);
-            BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
-            BitConverter.GetBytes((short)bits).CopyTo(bmp, 28);
-            BitConverter.GetBytes(stride * height).CopyTo(bmp, 34);
-            BitConverter.GetBytes(PixelsPerMeter / scale).CopyTo(bmp, 38);
-            BitConverter.GetBytes(PixelsPerMeter / scale).CopyTo(bmp, 42);
+            byte[] bmp = SensorUnit.Bmp(width, height, bits, offset, PixelsPerMeter / scale, out int stride);
             for (int i = 0; gray8 && i < 256; i++)
                 bmp[54 + i * 4] = bmp[55 + i * 4] = bmp[56 + i * 4] = (byte)i;
             for (int y = 0; y < height; y++)

@@ -150,19 +150,8 @@ namespace SolriDor.Stubs
         /// </summary>
         private byte[] Bitmap(long mode)
         {
-            int stride = (Width * 2 + 3) / 4 * 4, offset = 1078;
-            byte[] bmp = new byte[offset + stride * Height];
-            Encoding.ASCII.GetBytes("BM").CopyTo(bmp, 0);
-            BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
-            BitConverter.GetBytes(offset).CopyTo(bmp, 10);
-            BitConverter.GetBytes(40).CopyTo(bmp, 14);
-            BitConverter.GetBytes(Width).CopyTo(bmp, 18);
-            BitConverter.GetBytes(Height).CopyTo(bmp, 22);
-            BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
-            BitConverter.GetBytes((short)16).CopyTo(bmp, 28);
-            BitConverter.GetBytes(stride * Height).CopyTo(bmp, 34);
-            BitConverter.GetBytes(10416).CopyTo(bmp, 38);
-            BitConverter.GetBytes(10416).CopyTo(bmp, 42);
+            int offset = 1078;
+            byte[] bmp = SensorUnit.Bmp(Width, Height, 16, offset, 10416, out int stride);
             int level = mode == 0 ? Exposure / 40 : Exposure;
             for (int y = 0; y < Height; y++)
                 for (int x = 0; x < Width; x++)

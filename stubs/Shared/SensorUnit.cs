@@ -97,6 +97,25 @@ namespace StandIns.Shared
             }
         }
 
+        /// <summary>A BMP of the size with its headers filled in; the pixels, from offset, are left to the caller.</summary>
+        public static byte[] Bmp(int width, int height, int bits, int offset, int pixelsPerMeter, out int stride)
+        {
+            stride = (width * bits / 8 + 3) / 4 * 4;
+            byte[] bmp = new byte[offset + stride * height];
+            Encoding.ASCII.GetBytes("BM").CopyTo(bmp, 0);
+            BitConverter.GetBytes(bmp.Length).CopyTo(bmp, 2);
+            BitConverter.GetBytes(offset).CopyTo(bmp, 10);
+            BitConverter.GetBytes(40).CopyTo(bmp, 14);
+            BitConverter.GetBytes(width).CopyTo(bmp, 18);
+            BitConverter.GetBytes(height).CopyTo(bmp, 22);
+            BitConverter.GetBytes((short)1).CopyTo(bmp, 26);
+            BitConverter.GetBytes((short)bits).CopyTo(bmp, 28);
+            BitConverter.GetBytes(stride * height).CopyTo(bmp, 34);
+            BitConverter.GetBytes(pixelsPerMeter).CopyTo(bmp, 38);
+            BitConverter.GetBytes(pixelsPerMeter).CopyTo(bmp, 42);
+            return bmp;
+        }
+
         public static byte[] Text(params string[] lines)
         {
             return Encoding.ASCII.GetBytes(string.Join("\r\n", lines) + "\r\n");

@@ -38,6 +38,7 @@ namespace SolriDor.Tests
             library.Dispose();
             Environment.SetEnvironmentVariable(Rules.DataDirectoryVariable, null);
             Environment.SetEnvironmentVariable("XRAY630_PLUGGED", null);
+            Environment.SetEnvironmentVariable("XRAY630_EXPOSURE_MS", null);
             try { Directory.Delete(dataDirectory, true); } catch (IOException) { }
         }
 
@@ -130,6 +131,8 @@ namespace SolriDor.Tests
 
             CaptureDeliversFilteredImage();
 
+            // An exposure long enough for the status poll to see it before it is cancelled.
+            Environment.SetEnvironmentVariable("XRAY630_EXPOSURE_MS", "20000");
             library.SendCapture(ImageMode.ANIMAGE);
             WaitFor(m => m.Status == DeviceStatusType.XRayOn);
             library.SendCancelCapture();

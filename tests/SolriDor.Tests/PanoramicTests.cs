@@ -318,7 +318,12 @@ namespace SolriDor.Tests
             ToAcquisitionSetup();
             // With the generator not ready to expose, the user opens maintenance.
             controller.GeneratorReady = false;
-            Thread.Sleep(600);
+            // Two answers carry it to the state machine before the user acts.
+            for (int i = 0; i < 2; i++)
+            {
+                byte[] last = controller.LastCommand;
+                Assert.True(Until(() => controller.LastCommand != last), Describe());
+            }
             cm.OnSignalToStm(StmControlModuleState.CmStartupSoftDone);
             cm.OnSignalToStm(StmUserAction.PressMaintenance);
             Assert.True(WaitFor(StmDriverState.Maintenance), Describe());

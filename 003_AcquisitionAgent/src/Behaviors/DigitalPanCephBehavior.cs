@@ -5,7 +5,6 @@ using Acquisition_Agent.Models;
 using Acquisition_Agent.Wrappers.GxPicture;
 using Acquisition_Agent.Wrappers.Planmeca;
 using Agent.Common.Models;
-using ImageUtility;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 
@@ -140,18 +139,8 @@ namespace Acquisition_Agent.Behaviors
 
                 using (var mask = new Image<L8>(outWidth, outHeight))
                 {
-                    AutoExposure.Apply(buffer, mask, outWidth, outHeight, false);
+                    return IntraoralSensorBehavior.ToExposedImage(buffer, mask, outWidth, outHeight);
                 }
-
-                var bytes = new byte[outWidth * outHeight * 2];
-                Marshal.Copy(buffer, bytes, 0, bytes.Length);
-                var pixels = new byte[outWidth * outHeight];
-                for (int i = 0; i < pixels.Length; i++)
-                {
-                    pixels[i] = (byte)(255 - bytes[i * 2 + 1]);
-                }
-
-                return Image.LoadPixelData<L8>(pixels, outWidth, outHeight);
             }
             finally
             {

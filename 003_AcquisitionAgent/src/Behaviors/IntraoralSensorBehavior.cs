@@ -646,9 +646,9 @@ namespace Acquisition_Agent.Behaviors
     
         /// <summary>
         /// Auto-exposes the 16-bit little-endian image outside the mask's white corners and keeps
-        /// the high byte of each pixel, inverted, as an 8-bit image.
+        /// the high byte of each pixel, inverted, as an 8-bit image (DigitalPanCephBehavior's too).
         /// </summary>
-        private static Image<L8> ToExposedImage(IntPtr buffer, Image<L8> mask, int width, int height)
+        internal static Image<L8> ToExposedImage(IntPtr buffer, Image<L8> mask, int width, int height)
         {
             AutoExposure.Apply(buffer, mask, width, height, false);
 

@@ -571,6 +571,17 @@ namespace SolriDor.Panoramic.WinCE
             Dispose();
         }
 
+        /// <summary>
+        /// Mono disables every open form while a dialog is modal (the notification), and a
+        /// disabled form ignores its close; the close (the device's Terminate) is taken all the same.
+        /// </summary>
+        protected override void WndProc(ref Message m)
+        {
+            const int WM_CLOSE = 0x0010;
+            if (m.Msg == WM_CLOSE) Enabled = true;
+            base.WndProc(ref m);
+        }
+
         #region Heartbeat Message
 
         /// <summary>

@@ -284,6 +284,9 @@ namespace SolriDor.Stubs
                     }
 
                     return MaintenanceState(Procedure, Moving);
+                case StmDriverState.Terminating:
+                    // The software shuts down: the controller goes to sleep.
+                    return StmRealTimeState.SleepState;
                 default:
                     return StmRealTimeState.RTC_STATE_XX_READY;
             }

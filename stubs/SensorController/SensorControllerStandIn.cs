@@ -36,7 +36,7 @@ namespace SolriDor.Stubs
 
         public int HeartbeatInterval { get; set; } = 1000;
 
-        /// <summary>Time between a CAPTURE and its image (the exposure).</summary>
+        /// <summary>Time between a CAPTURE and its image (the exposure), unless a GET ends it first.</summary>
         public int ExposureTime { get; set; } = 1000;
 
         /// <summary>Pixel value of the exposed area (the dark gap reads a quarter of it).</summary>

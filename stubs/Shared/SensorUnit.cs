@@ -19,6 +19,7 @@ namespace StandIns.Shared
         private readonly Func<string, byte[]> unknownParameter;
         private int captureNumber;
         private byte[] lastImage;
+        private bool exposureEnded;
 
         /// <param name="bitmap">The image of a capture in the given MODE.</param>
         /// <param name="unknownParameter">The answer to a GETPARAM of a parameter the unit does not have.</param>
@@ -49,6 +50,7 @@ namespace StandIns.Shared
                     {
                         captureNumber++;
                         State = "IDLE";
+                        Monitor.PulseAll(Lock);
                     }
                     Reply(request, id, "CLOSE", Text("STATE=IDLE", "ERR=0: 0"));
                     break;
@@ -67,7 +69,18 @@ namespace StandIns.Shared
                     break;
                 case "GET":
                     byte[] image;
-                    lock (Lock) image = lastImage;
+                    lock (Lock)
+                    {
+                        // A GET during a capture ends its exposure (the X-ray is over) and is
+                        // answered, once the capture has sent its image, with that image.
+                        exposureEnded = true;
+                        Monitor.PulseAll(Lock);
+                        int capture = captureNumber;
+                        while (State != "IDLE" && capture == captureNumber && Monitor.Wait(Lock, 10000))
+                        {
+                        }
+                        image = lastImage;
+                    }
                     Reply(request, id, "GET", image ?? Text("STATE=IDLE", "ERR=2: no image"));
                     break;
                 case "CAPTURE":
@@ -76,11 +89,13 @@ namespace StandIns.Shared
                     {
                         number = ++captureNumber;
                         State = "WAITXRAY";
-                    }
-                    // The exposure: a CLOSE or RESET meanwhile cancels this capture.
-                    Thread.Sleep(exposureMs);
-                    lock (Lock)
-                    {
+                        exposureEnded = false;
+                        // The exposure: a CLOSE or RESET meanwhile cancels this capture; a GET ends it.
+                        DateTime end = DateTime.UtcNow.AddMilliseconds(exposureMs);
+                        while (number == captureNumber && !exposureEnded
+                            && Monitor.Wait(Lock, Math.Max(0, (int)(end - DateTime.UtcNow).TotalMilliseconds)))
+                        {
+                        }
                         if (number != captureNumber) return;
                         State = "PROCESSING";
                         lastImage = bitmap(request.ContainsKey("MODE") ? long.Parse(request["MODE"]) : 0);
@@ -89,6 +104,7 @@ namespace StandIns.Shared
                     lock (Lock)
                     {
                         if (number == captureNumber) State = "IDLE";
+                        Monitor.PulseAll(Lock);
                     }
                     break;
                 default:

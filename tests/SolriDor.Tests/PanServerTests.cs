@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using SolriDor.Filters;
@@ -42,7 +43,8 @@ namespace SolriDor.Tests
             new ProductPANDevice { SerialNumber = "PAN000001" }.SaveCalFile(Path.Combine(data, "Sensors", "PAN"), "PAN000001", SensorUniqueID.PANORAMIC_SENSOR,
                 new SENSOR_CAL { numcalpoints = 5, gapstart = 772, gapend = 838, blemish = new double[1], gainprofile = new[] { flat, flat, flat, flat, flat } });
 
-            using (SensorControllerStandIn unit = new SensorControllerStandIn(new IPEndPoint(IPAddress.Loopback, PanComm.SensorControllerPanPort)))
+            // The sensor waits for the X-ray until the image is fetched at the exposure's end.
+            using (SensorControllerStandIn unit = new SensorControllerStandIn(new IPEndPoint(IPAddress.Loopback, PanComm.SensorControllerPanPort)) { ExposureTime = 60000 })
             using (MelraviaLibrary library = new MelraviaLibrary())
             {
                 DeviceMessage image = null;
@@ -56,41 +58,74 @@ namespace SolriDor.Tests
                         arrived.Set();
                     }
                 };
+                RealTimeControllerStandIn controller = null;
+                ControlPanelStandIn panel = null;
                 try
                 {
                     Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("PanServer"));
                     ProductPANDevice device = Assert.IsType<ProductPANDevice>(library.CurrentDevice);
-                    // The library does not arm a PAN device: the state machine's motion to ready
-                    // does, once the sensor's heartbeat has been seen, its calibration loaded and
-                    // an imaging client is there (the PAN server marks it).
-                    Stopwatch watch = Stopwatch.StartNew();
-                    while (!device.IsSensorCalibrated && watch.ElapsedMilliseconds < 40000)
-                        Thread.Sleep(200);
-                    device.IsPanConnected = true;
                     StmStateManager stm = device.GetStmState();
-                    stm.ReplaceActiveState(StmAcquisitionMotionToReadyState.StateId, stm.LastSystemState.DriverState, StmSignal.Own);
-                    // The sensor answers the preparation with Ready, which the state machine waits for.
-                    watch.Restart();
-                    while (stm.LastSystemState.SensorState != StmSensorState.Ready && watch.ElapsedMilliseconds < 10000)
-                        Thread.Sleep(100);
-                    Assert.Equal(StmSensorState.Ready, stm.LastSystemState.SensorState);
+                    // The unit's controller (once the link holds its port) and touch panel, as the PAN server starts them.
+                    Stopwatch watch = Stopwatch.StartNew();
+                    while (controller == null)
+                    {
+                        try
+                        {
+                            Thread.Sleep(100);
+                            controller = new RealTimeControllerStandIn(new IPEndPoint(PanComm.IPRealTimeController, PanComm.RealTimePort));
+                        }
+                        catch (System.Net.Sockets.SocketException) when (watch.ElapsedMilliseconds < 10000)
+                        {
+                        }
+                    }
+                    panel = new ControlPanelStandIn(new IPEndPoint(PanComm.IPControlModule, PanComm.ControlModulePort));
+                    // An imaging client is there (the PAN server marks it) once the sensor's calibration is loaded.
+                    Assert.True(Until(() => device.IsSensorCalibrated, 40000));
+                    device.IsPanConnected = true;
+                    Assert.True(Until(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionSetup && stm.LastSystemState.RealTimeState == StmRealTimeState.Ready
+                        && stm.LastSystemState.SensorState == StmSensorState.StopAtCurrentStandardPosition, 40000), Describe(stm));
 
-                    // The capture's chunks are the preview; the image is then fetched (GET).
-                    Assert.True(captured.WaitOne(20000), string.Join(",", unit.Commands));
-                    library.SendGetParam("LASTIMAGE");
-                    Assert.True(arrived.WaitOne(20000), string.Join(",", unit.Commands));
+                    // The user presses READY on the panel, then holds the unit's exposure switch.
+                    Form form = device.GetCMEmulator();
+                    object screen = form.GetType().GetField("scrnAcquisition", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+                    MethodInfo ready = screen.GetType().GetMethod("btnRFI_Click", BindingFlags.Instance | BindingFlags.NonPublic);
+                    Assert.True(form.BeginInvoke(new MethodInvoker(() => ready.Invoke(screen, new object[] { screen, EventArgs.Empty }))).AsyncWaitHandle.WaitOne(20000));
+                    Assert.True(Until(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionMotionToEntryExit, 20000), Describe(stm));
+                    controller.ExposureSwitch = true;
+                    Assert.True(Until(() => stm.LastSystemState.DriverState != StmDriverState.AcquisitionMotionToEntryExit, 20000), Describe(stm));
+                    controller.ExposureSwitch = false;
+
+                    // The capture's chunks are the preview; at the exposure's end the image is fetched (GET).
+                    Assert.True(captured.WaitOne(30000), Describe(stm));
+                    Assert.True(arrived.WaitOne(30000), Describe(stm) + " " + string.Join(",", unit.Commands));
                     Assert.Equal(new[] { "CAPTURE", "GET" }, unit.Commands.Where(c => c == "CAPTURE" || c == "GET"));
                     Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
                     Assert.Equal(300, image.PdsImage.DpiX);
-                    Assert.True(device.IsSensorCalibrated);
                     Assert.NotNull(device.ImageSnapshot2);
+                    // The sensor back at rest ends the acquisition.
+                    Assert.True(Until(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionSetup, 20000), Describe(stm));
                 }
                 finally
                 {
                     library.CurrentDeviceClose();
+                    if (panel != null) panel.Dispose();
+                    if (controller != null) controller.Dispose();
                     Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
                 }
             }
+        }
+
+        private static bool Until(Func<bool> condition, int milliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < milliseconds)
+                Thread.Sleep(100);
+            return condition();
+        }
+
+        private static string Describe(StmStateManager stm)
+        {
+            return stm.LastSystemState.DriverState + " " + stm.LastSystemState.RealTimeState + " " + stm.LastSystemState.SensorState + " " + stm.LastSystemState.ControlModuleState;
         }
 
         [Fact]
@@ -144,9 +179,7 @@ namespace SolriDor.Tests
             }
             finally
             {
-                // The server closes through its exit screen; the device waits up to 40 s for the
-                // state machine and 20 s for the control module when the stand-ins and the panel
-                // don't report their shutdown.
+                // The server closes through its exit screen while the device shuts its parts down.
                 if (server != null) server.BeginInvoke(new MethodInvoker(server.Close));
                 Assert.True(ui.Join(100000), "server not closed");
                 Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);

@@ -82,7 +82,7 @@ namespace SolriDor.ProductPAN
         Set_Up_For_Service = 72,
         Sleep = 73,
         StandardDeviation = 74,
-        Standby = 75,
+        Standby = GetSensorStatus,
         StandbyMode = 76,
         Stop = 77,
         StopImaging = TransferLastImage,

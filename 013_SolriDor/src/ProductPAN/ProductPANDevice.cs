@@ -713,7 +713,7 @@ namespace SolriDor.ProductPAN
                             else // no error detected...
                             {
                                 PanDeviceTraceSource.TraceEvent(TraceEventType.Verbose, 5013, "No Error detected");
-                                this.SignalToStm(StmSensorState.Status, StmSensorError.SensorReady);
+                                this.SignalToStm(StmSensorState.Ready, StmSensorError.SensorReady);
                             }
                         }
                         break;
@@ -3490,7 +3490,9 @@ namespace SolriDor.ProductPAN
             stm.SetCommunication<StmFromControlModuleEventArgs, StmToControlModuleEventArgs>(StmSignal.FromControlModule, cmManager, cmManager);
 
             cmEmulator = new FormMain();
-            new Thread(ShowControlModuleEmulator).Start();
+            // A background thread: on Mono the panel's ShowDialog does not return once the device's
+            // Terminate has closed the panel, and would keep the process alive.
+            new Thread(ShowControlModuleEmulator) { IsBackground = true }.Start();
 
             // start the components...
             stm.StartStateMachine();

@@ -190,6 +190,37 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void SecondCopy_ShowsAlreadyRunningAndEnds()
+        {
+            // The first copy: a program running under the server's name (the 500 unit's stand-in).
+            string data = Path.Combine(Path.GetTempPath(), "PanServerTests" + ++port);
+            Directory.CreateDirectory(data);
+            string first = Path.Combine(data, "SolriDor.Panoramic.Server.exe");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "P500Unit.exe"), first, true);
+            ProcessStartInfo second = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolriDor.Panoramic.Server.exe") + "\"") { UseShellExecute = false };
+            second.EnvironmentVariables[Common.Rules.DataDirectoryVariable] = data;
+            using (Process running = Process.Start(new ProcessStartInfo("mono", "\"" + first + "\" 127.0.0.1 " + ++port + " 1000") { UseShellExecute = false }))
+            using (Process server = Process.Start(second))
+            {
+                try
+                {
+                    // The second copy only tells the user ("already running"); OK ends it.
+                    using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", "search --sync --onlyvisible --name \"^OK$\" mousemove --window %1 5 5 click 1") { UseShellExecute = false }))
+                    {
+                        if (!xdotool.WaitForExit(30000)) xdotool.Kill();
+                        Assert.True(xdotool.HasExited && xdotool.ExitCode == 0, "no message shown");
+                    }
+                    Assert.True(server.WaitForExit(15000), "the second copy runs");
+                }
+                finally
+                {
+                    foreach (Process process in new[] { running, server })
+                        if (!process.HasExited) process.Kill();
+                }
+            }
+        }
+
+        [Fact]
         public void Calibration_SavedFileLoadsBackEqual()
         {
             string folder = Path.Combine(Path.GetTempPath(), "PanServerTests" + ++port, "Sensors", "PAN");

@@ -80,9 +80,9 @@ namespace SolriDor.Tests
                     }
                     panel = new ControlPanelStandIn(new IPEndPoint(PanComm.IPControlModule, PanComm.ControlModulePort));
                     // An imaging client is there (the PAN server marks it) once the sensor's calibration is loaded.
-                    Assert.True(Until(() => device.IsSensorCalibrated, 40000));
+                    Assert.True(PanelFixture.WaitFor(() => device.IsSensorCalibrated, 40000));
                     device.IsPanConnected = true;
-                    Assert.True(Until(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionSetup && stm.LastSystemState.RealTimeState == StmRealTimeState.Ready
+                    Assert.True(PanelFixture.WaitFor(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionSetup && stm.LastSystemState.RealTimeState == StmRealTimeState.Ready
                         && stm.LastSystemState.SensorState == StmSensorState.StopAtCurrentStandardPosition, 40000), Describe(stm));
 
                     // The user presses READY on the panel, then holds the unit's exposure switch.
@@ -90,9 +90,9 @@ namespace SolriDor.Tests
                     object screen = form.GetType().GetField("scrnAcquisition", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
                     MethodInfo ready = screen.GetType().GetMethod("btnRFI_Click", BindingFlags.Instance | BindingFlags.NonPublic);
                     Assert.True(form.BeginInvoke(new MethodInvoker(() => ready.Invoke(screen, new object[] { screen, EventArgs.Empty }))).AsyncWaitHandle.WaitOne(20000));
-                    Assert.True(Until(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionMotionToEntryExit, 20000), Describe(stm));
+                    Assert.True(PanelFixture.WaitFor(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionMotionToEntryExit, 20000), Describe(stm));
                     controller.ExposureSwitch = true;
-                    Assert.True(Until(() => stm.LastSystemState.DriverState != StmDriverState.AcquisitionMotionToEntryExit, 20000), Describe(stm));
+                    Assert.True(PanelFixture.WaitFor(() => stm.LastSystemState.DriverState != StmDriverState.AcquisitionMotionToEntryExit, 20000), Describe(stm));
                     controller.ExposureSwitch = false;
 
                     // The capture's chunks are the preview; at the exposure's end the image is fetched (GET).
@@ -103,7 +103,7 @@ namespace SolriDor.Tests
                     Assert.Equal(300, image.PdsImage.DpiX);
                     Assert.NotNull(device.ImageSnapshot2);
                     // The sensor back at rest ends the acquisition.
-                    Assert.True(Until(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionSetup, 20000), Describe(stm));
+                    Assert.True(PanelFixture.WaitFor(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionSetup, 20000), Describe(stm));
                 }
                 finally
                 {
@@ -113,14 +113,6 @@ namespace SolriDor.Tests
                     Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
                 }
             }
-        }
-
-        private static bool Until(Func<bool> condition, int milliseconds)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.ElapsedMilliseconds < milliseconds)
-                Thread.Sleep(100);
-            return condition();
         }
 
         private static string Describe(StmStateManager stm)

@@ -131,10 +131,22 @@ namespace SolriDor.Tests
 
             CaptureDeliversFilteredImage();
 
-            // An exposure long enough for the status poll to see it before it is cancelled.
+            // An exposure long enough for the status poll to see it before it is cancelled. The
+            // device refuses a capture until the last one's thread has ended, just after it
+            // delivered its image, so the capture is asked for again until the sensor is armed.
             Environment.SetEnvironmentVariable("XRAY630_EXPOSURE_MS", "20000");
-            library.SendCapture(ImageMode.ANIMAGE);
-            WaitFor(m => m.Status == DeviceStatusType.XRayOn);
+            for (int attempt = 1; ; attempt++)
+            {
+                library.SendCapture(ImageMode.ANIMAGE);
+                try
+                {
+                    WaitFor(m => m.Status == DeviceStatusType.XRayOn, 10);
+                    break;
+                }
+                catch (TimeoutException) when (attempt < 3)
+                {
+                }
+            }
             library.SendCancelCapture();
             Assert.Equal(DeviceStatusType.ImageCancelled, WaitFor(m => m.Command != "STATUS").Status);
 

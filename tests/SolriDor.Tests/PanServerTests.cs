@@ -66,18 +66,7 @@ namespace SolriDor.Tests
                     ProductPANDevice device = Assert.IsType<ProductPANDevice>(library.CurrentDevice);
                     StmStateManager stm = device.GetStmState();
                     // The unit's controller (once the link holds its port) and touch panel, as the PAN server starts them.
-                    Stopwatch watch = Stopwatch.StartNew();
-                    while (controller == null)
-                    {
-                        try
-                        {
-                            Thread.Sleep(100);
-                            controller = new RealTimeControllerStandIn(new IPEndPoint(PanComm.IPRealTimeController, PanComm.RealTimePort));
-                        }
-                        catch (System.Net.Sockets.SocketException) when (watch.ElapsedMilliseconds < 10000)
-                        {
-                        }
-                    }
+                    controller = PanelFixture.StartController(10000);
                     panel = new ControlPanelStandIn(new IPEndPoint(PanComm.IPControlModule, PanComm.ControlModulePort));
                     // An imaging client is there (the PAN server marks it) once the sensor's calibration is loaded.
                     Assert.True(PanelFixture.WaitFor(() => device.IsSensorCalibrated, 40000));

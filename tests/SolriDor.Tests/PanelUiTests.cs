@@ -94,6 +94,23 @@ namespace SolriDor.Tests
             return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
         }
 
+        /// <summary>The real-time controller's stand-in, once the link has bound its port (the stand-in binds after it).</summary>
+        public static RealTimeControllerStandIn StartController(int milliseconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (true)
+            {
+                try
+                {
+                    Thread.Sleep(100);
+                    return new RealTimeControllerStandIn(new IPEndPoint(PanComm.IPRealTimeController, PanComm.RealTimePort));
+                }
+                catch (System.Net.Sockets.SocketException) when (watch.ElapsedMilliseconds < milliseconds)
+                {
+                }
+            }
+        }
+
         public static bool WaitFor(Func<bool> condition, int milliseconds = 15000)
         {
             Stopwatch watch = Stopwatch.StartNew();

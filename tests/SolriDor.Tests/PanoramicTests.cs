@@ -79,19 +79,7 @@ namespace SolriDor.Tests
             stm.StartStateMachine();
             rtc.RunManager();
             cm.RunManager();
-            // The stand-in binds after the link (see RealTimeControllerStandIn).
-            Stopwatch watch = Stopwatch.StartNew();
-            while (controller == null)
-            {
-                try
-                {
-                    Thread.Sleep(100);
-                    controller = new RealTimeControllerStandIn(new IPEndPoint(PanComm.IPRealTimeController, PanComm.RealTimePort));
-                }
-                catch (System.Net.Sockets.SocketException) when (watch.ElapsedMilliseconds < 5000)
-                {
-                }
-            }
+            controller = PanelFixture.StartController(5000);
 
             stm.RunStateMachine();
             new Thread(Watch) { IsBackground = true }.Start();

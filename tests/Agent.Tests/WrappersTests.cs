@@ -616,13 +616,25 @@ static class SourcesDriver {
                 return message;
             }
 
+            /// <summary>Ports handed out so far: a port just freed can be given again, and two services would then share it.</summary>
+            private static readonly HashSet<int> GivenPorts = new HashSet<int>();
+
             private static string LoopbackUrl()
             {
-                var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-                listener.Start();
-                var url = $"http://127.0.0.1:{((System.Net.IPEndPoint)listener.LocalEndpoint).Port}";
-                listener.Stop();
-                return url;
+                lock (GivenPorts)
+                {
+                    int port;
+                    do
+                    {
+                        var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                        listener.Start();
+                        port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+                        listener.Stop();
+                    }
+                    while (!GivenPorts.Add(port));
+
+                    return $"http://127.0.0.1:{port}";
+                }
             }
 
             private static bool IsPortFree()

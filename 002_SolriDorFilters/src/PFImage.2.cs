@@ -968,14 +968,14 @@ namespace SolriDor.Filters
 			string filetype = filename.ToUpper();
 			if (filetype.Contains(".TIF") || filetype.Contains(".TIFF"))
 			{
-				Stream csstream=new FileStream(filetype, FileMode.Open, FileAccess.Read, FileShare.Read);
+				Stream csstream=new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
 				image=new PFImage(csstream,"TIFF");
 				csstream.Close();
 			}
 
 			if (filetype.Contains(".JPG"))
 			{
-				Stream csstream=new FileStream(filetype, FileMode.Open, FileAccess.Read, FileShare.Read);
+				Stream csstream=new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
 				image=new PFImage(csstream,"JPG");
 				csstream.Close();
 			}

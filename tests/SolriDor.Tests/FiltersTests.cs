@@ -93,6 +93,20 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void LoadFromFileOpensTheFileAsNamed()
+        {
+            PFImage image = Image(7, 5, (x, y) => (ushort)(x * 9000 + y * 1777));
+            string tiff = Path.Combine(dataDirectory, "shot.tif");
+            image.SaveToFile(tiff, "TIFF");
+            PFImage read = PFImage.LoadFromFile(tiff);
+            Assert.Equal(ImageMode.Image16bit, read.Mode);
+            Assert.Equal(image.GetPixel(4, 6), read.GetPixel(4, 6));
+            string jpeg = Path.Combine(dataDirectory, "shot.jpg");
+            Image(7, 5, (x, y) => 0x8000).SaveToFile(jpeg, "JPG");
+            Assert.Equal(0x8000, PFImage.LoadFromFile(jpeg).GetPixel(4, 6));
+        }
+
+        [Fact]
         public void PngAndBitmapKeepTheHighByteOfEveryPixel()
         {
             PFImage image = Image(7, 3, (x, y) => (ushort)((x * 30 + y * 7) << 8 | 0x55));

@@ -124,8 +124,8 @@ namespace SolriDor.Product630
             numIntegrationTime.Minimum = (decimal)MyProduct630.IntTimeMin;
             numIntegrationTime.Maximum = (decimal)MyProduct630.IntTimeMax;      
             
-            // convert from millis to seconds
-            nudXRayTimeout.Value = (decimal)(MyProduct630.DeviceInfo.XRayTimeout/1000); 
+            // convert from millis to seconds, within the device's range
+            nudXRayTimeout.Value = Math.Max(nudXRayTimeout.Minimum, Math.Min(nudXRayTimeout.Maximum, MyProduct630.DeviceInfo.XRayTimeout / 1000));
             
             numIntegrationTime.Value = (decimal)MyProduct630.DeviceInfo.IntegrationTime;
             // SelectedIndex throws unless the stored value is -1 or below the item count. The

@@ -2167,6 +2167,9 @@ namespace SolriDor.Product630
                     {
                         Driver.GetParameters();
                         Driver.GetSensorInfo();
+                        // A device file without XRayTimeout leaves the sensor's own timeout.
+                        if (DeviceInfo.XRayTimeout == 0)
+                            DeviceInfo.XRayTimeout = Driver.XRayTimeout;
                     }
                     // show device config form
                     ConfigureDeviceDialog cdf = new ConfigureDeviceDialog(this);

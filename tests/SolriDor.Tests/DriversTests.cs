@@ -3,9 +3,12 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using SolriDor.Common;
 using SolriDor.Filters;
+using SolriDor.Product630;
 using Xunit;
 
 namespace SolriDor.Tests
@@ -158,6 +161,54 @@ namespace SolriDor.Tests
         public void Product630WorksOnTheSdkAndReportsTheUnpluggedSensor()
         {
             UsbSensorWorksOnTheSdk("630");
+        }
+
+        [Fact]
+        public void Product630DialogShowsTheSensorsTimeoutAndAppliesAChangeToTheDriver()
+        {
+            // No XRayTimeout in the device file: the dialog shows the sensor's own (20 s on the stand-in).
+            WriteDevice("630", "<Attribute CalBypass=\"True\"/>");
+            Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("Sensor630"));
+            WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.Opened);
+
+            // The user, once the dialog is up: it is activated (Xvfb has no window manager to do
+            // that), the timeout is set to 45 and the dialog closed, and the prompt to apply is
+            // answered Yes.
+            decimal shown = 0;
+            bool edited = false;
+            System.Windows.Forms.Timer user = new System.Windows.Forms.Timer { Interval = 100 };
+            user.Tick += (sender, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (form is ConfigureDeviceDialog && !edited)
+                    {
+                        edited = true;
+                        typeof(Form).GetMethod("OnActivated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { EventArgs.Empty });
+                        NumericUpDown timeout = (NumericUpDown)form.Controls.Find("nudXRayTimeout", true).Single();
+                        shown = timeout.Value;
+                        timeout.Value = 45;
+                        form.BeginInvoke((Action)((Button)form.Controls.Find("buttonClose", true).Single()).PerformClick);
+                    }
+                    else if (!(form is ConfigureDeviceDialog) && form.Modal)
+                    {
+                        form.BeginInvoke((Action)form.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == "Yes").PerformClick);
+                    }
+                }
+            };
+            user.Start();
+            try
+            {
+                Assert.Equal(MelraviaLibraryErrorCode.Success, library.ConfigureDevice(null));
+            }
+            finally
+            {
+                user.Dispose();
+            }
+
+            Assert.Equal(20, shown);
+            // The device reads its timeout back from the driver after Apply.
+            Assert.Equal(45, library.CurrentDevice.XRayTimeout);
         }
 
         [Fact]

@@ -163,19 +163,18 @@ namespace SolriDor.Win32
         }
 
         /// <summary>
-        /// Copies the pixels, without the PFImage header, into the buffer SelectDevice allocated;
-        /// only what fits in it is kept.
+        /// Copies the pixels, without the PFImage header, into the buffer SelectDevice allocated,
+        /// or into a new one when that is missing or smaller than the image.
         /// </summary>
         private void StoreImage(PFImage image)
         {
             lock (ImageLock)
             {
                 uint size = (uint)image.Size.H * image.NumLineDWords * 4;
-                if (AcquiredImage.Data == null)
+                if (AcquiredImage.Data == null || AcquiredImage.Data.Length < size)
                 {
                     AcquiredImage.InitializeData(size);
                 }
-                size = Math.Min(size, (uint)AcquiredImage.Data.Length);
                 Array.Copy(image.Pixels, (int)image.HeaderLength, AcquiredImage.Data, 0, (int)size);
 
                 AcquiredImage.Width = image.Size.W;

@@ -737,6 +737,9 @@ namespace SolriDor.Win32
                 // that lock.
                 lock (ImageLock)
                 {
+                    // The image may have outgrown the buffer SelectDevice allocated.
+                    if (AcquiredImage.Data != null && (StoredImage.Data == null || StoredImage.Data.Length < AcquiredImage.Data.Length))
+                        StoredImage.InitializeData((uint)AcquiredImage.Data.Length);
                     StoredImage.InitializeImage(AcquiredImage);
 
                     StoreImageTimer.Change(STORE_TIMEOUT, Timeout.Infinite);

@@ -99,6 +99,29 @@ namespace SolriDor.Tests
             }
         }
 
+        [Fact]
+        public void Win32WrapperHandsBackTheWhole630Image()
+        {
+            // The 630 has no DeviceSensor, so SelectDevice gives the wrapper's buffers no room.
+            PlaceDevice("Sensor630.xml", "<Attribute Name=\"Sensor630\"/><Attribute Family=\"630\"/><Attribute CalBypass=\"True\"/>");
+            using (SolriDorWin32Wrap wrap = new SolriDorWin32Wrap())
+            {
+                Assert.Equal((int)DeviceServiceErrorCodes.DS_ERROR_NONE, wrap.Initialize());
+                Assert.Equal((int)DeviceServiceErrorCodes.DS_ERROR_NONE, wrap.SelectDevice("Sensor630", Resolution.Raw));
+                wrap.StartDeviceCapture(true);
+                Image image = wrap.GetStoredImage;
+                for (int i = 0; i < 120 && !image.ImageCompleted; i++)
+                {
+                    wrap.StoreAcquiredImage();
+                    image = wrap.GetStoredImage;
+                }
+
+                Assert.Equal(1000u * 1300 * 2, image.ActualDataSize);
+                // The stand-in's exposure away from the frame, unfiltered.
+                Assert.Equal(16383, BitConverter.ToUInt16(image.Data, (int)(image.Height / 2 * image.LineNumberOfDWords * 4 + image.Width)));
+            }
+        }
+
         /// <summary>A device class for the factory: it records what it was asked to read.</summary>
         public class ProductTestDevice : IdleTestDevice
         {

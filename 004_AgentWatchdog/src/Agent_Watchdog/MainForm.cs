@@ -399,6 +399,9 @@ namespace Agent_Watchdog
             if (disposing && (components != null))
             {
                 components.Dispose();
+                // Mono's NotifyIcon does not join the container it is given; left to its
+                // finalizer, it removes itself from the tray during shutdown and can hang there.
+                _notifyIcon.Dispose();
             }
 
             base.Dispose(disposing);

@@ -39,14 +39,19 @@ namespace Agent.Tests
 
         public void Dispose()
         {
-            var startedFile = Path.Combine(_directory, "started.txt");
-            if (File.Exists(startedFile))
+            // Whatever still runs from this folder: the stand-in agent, or an agent the watchdog
+            // started.
+            foreach (var process in Process.GetProcesses())
             {
                 try
                 {
-                    Process.GetProcessById(int.Parse(File.ReadAllText(startedFile))).Kill();
+                    if (File.ReadAllText($"/proc/{process.Id}/cmdline").Contains(_directory))
+                    {
+                        process.Kill();
+                        process.WaitForExit();
+                    }
                 }
-                catch (ArgumentException)
+                catch (SystemException)
                 {
                 }
             }
@@ -85,6 +90,87 @@ namespace Agent.Tests
                 StartWatchdog("Exit").WaitForExit(30000);
 
                 Assert.True(watchdog.WaitForExit(15000), "watchdog still running");
+            }
+        }
+
+        [Fact]
+        public void IncidentReportNamesTheKilledAgentsLastLog()
+        {
+            // The agent's own program beside the watchdog, as the README copies it: it starts,
+            // logs, and is killed.
+            var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (var file in Directory.GetFiles(baseDirectory, "*", SearchOption.AllDirectories))
+            {
+                var target = Path.Combine(_directory, file.Substring(baseDirectory.Length).TrimStart(Path.DirectorySeparatorChar));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+
+            Run("chmod", $"-R a+rwX \"{_directory}\"").WaitForExit();
+            var home = Path.Combine(_directory, "home");
+            using (var agent = StartProgram("Acquisition Agent.exe", string.Empty))
+            {
+                Assert.True(WaitFor(() => Directory.GetFiles(home, "Acquisition Agent_*.txt", SearchOption.AllDirectories).Any(), 60), "agent not logging");
+                agent.Kill();
+                agent.WaitForExit();
+            }
+
+            var agentLog = Directory.GetFiles(home, "Acquisition Agent_*.txt", SearchOption.AllDirectories).Single();
+            File.WriteAllText(Path.Combine(_directory, "Agent Watchdog.ini"), "[General]\nStartupDelay=0\nWatchdogInterval=1\n");
+            // Dispose ends the watchdog and the agent it starts again.
+            StartWatchdog(string.Empty);
+            Assert.True(WaitFor(() => ReadLog().Contains("Last error line"), 30), "no incident report");
+            Assert.Contains("Last log file: " + agentLog + "\n", ReadLog());
+            Assert.Contains("Last start line: " + File.ReadLines(agentLog).First(line => line.Contains("Application start.")), ReadLog());
+        }
+
+        [Fact]
+        public void ShowLogFilesHandsTheLogFolderToTheOpener()
+        {
+            // A system tray for the watchdog's icon (Debian's trayer), and an opener on the PATH
+            // that notes the folder it is given.
+            File.WriteAllText(Path.Combine(_directory, "Agent Watchdog.ini"), "[General]\nWatchdogEnabled=False\n");
+            var opened = Path.Combine(_directory, "opened.txt");
+            var opener = Path.Combine(_directory, "bin", "xdg-open");
+            Directory.CreateDirectory(Path.GetDirectoryName(opener));
+            File.WriteAllText(opener, $"#!/bin/sh\necho \"$1\" > \"{opened}\"\n");
+            Run("chmod", $"a+rx \"{opener}\"").WaitForExit();
+            using (var trayer = Process.Start(new ProcessStartInfo("trayer") { UseShellExecute = false }))
+            {
+                try
+                {
+                    Assert.True(Xdotool("search --sync --name \"^panel$\""), "no tray");
+                    var path = Environment.GetEnvironmentVariable("PATH");
+                    Environment.SetEnvironmentVariable("PATH", Path.GetDirectoryName(opener) + ":" + path);
+                    var watchdog = StartWatchdog(string.Empty);
+                    Environment.SetEnvironmentVariable("PATH", path);
+                    Assert.True(WaitFor(() => ReadLog().Contains("non-SYSTEM"), 30), "watchdog not running");
+
+                    // The icon's menu: Enable Watchdog, Start Acquisition Agent, Show Log Files.
+                    Assert.True(WaitFor(() => Xdotool("search --name \"^panel$\" mousemove --window %1 12 12 click 1")
+                        && Xdotool("sleep 1 key --delay 300 Down Down Down Return")
+                        && WaitFor(() => File.Exists(opened), 3), 30), "log folder not opened");
+                    Thread.Sleep(2000);
+                    Assert.False(watchdog.HasExited, "watchdog ended");
+                    Assert.NotEmpty(Directory.GetFiles(File.ReadAllText(opened).Trim(), "Agent Watchdog_*.txt"));
+                }
+                finally
+                {
+                    trayer.Kill();
+                }
+            }
+        }
+
+        private static bool Xdotool(string arguments)
+        {
+            using (var xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
+            {
+                if (!xdotool.WaitForExit(30000))
+                {
+                    xdotool.Kill();
+                }
+
+                return xdotool.HasExited && xdotool.ExitCode == 0;
             }
         }
 

@@ -132,7 +132,15 @@ namespace Agent_Watchdog
 
         private void showLogFilesToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Process.Start(WatchdogSettings.AppDataPath);
+            // Off Windows a folder has no shell-open; the desktop's opener takes it instead.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            {
+                Process.Start(WatchdogSettings.AppDataPath);
+            }
+            else
+            {
+                Process.Start("xdg-open", $"\"{WatchdogSettings.AppDataPath}\"");
+            }
         }
 
         private void exitToolStripMenuItem_Click(object sender, EventArgs e)

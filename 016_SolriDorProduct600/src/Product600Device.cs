@@ -86,13 +86,24 @@ namespace SolriDor.Product600
             base.ConfigurationSave(name, description);
         }
 
+        /// <summary>
+        /// Shows the sensors dialog under deviceLock, as the 630 shows its settings dialog: the
+        /// heartbeat waits until it closes, so its missing-calibration status opens no second one.
+        /// An offset file added there is loaded before the heartbeat runs again, whose next status
+        /// is then Opened rather than the missing calibration it found at the start of its tick.
+        /// </summary>
         public override CommandResult DeviceConfigureSensors(object owner)
         {
-            ConfigureSensorsDialog dialog = new ConfigureSensorsDialog(this);
-            if (owner is IWin32Window)
-                dialog.ShowDialog((IWin32Window)owner);
-            else
-                dialog.ShowDialog();
+            lock (deviceLock)
+            {
+                ConfigureSensorsDialog dialog = new ConfigureSensorsDialog(this);
+                if (owner is IWin32Window)
+                    dialog.ShowDialog((IWin32Window)owner);
+                else
+                    dialog.ShowDialog();
+                if (Status == DeviceStatusType.MissingSensorCalFile && LoadSensorCalFile())
+                    Status = DeviceStatusType.Opened;
+            }
             return CommandResult.Success;
         }
     }

@@ -123,7 +123,7 @@ namespace SolriDor.Product630
         #endregion
 
         #region Variables
-        private object deviceLock = new object();   
+        protected object deviceLock = new object();   
         private object armLock = new object();
 
 

@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using SolriDor.Common;
 using SolriDor.Filters;
+using SolriDor.Product600;
 using Xunit;
 
 namespace SolriDor.Tests
@@ -164,6 +167,68 @@ namespace SolriDor.Tests
         public void Product600WorksOnTheSdkAndReportsTheUnpluggedSensor()
         {
             UsbSensorWorksOnTheSdk("600");
+        }
+
+        [Fact]
+        public void Product600OpensOneSensorsDialogWhoseOffsetFileReadiesTheDevice()
+        {
+            WriteDevice("600", "<Attribute XRayTimeout=\"20\"/><Attribute VerticalFlip=\"False\"/>");
+            string offsetFile = Path.Combine(dataDirectory, "00000001A2B3 Offset Image.raw");
+            File.WriteAllBytes(offsetFile, new byte[16]);
+            List<Form> seen = new List<Form>();
+            Stopwatch shown = null;
+            int rows = -1;
+            using (Form sample = new Form())
+            using (System.Windows.Forms.Timer user = new System.Windows.Forms.Timer { Interval = 250 })
+            {
+                IntPtr handle = sample.Handle;
+                // As the sample: each missing-calibration status asks for the sensors dialog on the UI thread.
+                library.SendDeviceMessageEvent += (sender, e) => sample.BeginInvoke((MethodInvoker)delegate
+                {
+                    if (e.SrvMessage.Status == DeviceStatusType.DEV_STATUS_NO_CALIB_DATA)
+                        library.ConfigureDeviceSensors(sample);
+                });
+                // A dialog after the first is closed at once. Some heartbeats after the first opened,
+                // Add... takes the offset file in the calibration files dialog, then Close.
+                user.Tick += (sender, e) =>
+                {
+                    CalibrationFilesDialog files = Application.OpenForms.OfType<CalibrationFilesDialog>().FirstOrDefault();
+                    if (files != null)
+                    {
+                        files.Controls.OfType<ListBox>().Single().Items.Add(offsetFile);
+                        files.Controls.OfType<Button>().First(b => b.Text == "Add").PerformClick();
+                        return;
+                    }
+                    foreach (ConfigureSensorsDialog extra in Application.OpenForms.OfType<ConfigureSensorsDialog>().Where(d => !seen.Contains(d)).ToList())
+                    {
+                        seen.Add(extra);
+                        if (seen.Count > 1)
+                            extra.Close();
+                    }
+                    shown = shown ?? (seen.Count > 0 ? Stopwatch.StartNew() : null);
+                    if (shown == null || shown.Elapsed.TotalSeconds < 4 || rows >= 0)
+                        return;
+                    rows = 0;
+                    // Clicked outside the tick: a timer does not tick again until its tick returns.
+                    seen[0].BeginInvoke((MethodInvoker)delegate
+                    {
+                        seen[0].Controls.OfType<Button>().Single(b => b.Name == "buttonSensorAdd").PerformClick();
+                        rows = seen[0].Controls.OfType<DataGridView>().Single().Rows.Count;
+                        seen[0].Controls.OfType<Button>().Single(b => b.Name == "buttonClose").PerformClick();
+                    });
+                };
+                user.Start();
+                Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("Sensor600"));
+                for (Stopwatch watch = Stopwatch.StartNew(); rows < 1 && watch.Elapsed.TotalSeconds < 60; Thread.Sleep(20))
+                    Application.DoEvents();
+                WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.Opened);
+                for (Stopwatch watch = Stopwatch.StartNew(); watch.Elapsed.TotalSeconds < 3; Thread.Sleep(20))
+                    Application.DoEvents();
+            }
+            Assert.Single(seen);
+            Assert.Equal(1, rows);
+            Assert.True(File.Exists(Path.Combine(Rules.MelraviaSensors600Directory, Path.GetFileName(offsetFile))));
+            CaptureDeliversFilteredImage();
         }
     }
 }

@@ -26,7 +26,7 @@ namespace SolriDor.Filters
     RES_600BPI = TWELVE_LPMM,
     R_2X2 = TWELVE_LPMM,
     Default = TWELVE_LPMM,
-    R_3X3 = 9
+    R_3X3 = TWELVE_LPMM
   }
 
   public enum ImageChromaticity : uint

@@ -211,6 +211,8 @@ namespace SolriDor.Tests
             Assert.Equal(20, shown);
             // The device reads its timeout back from the driver after Apply.
             Assert.Equal(45, library.CurrentDevice.XRayTimeout);
+            // The resolution left on Raw keeps the sensor unbinned.
+            Assert.Equal(0, ((Product630Device)library.CurrentDevice).DeviceInfo.BinningMode);
         }
 
         [Fact]

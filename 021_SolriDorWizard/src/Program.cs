@@ -1,5 +1,5 @@
 // Missing start of the device wizard (021): sets up tracing as the other Melravia programs do and
-// shows the wizard that adds a new device.
+// shows the wizard that adds a device (Add_Device, which goes on to a new or an existing one).
 using System;
 using System.Diagnostics;
 using System.Reflection;
@@ -18,7 +18,7 @@ namespace SolriDor.Wizard
             MelraviaTraceListener.CreateInstance(FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion);
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.Run(new AddNew_Device());
+            Application.Run(new Add_Device());
         }
     }
 }

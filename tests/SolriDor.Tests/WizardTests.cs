@@ -14,8 +14,8 @@ using Xunit;
 namespace SolriDor.Tests
 {
     /// <summary>
-    /// The device wizard (021) as its user walks it: a new 500 on the stand-in unit, a refused
-    /// duplicate name, a new 600, and an existing 500 found on the network.
+    /// The device wizard (021) as its user walks it from its first page: a new 500 on the stand-in
+    /// unit, a refused duplicate name, a new 600, and an existing 500 found on the network.
     /// </summary>
     [Collection("Wizard")]
     public class WizardTests : IDisposable
@@ -118,12 +118,26 @@ namespace SolriDor.Tests
             textBox.ForeColor = System.Drawing.SystemColors.WindowText;
         }
 
-        /// <summary>Shows AddNew_Device and goes to AddNew_Step2 with the model and name entered.</summary>
+        /// <summary>
+        /// Shows Add_Device as the program does, picks a new or an existing device on its first
+        /// page and returns the wizard that Next opens.
+        /// </summary>
+        private static T Choose<T>(string choice) where T : WizardForm
+        {
+            Add_Device chooser = new Add_Device();
+            chooser.Show();
+            Pump(() => chooser.CurrentPage != null);
+            Get<RadioButton>(chooser.CurrentPage, choice).Checked = true;
+            Next(chooser);
+            T wizard = Application.OpenForms.OfType<T>().Last();
+            Pump(() => wizard.CurrentPage != null);
+            return wizard;
+        }
+
+        /// <summary>Goes from Add_Device's "new" to AddNew_Step2 with the model and name entered.</summary>
         private AddNew_Device NewDevice(string product, string name)
         {
-            AddNew_Device wizard = new AddNew_Device();
-            wizard.Show();
-            Pump(() => wizard.CurrentPage != null);
+            AddNew_Device wizard = Choose<AddNew_Device>("rbNewDevice");
             Next(wizard);
             Control step2 = wizard.CurrentPage;
             ComboBox models = Get<ComboBox>(step2, "comboBoxSystem");
@@ -215,9 +229,7 @@ namespace SolriDor.Tests
         public void ExistingUnitConnectsReadsItsSerialNumberAndIsSaved()
         {
             StartUnit();
-            AddExisting_Device wizard = new AddExisting_Device();
-            wizard.Show();
-            Pump(() => wizard.CurrentPage != null);
+            AddExisting_Device wizard = Choose<AddExisting_Device>("rbExistingDevice");
             Control step3 = wizard.CurrentPage;
             Type(step3, "textBoxName", "Sensor 500");
             Type(step3, "textBoxDescription", "Room 2");

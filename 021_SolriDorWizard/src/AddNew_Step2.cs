@@ -61,6 +61,9 @@ namespace SolriDor.Wizard
 				{
 					components.Dispose();
 				}
+				// The catalog's devices: the 600's heartbeat thread would keep the process alive.
+				foreach( DeviceBase device in comboBoxSystem.Items )
+					device.Dispose();
 			}
 			base.Dispose( disposing );
 		}

@@ -15,7 +15,7 @@ namespace SolriDor.Tests
 {
     /// <summary>
     /// The device wizard (021) as its user walks it from its first page: a new 500 on the stand-in
-    /// unit, a refused duplicate name, a new 600, and an existing 500 found on the network.
+    /// unit, a refused duplicate name, a new 600, an existing 500 found on the network, and Cancel.
     /// </summary>
     [Collection("Wizard")]
     public class WizardTests : IDisposable
@@ -247,6 +247,19 @@ namespace SolriDor.Tests
             // The page copies the driver's sensor serial list (" 500000000001") onto the device.
             Assert.Equal("500000000001", Attribute(file, "SerialNumber").Trim());
             Assert.Equal("127.0.0.1", Attribute(file, "UnitAddress"));
+        }
+
+        [Fact]
+        public void CancelClosesTheWizardsAndDisposesTheCatalogsDevices()
+        {
+            AddNew_Device wizard = Choose<AddNew_Device>("rbNewDevice");
+            Add_Device chooser = Application.OpenForms.OfType<Add_Device>().Last();
+            // The models AddNew_Step2 lists are devices; the 600's runs a foreground thread.
+            DeviceBase model600 = Get<ComboBox>(wizard.Controls.OfType<AddNew_Step2>().Single(), "comboBoxSystem").Items.Cast<DeviceBase>().Single(d => d.Product == "600");
+            WizardButton(wizard, "cancelButton").PerformClick();
+            Pump(() => wizard.IsDisposed && chooser.IsDisposed);
+
+            Assert.True(model600.disposed);
         }
 
         /// <summary>

@@ -292,6 +292,9 @@ namespace Acquisition_Agent
 			if (disposing && components != null)
 			{
 				components.Dispose();
+				// Mono's NotifyIcon does not join the container; left to its finalizer, it
+				// removes the tray icon through X11 while the runtime shuts down and hangs there.
+				_notifyIcon.Dispose();
 			}
 
 			base.Dispose(disposing);

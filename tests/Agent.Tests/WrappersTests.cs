@@ -9,6 +9,8 @@ using System.Threading;
 using Agent.Common;
 using Agent.Common.Models;
 using Microsoft.CSharp;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
 using WebSocketSharp;
 using Xunit;
 
@@ -191,6 +193,24 @@ static class SourcesDriver {
             Assert.Equal($"{{\"Files\":{files},\"Compressed\":false}}", answers[4].Data);
             Assert.Equal(files + 1, answers.Count(a => a.Message == Binary));
             Assert.Equal("Completed", answers.Last().Message);
+            // The thumbnail is the middle slice as DCMTK's dcmj2pnm renders it, not the uniform placeholder.
+            using (var thumbnail = Image.Load<L8>(_agent.LastBinary))
+            {
+                var pixels = new L8[thumbnail.Width * thumbnail.Height];
+                thumbnail.CopyPixelDataTo(pixels);
+                Assert.True(pixels.Max(p => p.PackedValue) - pixels.Min(p => p.PackedValue) > 64, "uniform thumbnail");
+            }
+        }
+
+        [Fact]
+        public void BeginAcquisitionWithoutDataIsRefused()
+        {
+            var received = _agent.Connect("/ConeBeam");
+            _agent.Send("BeginAcquisition", null);
+
+            var answer = RunningAgent.Next(received);
+            Assert.Equal("Error", answer.Message);
+            Assert.Contains("BeginAcquisition in ConeBeamBehavior carries no parameters.", answer.Data);
         }
 
         [Fact]
@@ -536,6 +556,9 @@ static class SourcesDriver {
 
             public string Directory { get; }
 
+            /// <summary>The last binary frame the agent sent.</summary>
+            public byte[] LastBinary { get; private set; }
+
             /// <summary>Runs a program of the folder under Mono, as nobody when root.</summary>
             public Process Start(string program, string arguments = "")
             {
@@ -576,9 +599,17 @@ static class SourcesDriver {
                 _client?.Close();
                 var received = new BlockingCollection<AgentMessage>();
                 _client = new WebSocket("ws://127.0.0.1:8844" + endpoint);
-                _client.OnMessage += (sender, e) => received.Add(e.IsText
-                    ? MessageBroker.Deserialize<AgentMessage>(e.Data)
-                    : new AgentMessage { Message = Binary, Data = e.RawData.Length.ToString() });
+                _client.OnMessage += (sender, e) =>
+                {
+                    if (!e.IsText)
+                    {
+                        LastBinary = e.RawData;
+                    }
+
+                    received.Add(e.IsText
+                        ? MessageBroker.Deserialize<AgentMessage>(e.Data)
+                        : new AgentMessage { Message = Binary, Data = e.RawData.Length.ToString() });
+                };
                 var deadline = DateTime.UtcNow.AddSeconds(60);
                 while (_client.ReadyState != WebSocketState.Open && DateTime.UtcNow < deadline && !_process.HasExited)
                 {
@@ -595,7 +626,7 @@ static class SourcesDriver {
 
             public void Send(string message, object data)
             {
-                _client.Send(MessageBroker.Serialize(new AgentMessage { Message = message, Data = MessageBroker.Serialize(data) }));
+                _client.Send(MessageBroker.Serialize(new AgentMessage { Message = message, Data = data == null ? null : MessageBroker.Serialize(data) }));
             }
 
             /// <summary>True once the condition holds, polling for up to the given seconds.</summary>

@@ -78,7 +78,7 @@ namespace Agent.Common.Behaviors
             switch (agentMessage.Message)
             {
                 case AgentMessageType.BeginAcquisition:
-                    var parameters = MessageBroker.Deserialize<AcquisitionParameters>(agentMessage.Data);
+                    var parameters = agentMessage.Data == null ? null : MessageBroker.Deserialize<AcquisitionParameters>(agentMessage.Data);
                     if (parameters == null)
                     {
                         Error($"BeginAcquisition in {BehaviorName} carries no parameters.");

@@ -1,5 +1,5 @@
 // Shared code of the stand-ins (stubs/): the HTTP service on this machine that the web-service
-// stand-ins (Shadewave, DtxStudioBridge, DSCore, ITero, IDixelService, EzBridge) run, and its answers.
+// stand-ins (Shadewave, DtxStudioBridge, DSCore, ITero, IDixelService, EzBridge, Offline) run, and its answers.
 using System;
 using System.Linq;
 using System.Net;
@@ -13,12 +13,13 @@ namespace StandIns.Shared
     {
         public static readonly JavaScriptSerializer Json = new JavaScriptSerializer();
 
-        /// <summary>Listens on the address and answers each request on a pool thread; never returns.</summary>
-        public static void Run(string address, Action<HttpListenerContext> answer)
+        /// <summary>Listens on the address, calls started once it listens, and answers each request on a pool thread; never returns.</summary>
+        public static void Run(string address, Action<HttpListenerContext> answer, Action started = null)
         {
             var listener = new HttpListener();
             listener.Prefixes.Add(address.TrimEnd('/') + "/");
             listener.Start();
+            started?.Invoke();
             while (true)
             {
                 HttpListenerContext context = listener.GetContext();

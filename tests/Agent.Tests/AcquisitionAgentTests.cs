@@ -17,7 +17,7 @@ namespace Agent.Tests
 {
     /// <summary>
     /// Runs the agent's program in a folder of its own under Mono, as nobody when root (whom Mono
-    /// counts as SYSTEM). Both tests serve port 8844, so they share this class and run one after
+    /// counts as SYSTEM). Its tests all serve port 8844, so they share this class and run one after
     /// the other.
     /// </summary>
     [Collection("Agent processes")]
@@ -102,26 +102,42 @@ namespace Agent.Tests
         [Fact]
         public void PreferencesShowEveryTabAndDoneSavesTheIni()
         {
+            Assert.Equal("tabs=7 saved=True", RunDriver(PreferencesDriver));
+            Assert.Contains("EnableSimulationDevices = False", File.ReadAllText(Path.Combine(_directory, "Acquisition Agent.ini")));
+        }
+
+        /// <summary>
+        /// The tray's Start Offline Mode, through the agent's handler in a small program beside the
+        /// agent: the offline server stand-in starts, the browser stand-in loads its page at
+        /// https://localhost:8855, and once the browser has ended the agent stops the server.
+        /// </summary>
+        [Fact]
+        public void StartOfflineModeOpensTheOfflinePageAndStopsTheServerAfterTheBrowser()
+        {
+            Assert.Equal("server stopped", RunDriver(OfflineDriver));
+            Assert.Equal(new[] { "https://localhost:8855", "Title: Imaging Offline" }, File.ReadAllLines(Path.Combine(_directory, "chrome.txt")));
+        }
+
+        /// <summary>Builds the driver program beside the agent, runs it and returns what it wrote.</summary>
+        private string RunDriver(string source)
+        {
             var parameters = new CompilerParameters(new[] { "System.dll", "System.Windows.Forms.dll", "System.Core.dll",
-                Path.Combine(_directory, "Acquisition Agent.exe"), Path.Combine(_directory, "INIFileParser.dll") }, Path.Combine(_directory, "PreferencesDriver.exe"))
+                Path.Combine(_directory, "Acquisition Agent.exe"), Path.Combine(_directory, "INIFileParser.dll") }, Path.Combine(_directory, "Driver.exe"))
             {
                 GenerateExecutable = true
             };
-            var results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, PreferencesDriver);
+            var results = new CSharpCodeProvider().CompileAssemblyFromSource(parameters, source);
             Assert.False(results.Errors.HasErrors, string.Join("\n", results.Errors.Cast<CompilerError>()));
             Run("chmod", $"-R a+rwX \"{_directory}\"").WaitForExit();
 
-            var driver = _isRoot
-                ? Run("setpriv", $"--reuid=65534 --regid=65534 --clear-groups mono \"{Path.Combine(_directory, "PreferencesDriver.exe")}\"")
-                : Run("mono", $"\"{Path.Combine(_directory, "PreferencesDriver.exe")}\"");
+            var driver = StartProgram("Driver.exe", string.Empty);
             if (!driver.WaitForExit(60000))
             {
                 driver.Kill();
-                Assert.Fail("Preferences still open");
+                Assert.Fail("driver still running");
             }
 
-            Assert.Equal("tabs=7 saved=True", File.ReadAllText(Path.Combine(_directory, "driver.txt")));
-            Assert.Contains("EnableSimulationDevices = False", File.ReadAllText(Path.Combine(_directory, "Acquisition Agent.ini")));
+            return File.ReadAllText(Path.Combine(_directory, "driver.txt"));
         }
 
         private const string PreferencesDriver = @"
@@ -149,6 +165,29 @@ static class PreferencesDriver {
             AgentSettings.LoadIni();
             File.WriteAllText(Path.Combine(Application.StartupPath, ""driver.txt""), ""tabs="" + tabs + "" saved="" + (AgentSettings.EnableSimulationDevices == enabled));
             mainForm.Close();
+        };
+        Application.Run(mainForm);
+    }
+}";
+
+        private const string OfflineDriver = @"
+using System; using System.Diagnostics; using System.IO; using System.Reflection; using System.Windows.Forms; using Acquisition_Agent;
+static class OfflineDriver {
+    static void Main() {
+        var mainForm = new MainForm(false);
+        var server = typeof(MainForm).GetField(""_offlineServerProcess"", BindingFlags.NonPublic | BindingFlags.Instance);
+        var id = 0;
+        var timer = new Timer { Interval = 250 };
+        timer.Tick += (s, e) => {
+            if (server.GetValue(mainForm) != null || Array.Exists(Process.GetProcesses(), p => p.Id == id)) return;
+            timer.Stop();
+            File.WriteAllText(Path.Combine(Application.StartupPath, ""driver.txt""), ""server stopped"");
+            mainForm.Close();
+        };
+        mainForm.Shown += (s, e) => {
+            typeof(MainForm).GetMethod(""startOfflineModeToolStripMenuItem_Click"", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(mainForm, new object[] { mainForm, EventArgs.Empty });
+            id = ((Process)server.GetValue(mainForm)).Id;
+            timer.Start();
         };
         Application.Run(mainForm);
     }

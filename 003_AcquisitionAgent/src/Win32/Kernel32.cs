@@ -70,8 +70,17 @@ namespace Acquisition_Agent.Win32
         [DllImport("kernel32.dll", EntryPoint = "WTSGetActiveConsoleSessionId")]
         private static extern uint NativeWTSGetActiveConsoleSessionId();
 
-        [DllImport("kernel32.dll", SetLastError = true)]
-        public static extern bool AttachConsole(uint dwProcessId);
+        /// <summary>
+        /// Attaches this process to the console of another. Linux has no consoles to attach: false,
+        /// and the caller ends that process its other way.
+        /// </summary>
+        public static bool AttachConsole(uint dwProcessId)
+        {
+            return IsWindows && NativeAttachConsole(dwProcessId);
+        }
+
+        [DllImport("kernel32.dll", EntryPoint = "AttachConsole", SetLastError = true)]
+        private static extern bool NativeAttachConsole(uint dwProcessId);
 
         [DllImport("kernel32.dll", SetLastError = true)]
         public static extern bool FreeConsole();

@@ -10,6 +10,7 @@ using SolriDor.Panoramic.ControlModuleManager;
 using SolriDor.Panoramic.Rtc;
 using SolriDor.Panoramic.Stm;
 using SolriDor.ProductPAN;
+using SolriDor.Production;
 using SolriDor.Stubs;
 using Xunit;
 
@@ -300,8 +301,8 @@ namespace SolriDor.Tests
             Assert.Equal(StmRealTimeState.RTC_STATE_XX_ERROR, stm.LastSystemState.RealTimeState);
         }
 
-        [Fact]
-        public void MaintenanceProcedureRunsToItsEnd()
+        /// <summary>Acquisition setup to maintenance, as the user opens it.</summary>
+        private void ToMaintenance()
         {
             ToAcquisitionSetup();
             // With the generator not ready to expose, the user opens maintenance.
@@ -315,6 +316,12 @@ namespace SolriDor.Tests
             cm.OnSignalToStm(StmControlModuleState.CmStartupSoftDone);
             cm.OnSignalToStm(StmUserAction.PressMaintenance);
             Assert.True(WaitFor(StmDriverState.Maintenance), Describe());
+        }
+
+        [Fact]
+        public void MaintenanceProcedureRunsToItsEnd()
+        {
+            ToMaintenance();
 
             // The service screen starts the wands procedure; the controller reports it ready.
             cm.OnSignalToStm(MaintenanceProcedure.ServiceWands);
@@ -334,6 +341,21 @@ namespace SolriDor.Tests
             // The scan ends the procedure and resets the controller's procedure.
             cm.OnSignalToStm(StmUserAction.PerformScan);
             Assert.True(Until(() => controller.Procedure == MaintenanceProcedure.None), Describe());
+        }
+
+        [Fact]
+        public void DevelopmentServiceLevelOpensTheLifeTestThatSwitchesTheParallelPort()
+        {
+            PanoramicConfiguration.PanServerProperties.ServiceLevel = "Development";
+            ToMaintenance();
+            // A key left pressed on the port: the life test starts by letting every key go.
+            ushort port = PanoramicConfiguration.PanoramicAutomationProperties.ParallelPortDataAddress;
+            ParallelPortIO.Output(port, PanoramicConfiguration.PanoramicAutomationProperties.ExposureSwitchOn);
+            cm.OnSignalToStm(MaintenanceProcedure.LifeCycleTestOpenEnded);
+            cm.OnSignalToStm(StmControlModuleState.StatusAcknowledge);
+            cm.OnSignalToStm(StmUserAction.StartProcedure);
+            Assert.True(WaitFor(StmDriverState.DevelopmentLifeTest), Describe());
+            Assert.True(Until(() => ParallelPortIO.Input(port) == PanoramicConfiguration.PanoramicAutomationProperties.AllOff));
         }
 
         [Fact]

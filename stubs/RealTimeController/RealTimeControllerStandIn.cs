@@ -22,7 +22,8 @@ namespace SolriDor.Stubs
         public const byte Version = 0x21;
         public const byte ProtocolVersion = 6;
 
-        private readonly Socket socket;
+        private readonly IPEndPoint local;
+        private Socket socket;
         private readonly Thread receiver;
         private volatile bool stopping;
         private bool versionSent;
@@ -97,18 +98,63 @@ namespace SolriDor.Stubs
         /// </summary>
         public RealTimeControllerStandIn(IPEndPoint local)
         {
+            this.local = local;
             Stopwatch waited = Stopwatch.StartNew();
             while (PortIsFree(local.Port) && waited.ElapsedMilliseconds < 10000)
             {
                 Thread.Sleep(20);
             }
 
-            socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-            socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            socket.Bind(local);
-            socket.ReceiveTimeout = 500;
+            socket = Open();
             receiver = new Thread(Run) { IsBackground = true, Name = "RealTimeControllerStandIn" };
             receiver.Start();
+        }
+
+        private Socket Open()
+        {
+            Socket opened = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            opened.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            try
+            {
+                opened.Bind(local);
+            }
+            catch (SocketException)
+            {
+                opened.Close();
+                throw;
+            }
+
+            opened.ReceiveTimeout = 500;
+            return opened;
+        }
+
+        /// <summary>
+        /// A packet the link sent before this stand-in was bound comes back refused, and the link
+        /// then binds again, which fails for good while this socket holds the controller's address
+        /// (the link sends every 200 ms, so 2 s of silence tells). The stand-in lets go, waits
+        /// until the link holds the port again and binds beside it once more.
+        /// </summary>
+        private void Rebind()
+        {
+            socket.Close();
+            while (!stopping)
+            {
+                Thread.Sleep(20);
+                if (PortIsFree(local.Port))
+                {
+                    continue;
+                }
+
+                try
+                {
+                    socket = Open();
+                    return;
+                }
+                catch (SocketException)
+                {
+                    // The link holds the port on every address, not yet sending from one.
+                }
+            }
         }
 
         /// <summary>True while nobody holds the UDP port on every address.</summary>
@@ -157,6 +203,7 @@ namespace SolriDor.Stubs
         {
             byte[] buffer = new byte[64];
             EndPoint from = new IPEndPoint(IPAddress.Any, 0);
+            Stopwatch silent = Stopwatch.StartNew();
             while (!stopping)
             {
                 int length;
@@ -166,12 +213,20 @@ namespace SolriDor.Stubs
                 }
                 catch (SocketException)
                 {
+                    if (silent.ElapsedMilliseconds > 2000)
+                    {
+                        Rebind();
+                        silent.Restart();
+                    }
+
                     continue;
                 }
                 catch (ObjectDisposedException)
                 {
                     return;
                 }
+
+                silent.Restart();
 
                 if (length != 8 || !ChecksumIsValid(buffer, length))
                 {
@@ -329,6 +384,8 @@ namespace SolriDor.Stubs
             stopping = true;
             socket.Close();
             receiver.Join(2000);
+            // A rebind may have opened another socket meanwhile.
+            socket.Close();
         }
     }
 }

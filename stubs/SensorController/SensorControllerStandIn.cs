@@ -10,10 +10,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using SolriDor.Filters;
+using SolriDor.ProductPAN;
 using StandIns.Shared;
 
 namespace SolriDor.Stubs
@@ -22,6 +25,9 @@ namespace SolriDor.Stubs
     {
         /// <summary>Image width (columns), height (rows) and the columns of the dark gap between the sensor's halves.</summary>
         public const int Width = 1680, Height = 320, GapStart = 772, GapEnd = 838;
+
+        /// <summary>The sensor's serial number (its heartbeat's ID).</summary>
+        public const string SerialNumber = "PAN000001";
 
         private readonly TcpListener listener;
         private readonly Thread acceptor, heartbeat;
@@ -49,7 +55,7 @@ namespace SolriDor.Stubs
         {
             unit = new SensorUnit(new Dictionary<string, string>
             {
-                { "PreviewZoom", "6" }, { "HardwareVersion", "1.0.0.1" }, { "SerialNumber", "PAN000001" },
+                { "PreviewZoom", "6" }, { "HardwareVersion", "1.0.0.1" }, { "SerialNumber", SerialNumber },
                 { "ExposureThreshold", "0" }, { "XRayTimeout", "970" }, { "MaxIntegrationTime", "0" }
             }, 65536, Bitmap, name => SensorUnit.Text("NAME=" + name, "ERR=2: unknown parameter"));
             port = local.Port;
@@ -59,6 +65,22 @@ namespace SolriDor.Stubs
             acceptor.Start();
             heartbeat = new Thread(Heartbeat) { IsBackground = true, Name = "Sensor controller stand-in heartbeat" };
             heartbeat.Start();
+        }
+
+        /// <summary>
+        /// Writes this sensor's calibration into the folder (the data folder's Sensors/PAN) unless
+        /// it holds one already, as a unit's calibration comes on its install media (023 installs
+        /// CalFiles/Pan): its pixels answer alike, so each of the five calibration points corrects
+        /// by 1. The file is 013's own (ProductPANDevice.SaveCalFile).
+        /// </summary>
+        public static void InstallCalibration(string folder)
+        {
+            if (File.Exists(Path.Combine(folder, "P" + SerialNumber + "_CAL.dat"))) return;
+            GAIN_PROFILE even = new GAIN_PROFILE { targetgain = 60000, gaincorr = Enumerable.Repeat(1.0, Width).ToArray(), tileaverage = new[] { 1.0 } };
+            new ProductPANDevice { SerialNumber = SerialNumber }.SaveCalFile(folder, SerialNumber, SensorUniqueID.PANORAMIC_SENSOR, new SENSOR_CAL
+            {
+                numcalpoints = 5, gapstart = GapStart, gapend = GapEnd, blemish = new double[1], gainprofile = new[] { even, even, even, even, even },
+            });
         }
 
         public string Parameter(string name)

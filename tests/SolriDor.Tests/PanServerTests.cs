@@ -3,10 +3,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using SolriDor.Filters;
+using SolriDor.Panoramic.ControlModuleManager;
 using SolriDor.Panoramic.Stm;
 using SolriDor.ProductPAN;
 using PanServerForm = SolriDor.ProductPAN.COMInterop.Server.PanServer;
@@ -38,10 +38,8 @@ namespace SolriDor.Tests
             Directory.CreateDirectory(Path.Combine(data, "Devices"));
             File.WriteAllText(Path.Combine(data, "Devices", "PanServer.xml"),
                 "<Configuration><Device><Attribute Name=\"PanServer\"/><Attribute Family=\"PAN\"/><Attribute Description=\"Pan Server\"/><Attribute Manufacture=\"Melravia\"/></Device></Configuration>");
-            // A calibration made earlier for the stand-in's sensor: the image is gain corrected with it.
-            GAIN_PROFILE flat = new GAIN_PROFILE { targetgain = 60000, gaincorr = Enumerable.Repeat(1.0, 1680).ToArray(), tileaverage = new[] { 1.0 } };
-            new ProductPANDevice { SerialNumber = "PAN000001" }.SaveCalFile(Path.Combine(data, "Sensors", "PAN"), "PAN000001", SensorUniqueID.PANORAMIC_SENSOR,
-                new SENSOR_CAL { numcalpoints = 5, gapstart = 772, gapend = 838, blemish = new double[1], gainprofile = new[] { flat, flat, flat, flat, flat } });
+            // The stand-in sensor's calibration, as the PAN server installs it: the image is gain corrected with it.
+            SensorControllerStandIn.InstallCalibration(Path.Combine(data, "Sensors", "PAN"));
 
             // The sensor waits for the X-ray until the image is fetched at the exposure's end.
             using (SensorControllerStandIn unit = new SensorControllerStandIn(new IPEndPoint(IPAddress.Loopback, PanComm.SensorControllerPanPort)) { ExposureTime = 60000 })
@@ -74,11 +72,8 @@ namespace SolriDor.Tests
                     Assert.True(PanelFixture.WaitFor(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionSetup && stm.LastSystemState.RealTimeState == StmRealTimeState.Ready
                         && stm.LastSystemState.SensorState == StmSensorState.StopAtCurrentStandardPosition, 40000), Describe(stm));
 
-                    // The user presses READY on the panel, then holds the unit's exposure switch.
-                    Form form = device.GetCMEmulator();
-                    object screen = form.GetType().GetField("scrnAcquisition", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
-                    MethodInfo ready = screen.GetType().GetMethod("btnRFI_Click", BindingFlags.Instance | BindingFlags.NonPublic);
-                    Assert.True(form.BeginInvoke(new MethodInvoker(() => ready.Invoke(screen, new object[] { screen, EventArgs.Empty }))).AsyncWaitHandle.WaitOne(20000));
+                    // The user presses READY on the unit's touch panel, then holds the unit's exposure switch.
+                    panel.Send(ModuleCommand.StmUserAction + StmUserAction.PressRFI);
                     Assert.True(PanelFixture.WaitFor(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionMotionToEntryExit, 20000), Describe(stm));
                     controller.ExposureSwitch = true;
                     Assert.True(PanelFixture.WaitFor(() => stm.LastSystemState.DriverState != StmDriverState.AcquisitionMotionToEntryExit, 20000), Describe(stm));
@@ -171,6 +166,66 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void UnitKeys_ReadyAndTheExposureSwitchTakeTheImageTheServersClientGets()
+        {
+            // The PAN server started as its command starts it, the unit played by its stand-ins,
+            // and a thin client on this machine.
+            string data = Path.Combine(Path.GetTempPath(), "PanServerTests" + (port += 3));
+            Directory.CreateDirectory(Path.Combine(data, "Devices"));
+            File.WriteAllText(Path.Combine(data, "Panoramic.device"), string.Format(
+                "<Panoramic><Communications><PanCommProperties SensorControllerPort=\"{0}\" RealTimePort=\"{1}\" ControlModulePort=\"{2}\"/></Communications></Panoramic>",
+                port - 2, port - 1, port));
+            File.WriteAllText(Path.Combine(data, "Devices", "ClearVision.xml"),
+                "<Configuration><Device><Attribute Name=\"ClearVision\"/><Attribute IPAddress=\"127.0.0.1\"/></Device></Configuration>");
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolriDor.Panoramic.Server.exe") + "\"") { UseShellExecute = false };
+            start.EnvironmentVariables[Common.Rules.DataDirectoryVariable] = data;
+            Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, data);
+            using (Process server = Process.Start(start))
+            using (MelraviaLibrary library = new MelraviaLibrary())
+            {
+                DeviceMessage image = null;
+                ManualResetEvent captured = new ManualResetEvent(false), arrived = new ManualResetEvent(false);
+                library.SendDeviceMessageEvent += (sender, args) =>
+                {
+                    if (args.SrvMessage.Command == "CAPTURE") captured.Set();
+                    if (args.SrvMessage.IsImage && args.SrvMessage.IsImageCompleted)
+                    {
+                        image = args.SrvMessage;
+                        arrived.Set();
+                    }
+                };
+                try
+                {
+                    // As a user would, until the unit starts the exposure: OK on the panel's
+                    // message, READY in the unit's keys, then the exposure switch held down.
+                    Stopwatch watch = Stopwatch.StartNew();
+                    while (!captured.WaitOne(5000) && watch.ElapsedMilliseconds < 120000)
+                    {
+                        Xdotool("search --onlyvisible --name \"^OK$\" mousemove --window %1 75 26 click 1");
+                        Xdotool("search --sync --onlyvisible --name \"^Unit keys$\" mousemove --window %1 70 46 click 1 sleep 1 mousemove --window %1 70 91 mousedown 1 sleep 3 mouseup 1");
+                    }
+                    Assert.True(arrived.WaitOne(30000), "no image");
+                    Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
+                }
+                finally
+                {
+                    if (!server.HasExited) server.Kill();
+                    Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
+                }
+            }
+        }
+
+        /// <summary>Runs xdotool (at most 30 s); true when it found its window and did its work.</summary>
+        private static bool Xdotool(string arguments)
+        {
+            using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
+            {
+                if (!xdotool.WaitForExit(30000)) xdotool.Kill();
+                return xdotool.HasExited && xdotool.ExitCode == 0;
+            }
+        }
+
+        [Fact]
         public void SecondCopy_ShowsAlreadyRunningAndEnds()
         {
             // The first copy: a program running under the server's name (the 500 unit's stand-in).
@@ -186,11 +241,7 @@ namespace SolriDor.Tests
                 try
                 {
                     // The second copy only tells the user ("already running"); OK ends it.
-                    using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", "search --sync --onlyvisible --name \"^OK$\" mousemove --window %1 5 5 click 1") { UseShellExecute = false }))
-                    {
-                        if (!xdotool.WaitForExit(30000)) xdotool.Kill();
-                        Assert.True(xdotool.HasExited && xdotool.ExitCode == 0, "no message shown");
-                    }
+                    Assert.True(Xdotool("search --sync --onlyvisible --name \"^OK$\" mousemove --window %1 5 5 click 1"), "no message shown");
                     Assert.True(server.WaitForExit(15000), "the second copy runs");
                 }
                 finally

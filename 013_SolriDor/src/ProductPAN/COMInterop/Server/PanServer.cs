@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using SolriDor.Common;
 using SolriDor.Filters;
+using SolriDor.Panoramic.ControlModuleManager;
 using SolriDor.ProductPAN;
 using SolriDor.Stubs;
 
@@ -36,6 +37,9 @@ namespace SolriDor.ProductPAN.COMInterop.Server
         private TcpListener listener;
         private ExitScreen exitScreen;
         private readonly List<IDisposable> standIns = new List<IDisposable>();
+        private RealTimeControllerStandIn controller;
+        private ControlPanelStandIn panel;
+        private UnitKeys unitKeys;
 
         public PanServer()
         {
@@ -51,6 +55,7 @@ namespace SolriDor.ProductPAN.COMInterop.Server
             if (IPAddress.IsLoopback(PanComm.IPSensorControllerPan))
             {
                 standIns.Add(new SensorControllerStandIn(new IPEndPoint(PanComm.IPSensorControllerPan, PanComm.SensorControllerPanPort)));
+                SensorControllerStandIn.InstallCalibration(System.IO.Path.Combine(Rules.MelraviaDirectory, "Sensors", "PAN"));
             }
             if (IPAddress.IsLoopback(PanComm.IPRealTimeController))
             {
@@ -63,6 +68,7 @@ namespace SolriDor.ProductPAN.COMInterop.Server
 
             restartTimer.Interval = 500;
             restartTimer.Tick += (s, e) => { if (ProductPANDevice.RestartRequired) { Program.RestartRequired = true; Close(); } };
+            restartTimer.Tick += (s, e) => ShowUnitKeys();
         }
 
         /// <summary>The device this server runs.</summary>
@@ -106,6 +112,7 @@ namespace SolriDor.ProductPAN.COMInterop.Server
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
             restartTimer.Stop();
+            if (unitKeys != null && unitKeys.IsHandleCreated) unitKeys.BeginInvoke(new MethodInvoker(unitKeys.Close));
             ewh.Set();
             if (listener != null) listener.Stop();
             lock (clients)
@@ -129,29 +136,36 @@ namespace SolriDor.ProductPAN.COMInterop.Server
         /// The unit's devices that the configuration puts on this machine are played by the
         /// stand-ins in stubs/ (as 011's Program does for the panel UI alone). The real-time link
         /// binds its port on every address and does not share it, so the stand-in controller
-        /// answers on 127.0.0.2 and binds (sharing) just after the link's bind, before the link's
-        /// first packet: a packet to a port nobody holds would break the link.
+        /// answers on 127.0.0.2 and binds (sharing) as soon as the link's socket is connected to
+        /// it, mostly before the link's next packet (one each 200 ms; a packet to a port nobody
+        /// holds makes the link bind again, and the stand-in then lets go until it has).
         /// </summary>
         private void StartStandIns()
         {
             if (IPAddress.IsLoopback(PanComm.IPRealTimeController))
             {
-                IPEndPoint controller = new IPEndPoint(PanComm.IPRealTimeController, PanComm.RealTimePort);
+                IPEndPoint address = new IPEndPoint(PanComm.IPRealTimeController, PanComm.RealTimePort);
                 new Thread(() =>
                 {
                     Stopwatch waited = Stopwatch.StartNew();
-                    while (!LinkBound(controller.Port) && waited.ElapsedMilliseconds < 20000) Thread.Yield();
-                    lock (standIns) standIns.Add(new RealTimeControllerStandIn(controller));
+                    while (!LinkBound(address) && waited.ElapsedMilliseconds < 20000) Thread.Yield();
+                    controller = new RealTimeControllerStandIn(address);
+                    lock (standIns) standIns.Add(controller);
                 }) { IsBackground = true, Name = "Real-time controller stand-in start" }.Start();
             }
         }
 
-        /// <summary>True once a socket holds the UDP port on every address (Linux's socket table).</summary>
-        private static bool LinkBound(int port)
+        /// <summary>
+        /// True once a socket sends to the controller's address and port (Linux's socket table:
+        /// the remote address's bytes in reverse order, then the port).
+        /// </summary>
+        private static bool LinkBound(IPEndPoint controller)
         {
+            byte[] address = controller.Address.GetAddressBytes();
+            Array.Reverse(address);
             try
             {
-                return System.IO.File.ReadAllText("/proc/net/udp").Contains(" 00000000:" + port.ToString("X4") + " ");
+                return System.IO.File.ReadAllText("/proc/net/udp").Contains(" " + BitConverter.ToString(address).Replace("-", "") + ":" + controller.Port.ToString("X4") + " ");
             }
             catch (Exception)
             {
@@ -163,15 +177,32 @@ namespace SolriDor.ProductPAN.COMInterop.Server
         {
             if (IPAddress.IsLoopback(PanComm.IPControlModule))
             {
-                standIns.Add(new ControlPanelStandIn(new IPEndPoint(PanComm.IPControlModule, PanComm.ControlModulePort)));
+                panel = new ControlPanelStandIn(new IPEndPoint(PanComm.IPControlModule, PanComm.ControlModulePort));
+                standIns.Add(panel);
             }
+        }
+
+        /// <summary>
+        /// The keys at the unit that the stand-ins play (READY of its touch panel, which the
+        /// touch-panel stand-in sends to the control-module manager, and the exposure switch), in
+        /// a window shown once the panel UI is up (Mono disables the windows that are open when a
+        /// dialog opens, and the panel UI runs as one), on the panel UI's thread: X11 calls from
+        /// the server's thread meanwhile can block both (see the README).
+        /// </summary>
+        private void ShowUnitKeys()
+        {
+            Form panelUi = device.GetCMEmulator();
+            if (unitKeys != null || controller == null || panel == null || panelUi == null || !panelUi.Visible) return;
+            unitKeys = new UnitKeys(controller, () => panel.Send(ModuleCommand.StmUserAction + StmUserAction.PressRFI));
+            panelUi.BeginInvoke(new MethodInvoker(unitKeys.Show));
         }
 
         private void OnDeviceMessage(object sender, DeviceMessageArgs args)
         {
             DeviceMessage message = args.SrvMessage;
             if (message == null) return;
-            Show(string.Format("{0} {1} {2} {3}{4}", message.Command, message.Status, message.ParamName, message.Text,
+            // The sensor's heartbeat (one a second) goes to the clients, not to the list.
+            if (message.Command != "HEARTBEAT") Show(string.Format("{0} {1} {2} {3}{4}", message.Command, message.Status, message.ParamName, message.Text,
                 message.IsImage && message.PdsImage != null && message.PdsImage.FilterImage != null
                     ? string.Format(" image {0}x{1}", message.PdsImage.FilterImage.Size.W, message.PdsImage.FilterImage.Size.H) : ""));
             lock (clients)
@@ -200,12 +231,14 @@ namespace SolriDor.ProductPAN.COMInterop.Server
 
         private void Show(string text)
         {
+            // Newest first, in view without a scroll: Mono's scroll waits for an X event that the
+            // panel's UI thread can take (see the README).
             if (!IsHandleCreated)
             {
-                messages.Items.Add(text);
+                messages.Items.Insert(0, text);
                 return;
             }
-            BeginInvoke(new MethodInvoker(() => messages.Items.Add(text)));
+            BeginInvoke(new MethodInvoker(() => messages.Items.Insert(0, text)));
         }
 
         private void AcceptClients()

@@ -356,6 +356,9 @@ namespace SolriDor.Tests
             cm.OnSignalToStm(StmUserAction.StartProcedure);
             Assert.True(WaitFor(StmDriverState.DevelopmentLifeTest), Describe());
             Assert.True(Until(() => ParallelPortIO.Input(port) == PanoramicConfiguration.PanoramicAutomationProperties.AllOff));
+            // The controller's report from maintenance does not end the life test.
+            Thread.Sleep(1000);
+            Assert.Equal(StmDriverState.DevelopmentLifeTest, stm.LastSystemState.DriverState);
         }
 
         [Fact]

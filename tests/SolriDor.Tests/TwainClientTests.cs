@@ -117,6 +117,8 @@ namespace SolriDor.Tests
             Open();
             Pump(() => twain.DeviceConfig.Name == "Sensor600");
             Assert.True(twain.DeviceClient.IsArmRequired);
+            // As a user waits for the ready light: the sensor arms only once the device has opened it.
+            Pump(() => twain.DeviceClient.CurrentDevice.Status == DeviceStatusType.Opened);
 
             ImgContainer image = Acquire();
             Assert.True(image.Image.ImageWidth > 1);

@@ -107,15 +107,7 @@ namespace SolriDor.Tests
         [Fact]
         public void ThinClient_ReceivesThePanServersImage()
         {
-            string data = Path.Combine(Path.GetTempPath(), "PanServerTests" + (port += 3));
-            Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, data);
-            Directory.CreateDirectory(Path.Combine(data, "Devices"));
-            File.WriteAllText(Path.Combine(data, "Panoramic.device"), string.Format(
-                "<Panoramic><Communications><PanCommProperties SensorControllerPort=\"{0}\" RealTimePort=\"{1}\" ControlModulePort=\"{2}\"/></Communications></Panoramic>",
-                port - 2, port - 1, port));
-            // The library is a thin client when its ClearVision device names the PAN server's address.
-            File.WriteAllText(Path.Combine(data, "Devices", "ClearVision.xml"),
-                "<Configuration><Device><Attribute Name=\"ClearVision\"/><Attribute IPAddress=\"127.0.0.1\"/></Device></Configuration>");
+            Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, ThinClientData());
             PanServerForm server = null;
             ManualResetEvent shown = new ManualResetEvent(false);
             Thread ui = new Thread(() =>
@@ -131,26 +123,16 @@ namespace SolriDor.Tests
                 Assert.True(shown.WaitOne(30000), "server not shown");
                 using (MelraviaLibrary library = new MelraviaLibrary())
                 {
-                    DeviceMessage image = null;
-                    ManualResetEvent captured = new ManualResetEvent(false), arrived = new ManualResetEvent(false);
-                    library.SendDeviceMessageEvent += (sender, args) =>
-                    {
-                        if (args.SrvMessage.Command == "CAPTURE") captured.Set();
-                        if (args.SrvMessage.IsImage && args.SrvMessage.IsImageCompleted)
-                        {
-                            image = args.SrvMessage;
-                            arrived.Set();
-                        }
-                    };
+                    ClientImage client = new ClientImage(library);
                     // The client asks for captures until the server's sensor takes one.
                     Stopwatch watch = Stopwatch.StartNew();
-                    while (!captured.WaitOne(1000) && watch.ElapsedMilliseconds < 40000)
+                    while (!client.Captured.WaitOne(1000) && watch.ElapsedMilliseconds < 40000)
                         library.SendCapture(ImageMode.Raw);
-                    Assert.True(captured.WaitOne(0), "no capture");
+                    Assert.True(client.Captured.WaitOne(0), "no capture");
                     server.Device.DeviceParameterGet("LASTIMAGE");
-                    Assert.True(arrived.WaitOne(20000), "no image");
-                    Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
-                    Assert.Equal(DateTimeKind.Local, image.PdsImage.ImageDateTime.Kind);
+                    Assert.True(client.Arrived.WaitOne(20000), "no image");
+                    Assert.Equal(16, client.Image.PdsImage.FilterImage.NumBitsPerPixel);
+                    Assert.Equal(DateTimeKind.Local, client.Image.PdsImage.ImageDateTime.Kind);
                 }
             }
             finally
@@ -170,6 +152,41 @@ namespace SolriDor.Tests
         {
             // The PAN server started as its command starts it, the unit played by its stand-ins,
             // and a thin client on this machine.
+            string data = ThinClientData();
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolriDor.Panoramic.Server.exe") + "\"") { UseShellExecute = false };
+            start.EnvironmentVariables[Common.Rules.DataDirectoryVariable] = data;
+            Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, data);
+            using (Process server = Process.Start(start))
+            using (MelraviaLibrary library = new MelraviaLibrary())
+            {
+                ClientImage client = new ClientImage(library);
+                try
+                {
+                    // As a user would, until the unit starts the exposure: OK on the panel's
+                    // message, READY in the unit's keys, then the exposure switch held down.
+                    Stopwatch watch = Stopwatch.StartNew();
+                    while (!client.Captured.WaitOne(5000) && watch.ElapsedMilliseconds < 120000)
+                    {
+                        Xdotool("search --onlyvisible --name \"^OK$\" mousemove --window %1 75 26 click 1");
+                        Xdotool("search --sync --onlyvisible --name \"^Unit keys$\" mousemove --window %1 70 46 click 1 sleep 1 mousemove --window %1 70 91 mousedown 1 sleep 3 mouseup 1");
+                    }
+                    Assert.True(client.Arrived.WaitOne(30000), "no image");
+                    Assert.Equal(16, client.Image.PdsImage.FilterImage.NumBitsPerPixel);
+                }
+                finally
+                {
+                    if (!server.HasExited) server.Kill();
+                    Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A data folder whose PAN server takes the next three ports; the library is a thin client
+        /// there, as its ClearVision device names the PAN server's address.
+        /// </summary>
+        private static string ThinClientData()
+        {
             string data = Path.Combine(Path.GetTempPath(), "PanServerTests" + (port += 3));
             Directory.CreateDirectory(Path.Combine(data, "Devices"));
             File.WriteAllText(Path.Combine(data, "Panoramic.device"), string.Format(
@@ -177,41 +194,26 @@ namespace SolriDor.Tests
                 port - 2, port - 1, port));
             File.WriteAllText(Path.Combine(data, "Devices", "ClearVision.xml"),
                 "<Configuration><Device><Attribute Name=\"ClearVision\"/><Attribute IPAddress=\"127.0.0.1\"/></Device></Configuration>");
-            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SolriDor.Panoramic.Server.exe") + "\"") { UseShellExecute = false };
-            start.EnvironmentVariables[Common.Rules.DataDirectoryVariable] = data;
-            Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, data);
-            using (Process server = Process.Start(start))
-            using (MelraviaLibrary library = new MelraviaLibrary())
+            return data;
+        }
+
+        /// <summary>What a thin client hears from the PAN server: its capture, then the completed image.</summary>
+        private sealed class ClientImage
+        {
+            public readonly ManualResetEvent Captured = new ManualResetEvent(false), Arrived = new ManualResetEvent(false);
+            public DeviceMessage Image;
+
+            public ClientImage(MelraviaLibrary library)
             {
-                DeviceMessage image = null;
-                ManualResetEvent captured = new ManualResetEvent(false), arrived = new ManualResetEvent(false);
                 library.SendDeviceMessageEvent += (sender, args) =>
                 {
-                    if (args.SrvMessage.Command == "CAPTURE") captured.Set();
+                    if (args.SrvMessage.Command == "CAPTURE") Captured.Set();
                     if (args.SrvMessage.IsImage && args.SrvMessage.IsImageCompleted)
                     {
-                        image = args.SrvMessage;
-                        arrived.Set();
+                        Image = args.SrvMessage;
+                        Arrived.Set();
                     }
                 };
-                try
-                {
-                    // As a user would, until the unit starts the exposure: OK on the panel's
-                    // message, READY in the unit's keys, then the exposure switch held down.
-                    Stopwatch watch = Stopwatch.StartNew();
-                    while (!captured.WaitOne(5000) && watch.ElapsedMilliseconds < 120000)
-                    {
-                        Xdotool("search --onlyvisible --name \"^OK$\" mousemove --window %1 75 26 click 1");
-                        Xdotool("search --sync --onlyvisible --name \"^Unit keys$\" mousemove --window %1 70 46 click 1 sleep 1 mousemove --window %1 70 91 mousedown 1 sleep 3 mouseup 1");
-                    }
-                    Assert.True(arrived.WaitOne(30000), "no image");
-                    Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
-                }
-                finally
-                {
-                    if (!server.HasExited) server.Kill();
-                    Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
-                }
             }
         }
 

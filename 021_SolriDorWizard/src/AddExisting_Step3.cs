@@ -320,7 +320,7 @@ namespace SolriDor.Wizard
                 ((AddExisting_Device)Wizard).Mpse.UnitAddress = textBoxIPAddress.Text;
                 ((AddExisting_Device)Wizard).Mpse.UnitGateway = textBoxGateway.Text;
                 ((AddExisting_Device)Wizard).Mpse.DeviceMessageEvent += MyMessageHandler;
-                ((AddExisting_Device)Wizard).Mpse.GetSensorInfo();
+                // DeviceOpen's connect step queues the version, serial number and host ID reads.
                 ((AddExisting_Device)Wizard).Mpse.DeviceOpen();
                 // The timer starts only after DeviceOpen returns. If any call above throws, the
                 // catch restores Back and Cancel and no timeout is armed.

@@ -237,14 +237,19 @@ namespace SolriDor.Tests
             Type(step3, "textBoxSubnetMask", "255.255.255.0");
             Type(step3, "textBoxGateway", "127.0.0.1");
             Get<Button>(step3, "buttonConnect").PerformClick();
+            // As a user reading the page: its status asks for Next, and the unit has answered
+            // every read (the heartbeat has gone on to its plain STATUS).
+            Label status = Get<Label>(step3, "labelStatus");
+            Pump(() => { lock (unitLog) return status.Text == Rules.GetString("PROMPT_PLZ_CLICK_NEXT") && unitLog.Contains("STATUS "); });
             Next(wizard);
             Assert.Equal("500000000001", Get<TextBox>(step3, "textBoxSerialNumber").Text.Trim());
+            Assert.Equal("1.2", Get<TextBox>(step3, "textBoxVersion").Text.Trim());
             Assert.Equal("AddExisting_Step4", wizard.CurrentPage.Name);
             Next(wizard);
             Finish(wizard);
 
             string file = Path.Combine(Rules.MelraviaDevicesDirectory, "Sensor 500.xml");
-            // The page copies the driver's sensor serial list (" 500000000001") onto the device.
+            // The page copies the driver's sensor serial (" 500000000001") onto the device.
             Assert.Equal("500000000001", Attribute(file, "SerialNumber").Trim());
             Assert.Equal("127.0.0.1", Attribute(file, "UnitAddress"));
         }

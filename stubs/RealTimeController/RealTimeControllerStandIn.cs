@@ -94,7 +94,8 @@ namespace SolriDor.Stubs
         /// Answers at the controller's address. The link binds the same port on every address of
         /// this machine, without sharing it, from its own thread a moment after it is run; a
         /// stand-in bound first keeps it out for good. So the stand-in waits (at most 10 s) until
-        /// the link holds the port, then binds with ReuseAddress beside it.
+        /// the link holds the port, then binds with ReuseAddress beside it; when the link binds
+        /// again meanwhile, it waits and binds again as Rebind does.
         /// </summary>
         public RealTimeControllerStandIn(IPEndPoint local)
         {
@@ -105,7 +106,15 @@ namespace SolriDor.Stubs
                 Thread.Sleep(20);
             }
 
-            socket = Open();
+            try
+            {
+                socket = Open();
+            }
+            catch (SocketException)
+            {
+                Rebind();
+            }
+
             receiver = new Thread(Run) { IsBackground = true, Name = "RealTimeControllerStandIn" };
             receiver.Start();
         }
@@ -136,7 +145,7 @@ namespace SolriDor.Stubs
         /// </summary>
         private void Rebind()
         {
-            socket.Close();
+            socket?.Close();
             while (!stopping)
             {
                 Thread.Sleep(20);

@@ -3,10 +3,11 @@
 // then NAME=/VAL= or MODE=); the session writes, reads once and closes, so each request is
 // acknowledged at once and its reply is sent by connecting back to IP:PORT with ID=/CMD=/LEN=
 // lines and a body (STATE=/ERR=, NAME=/VALUE=, or for CAPTURE and GET a 16-bit BMP with
-// big-endian pixels, written in chunks). A heartbeat (CMD=HEARTBEAT, ID= the serial number,
-// STATE=/ERR=/SENSOR=/TIMESTAMP=) goes out over UDP every HeartbeatInterval ms to the session's
-// heartbeat port (the unit's port): to the multicast group the unit uses, or, the loopback-safe
-// setting, straight to the PC address of the last request (HeartbeatAddress = null).
+// big-endian pixels, written in chunks). A CAPTURE waits for the X-ray (WAITXRAY) until a GET.
+// A heartbeat (CMD=HEARTBEAT, ID= the serial number, STATE=/ERR=/SENSOR=/TIMESTAMP=) goes out
+// over UDP every HeartbeatInterval ms to the session's heartbeat port (the unit's port): to the
+// multicast group the unit uses, or, the loopback-safe setting, straight to the PC address of the
+// last request (HeartbeatAddress = null).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,9 +42,6 @@ namespace SolriDor.Stubs
         public IPAddress HeartbeatAddress { get; set; }
 
         public int HeartbeatInterval { get; set; } = 1000;
-
-        /// <summary>Time between a CAPTURE and its image (the exposure), unless a GET ends it first.</summary>
-        public int ExposureTime { get; set; } = 1000;
 
         /// <summary>Pixel value of the exposed area (the dark gap reads a quarter of it).</summary>
         public int Exposure { get; set; } = 12000;
@@ -136,15 +134,19 @@ namespace SolriDor.Stubs
                 byte[] ack = Encoding.ASCII.GetBytes("OK\r\n");
                 try { stream.Write(ack, 0, ack.Length); } catch (IOException) { }
             }
+            int xRayWait;
             lock (unit.Lock)
             {
                 Commands.Add(request["CMD"] + (request.ContainsKey("NAME") ? " " + request["NAME"] : ""));
                 IPAddress address;
                 if (IPAddress.TryParse(request["IP"], out address)) pc = address;
+                // A CAPTURE arms the sensor: it waits for the X-ray until the GET at the
+                // exposure's end, or until its XRayTimeout (seconds, set by the PC) runs out.
+                xRayWait = int.Parse(unit.Parameters["XRayTimeout"]) * 1000;
             }
             try
             {
-                unit.Handle(request, ExposureTime);
+                unit.Handle(request, xRayWait);
             }
             catch (Exception e)
             {

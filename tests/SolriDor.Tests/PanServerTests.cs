@@ -41,15 +41,20 @@ namespace SolriDor.Tests
             // The stand-in sensor's calibration, as the PAN server installs it: the image is gain corrected with it.
             SensorControllerStandIn.InstallCalibration(Path.Combine(data, "Sensors", "PAN"));
 
-            // The sensor waits for the X-ray until the image is fetched at the exposure's end.
-            using (SensorControllerStandIn unit = new SensorControllerStandIn(new IPEndPoint(IPAddress.Loopback, PanComm.SensorControllerPanPort)) { ExposureTime = 60000 })
+            // The sensor as the PAN server starts it: armed, it waits for the X-ray until the image is fetched at the exposure's end.
+            using (SensorControllerStandIn unit = new SensorControllerStandIn(new IPEndPoint(IPAddress.Loopback, PanComm.SensorControllerPanPort)))
             using (MelraviaLibrary library = new MelraviaLibrary())
             {
                 DeviceMessage image = null;
+                bool previewBeforeFetch = false;
                 ManualResetEvent captured = new ManualResetEvent(false), arrived = new ManualResetEvent(false);
                 library.SendDeviceMessageEvent += (sender, args) =>
                 {
-                    if (args.SrvMessage != null && args.SrvMessage.Command == "CAPTURE") captured.Set();
+                    if (args.SrvMessage != null && args.SrvMessage.Command == "CAPTURE")
+                    {
+                        previewBeforeFetch |= !unit.Commands.Contains("GET");
+                        captured.Set();
+                    }
                     if (args.SrvMessage != null && args.SrvMessage.IsImage && args.SrvMessage.IsImageCompleted)
                     {
                         image = args.SrvMessage;
@@ -69,8 +74,10 @@ namespace SolriDor.Tests
                     // An imaging client is there (the PAN server marks it) once the sensor's calibration is loaded.
                     Assert.True(PanelFixture.WaitFor(() => device.IsSensorCalibrated, 40000));
                     device.IsPanConnected = true;
+                    // The panel shows its acquisition controls (CmStartupSoftDone), which READY needs.
                     Assert.True(PanelFixture.WaitFor(() => stm.LastSystemState.DriverState == StmDriverState.AcquisitionSetup && stm.LastSystemState.RealTimeState == StmRealTimeState.Ready
-                        && stm.LastSystemState.SensorState == StmSensorState.StopAtCurrentStandardPosition, 40000), Describe(stm));
+                        && stm.LastSystemState.SensorState == StmSensorState.StopAtCurrentStandardPosition
+                        && stm.LastSystemState.ControlModuleState == StmControlModuleState.CmStartupSoftDone, 40000), Describe(stm));
 
                     // The user presses READY on the unit's touch panel, then holds the unit's exposure switch.
                     panel.Send(ModuleCommand.StmUserAction + StmUserAction.PressRFI);
@@ -79,9 +86,11 @@ namespace SolriDor.Tests
                     Assert.True(PanelFixture.WaitFor(() => stm.LastSystemState.DriverState != StmDriverState.AcquisitionMotionToEntryExit, 20000), Describe(stm));
                     controller.ExposureSwitch = false;
 
-                    // The capture's chunks are the preview; at the exposure's end the image is fetched (GET).
+                    // At the exposure's end the image is fetched (GET), which ends the sensor's wait
+                    // for the X-ray: the capture's chunks, the preview, then the image.
                     Assert.True(captured.WaitOne(30000), Describe(stm));
                     Assert.True(arrived.WaitOne(30000), Describe(stm) + " " + string.Join(",", unit.Commands));
+                    Assert.False(previewBeforeFetch, "the sensor ended the exposure before the GET");
                     Assert.Equal(new[] { "CAPTURE", "GET" }, unit.Commands.Where(c => c == "CAPTURE" || c == "GET"));
                     Assert.Equal(16, image.PdsImage.FilterImage.NumBitsPerPixel);
                     Assert.Equal(300, image.PdsImage.DpiX);
@@ -124,12 +133,15 @@ namespace SolriDor.Tests
                 using (MelraviaLibrary library = new MelraviaLibrary())
                 {
                     ClientImage client = new ClientImage(library);
-                    // The client asks for captures until the server's sensor takes one.
+                    // The client asks for captures until the server's sensor is armed; the image
+                    // fetched (GET) ends its wait for the X-ray, and the capture's preview and the
+                    // image follow.
                     Stopwatch watch = Stopwatch.StartNew();
-                    while (!client.Captured.WaitOne(1000) && watch.ElapsedMilliseconds < 40000)
+                    while (!client.Armed.WaitOne(1000) && watch.ElapsedMilliseconds < 40000)
                         library.SendCapture(ImageMode.Raw);
-                    Assert.True(client.Captured.WaitOne(0), "no capture");
+                    Assert.True(client.Armed.WaitOne(0), "not armed");
                     server.Device.DeviceParameterGet("LASTIMAGE");
+                    Assert.True(client.Captured.WaitOne(20000), "no capture");
                     Assert.True(client.Arrived.WaitOne(20000), "no image");
                     Assert.Equal(16, client.Image.PdsImage.FilterImage.NumBitsPerPixel);
                     Assert.Equal(DateTimeKind.Local, client.Image.PdsImage.ImageDateTime.Kind);
@@ -197,16 +209,17 @@ namespace SolriDor.Tests
             return data;
         }
 
-        /// <summary>What a thin client hears from the PAN server: its capture, then the completed image.</summary>
+        /// <summary>What a thin client hears from the PAN server: the armed sensor's heartbeat, its capture, then the completed image.</summary>
         private sealed class ClientImage
         {
-            public readonly ManualResetEvent Captured = new ManualResetEvent(false), Arrived = new ManualResetEvent(false);
+            public readonly ManualResetEvent Armed = new ManualResetEvent(false), Captured = new ManualResetEvent(false), Arrived = new ManualResetEvent(false);
             public DeviceMessage Image;
 
             public ClientImage(MelraviaLibrary library)
             {
                 library.SendDeviceMessageEvent += (sender, args) =>
                 {
+                    if (args.SrvMessage.Command == "HEARTBEAT" && args.SrvMessage.Status == DeviceStatusType.WaitXray) Armed.Set();
                     if (args.SrvMessage.Command == "CAPTURE") Captured.Set();
                     if (args.SrvMessage.IsImage && args.SrvMessage.IsImageCompleted)
                     {

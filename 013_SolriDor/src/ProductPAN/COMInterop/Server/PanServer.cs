@@ -147,10 +147,18 @@ namespace SolriDor.ProductPAN.COMInterop.Server
                 IPEndPoint address = new IPEndPoint(PanComm.IPRealTimeController, PanComm.RealTimePort);
                 new Thread(() =>
                 {
-                    Stopwatch waited = Stopwatch.StartNew();
-                    while (!LinkBound(address) && waited.ElapsedMilliseconds < 20000) Thread.Yield();
-                    controller = new RealTimeControllerStandIn(address);
-                    lock (standIns) standIns.Add(controller);
+                    try
+                    {
+                        Stopwatch waited = Stopwatch.StartNew();
+                        while (!LinkBound(address) && waited.ElapsedMilliseconds < 20000) Thread.Yield();
+                        controller = new RealTimeControllerStandIn(address);
+                        lock (standIns) standIns.Add(controller);
+                    }
+                    catch (Exception ex)
+                    {
+                        // The server runs on without the controller's stand-in.
+                        MelraviaTrace.TraceException("PanServer: real-time controller stand-in: ", ex);
+                    }
                 }) { IsBackground = true, Name = "Real-time controller stand-in start" }.Start();
             }
         }

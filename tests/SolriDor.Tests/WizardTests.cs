@@ -237,10 +237,10 @@ namespace SolriDor.Tests
             Type(step3, "textBoxSubnetMask", "255.255.255.0");
             Type(step3, "textBoxGateway", "127.0.0.1");
             Get<Button>(step3, "buttonConnect").PerformClick();
-            // As a user reading the page: its status asks for Next, and the unit has answered
-            // every read (the heartbeat has gone on to its plain STATUS).
-            Label status = Get<Label>(step3, "labelStatus");
-            Pump(() => { lock (unitLog) return status.Text == Rules.GetString("PROMPT_PLZ_CLICK_NEXT") && unitLog.Contains("STATUS "); });
+            // As a user reading the page: Next is on (the serial number came), and the unit has
+            // answered every read (the heartbeat has gone on to its plain STATUS).
+            Button next = WizardButton(wizard, "nextButton");
+            Pump(() => { lock (unitLog) return next.Enabled && unitLog.Contains("STATUS "); });
             Next(wizard);
             Assert.Equal("500000000001", Get<TextBox>(step3, "textBoxSerialNumber").Text.Trim());
             Assert.Equal("1.2", Get<TextBox>(step3, "textBoxVersion").Text.Trim());

@@ -134,19 +134,17 @@ namespace SolriDor.Stubs
                 byte[] ack = Encoding.ASCII.GetBytes("OK\r\n");
                 try { stream.Write(ack, 0, ack.Length); } catch (IOException) { }
             }
-            int xRayWait;
             lock (unit.Lock)
             {
                 Commands.Add(request["CMD"] + (request.ContainsKey("NAME") ? " " + request["NAME"] : ""));
                 IPAddress address;
                 if (IPAddress.TryParse(request["IP"], out address)) pc = address;
-                // A CAPTURE arms the sensor: it waits for the X-ray until the GET at the
-                // exposure's end, or until its XRayTimeout (seconds, set by the PC) runs out.
-                xRayWait = int.Parse(unit.Parameters["XRayTimeout"]) * 1000;
             }
             try
             {
-                unit.Handle(request, xRayWait);
+                // A CAPTURE arms the sensor: it waits for the X-ray until the GET at the
+                // exposure's end, or until its XRayTimeout (seconds, set by the PC) runs out.
+                unit.Handle(request, int.Parse(Parameter("XRayTimeout")) * 1000);
             }
             catch (Exception e)
             {

@@ -30,7 +30,8 @@ public static class WpfBitmapHelper
             };
 
             encoder.Save(memoryStream);
-            return new Bitmap(memoryStream);
+            // GDI+ reads the stream for the bitmap's whole life, so it gets a copy that stays open.
+            return new Bitmap(new MemoryStream(memoryStream.ToArray()));
         }
     }
 }

@@ -278,7 +278,7 @@ namespace SolriDor.Filters
                 // The neighbourhood is clipped at the image edges, so near column 0 fewer
                 // left-hand neighbours are taken.
                 int tempbias = Math.Min(linenum, bias);
-                int tempbias2 = Math.Min(image.Size.W - linenum, bias);
+                int tempbias2 = Math.Min(image.Size.W - 1 - linenum, bias);
                 
                 bp = (UInt16*)(bpPixel + image.HeaderLength * 2);
                 UInt16* lineend = bp + ( image.Size.W );

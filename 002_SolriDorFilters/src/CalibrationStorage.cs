@@ -812,9 +812,9 @@ namespace SolriDor.Filters
             }
             else
             {
-                // With no segments, a single offset is used, and it stays 0 here even though the
-                // width still includes the marker.
-                _correctedSegmentOffsets = new ushort[1];
+                // With no segments, a single offset is used, and the segment is placed right after
+                // the marker, as in the segmented case.
+                _correctedSegmentOffsets = new ushort[] {markerSize};
                 _imageSegments = new[] {image};
                 _correctedImageSize = sensorSize;
                 _correctedImageSize.W += markerSize;

@@ -50,7 +50,7 @@ public unsafe class ClaheFilter : BaseFilter
     public ClaheFilter( XmlNodeReader reader )
  	{
             // Cast to int drops the fraction, so a Slope of 2.7 becomes 2.
-            this.slope = (int) getXmlParameter(reader, XmlFilterName, "Slope", 32767.5M);
+            this.slope = (int) getXmlParameter(reader, XmlFilterName, "Slope", 2M);
             this.target = (ushort) getXmlParameter(reader, XmlFilterName, "Target", 32767.5M);
 			// Threshold is given in percent; 2 becomes 0.02.
 			threshold = (ushort) getXmlParameter(reader, XmlFilterName, "Threshold", 2M) / 100.0;

@@ -66,7 +66,7 @@ namespace SolriDor.Filters
             if(remove != null)
                 intRemove = (ArrayList)remove.Clone();
             else
-                intRemove = new ArrayList();
+                intRemove = null;
             // This runs before the fields are assigned, so an override must not rely on Defect or
             // Radius.
             InitNeighbourhood(intAdd, intRemove);
@@ -167,10 +167,10 @@ namespace SolriDor.Filters
                         localNeighbourhood.Clear();
                         for(; index < neighbourCount; index++) {
                             region = (Rectangle16)Neighbourhood[index];
-                            // The first rectangle past the window's rows ends the run. This is
-                            // only correct while the neighbourhood stays sorted by rows.
+                            // Rectangles outside the window's rows are skipped, so the scan does
+                            // not depend on how the neighbourhood is sorted.
                             if(outY1 > region.Y2 || region.Y1 > outY2)
-                                break;
+                                continue;
                             if(outX1 <= region.X2 && region.X1 <= outX2) {
                                 Rectangle16 local = new Rectangle16();
                                 // Each local corner is clamped to the window and then shifted into
@@ -321,11 +321,11 @@ namespace SolriDor.Filters
                         mergedIndex = j;
                     }
                 }
-                // A line that matched no entry is added only if a later line of the same extent
-                // lies directly above or below it. As written, a line with no such partner is not
-                // added.
+                // A line that matched no entry is merged with a later line of the same extent
+                // directly above or below it. A line with no such partner is added on its own.
                 if(mergedIndex < 0) {
-                    for(int j = i + 1; j < lineCount; j++) {
+                    int j;
+                    for(j = i + 1; j < lineCount; j++) {
                         next = (Rectangle16)lines[j];
                         if(current.X1 == next.X1 && current.X2 == next.X2 &&
                                 (current.Y2 + 1 == next.Y1 || current.Y1 == next.Y2 + 1)) {
@@ -333,6 +333,10 @@ namespace SolriDor.Filters
                             count = _neighbourhood.Count;
                             break;
                         }
+                    }
+                    if(j == lineCount) {
+                        _neighbourhood.Add(current);
+                        count = _neighbourhood.Count;
                     }
                 }
             }
@@ -690,8 +694,8 @@ namespace SolriDor.Filters
                     seg_at = (ushort)(segment.Y2 - segment.Y1);
                     seg_bt = segment.X1;
                     limit_A = segment.X2;
-                    ushort* pGainL = pGainT + seg_bt;
-                    short* pOffsetL = pOffsetT + seg_bt;
+                    ushort* pGainL = pGainT + segment.Y1 * (gainDwordWidth << 1) + seg_bt;
+                    short* pOffsetL = pOffsetT + segment.Y1 * (offsetDwordWidth << 1) + seg_bt;
 
                     header = headerDWords[segmentL];
                     seg_bt -= header;

@@ -39,7 +39,7 @@ namespace SolriDor.Filters
 
 			PFImage imgcopy = new PFImage(image);
 
-			fixed (byte* p = &imgcopy.Pixels[0])
+			fixed (byte* p = &imgcopy.Pixels[0], q = &image.Pixels[0])
 			{
 				ushort* pp, ppm;
 				// Offsets by HeaderLength*sizeof(ushort) bytes, unlike MFP57Filter, which offsets
@@ -67,15 +67,17 @@ namespace SolriDor.Filters
 					*(pMid - 1) = 0;
 					for (; pMid < (ppm-1);  pMid++)
 					{
-						ushort* pl = pMid - 2 * image.NumLineDWords;
-						ushort* pu = pMid + 2 * image.NumLineDWords;
+						// Neighbours are read from the unmodified source image.
+						ushort* sMid = (ushort*)(q + ((byte*)pMid - p));
+						ushort* pl = sMid - 2 * image.NumLineDWords;
+						ushort* pu = sMid + 2 * image.NumLineDWords;
 						// v is the mean of the 8 neighbours and s is their spread: the square root
 						// of the summed squared deviations, with no division by 8.
-						v = ( *(pMid-1) + *(pMid+1) +
+						v = ( *(sMid-1) + *(sMid+1) +
 							*(pl-1) + *pl + *(pl+1) +
 							*(pu-1) + *pu + *(pu+1) ) / 8.0;
-						a[0] = *(pMid-1);		// saving the comparison values for sorting
-						a[1] = *(pMid+1);
+						a[0] = *(sMid-1);		// saving the comparison values for sorting
+						a[1] = *(sMid+1);
 						a[2] = *(pl-1);
 						a[3] = *pl;
 						a[4] = *(pl+1);
@@ -86,8 +88,8 @@ namespace SolriDor.Filters
 						// After sorting 8 values, a[4] is the upper of the two middle values, used
 						// as the median.
 						Array.Sort(a);				 
-						s = (double)( *(pMid-1)-v)*(*(pMid-1)-v)+
-							(*(pMid+1)-v)*(*(pMid+1)-v)+
+						s = (double)( *(sMid-1)-v)*(*(sMid-1)-v)+
+							(*(sMid+1)-v)*(*(sMid+1)-v)+
 							(*(pl-1)-v)*(*(pl-1)-v)+
 							(*pl-v)*(*pl-v)+
 							(*(pl+1)-v)*(*(pl+1)-v)+

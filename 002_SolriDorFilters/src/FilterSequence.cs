@@ -195,7 +195,7 @@ namespace SolriDor.Filters {
                                                       "The number of replacement names must match the number of filters to be replaced");
             }
 
-            if (clone) {
+            if (clone || Object.ReferenceEquals(oldFilterSequence, _noFilterSequence)) {
                 // Clone copies only the arrays, so both sequences still share the same filter
                 // instances. Only slot replacements are independent.
                 this._filters = (BaseFilter[])oldFilterSequence._filters.Clone();

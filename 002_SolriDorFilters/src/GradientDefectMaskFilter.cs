@@ -223,7 +223,7 @@ namespace SolriDor.Filters
                     // When both weights are zero the value is interpolated linearly along x; a
                     // pair at the same X then divides by zero.
                     double result	= ((alphaV2 + vertexV) == 0) 
-					    ? (pp.V1.B + (pp.V2.X - x) * (pp.V2.B - pp.V1.B)/(pp.V2.X - pp.V1.X))
+					    ? (pp.V1.B + (double)(x - pp.V1.X) * (pp.V2.B - pp.V1.B)/(pp.V2.X - pp.V1.X))
 					    : ((pp.V1.B * alphaV2 + pp.V2.B * vertexV) / (alphaV2 + vertexV));
                     
                     // Pairs lined up with the mean gradient direction count more. A radiusMax of 0

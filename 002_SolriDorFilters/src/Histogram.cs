@@ -41,9 +41,9 @@ namespace SolriDor.Filters
             // The histogram works on its own copy of the image, so the caller's image is never
             // read again after construction.
             Piximage = new PFImage(ip);
-            // 65536 / binSize bins cover values 0..65535; a binSize that does not divide 65536
-            // leaves a short last bin.
-            pixHist = new int[65536 / binSize];
+            // 65536 / binSize bins, rounded up, cover values 0..65535; a binSize that does not
+            // divide 65536 leaves a short last bin.
+            pixHist = new int[(65536 + binSize - 1) / binSize];
         }
 
         #endregion Constructors
@@ -208,7 +208,7 @@ namespace SolriDor.Filters
             for (int i = iMin; i < iMax; i++)
             {
                 sumA += pixHist[i];
-                sumB += i * pixHist[i];
+                sumB += (long)i * pixHist[i];
             }
             // An empty range returns 0 rather than dividing by zero.
             if (sumA == 0)

@@ -295,8 +295,8 @@ namespace SolriDor.Filters
 			// Shifting is dependent on sign
 			int shift = targetBitsPerPixel > srcBitsPerPixel ? (int)(targetBitsPerPixel - srcBitsPerPixel) : -(int)(srcBitsPerPixel - targetBitsPerPixel);
 			// For 12 to 16 bits: shift 4, mask 0xFFF0FFFF, maskShift 0xFFF0FFF0.
-			uint invShift = ~0u << shift;
-			uint mask = ~(~invShift << (int)targetBitsPerPixel);
+			uint invShift = shift >= 0 ? ~0u << shift : ~0u;
+			uint mask = shift >= 0 ? ~(~invShift << (int)targetBitsPerPixel) : ((1u << (int)targetBitsPerPixel) - 1) * 0x00010001u;
 			uint maskShift = mask & invShift;
 
 			// Error diffusion
@@ -319,12 +319,12 @@ namespace SolriDor.Filters
 
 						pixel ^= invertMask;
 
-						pixel <<= shift;
+						pixel = shift >= 0 ? pixel << shift : pixel >> -shift;
 
-						// The cleared bits take dither from the shift register. This also replaces
+						// When widening, the cleared bits take dither from the shift register. This also replaces
 						// the bits the low pixel pushed into the high half. 0x0123 becomes 0x123n,
 						// and inverted it becomes 0xEDCn.
-						pixel = (pixel & maskShift) | (errDiffuseReg & ~maskShift);
+						pixel = (pixel & maskShift) | (shift >= 0 ? errDiffuseReg & ~maskShift : 0u);
 						*(pPixels+j) = pixel;
 					}
 				}
@@ -410,7 +410,7 @@ namespace SolriDor.Filters
 					// Using only one sensor code - sensormax
 					UInt16  roundup         = (UInt16)((width - markerWidth + sensormax - 1) / sensormax);
 					UInt32  perstep         = (width - markerWidth) / sensormax;
-					UInt32  lasttimes       = width - (width - markerWidth - 1) / perstep * perstep;
+					UInt32  lasttimes       = width - markerWidth - (width - markerWidth - 1) / perstep * perstep;
 
 					for (UInt32 y = 0, x = headerLen; y < height; y++)
 					{
@@ -421,7 +421,7 @@ namespace SolriDor.Filters
 						}
 
 						dummyPixel = (UInt16) (sensormax - (width - markerWidth) / roundup);
-						for (UInt32 k = markerWidth; k < width - 1; k += perstep)
+						for (UInt32 k = markerWidth; k + perstep <= width - 1; k += perstep)
 						{
 							for (UInt32 i = 0; i < perstep; i++)
 							{

@@ -199,6 +199,11 @@ namespace SolriDor.Filters
                 ip1.Trimm(0, 0, (ushort)h, ip1.Size.W);
             if (ip1.Size.W > w)
                 ip1.Trimm(0, 0, ip1.Size.H, (ushort)w);
+            if (ip2.Size.W > w)
+            {
+                ip2 = new PFImage(ip2);
+                ip2.Trimm(0, 0, ip2.Size.H, (ushort)w);
+            }
             PFImage ipout = new PFImage(ip1);
             fixed (byte* pp1 = &ip1.Pixels[0])
             {
@@ -238,7 +243,7 @@ namespace SolriDor.Filters
             // larger difference indexes past the table.
             double[] LUT = new double[8192];
             int pc, pp;
-            int w = image.Size.W, h = image.Size.H;
+            int w = image.Size.W, h = image.Size.H, num = image.NumLineDWords * 2;
             // Neighbours are read from an untouched copy so already-filtered pixels never feed
             // into later ones.
             byte[] ip_cp = new byte[image.Pixels.Length];
@@ -256,18 +261,18 @@ namespace SolriDor.Filters
                         LUT[i] = Math.Exp(kernel);
                     }
                     // Leaves a 2-pixel border unchanged so the 5x5 window stays inside the image.
-                    // Pixel offsets use Size.W with no header offset.
+                    // Pixel offsets use the padded row stride with no header offset.
                     for (int xx = 2; xx < w - 2; xx++)
                     {
                         for (int yy = 2; yy < h - 2; yy++)
                         {
                             k1 = 0.0;// weightsum
                             powersum = 0.0;
-                            pc = yy * w + xx;
+                            pc = yy * num + xx;
                             for (int cx = xx - 2; cx < xx + 3; cx++)
                                 for (int cy = yy - 2; cy < yy + 3; cy++)
                                 {
-                                    pp = cy * w + cx;
+                                    pp = cy * num + cx;
                                     kernel = LUT[Math.Abs(pCop[pp] - pCop[pc])];
                                     powersum += (kernel * pCop[pp]);
                                     k1 += kernel;
@@ -396,7 +401,7 @@ namespace SolriDor.Filters
             double l = CutOff * CutOff;
             int i,i0;
             double f_xx, f_yy, gx, gy, cos2phi;
-            int width = ipin.Size.W;
+            int width = ipin.NumLineDWords * 2;
             int height = ipin.Size.H;
             PFImage ipout = new PFImage(ipin);
             fixed (byte* pIP = &ipin.Pixels[0])
@@ -407,7 +412,7 @@ namespace SolriDor.Filters
                     ushort* po = (ushort*)pOP;
                     // The upper bounds width-4 and height-4 skip one more pixel than the 3-pixel
                     // window needs, so the last 4 columns and rows keep input values.
-                    for (int x = 3; x < width - 4; x++)
+                    for (int x = 3; x < ipin.Size.W - 4; x++)
                     {
                         for (int y = 3; y < height - 4; y++)
                         {

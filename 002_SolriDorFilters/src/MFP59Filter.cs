@@ -259,7 +259,7 @@ namespace SolriDor.Filters
             // the skinline.  When we get the result, we will just fix the skinline.  YEAH!
             ushort minWidth = Math.Min(ip2.Size.W, ip1.Size.W);
             ushort minHeight = Math.Min(ip2.Size.H, ip1.Size.H);
-            // Only ip1 is trimmed. Pixels of ip2 are read with ip1's line layout, so the two
+            // Both images are trimmed. Pixels of ip2 are read with ip1's line layout, so the two
             // images need the same row stride after trimming.
             if (ip1.Size.H > minHeight)
             {
@@ -269,6 +269,16 @@ namespace SolriDor.Filters
             if (ip1.Size.W > minWidth)
             {
                 ip1.Trimm(0, 0, ip1.Size.H, minWidth);
+            }
+
+            if (ip2.Size.H > minHeight)
+            {
+                ip2.Trimm(0, 0, minHeight, ip2.Size.W);
+            }
+
+            if (ip2.Size.W > minWidth)
+            {
+                ip2.Trimm(0, 0, ip2.Size.H, minWidth);
             }
 
             PFImage ipoutput = new PFImage(ip1);
@@ -450,9 +460,9 @@ namespace SolriDor.Filters
                                 for (int j = y - 2; j < y + 3; j++)
                                 {
                                     index = j * width + i; // new index
-                                    // Values above 8192 are excluded on both sides, which also
-                                    // keeps the difference within the 8192-entry LUT.
-                                    if (inline1[bindex] <= 8192 && inline1[index] <= 8192)
+                                    // Values of 8192 and above are excluded on both sides, which
+                                    // also keeps the difference within the 8192-entry LUT.
+                                    if (inline1[bindex] < 8192 && inline1[index] < 8192)
                                     {
                                         weight = LUT[Math.Abs(inline1[index] - inline1[bindex])];
                                         weightsum += weight * inline1[index];
@@ -460,7 +470,7 @@ namespace SolriDor.Filters
                                     }
                                 }
                             }
-                            // If the centre pixel exceeds 8192, or no neighbour passes, dpixels is
+                            // If the centre pixel is 8192 or more, or no neighbour passes, dpixels is
                             // 0 and the division gives NaN or infinity before the cast to ushort.
                             outline[bindex] = (ushort)(weightsum / dpixels);
                         }

@@ -254,6 +254,8 @@ using System.Linq;
                         // the same header length and row layout as the trimmed copy.
                         ushort* first = (ushort*) (firstBytes + image.HeaderLength);
                         ushort* second = (ushort*) (secondBytes + image.HeaderLength);
+                        int targetStride = image.NumLineDWords * 2;
+                        int secondStride = ip2.NumLineDWords * 2;
                         byte* start = resultBytes + image.HeaderLength;
                         ushort* target = (ushort*) start;
                         ushort* end = (ushort*) start;
@@ -271,6 +273,10 @@ using System.Linq;
                             target++;
                             first++;
                             second++;
+                            if (((target - ((ushort*) start)) % targetStride) == 0)
+                            {
+                                second += secondStride - targetStride;
+                            }
                         }
                     }
                 }
@@ -357,10 +363,10 @@ using System.Linq;
                                 for (int ny = y - 2; ny < (y + 3); ny++)
                                 {
                                     neighbour = (ny * stride) + nx;
-                                    // Pixels above 8192 are skipped, so indexing the table stays
+                                    // Pixels of 8192 and above are skipped, so indexing the table stays
                                     // in bounds. The centre pixel always has weight 1 when it is
                                     // kept, so weightSum is never 0 for it.
-                                    if ((source[center] <= lut.Length) && (source[neighbour] <= lut.Length))
+                                    if ((source[center] < lut.Length) && (source[neighbour] < lut.Length))
                                     {
                                         double weight = lut[Math.Abs((int) (source[neighbour] - source[center]))];
                                         valueSum += weight * source[neighbour];
@@ -368,7 +374,7 @@ using System.Linq;
                                     }
                                 }
                             }
-                            target[center] = (ushort) (valueSum / weightSum);
+                            target[center] = (weightSum > 0.0) ? (ushort) (valueSum / weightSum) : source[center];
                         }
                     }
                 }
@@ -444,7 +450,8 @@ using System.Linq;
             double average = 0.0;
             double cutOffSquared = 0.0;
             cutOffSquared = CutOff * CutOff;
-            int width = ipin.Size.W;
+            // Row step in pixels, including the padding to whole double words.
+            int width = ipin.NumLineDWords * 2;
             int height = ipin.Size.H;
             PFImage image = new PFImage(ipin);
             fixed (byte* sourceBytes = ipin.Pixels)
@@ -453,7 +460,7 @@ using System.Linq;
                 {
                     ushort* src = (ushort*) sourceBytes;
                     ushort* dst = (ushort*) targetBytes;
-                    for (int x = 3; x < (width - 4); x++)
+                    for (int x = 3; x < (ipin.Size.W - 4); x++)
                     {
                         for (int y = 3; y < (height - 4); y++)
                         {

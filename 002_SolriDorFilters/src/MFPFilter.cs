@@ -204,12 +204,15 @@ namespace SolriDor.Filters
             fixed (byte* ptrTarg = (&targ.Pixels[0]))
             {
                 // The pixel pointer offsets use targ's header in bytes, and ip2 is read using
-                // ip1's row layout.
+                // its own row length.
                 var p1 = (ushort*)(ptrip1 + targ.HeaderLength);
                 var p2 = (ushort*)(ptrip2 + targ.HeaderLength);
                 var pDest = (ushort*)(ptrTarg + targ.HeaderLength);
                 var pOut = (ushort*)pDest;
                 var lpOut_end = __MoveLine16(ref pOut, targ.NumLineDWords, targ.Size.H);
+                int line1 = targ.NumLineDWords * 2;
+                int line2 = ip2.NumLineDWords * 2;
+                int col = 0;
 
                 while (pDest < lpOut_end)
                 {
@@ -220,6 +223,11 @@ namespace SolriDor.Filters
                     pDest += 1;
                     p1 += 1;
                     p2 += 1;
+                    if (++col == line1)
+                    {
+                        col = 0;
+                        p2 += line2 - line1;
+                    }
                 }
             }
 
@@ -245,8 +253,8 @@ namespace SolriDor.Filters
             fixed (byte* ptres = &bufferc[0])
             fixed (byte* ptri = &image.Pixels[0])
             {
-                ushort* pointer = (ushort*)ptres;
-                ushort* imagepointer = (ushort*)ptri;
+                ushort* pointer = (ushort*)(ptres + image.HeaderLength);
+                ushort* imagepointer = (ushort*)(ptri + image.HeaderLength);
                 for (int i = 0; i < 8192; i++)
                 {
                     temp = -i * i / (sigma * sigma);

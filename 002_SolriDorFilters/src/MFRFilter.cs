@@ -110,7 +110,7 @@ namespace SolriDor.Filters
             ushort imgWidth = Math.Min((ushort)ip2.Size.W, (ushort)ip1.Size.W);
             ushort imgHeight = Math.Min((ushort)ip2.Size.H, (ushort)ip1.Size.H);
 
-            // The cropping changes ip1 itself, not a copy.
+            // The cropping changes ip1 and ip2 themselves, not copies.
             if (ip1.Size.H > imgHeight)
             {
                 ip1.Trimm(0, 0, imgHeight, ip1.Size.W);
@@ -118,6 +118,14 @@ namespace SolriDor.Filters
             if (ip1.Size.W > imgWidth)
             {
                 ip1.Trimm(0, 0, ip1.Size.H, imgWidth);
+            }
+            if (ip2.Size.H > imgHeight)
+            {
+                ip2.Trimm(0, 0, imgHeight, ip2.Size.W);
+            }
+            if (ip2.Size.W > imgWidth)
+            {
+                ip2.Trimm(0, 0, ip2.Size.H, imgWidth);
             }
 
             PFImage retImage = new PFImage(ip1);

@@ -41,7 +41,7 @@ namespace SolriDor.Filters
 
 					while(pDstRow<pDst+dstPitch)
 					{
-						pDstEnd=pDstRow+numFullTilesX-1;
+						pDstEnd=pDstRow+numFullTilesX;
 						byte* pDstTem=pDstRow;
 						byte* pSrcTem2=pSrcTem;
 						while(pDstTem<pDstEnd)
@@ -87,7 +87,7 @@ namespace SolriDor.Filters
 						byte* pDstTem=pDstRow;
 						byte* pSrcTem2=pSrcTem;
 
-						while(pDstTem<pDstRow+numFullTilesX-1)
+						while(pDstTem<pDstRow+numFullTilesX)
 						{
 							temResult=0;
 							byte* pSrcTem21=pSrcTem2;
@@ -373,7 +373,8 @@ namespace SolriDor.Filters
 		unsafe public void FlipV()
 		{
 			IsValid("this");
-			byte[] newimage=new byte[HeaderLength + this._pixels.Length];
+			byte[] newimage=new byte[this._pixels.Length];
+			Array.Copy(this._pixels, newimage, (int)HeaderLength);
 			ushort* psrc, pend1, pend, pdst, pend2;
 			fixed(byte *ptmp=Pixels,ptmp2=newimage)
 			{
@@ -383,7 +384,7 @@ namespace SolriDor.Filters
 				pend=(ushort *)(ptmp21);			
 				pend1+=Size.W;
 				pend=(ushort *)((int *)pend+(Size.H*NumLineDWords));
-				ushort * pdst1=(ushort*)ptmp2;
+				ushort * pdst1=(ushort*)(ptmp2 + HeaderLength);
 				try{
 					while (psrc<pend)
 					{
@@ -411,7 +412,8 @@ namespace SolriDor.Filters
 		unsafe public void FlipH()
 		{
 			IsValid("this");
-			byte[] newimage=new byte[HeaderLength + this._pixels.Length];
+			byte[] newimage=new byte[this._pixels.Length];
+			Array.Copy(this._pixels, newimage, (int)HeaderLength);
 			ushort* psrc, pend1, pend, pdst, pend2;
 			fixed(byte *ptmp=Pixels,ptmp2=newimage)
 			{
@@ -421,7 +423,7 @@ namespace SolriDor.Filters
 				pend=(ushort *)(ptmp21);			
 				pend1+=Size.W;
 				pend=(ushort *)((int *)pend+(Size.H*NumLineDWords));
-				ushort*pdst1 =(ushort *)((int *)ptmp2 + (Size.H-1)*NumLineDWords);
+				ushort*pdst1 =(ushort *)((int *)(ptmp2 + HeaderLength) + (Size.H-1)*NumLineDWords);
 				try{					
 					while (psrc<pend)
 					{
@@ -452,7 +454,7 @@ namespace SolriDor.Filters
 			ushort tmp;
 			fixed(byte* t=Pixels)
 			{
-				ushort* tt=(ushort *)t;
+				ushort* tt=(ushort *)(t + HeaderLength);
 				int ncount =Size.H*NumLineDWords*sizeof(ushort);
 				tmp=0;
 				for (int i=0;i<ncount/2;i++)
@@ -514,8 +516,8 @@ namespace SolriDor.Filters
 			fixed (byte* pf=&image.Pixels[0])
 			fixed (byte* pt=&Pixels[0])
 			{
-				ushort* pdst=(ushort *)((short *)pt+destx);
-				ushort* psrc=(ushort *)pf;
+				ushort* pdst=(ushort *)((short *)(pt+HeaderLength)+destx);
+				ushort* psrc=(ushort *)(pf+image.HeaderLength);
 				ushort* pend, psrc2;
 				uint average=0;
 				int yy=desty;
@@ -540,7 +542,7 @@ namespace SolriDor.Filters
 					if (average<32767)
 						invert=true;
 				}
-				pdst=(ushort *)((short *)pt+destx);
+				pdst=(ushort *)((short *)(pt+HeaderLength)+destx);
 				yy=desty;
 				__MoveLine16(ref pdst,NumLineDWords , yy);
 				while (yy<destyend)
@@ -1003,7 +1005,7 @@ namespace SolriDor.Filters
 					ushort *ptr;
 					int *ptrend2;
 					double[] factor= new double [Size.H];
-					byte* ptr1=pimg;
+					byte* ptr1=pimg + HeaderLength;
 					ushort* psrc=(ushort*) ptr1;
 					ushort* ptrend1=(ushort *) ptr1;
 					ushort* index=(ushort *) ptr1;
@@ -1069,7 +1071,7 @@ namespace SolriDor.Filters
 					ushort *ptr;
 					double *ptrend2;
 					double[] factor= new double [Size.H];
-					byte* ptr1=pimg;
+					byte* ptr1=pimg + HeaderLength;
 					ushort* psrc=(ushort*) ptr1;
 					ushort* ptrend1=(ushort *) ptr1;
 					ushort* index=(ushort *) ptr1;

@@ -115,11 +115,14 @@ namespace SolriDor.Filters
             // 0 or less still gives one pass.
             derivativepass--;
 
-            // Every pass adds one more trailing 0, and the zero padding from the pass before turns
-            // into a spurious step: {1,4,9} gives {3,5,0} and then {2,-5,0}.
-            if (derivativepass > 0)
+            // Every pass adds one more trailing 0. The zero padding from the pass before is left
+            // out of the next difference: {1,4,9} gives {3,5,0} and then {2,0,0}.
+            if (derivativepass > 0 && output.Length > 0)
             {
-                output = DF(output, derivativepass);
+                double[] inner = new double[output.Length - 1];
+                Array.Copy(output, inner, inner.Length);
+                inner = DF(inner, derivativepass);
+                Array.Copy(inner, output, inner.Length);
             }
 
             return output;
@@ -172,9 +175,9 @@ namespace SolriDor.Filters
 
             if (isblack) //black background
             {
-                // For a black background the threshold is 90 % of the span, measured from zero
-                // rather than from min. For a white background it is min plus 10 % of the span.
-                line_profile_threshold = (max - min) * 0.9;
+                // For a black background the threshold is min plus 90 % of the span. For a white
+                // background it is min plus 10 % of the span.
+                line_profile_threshold = min + ((max - min) * 0.9);
             }
             else
             {
@@ -210,7 +213,7 @@ namespace SolriDor.Filters
             else
             {
                 //right
-                for (i = lineprofile.Length - offset; i > 0; i--)
+                for (i = lineprofile.Length - 1 - offset; i > 0; i--)
                 {
                     if (lineprofile[i] > line_profile_threshold)
                     {
@@ -304,9 +307,9 @@ namespace SolriDor.Filters
 
                         if (leftright)
                         {
-                            // One pixel is skipped before the padding begins, so the element at
-                            // pCopyEnd keeps the value it had.
-                            pCopy++;
+                            // The padding begins at pCopyEnd, so all Offset pixels after the
+                            // copied ones are set.
+                            pCopy = pCopyEnd;
 
                             while (pCopy < pCopyEnd + Offset)
                             {
@@ -436,7 +439,7 @@ namespace SolriDor.Filters
                     __MoveLine16(ref lineEnd, _numLineDWords, this.Size.H - 2);
 
                     // The padding step is applied once here, before the loop, and then again after
-                    // each line through pOffset. pFilter itself only moves by the image stride.
+                    // each line together with the image stride.
                     pFilter = pFilter + padding;
 
                     // line
@@ -486,8 +489,9 @@ namespace SolriDor.Filters
                         }
 
                         // pOffset is reset from pFilter at the top of every line, so this step has
-                        // no effect on the next line.
+                        // no effect on the next line; pFilter skips the padding entries instead.
                         pOffset = pOffset + padding;
+                        pFilter = pFilter + padding;
 
                         __NextLine16(ref pLine, _numLineDWords);
                         __NextLine16(ref pMove2, _numLineDWords);
@@ -582,11 +586,12 @@ namespace SolriDor.Filters
                 }
             }
 
-            // The buffer, size and stride are swapped together, so later pointer walks use the new
-            // stride.
+            // The buffer, size, stride and header length are swapped together, so later pointer
+            // walks use the new stride and start at byte 0.
             _pixels = null;
             _pixels = _trimmedpixels;
             _size = size;
+            this._headerLength = 0;
             _numLineDWords = numlinedwords;
             this.Height = _size.H;
             this.Width = _size.W;
@@ -1081,24 +1086,23 @@ namespace SolriDor.Filters
 
                         total = *(lineEnd - 1) + *lineEnd + *(lineEnd + 1);
 
-                        // The products are of ushort values promoted to int, so a single square of
-                        // 65535 overflows int. Only values up to about 46340 square without
-                        // wrapping.
-                        iptotalsqr = *(lineEnd - 1) * *(lineEnd - 1) + *lineEnd * *lineEnd + *(lineEnd + 1) * *(lineEnd + 1);
+                        // The products are taken in double, so the square of any 16-bit value is
+                        // exact.
+                        iptotalsqr = (double)*(lineEnd - 1) * *(lineEnd - 1) + (double)*lineEnd * *lineEnd + (double)*(lineEnd + 1) * *(lineEnd + 1);
 
                         // current col
                         lineEnd = __NextLine16(ref lineEnd, NumLineDWords);
 
                         total += *(lineEnd - 1) + *lineEnd + *(lineEnd + 1);
 
-                        iptotalsqr += *(lineEnd - 1) * *(lineEnd - 1) + *lineEnd * *lineEnd + *(lineEnd + 1) * *(lineEnd + 1);
+                        iptotalsqr += (double)*(lineEnd - 1) * *(lineEnd - 1) + (double)*lineEnd * *lineEnd + (double)*(lineEnd + 1) * *(lineEnd + 1);
 
                         // col below
                         lineEnd = __NextLine16(ref lineEnd, NumLineDWords);
 
                         total += *(lineEnd - 1) + *lineEnd + *(lineEnd + 1);
 
-                        iptotalsqr += *(lineEnd - 1) * *(lineEnd - 1) + *lineEnd * *lineEnd + *(lineEnd + 1) * *(lineEnd + 1);
+                        iptotalsqr += (double)*(lineEnd - 1) * *(lineEnd - 1) + (double)*lineEnd * *lineEnd + (double)*(lineEnd + 1) * *(lineEnd + 1);
 
                         // The population standard deviation of the 9 samples is sqrt(E[x^2] -
                         // E[x]^2). Rounding can make the argument slightly negative, which gives
@@ -1265,7 +1269,8 @@ namespace SolriDor.Filters
 
             fixed (byte* iPixelStart = &this.Pixels[(0)])
             {
-                ushort* pPreview = (ushort*)iPixelStart;
+                ushort* pPreview = (ushort*)(iPixelStart + HeaderLength);
+                int stride = NumLineDWords * 2;
 
                 // A 10 % margin on each side is skipped, and the 3x3 window uses the pixels next
                 // to it.
@@ -1286,10 +1291,9 @@ namespace SolriDor.Filters
                         {
                             for (int bx = h - 1; bx < (h + 2); bx++)
                             {
-                                // Pixels are read from byte 0 with a stride of imagewidth, which
-                                // assumes no header and no row padding.
-                                total = total + pPreview[(by * imagewidth) + bx];
-                                iptotalsqr = iptotalsqr + ((double)pPreview[(by * imagewidth) + bx] * (double)pPreview[(by * imagewidth) + bx]);
+                                // Pixels are read after the header with the padded line stride.
+                                total = total + pPreview[(by * stride) + bx];
+                                iptotalsqr = iptotalsqr + ((double)pPreview[(by * stride) + bx] * (double)pPreview[(by * stride) + bx]);
                             }
                         }
 
@@ -1307,7 +1311,7 @@ namespace SolriDor.Filters
                         {
                             // Here the histogram has no histmax test, so a pixel of 4096 or more
                             // is outside hist and throws.
-                            hist[pPreview[(ly * imagewidth) + lx] / 4]++;
+                            hist[pPreview[(ly * stride) + lx] / 4]++;
                         }
                     }
                 }

@@ -497,10 +497,10 @@ namespace SolriDor.Filters
                 ushort numlines = 12;
                 int width = gapend - gapstart;
                 //go to the gap end line
-                pLineCurrent = (ushort*)((Int16*)pb + HeaderLength + gapstart);
+                pLineCurrent = (ushort*)((Int16*)pb + HeaderLength);
                 pLineEnd = pLineCurrent;
                 pLineEnd = MoveLine16(ref pLineEnd, NumLineDWords, Size.H);
-                pCurrentEnd = pLineCurrent + width;
+                pCurrentEnd = pLineCurrent + Size.W;
                 int count = 0;
                 while (pLineCurrent < pLineEnd)
                 {
@@ -509,7 +509,7 @@ namespace SolriDor.Filters
                     runningsum1 = 0.0;
                     for (; pCurrent < pCurrentEnd; pCurrent = pCurrent + 1)
                     {
-                        long temp = pCurrent - pLineCurrent;
+                        long temp = pCurrent - pLineCurrent - gapstart;
 
                         // The right tile's window starts 5 pixels past the gap centre and the left
                         // tile's window ends 5 pixels before it, so pixels within 4 of the centre
@@ -758,25 +758,25 @@ namespace SolriDor.Filters
                         }
 
                         // bias is the distance to the good neighbour used on each side. It is
-                        // zeroed if it would reach left of column 0, and the change persists for
-                        // later runs.
-                        if ((i - bias) < 0)
+                        // zeroed for the current run only if it would reach left of column 0.
+                        int runbias = bias;
+                        if ((i - runbias) < 0)
                         {
-                            bias = 0;
+                            runbias = 0;
                         }
                         // Near the right edge the run is cut to end one column before the last and
                         // a single-pixel margin is used.
-                        if ((i + temp + bias) > Size.W)
+                        if ((i + temp + runbias) >= Size.W)
                         {
-                            temp = Size.W - i - 1;
-                            bias = 1;
+                            temp = Size.W - i - 2;
+                            runbias = 1;
                         }
                         while (pLineCurrent < pLineEnd)
                         {
                             pCurrentStart = pLineCurrent + i;
                             pCurrentEnd = pLineCurrent + i + temp;
-                            pCurrentStartBias = pCurrentStart - bias;
-                            pCurrentEndBias = pCurrentEnd + bias;
+                            pCurrentStartBias = pCurrentStart - runbias;
+                            pCurrentEndBias = pCurrentEnd + runbias;
                             int m = 0;
                          
                             // This is integer division: a ushort difference divided by a pointer
@@ -853,21 +853,22 @@ namespace SolriDor.Filters
                             }
                         }
 
-                        if ((i - bias) < 0)
+                        int runbias = bias;
+                        if ((i - runbias) < 0)
                         {
-                            bias = 0;
+                            runbias = 0;
                         }
-                        if ((i + temp + bias) > Size.W)
+                        if ((i + temp + runbias) >= Size.W)
                         {
-                            temp = Size.W - i - 1;
-                            bias = 1;
+                            temp = Size.W - i - 2;
+                            runbias = 1;
                         }
                         while (pLineCurrent < pFirstEnd)
                         {
                             pCurrentStart = pLineCurrent + i;
                             pCurrentEnd = pLineCurrent + i + temp;
-                            pCurrentStartBias = pCurrentStart - bias;
-                            pCurrentEndBias = pCurrentEnd + bias;
+                            pCurrentStartBias = pCurrentStart - runbias;
+                            pCurrentEndBias = pCurrentEnd + runbias;
                             pPreLineStart = pNexLineStart = pCurrentStartBias;
                             pPreLineEnd = pNexLineEnd = pCurrentEndBias;
                             PrevLine16(ref pPreLineStart, NumLineDWords);
@@ -982,9 +983,9 @@ namespace SolriDor.Filters
                         {
                             b = 0;
                         }
-                        if ((i + temp + f) > Size.W)
+                        if ((i + temp + f) >= Size.W)
                         {
-                            temp = Size.W - i - 1;
+                            temp = Size.W - i - 2;
                             f = 1;
                         }
                         while (pLineCurrent < pFirstEnd)

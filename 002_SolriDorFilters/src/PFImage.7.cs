@@ -92,6 +92,7 @@ namespace SolriDor.Filters
             }
             if (frame.Format == System.Windows.Media.PixelFormats.Gray8)
             {
+                ushort sourceLineDWords = this._numLineDWords;
                 this._numLineDWords = (ushort) ((((frame.PixelWidth * 0x10) / 8) + 3) >> 2);
                 this._pixels = new byte[Math.Max((int) ((this.Height * this._numLineDWords) * 4), (int) (buffer.Length * 2))];
                 fixed (byte* pixelStart = &(this._pixels[0]))
@@ -99,8 +100,11 @@ namespace SolriDor.Filters
                     ushort* target = (ushort*) pixelStart;
                     for (int i = 0; i < buffer.Length; i++)
                     {
-                        ushort* current = target++;
-                        current[0] = (ushort) (buffer[i] << 8);
+                        int column = i % (sourceLineDWords << 2);
+                        if (column < this.Size.W)
+                        {
+                            target[((i / (sourceLineDWords << 2)) * (this._numLineDWords << 1)) + column] = (ushort) (buffer[i] << 8);
+                        }
                     }
                 }
                 return;
@@ -115,7 +119,7 @@ namespace SolriDor.Filters
                     ushort* target = (ushort*) pixelStart;
                     for (int j = 0; j < buffer.Length; j++)
                     {
-                        System.Drawing.Color color = System.Drawing.Color.FromArgb((int) buffer[j]);
+                        System.Windows.Media.Color color = frame.Palette.Colors[buffer[j]];
                         gray = (ushort) (((color.R + color.G) + color.B) / 3.0);
                         ushort* current = target++;
                         current[0] = (ushort) (gray << 8);
@@ -279,7 +283,7 @@ namespace SolriDor.Filters
                         {
                             if (normalization != 0)
                             {
-                                target[0] = (ushort) (source[0] / normalization);
+                                target[0] = (ushort) Math.Min(source[0] / normalization, 0xffff);
                             }
                             if (target[0] > 0xffff)
                             {
@@ -338,7 +342,7 @@ namespace SolriDor.Filters
                         {
                             if (normalization != 0.0)
                             {
-                                target[0] = (ushort) (source[0] / normalization);
+                                target[0] = (ushort) Math.Min(source[0] / normalization, 65535.0);
                             }
                             if (target[0] > 0xffff)
                             {
@@ -509,6 +513,7 @@ namespace SolriDor.Filters
                         int bottom = Math.Min(B, ((height - leftHeight) + (leftHeight / 2)) + 1);
                         int left = Math.Max(L, leftWidth / 2);
                         int right = Math.Min(R, ((width - leftWidth) + (leftWidth / 2)) + 1);
+                        count = leftWidth * leftHeight;
                         leftScore = -1.0;
                         for (int y = top - (leftHeight / 2); y < (bottom - (leftHeight / 2)); y++)
                         {
@@ -519,7 +524,7 @@ namespace SolriDor.Filters
                                 sumSquares = 0.0;
                                 for (int maskY = 0; maskY < leftHeight; maskY++)
                                 {
-                                    int imageRow = (y + maskY) * width;
+                                    int imageRow = (y + maskY) * (this.NumLineDWords << 1);
                                     int maskRow = maskY * leftWidth;
                                     for (int maskX = 0; maskX < leftWidth; maskX++)
                                     {
@@ -542,6 +547,7 @@ namespace SolriDor.Filters
                         bottom = Math.Min(height - T, ((height - rightHeight) + (rightHeight / 2)) + 1);
                         left = Math.Max(width - R, rightWidth / 2);
                         right = Math.Min(width - L, ((width - rightWidth) + (rightWidth / 2)) + 1);
+                        count = rightWidth * rightHeight;
                         rightScore = -1.0;
                         for (int y = top - (rightHeight / 2); y < (bottom - (rightHeight / 2)); y++)
                         {
@@ -552,7 +558,7 @@ namespace SolriDor.Filters
                                 sumSquares = 0.0;
                                 for (int maskY = 0; maskY < rightHeight; maskY++)
                                 {
-                                    int imageRow = (y + maskY) * width;
+                                    int imageRow = (y + maskY) * (this.NumLineDWords << 1);
                                     int maskRow = maskY * rightWidth;
                                     for (int maskX = 0; maskX < rightWidth; maskX++)
                                     {

@@ -658,8 +658,8 @@ namespace SolriDor.Filters
 					pLineFrom = (ushort*)((int*)(pImageData + imageHeaderLength) + yBottom * imageDwordWidth);
 					pGainLine = (ushort*)((int*)(pGainData + gainHeaderLength) + yBottom * gainDwordWidth);
 					pOffsetSegmentStart = (short*)((int*)(pOffsetData + offsetHeaderLength) + yBottom * offsetDwordWidth);
-					// yTop itself is excluded from the output rows.
-					for (j = yBottom; j < yTop; ++j)
+					// yTop itself is included in the output rows.
+					for (j = yBottom; j <= yTop; ++j)
 					{
 						toX = 0;
 						pLineToEnd = pLineTo;

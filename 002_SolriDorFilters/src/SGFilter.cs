@@ -50,7 +50,6 @@ namespace SolriDor.Filters
                 UInt16* start = (UInt16*)(pt + image.HeaderLength * 2);
                 UInt16* endLine = start;
                 endLine = __NextLine16(ref endLine, image.NumLineDWords);
-                endLine = __NextLine16(ref endLine, image.NumLineDWords);
                 
                 UInt16* end = start;
                 end = __MoveLine16(ref end, (UInt16)(image.NumLineDWords - 1), (int)image.Size.H);

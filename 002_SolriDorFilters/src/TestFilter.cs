@@ -95,6 +95,13 @@ namespace SolriDor.Filters
                         pEndDW += 1;
                         count++;
                     }
+                    while (count < blurResult.Length)
+                    {
+                        blurResult[count] = srg0[count] = blurResult[count - 1];
+                        lrg0[count] = lrg2[count] = lrg0[count - 1];
+                        lrg1[count] = srg2[count] = lrg1[count - 1];
+                        count++;
+                    }
                     // All three calls write from index 0 to the full length with step 1, so each
                     // output array holds one blurred line.
                     convolveLine(blurResult, srg0, kernelA, 0, srg0.Length, 0, srg0.Length, 0, 1);
@@ -145,7 +152,7 @@ namespace SolriDor.Filters
                 ushort* pCurBuf = (ushort*)pPixels;
                 {
                     int non = 0;
-                    while (non < pixels.Length / 2)
+                    while (non < pixels.Length)
                     {
 
                         pixels[non] = *pCurBuf;
@@ -202,6 +209,24 @@ namespace SolriDor.Filters
 
             }
 
+            fixed (byte* pPixels = &image.Pixels[0])
+            {
+                ushort* pCurBuf = (ushort*)pPixels;
+                for (int non = 0; non < pixels.Length; non++)
+                {
+                    float v = pixels[non];
+                    if (v > 65535)
+                    {
+                        v = 65535;
+                    }
+                    if (v < 0)
+                    {
+                        v = 0;
+                    }
+                    *pCurBuf = (ushort)v;
+                    pCurBuf += 1;
+                }
+            }
         }
 
 

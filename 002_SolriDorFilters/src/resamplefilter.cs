@@ -366,7 +366,7 @@ namespace SolriDor.Filters
 
         // These checks keep reads of the two source rows and columns next to each tap inside
         // Pixels.
-        if (inx < 2 || iny < 2 || n < inx || image.Pixels.Length < (long)iny * n * 2)
+        if (inx < 2 || iny < 2 || n < inx || image.Pixels.Length < (long)image.HeaderLength + (long)iny * n * 2)
             throw new ArgumentException("Image is too small to enlarge or its pixel buffer does not match its size.", "image");
 
         float[,] coef = new float[filtersize,filtersize];
@@ -390,8 +390,8 @@ namespace SolriDor.Filters
 			{
 				fixed (byte* p_result = &result[0])
 					{
-						// Source pixels are read from the start of Pixels using stride n.
-						ushort* input = (ushort*)p;
+						// Source pixels begin HeaderLength bytes into Pixels and use stride n.
+						ushort* input = (ushort*)(p + image.HeaderLength);
 						ushort* output = (ushort*)p_result;
 						// top left corner, given scan in
 						// first pixel (0,0)
@@ -760,14 +760,14 @@ namespace SolriDor.Filters
 								output[(h-1)*w-2] = (ushort) ( (coef[0,0]*input[(iny-1)*n-2-O] + coef[2,0]*input[(iny-1)*n-1-O]
 								+ coef[0,2]*input[iny*n-2-O] + coef[2,2]*input[iny*n-1-O])/
 									(coef[0,0]+coef[2,0]+coef[0,2]+coef[2,2]));
-								output[(h-1)*w-1] = (ushort) ( (coef[1,0]*input[(iny-1)*n-2-O] + coef[3,0]*input[(iny-1)*n-1-O]
-								+ coef[1,2]*input[iny*n-2] + coef[3,2]*input[iny*n-1-O])/
-									(coef[1,0]+coef[3,0]+coef[1,2]+coef[3,2]));
-								output[h*w-2] = (ushort)( (coef[2,1]*input[iny*n-2-O] + coef[4,1]*input[iny*n-1-O])/
-									(coef[2,1]+coef[4,1]));
+								output[(h-1)*w-1] = (ushort) ( (coef[1,0]*input[(iny-1)*n-1-O]
+								+ coef[1,2]*input[iny*n-1-O])/
+									(coef[1,0]+coef[1,2]));
+								output[h*w-2] = (ushort)( (coef[0,1]*input[iny*n-2-O] + coef[2,1]*input[iny*n-1-O])/
+									(coef[0,1]+coef[2,1]));
 							
-								output[h*w-1] = (ushort)( (coef[1,1]*input[iny*n-2-O] + coef[3,1]*input[iny*n-1-O])/
-									(coef[1,1]+coef[3,1]));
+								output[h*w-1] = (ushort)( (coef[1,1]*input[iny*n-1-O])/
+									(coef[1,1]));
 
 							} else
 							{

@@ -346,7 +346,7 @@ namespace Acquisition_Agent.Behaviors
                             SerialNumber = data["SENSOR"]["Serial"],
                             Size = data["SENSOR"]["Size"],
                             Resolution = data["ACQUISITION"]["Resolution"],
-                            PixelSpacing = double.Parse(data["ACQUISITION"]["PixelWidth"])
+                            PixelSpacing = double.Parse(data["ACQUISITION"]["PixelWidth"], CultureInfo.InvariantCulture)
                         };
 
                         Image image = Image.Load(data["ACQUISITION"]["File8"]);
@@ -579,9 +579,9 @@ namespace Acquisition_Agent.Behaviors
                         // Pixelsize is divided by 1000 and then scaled by the projection factor
                         // when present; for example a Pixelsize of 25 with a factor of 1.1 gives
                         // 0.025 * 1.1 = 0.0275.
-                        deviceAttributes.PixelSpacing = double.Parse(xyzData["imageinfo"]["Pixelsize"]) / 1000.0;
+                        deviceAttributes.PixelSpacing = double.Parse(xyzData["imageinfo"]["Pixelsize"], CultureInfo.InvariantCulture) / 1000.0;
                         if (xyzData["imageinfo"].ContainsKey("Used_projection_factor"))
-                            deviceAttributes.PixelSpacing *= double.Parse(xyzData["imageinfo"]["Used_projection_factor"]);
+                            deviceAttributes.PixelSpacing *= double.Parse(xyzData["imageinfo"]["Used_projection_factor"], CultureInfo.InvariantCulture);
                     }
                     if (xyzData["imageinfo"].ContainsKey("ScannerSerial"))
                         deviceAttributes.SerialNumber = xyzData["imageinfo"]["ScannerSerial"];

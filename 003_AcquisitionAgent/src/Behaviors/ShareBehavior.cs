@@ -258,13 +258,13 @@ namespace Acquisition_Agent.Behaviors
                     else
                     {
                         anatomageSettingsKey = parentKey.OpenSubKey(
-                            @"SOFTWARE\Wow6432Node\Anatomage\Invivo");
+                            @"SOFTWARE\Anatomage\Invivo");
 
                         // Anatomage product renamed
                         if (anatomageSettingsKey == null)
                         {
                             anatomageSettingsKey = parentKey.OpenSubKey(
-                                @"SOFTWARE\Wow6432Node\Anatomage\InVivoDental");
+                                @"SOFTWARE\Anatomage\InVivoDental");
                         }
                     }
 
@@ -480,7 +480,7 @@ namespace Acquisition_Agent.Behaviors
             Process process = null;
             try
             {
-                process = Process.Start(realGuidePath, $"{inputFileName} {outputFilesFolder} -orderfiles");
+                process = Process.Start(realGuidePath, $"{QuoteArgument(inputFileName)} {QuoteArgument(outputFilesFolder)} -orderfiles");
                 if (process == null)
                 {
                     throw new Exception($"3DIEMME process could not be started.");
@@ -527,7 +527,17 @@ namespace Acquisition_Agent.Behaviors
                     Directory.Delete(downloadDirectory, true);
                 }
 
-                Directory.Move(shareImage.VolumeDirectory, downloadDirectory);
+                if (string.Equals(Path.GetPathRoot(Path.GetFullPath(shareImage.VolumeDirectory)),
+                                  Path.GetPathRoot(Path.GetFullPath(downloadDirectory)),
+                                  StringComparison.OrdinalIgnoreCase))
+                {
+                    Directory.Move(shareImage.VolumeDirectory, downloadDirectory);
+                }
+                else
+                {
+                    CopyDirectory(shareImage.VolumeDirectory, downloadDirectory);
+                    Directory.Delete(shareImage.VolumeDirectory, true);
+                }
             }
 
             try
@@ -541,6 +551,20 @@ namespace Acquisition_Agent.Behaviors
             }
 
             SendAgentMessage("ImageShared");
+        }
+
+        private static void CopyDirectory(string source, string destination)
+        {
+            Directory.CreateDirectory(destination);
+            foreach (var file in Directory.GetFiles(source))
+            {
+                File.Copy(file, Path.Combine(destination, Path.GetFileName(file)));
+            }
+
+            foreach (var directory in Directory.GetDirectories(source))
+            {
+                CopyDirectory(directory, Path.Combine(destination, Path.GetFileName(directory)));
+            }
         }
 
         private static string QuoteArgument(string argument)

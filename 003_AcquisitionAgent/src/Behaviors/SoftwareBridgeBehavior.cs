@@ -629,12 +629,12 @@ namespace Acquisition_Agent.Behaviors
                             {
                                 continue;
                             }
-                            preAcquireImageIds.Add(ID);
 
                             if (PmInfo[1] == 9 || PmInfo[1] == 12) // Ignore model/mesh before it is closed
                             {
                                 continue;
                             }
+                            preAcquireImageIds.Add(ID);
 
                             SendAgentMessage("Triggered");
 
@@ -963,7 +963,7 @@ namespace Acquisition_Agent.Behaviors
                     OppWebAPI.OPPWebAPIContracts.DTXPatient dtxPatient = new OppWebAPI.OPPWebAPIContracts.DTXPatient
                     {
                         id = openImage.PreferredPatientId,
-                        birthdate = openImage.DateOfBirth.HasValue ? openImage.DateOfBirth.Value.ToDateTimeFromEpochMilliseconds().ToString("yyyyMMdd") : string.Empty,
+                        birthdate = openImage.DateOfBirth.HasValue ? openImage.DateOfBirth.Value.ToDateTimeFromEpochMilliseconds().ToString("yyyy-MM-dd") : string.Empty,
                         firstName = openImage.FirstName,
                         lastName = openImage.LastName,
                         gender = openImage.Gender
@@ -1770,7 +1770,7 @@ namespace Acquisition_Agent.Behaviors
                         continue;
                     }
 
-                    if (directory.Contains(parameters.PreferredPatientId) == false)
+                    if (directory.Split(Path.DirectorySeparatorChar).Contains(parameters.PreferredPatientId) == false)
                     {
                         if (IsVolumeOwnedByPatient(dicomFiles[0], parameters.PreferredPatientId) == false)
                         {

@@ -1447,9 +1447,9 @@ namespace Acquisition_Agent.DirectShow
 
                 hr = pinEnum.Next(1, pins, pinCount);
 
-                // The count argument is a null pointer, so pinCount is always zero and this branch
-                // never runs.
-                if (hr == NoError && pinCount != IntPtr.Zero)
+                // The count argument is a null pointer, so a fetched pin is detected by checking
+                // the array slot instead of pinCount.
+                if (hr == NoError && pins[0] != null)
                 {
                     pins[0].ConnectedTo(out IPin connectToPin);
 
@@ -1561,7 +1561,7 @@ namespace Acquisition_Agent.DirectShow
 
         private void SafeRelease(object o)
         {
-            if (o != null)
+            if (o != null && Marshal.IsComObject(o))
             {
                 Marshal.ReleaseComObject(o);
             }

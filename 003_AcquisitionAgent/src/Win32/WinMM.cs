@@ -10,8 +10,8 @@ namespace Acquisition_Agent.Win32
 
         public const int JOY_BUTTON1 = 1;
         public const int JOY_BUTTON2 = 2;
-        public const int JOY_BUTTON3 = 3;
-        public const int JOY_BUTTON4 = 4;
+        public const int JOY_BUTTON3 = 4;
+        public const int JOY_BUTTON4 = 8;
 
         /// <summary>
         /// Field order and 32-bit sizes must match the native structure that joyGetPos fills.

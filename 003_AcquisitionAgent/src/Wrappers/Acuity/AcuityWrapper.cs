@@ -238,8 +238,8 @@ namespace Acquisition_Agent.Wrappers.Acuity
         }
 
         /// <summary>
-        /// Runs when the native library raises an event. Exceptions thrown here are raised in the
-        /// callback context, not in the caller of Arm. Events with no case, such as link up or down
+        /// Runs when the native library raises an event. Errors are logged rather than thrown, as
+        /// this runs in the callback context, not in the caller of Arm. Events with no case, such as link up or down
         /// and busy, are ignored.
         /// </summary>
         private void RegisterEventCallback(AcuityEventType eventId, IntPtr callbackData)
@@ -256,13 +256,17 @@ namespace Acquisition_Agent.Wrappers.Acuity
                     IsTriggered = true;
                     break;
                 case AcuityEventType.EVENT_WAIT_EXPOSURE_TIMEOUT:
-                    throw new Exception("Detected timed out while waiting for exposure.");
+                    IsArmed = false;
+                    Program.Logger.LogInfo("Detected timed out while waiting for exposure.");
+                    break;
                 case AcuityEventType.EVENT_WAIT_EXPOSURE_UNKNOWN_ERROR:
                 case AcuityEventType.EVENT_CORRECT_ERROR:
                 case AcuityEventType.EVENT_PROCDATA_ERROR:
                 case AcuityEventType.EVENT_ERROR_RECEIVING_IMAGE:
                 case AcuityEventType.EVENT_ERROR_RESIZE_IMAGE:
-                    throw new Exception($"Error during acquisition. Event ID: {eventId}");
+                    IsArmed = false;
+                    Program.Logger.LogInfo($"Error during acquisition. Event ID: {eventId}");
+                    break;
             }
         }
 

@@ -125,9 +125,8 @@ namespace Acquisition_Agent.Wrappers.DtxStudioBridge
             {
                 responseString = await Put(_messageEndPoint, DtxContracts.GetReserveRequest(device.id, device.deviceType));
                 reserveResponse = MessageBroker.Deserialize<DtxContracts.ReserveResponse>(responseString);
-                // Code 3 does not set _isReserved, so after a code 3 reply Release returns without
-                // calling the service.
-                if (reserveResponse.message.returnCode == 0)
+                // Codes 0 and 3 both mean the device is reserved, so both set _isReserved.
+                if (reserveResponse.message.returnCode == 0 || reserveResponse.message.returnCode == 3)
                 {
                     _isReserved = true;
                 }
@@ -311,11 +310,12 @@ namespace Acquisition_Agent.Wrappers.DtxStudioBridge
                             }
                             else if (response.message.operation == "acquireFinished.notification")
                             {
-                                // Images from the finish notification are passed on without the
-                                // 270-degree rotation that single image notifications get.
+                                // Images from the finish notification get the same 270-degree
+                                // rotation that single image notifications get.
                                 foreach (var image2d in response.message.images)
                                 {
                                     var image = await GetImage(image2d.URL);
+                                    image.Mutate(x => x.Rotate(RotateMode.Rotate270));
                                     onImageReceived(_device, image2d, image);
 
                                     if (isSingleAcquisition)

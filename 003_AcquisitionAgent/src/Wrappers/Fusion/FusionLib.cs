@@ -364,7 +364,7 @@ namespace Acquisition_Agent.Wrappers.Fusion
         /// <param name="simulation">A variable to retrieve the library simulation mode.</param>
         /// <returns>An operation error code. If non-zero pass it to CheckFusionReturn.</returns>
         [DllImport("FusionLib.dll", EntryPoint = "fuse_GetSimulation", CallingConvention = CallingConvention.StdCall)]
-        public static extern int fuse_GetSimulation([MarshalAs(UnmanagedType.Bool)] ref int simulation);
+        public static extern int fuse_GetSimulation([MarshalAs(UnmanagedType.I4)] ref int simulation);
 
         /// <summary>
         /// Sets the library debug mode.

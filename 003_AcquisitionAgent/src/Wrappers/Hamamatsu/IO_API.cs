@@ -149,7 +149,7 @@ namespace Acquisition_Agent.Wrappers.Hamamatsu
         /// Blocks for up to timeout; hAbortEvent is a Win32 event handle that can end the wait
         /// early, and pEventStatus receives the AbortEvents or ImageEvents flags.
         /// </summary>
-        [DllImport("IO_API.dll", CallingConvention = CallingConvention.StdCall)]
+        [DllImport("IO_API.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern UInt32 HPK_WaitEvent(IntPtr DeviceHandle, ref UInt32 pEventStatus, UInt32 timeout, IntPtr hAbortEvent);
 
         [DllImport("IO_API.dll")]

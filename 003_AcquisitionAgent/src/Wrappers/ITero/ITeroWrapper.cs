@@ -150,11 +150,11 @@ namespace Acquisition_Agent.Wrappers.ITero
         }
 
         /// <summary>
-        /// No RefreshAccessToken call is made here, so this request uses whatever access token is
-        /// in memory.
+        /// RefreshAccessToken is called first, so this request uses a current access token.
         /// </summary>
         public async Task UnPairAccount(CancellationToken cancellationToken)
         {
+            await RefreshAccessToken(cancellationToken).ConfigureAwait(false);
             using(var requestMessage = new HttpRequestMessage(HttpMethod.Delete, $"{AgentSettings.iTeroBaseUrl}/api/third-party/v1/unpair-account"))
             {
                 requestMessage.Headers.Authorization = new AuthenticationHeaderValue("Bearer", _accessToken);

@@ -148,10 +148,10 @@ namespace Acquisition_Agent.Wrappers.Planmeca
         public const int DIDAPI_GRAB_DONE = 9;
         public const int DIDAPI_BAD_PARAM_INDEX = 10;
         /// <summary>
-        /// This shares the value 100 with DIDAPI_XRAY_NONE and DIDAPI_PTAG_KV. Read the number only
+        /// This sits between DIDAPI_BAD_PARAM_INDEX and DIDAPI_BAD_PARAM_OPERATION. Read the number only
         /// in the context of a return code.
         /// </summary>
-        public const int DIDAPI_BAD_PARAM_VALUE = 100;
+        public const int DIDAPI_BAD_PARAM_VALUE = 11;
         public const int DIDAPI_BAD_PARAM_OPERATION = 12;
         public const int DIDAPI_ROI_OUT_OF_BOUNDS = 13;
         public const int DIDAPI_DEV_NOT_CALIBRATED = 14;
@@ -626,8 +626,13 @@ namespace Acquisition_Agent.Wrappers.Planmeca
                 {
                     case DIDAPI_OK:
                         // This reads a fixed 256 UTF-16 units from the buffer, which is 512 bytes,
-                        // rather than stopping at a terminator.
+                        // and then cuts the text at the first terminator.
                         var stringResult = Marshal.PtrToStringUni(buffer, BufferSize);
+                        var terminatorIndex = stringResult.IndexOf('\0');
+                        if (terminatorIndex >= 0)
+                        {
+                            stringResult = stringResult.Substring(0, terminatorIndex);
+                        }
                         return stringResult;
 
                     // DIDAPI_VALUE_NOT_USED is -32767, so it fits in the short return value and is

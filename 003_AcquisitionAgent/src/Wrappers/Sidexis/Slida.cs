@@ -156,8 +156,8 @@ namespace Acquisition_Agent.Wrappers.Sidexis
                 fileStream = file.Open(FileMode.Open, FileAccess.ReadWrite, FileShare.None);
                 var data = new byte[fileStream.Length];
                 fileStream.Read(data, 0, data.Length);
-                // Truncating right after the read means records are removed even if parsing them
-                // throws below.
+                // Truncating right after the read removes the records, so a record that fails to
+                // parse is skipped below and the rest are still returned.
                 fileStream.SetLength(0);
 
                 var index = 0;
@@ -167,6 +167,8 @@ namespace Acquisition_Agent.Wrappers.Sidexis
                     // record. A zero length would never advance the loop.
                     var length = BitConverter.ToUInt16(data, index);
 
+                    try
+                    {
                     var eventType = Encoding.ASCII.GetString(data, index + 2, 1);
 
                     if (eventType == "M") // Image transfer event
@@ -186,6 +188,11 @@ namespace Acquisition_Agent.Wrappers.Sidexis
                             Receiver = ReadAsciiString(data, ref fileIndex),
                             ImageNumber = ReadAsciiString(data, ref fileIndex)
                         });
+                    }
+                    }
+                    catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+                    {
+                        // Malformed record. Skip it by its length.
                     }
 
                     index += length;

@@ -364,8 +364,7 @@ namespace Acquisition_Agent.Wrappers.Vatech
         }
 
         /// <summary>
-        /// Reads from the current directory, whereas CheckFiles looks in the startup path. The two
-        /// differ if the working directory changes.
+        /// Reads from the startup path, the same folder CheckFiles looks in.
         /// </summary>
         private static int GetRcCutOff()
         {
@@ -375,7 +374,7 @@ namespace Acquisition_Agent.Wrappers.Vatech
             // Lets malformed lines in the vendor INI be skipped instead of failing the whole read.
             parser.Parser.Configuration.SkipInvalidLines = true;
 
-            var iniFilePath = Path.Combine(Directory.GetCurrentDirectory(), "EzSensor.ini");
+            var iniFilePath = Path.Combine(Application.StartupPath, "EzSensor.ini");
             var iniData = parser.ReadFile(iniFilePath, Encoding.Default);
             
             // Falls back to 140 when the section or key is absent, or when the value is not an

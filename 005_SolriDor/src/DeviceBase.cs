@@ -168,27 +168,19 @@ namespace SolriDor
             {
                 return targetResolution;
             }
-            // The incoming value is stored only when MaxResolution is neither 6 nor 12, and then
-            // 255 is ignored. With MaxResolution 6 a stored 0 or 12 becomes 6; with 12 a stored 0
-            // becomes 12; any other stored value is kept. Example: MaxResolution 6, stored 12, any
-            // value set gives 6.
+            // A value of 255 is ignored. With MaxResolution 6 a value of 0 or 12 is stored as 6;
+            // any other value is stored as given. Example: MaxResolution 6, value 12 gives 6.
             set
             {
-                if (this.MaxResolution == 6)
+                if (value == 255)
                 {
-                    if (targetResolution == 0 || targetResolution == 12)
-                    {
-                        targetResolution = 6;                        
-                    }                    
+                    return;
                 }
-                else if (this.MaxResolution == 12)
+                if (this.MaxResolution == 6 && (value == 0 || value == 12))
                 {
-                    if (targetResolution == 0)
-                    {
-                        targetResolution = 12;
-                    }
+                    targetResolution = 6;
                 }
-                else if (value != 255)
+                else
                 {
                     this.targetResolution = value;
                 }

@@ -230,8 +230,19 @@ namespace SolriDor
                                                         }
                                                     ]
                                                    );
+                        HwPreviewFilters.ScheduleUpdate(FilterName.OrientationCorrection, 
+                                                    _orientationFilters
+                                                    [
+                                                        new FlipImageFilterCollection.Parameters()
+                                                        {
+                                                            Horizontal = SENSOR_ARRAY[newValue].FlipHorz,
+                                                            Vertical = SENSOR_ARRAY[newValue].FlipVert
+                                                        }
+                                                    ]
+                                                   );
                     }
                     HwPreFilters.FinishUpdate();
+                    HwPreviewFilters.FinishUpdate();
                     // If the ID really changes, HandleCurrentSensorIDChange then reschedules the
                     // response correction slot.
                     CurrentSensorID = SensorUniqueID.UNKNOWN; // force re-calculation of device calibration on next call
@@ -273,14 +284,14 @@ namespace SolriDor
         /// <summary>
         /// Keeps the highest index whose expected byte count fits within imageSize. That count is
         /// height times the DWORD-aligned width times 4, plus headerLength. Index 0 doubles as "not
-        /// found", so entry 0 is never returned. With a one-entry table the loop never runs, and
+        /// found", so entry 0 is never returned. With a one-entry table only entry 0 is checked, and
         /// this always throws.
         /// </summary>
         virtual public ushort GuessSensorTypeFromImageSize(uint imageSize, uint headerLength)
         {
             ushort result = 0;
             ushort calculatedSensorType = 0;
-            for(; calculatedSensorType < SENSOR_ARRAY.Length - 1; calculatedSensorType++)
+            for(; calculatedSensorType < SENSOR_ARRAY.Length; calculatedSensorType++)
             {
                 uint calculatedSize;
                 var sensorDescription = SENSOR_ARRAY[calculatedSensorType];

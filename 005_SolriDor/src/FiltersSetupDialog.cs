@@ -23,6 +23,11 @@ namespace SolriDor
 
         bool CephOption = false;
 
+        /// <summary>
+        /// Preset set given to the device-less constructor; Default_Click uses it when pParent is null.
+        /// </summary>
+        ActionButtons PresetButtons;
+
         private System.ComponentModel.IContainer components = null;
         private Panel pbActions;
         private Label label1;
@@ -123,6 +128,7 @@ namespace SolriDor
         /// </summary>
         public FiltersSetupDialog( ActionButtons PrefilterButtons)
         {
+            this.PresetButtons = PrefilterButtons;
             if (PrefilterButtons == null)
             {
                 throw new Exception("FilterSetupDialog: must have the base class parent");                
@@ -180,6 +186,20 @@ namespace SolriDor
 
             // reset all states
             uint i = 0;
+            if (pParent == null)
+            {
+                foreach (ActionButton pab in PresetButtons)
+                {
+                    checkBox[i++].Checked = false;
+                }
+                if (PresetButtons.SetEnabled(cb.Text) == false)
+                {
+                    MelraviaTrace.TraceError("Default_Click: default action failed ");
+                    return;
+                }
+                cb.Checked = true;
+                return;
+            }
             // Walks the same collection the constructor used, so index i matches the box built for
             // each preset in order.
             if (this.CephOption)

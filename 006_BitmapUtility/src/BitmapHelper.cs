@@ -546,6 +546,9 @@ namespace BitmapUtility
 				return false;
 
 			ColorPalette palette = bitmap.Palette;
+			if (palette.Entries.Length < 256)
+				return false;
+
 			for (Int32 i = 0; i < 256; ++i)
 			{
 				if (palette.Entries[i] != Color.FromArgb(i, i, i))

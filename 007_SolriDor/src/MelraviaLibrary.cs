@@ -1380,6 +1380,8 @@ namespace SolriDor
         {
             TcpClient tcpClient = null;
             SoapFormatter formatter = new SoapFormatter();
+            formatter.FilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
+            formatter.Binder = new DeviceMessageBinder();
             DeviceMessage returnMessage = new DeviceMessage();
 
             while (this.listenerThreadActive)
@@ -1446,6 +1448,49 @@ namespace SolriDor
             }
 
             tcpClient = null;
+        }
+
+        /// <summary>
+        /// Restricts the types that may be created when reading device messages from the server.
+        /// </summary>
+        private sealed class DeviceMessageBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type != null && IsAllowed(type))
+                {
+                    return type;
+                }
+
+                throw new System.Runtime.Serialization.SerializationException("Unexpected type in device message: " + typeName);
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsAllowed(type.GetElementType());
+                }
+
+                if (type.IsGenericType && type.Assembly == typeof(object).Assembly && type.Namespace == "System.Collections.Generic")
+                {
+                    foreach (Type argument in type.GetGenericArguments())
+                    {
+                        if (!IsAllowed(argument))
+                        {
+                            return false;
+                        }
+                    }
+
+                    return true;
+                }
+
+                return type.Assembly == typeof(DeviceMessage).Assembly
+                    || (type.Namespace != null && type.Namespace.StartsWith("SolriDor", StringComparison.Ordinal))
+                    || type.IsPrimitive || type == typeof(string) || type == typeof(decimal)
+                    || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid);
+            }
         }
 
         /// <summary>

@@ -122,10 +122,10 @@ namespace SolriDor.Common.VantageView
             {
                 if (ip.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(ip))
                 {
-                    // Throws when the reference holds no dot, since IndexOf gives -1; it is
-                    // evaluated only once a non-loopback IPv4 address is found.
+                    // Throws when the reference holds fewer than two dots, since IndexOf gives -1;
+                    // it is evaluated only once a non-loopback IPv4 address is found.
                     string ipString = refaddress.Substring(0, refaddress.IndexOf("."));
-                    ipString += refaddress.Substring(refaddress.IndexOf("."), refaddress.IndexOf("."));
+                    ipString += refaddress.Substring(refaddress.IndexOf("."), refaddress.IndexOf(".", refaddress.IndexOf(".") + 1) - refaddress.IndexOf("."));
                     if (ip.ToString().Contains(ipString))
                         return ip;
                 }

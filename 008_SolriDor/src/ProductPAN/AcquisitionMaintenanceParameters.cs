@@ -69,6 +69,8 @@ namespace SolriDor.ProductPAN
             SelectedVoltage = 0;
             SelectedCurrent = 0;
             SelectedModulationLevel = 0;
+            SelectedScanType = 0;
+            SelectedCollimatorOptions = 0;
             CurrentProcedure = MaintenanceProcedure.None;
             SelectedRealTimeData = MaintenanceDataType.None;
         }

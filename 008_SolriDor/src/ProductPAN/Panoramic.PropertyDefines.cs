@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -565,8 +566,8 @@ namespace SolriDor.ProductPAN
                         VantageTrustProperties.StreetAddress = GetAttributeValue(propertiesElement,
                                                             "StreetAddress",
                                                             VantageTrustProperties.StreetAddress);
-                        // IsActive uses the bool overload. Its result depends only on the stored
-                        // text, and the passed current value has no effect.
+                        // IsActive uses the bool overload. A missing or unparsable value keeps
+                        // the passed current value.
                         VantageTrustProperties.IsActive = GetAttributeValue(propertiesElement,
                                                             "IsActive",
                                                             VantageTrustProperties.IsActive);
@@ -1287,8 +1288,8 @@ namespace SolriDor.ProductPAN
                             StmDevelopmentTestStateProperties.OperationDelayInterval,
                             StmDevelopmentTestStateProperties.OperationDelayIntervalLowest);
 
-                        // The bool overload ignores the current value, so these flags depend only
-                        // on the attribute text.
+                        // With the bool overload, a missing or unparsable flag keeps its current
+                        // value.
                         StmDevelopmentTestStateProperties.SensorTestRequired = GetAttributeValue(
                             propertiesElement, "SensorTestRequired", 
                             StmDevelopmentTestStateProperties.SensorTestRequired);
@@ -1388,8 +1389,8 @@ namespace SolriDor.ProductPAN
                         CollimatorCalibrationProperties.ZeroOffsetCeph3 = GetAttributeValue(propertiesElement,
                             "ZeroOffsetCeph3", CollimatorCalibrationProperties.ZeroOffsetCeph3);
 
-                        // EnableZeroOffset goes through the bool overload, so its result depends
-                        // only on the stored text.
+                        // EnableZeroOffset goes through the bool overload, so a missing or
+                        // unparsable value keeps the current one.
                         CollimatorCalibrationProperties.EnableZeroOffset = GetAttributeValue(propertiesElement,
                             "EnableZeroOffset", CollimatorCalibrationProperties.EnableZeroOffset);
 
@@ -1647,10 +1648,9 @@ namespace SolriDor.ProductPAN
 
             try
             {
-                // float.Parse follows the current thread culture, and so does the "F10" text
-                // written back below. The file therefore round-trips only between machines that
-                // use the same decimal separator.
-                value = float.Parse(element.GetAttribute(attributeName));
+                // float.Parse uses the invariant culture, and so does the "F10" text written
+                // back below. The file therefore reads the same whatever the machine culture.
+                value = float.Parse(element.GetAttribute(attributeName), CultureInfo.InvariantCulture);
             }
             catch
             {
@@ -1659,7 +1659,7 @@ namespace SolriDor.ProductPAN
                     // "F10" gives fixed notation with ten decimals. For example, -0.00407f is
                     // written as roughly -0.0040700000, with the tail digits coming from float
                     // precision.
-                    element.SetAttribute(attributeName, defaultValue.ToString("F10"));
+                    element.SetAttribute(attributeName, defaultValue.ToString("F10", CultureInfo.InvariantCulture));
                 }
                 catch
                 {
@@ -1736,10 +1736,9 @@ namespace SolriDor.ProductPAN
         {
             try
             {
-                // decimal.Parse follows the current thread culture. A value written with a comma
-                // decimal separator reads correctly only under a culture that uses a comma, and
-                // falls back to the default otherwise.
-                decimal value = decimal.Parse(element.GetAttribute(attributeName));
+                // decimal.Parse uses the invariant culture, so a period is the decimal separator
+                // whatever the machine culture.
+                decimal value = decimal.Parse(element.GetAttribute(attributeName), CultureInfo.InvariantCulture);
 
                 if (value >= valueLowest)
                 {
@@ -1752,9 +1751,9 @@ namespace SolriDor.ProductPAN
 
             try
             {
-                // decimal.ToString also uses the current culture, so the value written back uses
-                // the same separator that Parse expects on this machine.
-                element.SetAttribute(attributeName, defaultValue.ToString());
+                // decimal.ToString also uses the invariant culture, so the value written back uses
+                // the same separator that Parse expects.
+                element.SetAttribute(attributeName, defaultValue.ToString(CultureInfo.InvariantCulture));
             }
             catch
             {
@@ -1783,12 +1782,23 @@ namespace SolriDor.ProductPAN
                 string tempValue = element.GetAttribute(attributeName);
                 if (tempValue != "")
                     return bool.Parse(tempValue);
-                return false;
             }
             catch
             {
-                return false;
             }
+
+            try
+            {
+                element.SetAttribute(attributeName, defaultValue.ToString());
+            }
+            catch
+            {
+            }
+
+            //mark defaults
+            IsDefaultConfiguration = true;
+
+            return defaultValue;
         }
 
         /// <summary>
@@ -2689,7 +2699,7 @@ namespace SolriDor.ProductPAN
             public static int BottomBladeCeph { get; set; }
 
             /// <summary>
-            /// Read through the bool overload, so it depends only on the stored text. It is not
+            /// Read through the bool overload, so a missing value keeps the current one. It is not
             /// saved by WriteConfiguration.
             /// </summary>
             public static bool EnableZeroOffset { get; set; }

@@ -1289,9 +1289,10 @@ namespace SolriDor.ProductPAN
                             VantageTouchConfig.General.IsCephSegmentsLocked = Convert.ToBoolean(xmlReader.GetAttribute("IsCephSegmentsLocked"));
                             VantageTouchConfig.General.SpineCompensation = Convert.ToBoolean(xmlReader.GetAttribute("SpineCompensation"));
                             VantageTouchConfig.General.DisplayDosage = Convert.ToBoolean(xmlReader.GetAttribute("DisplayDosage"));
-                            // Convert.ToString on a null string returns null, so a missing
-                            // Language attribute leaves Language null, not "en-US".
-                            VantageTouchConfig.General.Language = Convert.ToString(xmlReader.GetAttribute("Language"));
+                            // Language is taken only when present, so a missing Language
+                            // attribute keeps the current value.
+                            if (xmlReader.GetAttribute("Language") != null)
+                                VantageTouchConfig.General.Language = Convert.ToString(xmlReader.GetAttribute("Language"));
 
                             // Checked for both null and empty, so files written before this
                             // attribute existed keep the default of true. Passing those values to

@@ -508,9 +508,9 @@ namespace SolriDor.Panoramic.ControlModuleManager
                                         sendDeviceMaintenanceParameters.CurrentSwitchStatus = SwitchStatus.Parse(messageValue);
                                     if (GetSpecificValue(message, "RMotorStatus=", out messageValue))
                                         sendDeviceMaintenanceParameters.RMotorStatus = MotorStatus.Parse(messageValue);
-                                    if (GetSpecificValue(message, "XMotorStatus=", out messageValue))
+                                    if (GetSpecificValue(message, "^XMotorStatus=", out messageValue))
                                         sendDeviceMaintenanceParameters.XMotorStatus = MotorStatus.Parse(messageValue);
-                                    if (GetSpecificValue(message, "YMotorStatus=", out messageValue))
+                                    if (GetSpecificValue(message, "^YMotorStatus=", out messageValue))
                                         sendDeviceMaintenanceParameters.YMotorStatus = MotorStatus.Parse(messageValue);
                                     if (GetSpecificValue(message, "SXMotorStatus=", out messageValue))
                                         sendDeviceMaintenanceParameters.SXMotorStatus = MotorStatus.Parse(messageValue);

@@ -280,9 +280,9 @@ namespace SolriDor.Panoramic.ControlModuleManager
             while (!this.IsTerminating && ReceivedBytes < CommCMNetworkManager.LengthBufferLength)
             {
               int read = this.CurrentIOStream.Read(this.LengthBuffer, ReceivedBytes, CommCMNetworkManager.LengthBufferLength - ReceivedBytes);
-              // Zero bytes means the peer closed; the partial frame is discarded by the check that
-              // follows.
-              if (read == 0) break; //disconnected.
+              // Zero bytes means the peer closed; the connection is treated as failed and the
+              // partial frame is discarded.
+              if (read == 0) throw new InvalidOperationException("Connection closed by peer"); //disconnected.
               ReceivedBytes += read;
             }
             if (ReceivedBytes != CommCMNetworkManager.LengthBufferLength) continue;

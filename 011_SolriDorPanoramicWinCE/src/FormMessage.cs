@@ -55,7 +55,7 @@ namespace SolriDor.Panoramic.WinCE
             MessageResult = DialogResult.None;
             // Computed once from the designer layout. Moving panbuttonMessageCenter shifts where
             // every message is centred.
-            labelCenterY = panbuttonMessageCenter.Top + panbuttonMessageCenter.Width / 2;
+            labelCenterY = panbuttonMessageCenter.Top + panbuttonMessageCenter.Height / 2;
 
             // Load images
             Assembly myAssembly = Assembly.GetExecutingAssembly();

@@ -19,9 +19,9 @@ namespace SolriDor.Panoramic.WinCE
             InitializeComponent();
             try
             {
-                jawNarrow.Image = ImageNarrowJaw;
-                jawNormal.Image = ImageNormalJaw;
-                jawWide.Image = ImageWideJaw;
+                jawNarrow.Image = ImageNarrowJaw ?? jawNarrow.Image;
+                jawNormal.Image = ImageNormalJaw ?? jawNormal.Image;
+                jawWide.Image = ImageWideJaw ?? jawWide.Image;
             }
 			catch (Exception )
 			{

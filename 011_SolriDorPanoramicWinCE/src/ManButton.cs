@@ -200,6 +200,8 @@ namespace SolriDor.Panoramic.WinCE
 				
             //draw offscreen image to client area
             gr.DrawImage(m_bmpOffscreen, 0, 0);
+            grOffscr.Dispose();
+            imageAttrib.Dispose();
         }
 
         /// <summary>

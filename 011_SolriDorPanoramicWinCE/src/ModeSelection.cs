@@ -720,6 +720,7 @@ namespace SolriDor.Panoramic.WinCE{
 				}
 
 				// Refresh offScreenImage;
+				if(gxBuffer != null) gxBuffer.Dispose();
 				gxBuffer = Graphics.FromImage(DoubleBufferImage);
 				gxBuffer.Clear(System.Drawing.Color.Black);
 				brush = new SolidBrush(this.ForeColor);	

@@ -62,6 +62,11 @@ namespace SolriDor.Panoramic.WinCE
         {
             if (disposing)
             {
+                if (flashTimer != null)
+                {
+                    flashTimer.Dispose();
+                    flashTimer = null;
+                }
                 if (components != null)
                 {
                     components.Dispose();
@@ -415,12 +420,12 @@ namespace SolriDor.Panoramic.WinCE
             {
                 this.ToggleActivated = !this.ToggleActivated;
                 // Draws on a new Graphics outside the paint cycle so the press shows immediately.
-                DrawButton(this.ToggleActivated, new PaintEventArgs(this.CreateGraphics(), this.ClientRectangle));
+                using (Graphics g = this.CreateGraphics()) DrawButton(this.ToggleActivated, new PaintEventArgs(g, this.ClientRectangle));
             }
             #endregion
             else
             {
-                DrawButton(true, new PaintEventArgs(this.CreateGraphics(), this.ClientRectangle));
+                using (Graphics g = this.CreateGraphics()) DrawButton(true, new PaintEventArgs(g, this.ClientRectangle));
             }
             if (enableSound == true)
             {
@@ -436,7 +441,7 @@ namespace SolriDor.Panoramic.WinCE
 
         protected override void OnResize(EventArgs e)
         {
-            DoubleBufferImage = new Bitmap(ClientSize.Width, ClientSize.Height);
+            DoubleBufferImage = null;
             base.OnResize(e);
         }
 
@@ -471,7 +476,7 @@ namespace SolriDor.Panoramic.WinCE
                 if (ClientRectangle.Contains(p) !=
                     ClientRectangle.Contains(lastCursorCoordinates))
                 {
-                    DrawButton(ClientRectangle.Contains(p), new PaintEventArgs(this.CreateGraphics(), this.ClientRectangle));
+                    using (Graphics g = this.CreateGraphics()) DrawButton(ClientRectangle.Contains(p), new PaintEventArgs(g, this.ClientRectangle));
                 }
                 lastCursorCoordinates = p;
             }
@@ -490,7 +495,7 @@ namespace SolriDor.Panoramic.WinCE
             // Toggle buttons are drawn in OnClick instead, so the press does not flash before the
             // state changes.
             if (!ToggleButton)
-                DrawButton(true, new PaintEventArgs(this.CreateGraphics(), this.ClientRectangle));
+                using (Graphics g = this.CreateGraphics()) DrawButton(true, new PaintEventArgs(g, this.ClientRectangle));
             base.OnMouseDown(e);
         }
 
@@ -511,7 +516,7 @@ namespace SolriDor.Panoramic.WinCE
                 // Toggle buttons never forward MouseUp to the base class.
                 if (!ToggleButton)
                 {
-                    DrawButton(false, new PaintEventArgs(this.CreateGraphics(), this.ClientRectangle));
+                    using (Graphics g = this.CreateGraphics()) DrawButton(false, new PaintEventArgs(g, this.ClientRectangle));
                     base.OnMouseUp(e);
                 }
             }
@@ -557,9 +562,12 @@ namespace SolriDor.Panoramic.WinCE
             {
                 if (bGotKeyDown)
                 {
-                    DrawButton(false);
-                    // The click is raised on key-up, after the released image has been drawn.
+                    // The click is raised on key-up, before the released image is drawn; a
+                    // toggle button keeps the image OnClick drew, and a click that closed the
+                    // page leaves nothing to draw.
                     OnClick(EventArgs.Empty);
+                    if (!ToggleButton && !IsDisposed)
+                        DrawButton(false);
                     bGotKeyDown = false;
                 }
             }
@@ -636,6 +644,7 @@ namespace SolriDor.Panoramic.WinCE
                         bmap.Width, bmap.Height, GraphicsUnit.Pixel, imageAttributes);
                 }
             }
+            imageAttributes.Dispose();
             StringFormat format = new StringFormat();
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center;
@@ -714,6 +723,7 @@ namespace SolriDor.Panoramic.WinCE
                      
                     g.DrawString(Text, Font, gb, new Rectangle(ClientRectangle.X, ClientRectangle.Y, ClientRectangle.Width, ClientRectangle.Height), format);
                 }
+            g.Dispose();
         }
 
         /// <summary>
@@ -756,6 +766,7 @@ namespace SolriDor.Panoramic.WinCE
                 pe.Graphics.DrawImage(bmap, rectImageDest, ClientRectangle.X, ClientRectangle.Y,
                     bmap.Width, bmap.Height, GraphicsUnit.Pixel, imageAttributes);
             }
+            imageAttributes.Dispose();
 
             StringFormat format = new StringFormat();
             format.Alignment = StringAlignment.Center;
@@ -876,9 +887,6 @@ namespace SolriDor.Panoramic.WinCE
             // of 12 and a third of the height.
             if (ShowKnob)
             {
-                Graphics gKnob;
-                if (bmap != null)
-                    gKnob = Graphics.FromImage(bmap);
                 const int knobWidth = 12;
                 
                
@@ -931,6 +939,7 @@ namespace SolriDor.Panoramic.WinCE
         public void FlashStart()
         {
             wasSelected = Selected;
+            if (flashTimer != null) { flashTimer.Enabled = false; flashTimer.Dispose(); }
             flashTimer = new Timer();
             flashTimer.Interval = 500;
             flashTimer.Tick += new EventHandler(flashTimer_Tick);

@@ -32,6 +32,10 @@ namespace SolriDor.Panoramic.WinCE
                 {
                     components.Dispose();
                 }
+                if (pbImage != null) pbImage.Image = null;
+                if (imgRedBorder != null) imgRedBorder.Dispose();
+                if (imgAmberBorder != null) imgAmberBorder.Dispose();
+                if (imgWhiteBorder != null) imgWhiteBorder.Dispose();
             }
             base.Dispose(disposing);
         } // Dispose(bool disposing)

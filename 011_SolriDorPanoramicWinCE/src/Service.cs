@@ -84,8 +84,9 @@ namespace SolriDor.Panoramic.WinCE
         public static void FireServiceMessage(object sender, ServiceMessageArgs args)
         {
             // Added with V1.2 because of the occasional null serviceMessage delegate
-            if (serviceMessage != null)
-                serviceMessage(sender, args);
+            ServiceMessageHandler handler = serviceMessage;
+            if (handler != null)
+                handler(sender, args);
         }
 
         /// <summary>

@@ -325,7 +325,14 @@ namespace SolriDor.Panoramic.WinCE
             sFormat.FormatFlags = StringFormatFlags.NoWrap;
             Rectangle textDestRect = ClientRectangle;
             textDestRect.Inflate((BorderWidth * -1), (BorderWidth * -1));
-            graphics.DrawString(Text, Font, new SolidBrush(ForeColor), ClientRectangle, sFormat);
+            using (SolidBrush textBrush = new SolidBrush(ForeColor))
+            {
+                graphics.DrawString(Text, Font, textBrush, ClientRectangle, sFormat);
+            }
+
+            sFormat.Dispose();
+            imageAttr.Dispose();
+            graphics.Dispose();
         }
 
         private void flashTimer_Tick(object sender, EventArgs e)
@@ -382,6 +389,13 @@ namespace SolriDor.Panoramic.WinCE
             if (disposing && components != null) 
             {
                 components.Dispose();
+            }
+
+            if (disposing)
+            {
+                flashTimer.Enabled = false;
+                flashTimer.Dispose();
+                DoubleBufferImage = null;
             }
 
             base.Dispose(disposing);

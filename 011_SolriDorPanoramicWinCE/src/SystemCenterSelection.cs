@@ -335,6 +335,10 @@ namespace SolriDor.Panoramic.WinCE
 
             // The whole frame is built in the off-screen bitmap, cleared to black first so areas
             // not covered by an image show black.
+            if (gxBuffer != null)
+            {
+                gxBuffer.Dispose();
+            }
             gxBuffer = Graphics.FromImage(this.DoubleBufferImage);
             gxBuffer.Clear(Color.Black);
 

@@ -82,6 +82,8 @@ namespace SolriDor.Panoramic.WinCE
                       // The task panel is shown only once the controller confirms the main
                       // procedure; any other value, including 0, hides it.
                       case MaintenanceProcedure.PatientEntry:
+                    pbSuccess.Visible = false;
+                    pbFailure.Visible = false;
                     pnlTasks.Visible = true;
                     break;
                 default:

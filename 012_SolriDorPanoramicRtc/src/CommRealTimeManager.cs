@@ -642,11 +642,14 @@ namespace SolriDor.Panoramic.Rtc
             CommRealTimeTraceSource.TraceEvent(TraceEventType.Verbose, (int)IdCommRealTimeVerbose.OnSignalFromSTM, "OnSignalFromStm is out");
             
             // The check runs before the add, so at most six references are kept.
+            lock (SignalOutData)
+            {
             if (this.STMMessages.Count > 5)
             {
                 this.STMMessages.RemoveAt(0);
             }             
             STMMessages.Add(SignalOutData);
+            } //lock (SignalOutData)
             SignalOutReceived.Set();
         }
 

@@ -25,12 +25,15 @@ namespace SolriDor.Panoramic.SensorController
         }
 
         // timer used to manage command
-        private static System.Threading.Timer commandTimer;
+        private System.Threading.Timer commandTimer;
+
+        // command reported by the next timeout callback
+        private string timerCommand = null;
         
         /// <summary>
         /// The timer is created disarmed (due time and period of -1), so the callback never runs
         /// until StartTimer or Change arms it. Its state is null, so a callback from this timer
-        /// receives null as e. The field is static, so every instance shares it.
+        /// receives null as e. Each instance owns its own timer.
         /// </summary>
         public SC_CommandManager(SC_Controller device) 
         {
@@ -134,10 +137,9 @@ namespace SolriDor.Panoramic.SensorController
                     CommandResult result = CommandResult.FAILED;
                     string messageID = "";
                     string cmd = "";
-                    // e is the timer state: null for the timer built in the constructor, otherwise
-                    // the command name passed when the timer was rebuilt below. A state that is
-                    // not a string makes this cast throw.
-                    string commandPara = (string)e;
+                    // commandPara is null until the timer is first rescheduled below, and
+                    // afterwards the command name recorded at that reschedule.
+                    string commandPara = timerCommand;
                     DateTime newestdt = DateTime.Now;
                     DateTime curdt = DateTime.Now; 
                     bool anyTimeoutCmd = false;
@@ -190,11 +192,9 @@ namespace SolriDor.Panoramic.SensorController
                             // entry, so it is positive. Example: expiration 10:00:05.0 and now
                             // 10:00:03.5 give 1.5 s.
                             TimeSpan newTimer = newestdt.Subtract(curdt);  
-                            commandTimer.Dispose();
-                            // The timer is rebuilt rather than changed so the next callback
-                            // receives cmd as e. A period of TimeSpan.Zero makes it fire only
-                            // once.
-                            commandTimer = new System.Threading.Timer(new System.Threading.TimerCallback(this.OnCommandTimeout), cmd, -1, -1);
+                            // The command is recorded so the next callback reports it. A
+                            // period of TimeSpan.Zero makes the timer fire only once.
+                            timerCommand = cmd;
                             commandTimer.Change(newTimer, TimeSpan.Zero);
                         }
                         catch (Exception except)

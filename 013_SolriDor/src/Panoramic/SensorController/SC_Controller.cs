@@ -1226,7 +1226,7 @@ namespace SolriDor.Panoramic.SensorController
             {
                 if (disposing)
                 {
-                    lock (SCSession)
+                    lock (this.stateLock)
                     {
                         try
                         {

@@ -86,14 +86,15 @@ namespace SolriDor.Panoramic.SensorController {
             // one column on the side facing the middle segment.
             var remvYOffset = (ushort)1;
             // Indexes three image segments, so the chosen entry must have at least three; entries
-            // with null segments throw a NullReferenceException here, outside any catch.
-            Rectangle16[] rpoints = new Rectangle16[]{ 
+            // with null segments throw a NullReferenceException here, which is caught below.
+            Rectangle16[] rpoints = null;
+            try {
+            rpoints = new Rectangle16[]{ 
                 sensor.ImageSegments[  0].GetInside((ushort)0, remvYOffset, (ushort)1, (ushort)((sensor.ImageSegments[0].Y2 - sensor.ImageSegments[0].Y1 + 1) * 3 / 5), false), 
                 sensor.ImageSegments[  1].GetInside((ushort)0, remvYOffset, (ushort)0, (ushort)((sensor.ImageSegments[1].Y2 - sensor.ImageSegments[1].Y1 + 1) * 3 / 5), false), 
                 sensor.ImageSegments[  2].GetInside((ushort)1, remvYOffset, (ushort)0, (ushort)((sensor.ImageSegments[2].Y2 - sensor.ImageSegments[2].Y1 + 1) * 3 / 5), false),
             };
 
-            try {
                 // First attempt opens existing storage without initializing the images info
                 // storage.
                 if((css = new CalibrationStorageInSeparateFiles(SensorConfigPath,   // initialize storate - the false means we dont need initialize images info storage

@@ -169,7 +169,16 @@ namespace SolriDor.Panoramic.SensorController
 		#region Private Method
 		public CommandResult Connect()
 		{
-			tcpClient.Connect( IPRemote, IPRemotePort );
+			tcpClient = new TcpClient();
+			try
+			{
+				tcpClient.Connect( IPRemote, IPRemotePort );
+			}
+			catch ( SocketException )
+			{
+				tcpClient.Close();
+				return CommandResult.FAILED;
+			}
 			if ( tcpClient.Connected )
 			{
                 if (tcpClient.Connected)
@@ -441,6 +450,9 @@ namespace SolriDor.Panoramic.SensorController
 								Thread.Sleep( 20 );
 							}
 
+							if ( error == 0 )
+								break;
+
 							tt++;
 
 							if ( tt == maxtransfuntit || bytestoread == 0 )
@@ -478,6 +490,10 @@ namespace SolriDor.Panoramic.SensorController
 				{
 					ProductPANDevice.PanDeviceTraceSource.TraceEvent(TraceEventType.Information, (int)MelraviaEventId.SessionInternalError, "RecvWorkerHander: receiving socket got FATAL error: {0}", e.Message);
 					return;
+				}
+				finally
+				{
+					sk.Close();
 				}
 
                 if (response.Completed)
@@ -592,7 +608,7 @@ namespace SolriDor.Panoramic.SensorController
 		{
 			try
 			{
-                TCPListener = new TcpListener(new IPEndPoint(IPAddress.Parse(IPLocal), 0));
+                TCPListener = new TcpListener(new IPEndPoint(IPAddress.Parse(IPLocal), ( ipLocalPort == 1234 ) ? 0 : ipLocalPort));
 
 				TCPListener.Start();
 
@@ -923,7 +939,7 @@ namespace SolriDor.Panoramic.SensorController
 		public void SendMessageToDevice( string paramName, ref string msgId )
 		{
 			CreateDeviceMessage reqMsg = new CreateDeviceMessage(IPLocal, IPLocalPort, paramName);
-			msgId = CaptureSessionID;
+			msgId = reqMsg.MessageId;
 			if ( SendToSC( reqMsg ) == CommandResult.FAILED )
 			{
 				SendErrorToPDL(msgId, SCCommand.GETPARAM);

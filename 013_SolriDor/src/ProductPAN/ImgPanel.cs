@@ -3937,14 +3937,14 @@ namespace SolriDor.ProductPAN
         }
 
         /// <summary>
-        /// The width is accepted only from 30 to 62. Text that is not a number throws from
-        /// Convert.ToInt32 inside the click.
+        /// The width is accepted only from 30 to 62. Text that is not a number is ignored.
         /// </summary>
         private void pbSetCollimator_Click(object sender, EventArgs e)
         {
-            if ((this.pandevice != null) && ((Convert.ToInt32(this.tbCalWidth.Text) > 29) && (Convert.ToInt32(this.tbCalWidth.Text) < 0x3f)))
+            int width;
+            if ((this.pandevice != null) && int.TryParse(this.tbCalWidth.Text, out width) && ((width > 29) && (width < 0x3f)))
             {
-                this.pandevice.CollimatorWidth = Convert.ToInt32(this.tbCalWidth.Text);
+                this.pandevice.CollimatorWidth = width;
             }
         }
 

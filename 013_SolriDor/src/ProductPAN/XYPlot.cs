@@ -154,8 +154,8 @@ namespace SolriDor.ProductPAN
 					// ticks. Xmin and Xmax must be set before this, because the factor is taken
 					// from them at this moment.
 					tickoffsetX =((ClientRectangle.Right - ClientRectangle.Left) - boarderX)/numTicksX;
-					// Truncated to int: a span of 10 over 4 ticks gives 2, not 2.5, so the tick
-					// labels drift away from the real scale.
+					// Truncated to int: a span of 10 over 4 ticks gives 2, not 2.5. The X tick
+					// labels use the unrounded step instead.
 					tickfactorX = (int)((Xmax - Xmin)/numTicksX);
 				}
 				
@@ -448,10 +448,10 @@ namespace SolriDor.ProductPAN
 				DrawYScale(g);
 			}
 
-			// DrawLines needs at least two points; a single point would throw here.
+			// DrawLines needs at least two points, so a single point is not drawn.
 			if (PlotPoints != null)
 			{
-				if (PlotPoints.Length > 0)
+				if (PlotPoints.Length > 1)
 				{
        				g.DrawLines(Plotdata, PlotPoints);
 				}
@@ -494,6 +494,7 @@ namespace SolriDor.ProductPAN
 		private void DrawXScale(Graphics g)
 		{
 			double modelvalue = Xmin;
+			double stepX = (Xmax - Xmin)/NumTicsX;
 			Pen line = new Pen(GraphColor,1);
 			Font axisfont = new Font("Arial", 6);
 			SolidBrush brush = new SolidBrush(AxisColor);
@@ -503,13 +504,13 @@ namespace SolriDor.ProductPAN
 			{
   		
 				// Tick positions come from the pixel spacing, while the labels come from the
-				// truncated tickfactorX, so the two can disagree.
+				// unrounded span per tick.
 				float offset = (i*tickoffsetX)+boarderX;
 				g.DrawLine(line, offset,(ClientRectangle.Bottom - boarderY-4),offset,(ClientRectangle.Bottom - boarderY+5));
-				modelvalue = modelvalue +tickfactorX;
+				modelvalue = modelvalue +stepX;
 				
 				//draw the value below the tic mark.
-				g.DrawString((modelvalue-tickfactorX).ToString("F01"), axisfont, brush, new PointF(offset, (ClientRectangle.Bottom - (boarderY/2))), new StringFormat());
+				g.DrawString((modelvalue-stepX).ToString("F01"), axisfont, brush, new PointF(offset, (ClientRectangle.Bottom - (boarderY/2))), new StringFormat());
 			}
 			line.Dispose();
 			axisfont.Dispose();

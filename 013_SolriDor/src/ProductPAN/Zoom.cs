@@ -106,6 +106,7 @@ namespace SolriDor.ProductPAN
 
 		public void UpdateImage(PFImage image)
 		{
+			currentimage = image;
 			ImgBitmap = image.ToBitmap(System.Drawing.Imaging.PixelFormat.Format32bppRgb, 0);
 			DisplayImage(0, true);
 		}
@@ -160,9 +161,13 @@ namespace SolriDor.ProductPAN
 			{
 				mousebuffery = 0;
 			}
-			// The source rectangle starts at the pointer's offset inside the view, clamped to
-			// between 0 and the view size.
-			Rectangle rect = new Rectangle(mousebufferx, mousebuffery, (int)(ImgBitmap.Width * aspectratioX), (int)(ImgBitmap.Height * aspectratioY));
+			// The pointer's offset inside the view, clamped to between 0 and the view size, is
+			// mapped proportionally onto the bitmap so the source rectangle stays inside it.
+			int srcw = (int)(ImgBitmap.Width * aspectratioX);
+			int srch = (int)(ImgBitmap.Height * aspectratioY);
+			int srcx = (int)((long)mousebufferx * (ImgBitmap.Width - srcw) / Math.Max(ImageViewSize.Width, 1));
+			int srcy = (int)((long)mousebuffery * (ImgBitmap.Height - srch) / Math.Max(ImageViewSize.Height, 1));
+			Rectangle rect = new Rectangle(srcx, srcy, srcw, srch);
 
 			g.DrawImage(ImgBitmap, destrect, rect, GraphicsUnit.Pixel);
 			ResizeUpdate = false;

@@ -260,9 +260,10 @@ namespace SolriDor.Panoramic.Stm
 
                 case StmRealTimeState.CoolDown:
 
-                    // CoolDown must repeat a previous CoolDown. Entering it from any other state
-                    // is treated as not ready.
-                    if (StateManager.LastSystemState.RealTimeState != StmRealTimeState.CoolDown)
+                    // CoolDown is accepted after CoolDown or Exposure. Entering it from any other
+                    // state is treated as not ready.
+                    if (StateManager.LastSystemState.RealTimeState != StmRealTimeState.CoolDown
+                        && StateManager.LastSystemState.RealTimeState != StmRealTimeState.Exposure)
                     {
                         StmStateManager.StmTraceSource.TraceEvent(System.Diagnostics.TraceEventType.Error, 2406, "StmRealTimeState is {0}", args.CurrentState);
                         if (UpdateVerifySystem(StmSignal.RealTime, (int)args.CurrentState, 0, false))
@@ -367,8 +368,9 @@ namespace SolriDor.Panoramic.Stm
                     return;
 
                 case StmRealTimeState.Communicating:
-                    // Communicating is tolerated only directly after Ready, not when it repeats.
-                    if (StateManager.LastSystemState.RealTimeState == StmRealTimeState.Ready)
+                    // Communicating is tolerated when it repeats or follows Ready.
+                    if (StateManager.LastSystemState.RealTimeState == StmRealTimeState.Communicating
+                        || StateManager.LastSystemState.RealTimeState == StmRealTimeState.Ready)
                     {
                         break;
                     }

@@ -136,6 +136,7 @@ namespace SolriDor.Panoramic.Stm
             RealTimeExposureSignaled = false;
             RealTimeScanningSignaled = false;
             TMJInterruptRequired = false;
+            CurrentDeviceParameters.Reset();
 
             realTimeIncorrectStatesCounter = 0;
             sensorIncorrectStatesCounter = 0;

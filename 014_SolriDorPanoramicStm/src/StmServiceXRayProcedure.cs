@@ -167,8 +167,11 @@ namespace SolriDor.Panoramic.Stm
                                     cmArgsRTC.CurrentMaintenanceParameters = args.CurrentMaintenanceParameters;
                                     this.ProcedureManager.OnProcedureSignal(this, StmSignal.ControlModule, null, null, cmArgsRTC);
                                     break;
+
+                                default:
+                                    this.CurrentStage = StmProcedureProgress.SubStarted;
+                                    break;
                             }
-                            this.CurrentStage = StmProcedureProgress.SubStarted;
                             break;
                     }
                     break;
@@ -419,8 +422,7 @@ namespace SolriDor.Panoramic.Stm
 
         protected override void OnProcedureTimer(object args)
         {
-            if (CurrentStage == StmProcedureProgress.SubStarted1 && CurrentRTState == StmRealTimeState.ArmedState &&
-                CurrentStage == StmProcedureProgress.Started)
+            if (CurrentStage == StmProcedureProgress.RealTimePending)
             {
                 StmStateManager.StmTraceSource.TraceEvent(TraceEventType.Warning, 29, "OnProcedureTimer expired");
                 CurrentStage = StmProcedureProgress.SubStarted;

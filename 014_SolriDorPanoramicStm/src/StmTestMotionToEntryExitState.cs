@@ -205,10 +205,12 @@ namespace SolriDor.Panoramic.Stm
 
                 case StmRealTimeState.TestMoveToPositionStarted:
 
-                    // A repeated Started report is only recorded; a first Started arriving here is
-                    // out of order and is verified as ServiceModeCompleting so the safe-state path
-                    // is accepted.
-                    if (StateManager.LastSystemState.RealTimeState == StmRealTimeState.TestMoveToPositionStarted)
+                    // A Started report straight after MotionInit, the state test setup hands over
+                    // in, or repeating is only recorded; a Started after any other state is out of
+                    // order and is verified as ServiceModeCompleting so the safe-state path is
+                    // accepted.
+                    if (StateManager.LastSystemState.RealTimeState == StmRealTimeState.TestMoveToPositionStarted
+                        || StateManager.LastSystemState.RealTimeState == StmRealTimeState.MotionInit)
                     {
                         this.UpdateVerifySystem(StmSignal.RealTime, (int)args.CurrentState, 0, false);
                     }

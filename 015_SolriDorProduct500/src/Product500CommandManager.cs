@@ -27,10 +27,10 @@ namespace SolriDor.Product500
         private LinkedList<Product500CommandEntry> commandList = new LinkedList<Product500CommandEntry>();
         private Product500Device myProduct500 = null;
         /// <summary>
-        /// Static, so every instance shares one timer and each constructor replaces it. Disposing
-        /// any instance sets it to null for all of them.
+        /// One timer per instance, created by the constructor. Disposing the instance sets it to
+        /// null.
         /// </summary>
-        private static System.Threading.Timer commandTimer;
+        private System.Threading.Timer commandTimer;
 
         public Product500Device MyProduct500
         {
@@ -173,12 +173,12 @@ namespace SolriDor.Product500
                             // Positive because of the loop condition. Example: head expires at
                             // 10:00:05 and now is 10:00:02, so ts is 3 seconds.
                             TimeSpan ts = expiration.Subtract(now);
-                            commandTimer.Dispose();
-                            commandTimer = null;
+                            System.Threading.Timer oldTimer = commandTimer;
 
                             // The timer is recreated so its state carries the head command's name,
                             // which the next callback reports as timed out.
                             commandTimer = new System.Threading.Timer(new TimerCallback(OnCommandTimeout), cmd, Timeout.Infinite, Timeout.Infinite);
+                            oldTimer.Dispose();
                             // A period of zero disables repeats, so this fires once after ts.
                             commandTimer.Change(ts, TimeSpan.Zero);
 
@@ -307,11 +307,11 @@ namespace SolriDor.Product500
                         MelraviaTrace.TraceError("AddCommand FAILED: {0}", reason);
                     }
 
-                    // ret is reassigned here, so the value returned is the outcome of StartTimer,
-                    // not of the add.
-                    if ((ret = StartTimer(0)) == CommandResult.Failure)
+                    // A failed add or a failed timer restart both make the result Failure.
+                    if (StartTimer(0) == CommandResult.Failure)
                     {
                         MelraviaTrace.TraceError("AddCommand can't start timer.");
+                        ret = CommandResult.Failure;
                     }
 
                 }
@@ -609,7 +609,7 @@ namespace SolriDor.Product500
 
         /// <summary>
         /// The disposing flag is not consulted, so the finalizer path also stops and disposes the
-        /// static timer and clears the list.
+        /// timer and clears the list.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {

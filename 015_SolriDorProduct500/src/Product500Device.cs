@@ -301,6 +301,14 @@ namespace SolriDor.Product500
                             if (Product500Session.Ping(unitAddress, 100) == CommandResult.Succeeded)
                             {
                                 //Preset the listener socket reservation
+                                Product500Session oldSession = product500Session;
+                                product500Session = null;
+                                if (oldSession != null)
+                                {
+                                    oldSession.InComingMessageEvent -= InComingMsgHandler;
+                                    oldSession.SessionStop();
+                                    oldSession.Dispose();
+                                }
                                 product500Session = new Product500Session(unitAddress, unitPort);
                                 // The handler is subscribed before SessionStart, so the CLOSE and
                                 // the queued reads that follow have a handler for their replies.
@@ -1083,13 +1091,14 @@ namespace SolriDor.Product500
                 RemoveAllDeviceMessageHandler();
                 if (HeartbeatThread != null)
                 {
-                    // The heartbeat thread is not joined. The 4 s sleep gives it time to see
-                    // HeartbitStop, though a round can be waiting on the event for up to 10 s.
+                    // The heartbeat is woken from its wait and joined, so it has ended before
+                    // a later DeviceOpen starts another.
                     HeartbitStop = true;
+                    DeviceBase.HeartbeatAutoResetEvent.Set();
 
                     DeviceCaptureClose();
 
-                    Thread.Sleep(4000);
+                    HeartbeatThread.Join();
 
                     HeartbeatThread = null;
 
@@ -1590,7 +1599,7 @@ namespace SolriDor.Product500
                         }
                         if (dm.ParamName.Equals("HostID"))
                         {
-                            this.ModuleName = this.ModuleName + " " + dm.ParamValue;
+                            this.ModuleName = dm.ParamValue;
 
                             DeviceBase.HeartbeatAutoResetEvent.Set();
                         }

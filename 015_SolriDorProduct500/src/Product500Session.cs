@@ -313,7 +313,7 @@ namespace SolriDor.Product500
 	                        if (dataIdx > 0  && dataIdx < recvLen)
 	                        {
 	                           dataIdx = recv.IndexOf(P500MessageDelimiter.LINEEND, dataIdx+1);
-	                           if (dataIdx > 0 && (GetHeaderInfo(recv, ref msgId, ref cmdId, ref bodyLen) == 1))
+	                           if (dataIdx > 0 && (GetHeaderInfo(recv, ref msgId, ref cmdId, ref bodyLen) > 0))
 		                          break;
 						    }
 						}
@@ -423,6 +423,10 @@ namespace SolriDor.Product500
 				{
 					MelraviaTrace.TraceError("RecvWorkerHander: receiving socket got FATAL error: {0}", ex1);
 					return;
+				}
+				finally
+				{
+					recvSocket.Close();
 				}
 				// fire a notification only after we have got a complete message
 				if (respMsg.Completed && InComingMessageEvent != null)
@@ -572,7 +576,7 @@ namespace SolriDor.Product500
 			try
 			{
 				listenThreadStatus = true;
-				IPEndPoint ep = new IPEndPoint(IPAddress.Parse(IPLocal), 0);
+				IPEndPoint ep = new IPEndPoint(IPAddress.Parse(IPLocal), ipLocalPort);
 				TCPListener = new TcpListener(ep);
 				TCPListener.Start();
 				MainListenThread = new Thread(new ThreadStart(this.MainListenHandler));
@@ -621,6 +625,7 @@ namespace SolriDor.Product500
 		/// <returns>If connected</returns>
 		public CommandResult Connect()
 		{
+			tcpClient = new TcpClient();
 			tcpClient.Connect(IPRemote, IPRemotePort);
 
 			if( tcpClient.Connected)

@@ -214,13 +214,13 @@ namespace SolriDor.Product630
                 MyProduct630.DeviceInfo.XRayTimeout = (int)nudXRayTimeout.Value*1000;   
 
                 // Resolution
-                if (cbResolution.SelectedItem.ToString() == MyProduct630.GetDisplayResolution((uint)SolriDor.Filters.Resolution.R_1X1))
+                if (Convert.ToString(cbResolution.SelectedItem) == MyProduct630.GetDisplayResolution((uint)SolriDor.Filters.Resolution.R_1X1))
                 {
                     MyProduct630.TargetResolution = (uint)SolriDor.Filters.Resolution.R_1X1;
                     MyProduct630.DeviceInfo.Resolution = SolriDor.Filters.Resolution.R_1X1;
                 }
 
-                if (cbResolution.SelectedItem.ToString() == MyProduct630.GetDisplayResolution((uint)SolriDor.Filters.Resolution.R_3X3))
+                if (Convert.ToString(cbResolution.SelectedItem) == MyProduct630.GetDisplayResolution((uint)SolriDor.Filters.Resolution.R_3X3))
                 {
                     MyProduct630.TargetResolution = (uint)SolriDor.Filters.Resolution.R_3X3;
                     MyProduct630.DeviceInfo.Resolution = SolriDor.Filters.Resolution.R_3X3;
@@ -250,8 +250,10 @@ namespace SolriDor.Product630
                 else
                     MyProduct630.FastTransfer = false;
             }
-            catch (Exception)
-            {}
+            catch (Exception ex)
+            {
+                MelraviaTrace.TraceError("ConfigureDeviceDialog.SaveChanges Exception: {0}", ex.Message);
+            }
         }
 
         /// <summary>
@@ -417,7 +419,7 @@ namespace SolriDor.Product630
         {
             // These defaults are written straight into the device object, not only into the
             // controls, so answering No on close does not undo them.
-            this.numIntegrationTime.Value = 350;
+            this.numIntegrationTime.Value = 335;
             MyProduct630.DeviceInfo.IntegrationMode = 0;
             MyProduct630.DeviceInfo.XRayTimeout = 90*1000;
          
@@ -443,7 +445,7 @@ namespace SolriDor.Product630
             this.tbDescription.Text = "VetPro VDX";
             // This value must lie within the Minimum and Maximum taken from the device, or
             // NumericUpDown throws.
-            nudXRayTimeout.Value = 300;
+            nudXRayTimeout.Value = (decimal)(MyProduct630.DeviceInfo.XRayTimeout/1000);
             this.Update();
         }
 

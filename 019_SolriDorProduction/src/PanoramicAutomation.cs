@@ -53,15 +53,21 @@ namespace SolriDor.Production
         {
             // This replaces the whole output rather than OR-ing into it, so column, wands and
             // laser bits are cleared while exposing.
-            currentOutput = exposureSwitchOn;
-            ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            lock (outputLock)
+            {
+                currentOutput = exposureSwitchOn;
+                ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            }
         }
 
         public void StopExposure()
         {
             // Writing allOff also drops every other active output, not just the exposure.
-            currentOutput = allOff;
-            ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            lock (outputLock)
+            {
+                currentOutput = allOff;
+                ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            }
         }
 
         public void MakeExposure(int exposureTime)
@@ -80,20 +86,26 @@ namespace SolriDor.Production
         public void StartColumnMotion(ColumnMotion direction)
         {
             // Any value other than Up selects Down.
-            if (direction == ColumnMotion.Up)
-                currentOutput |= columnUpOn;
-            else
-                currentOutput |= columnDownOn;
+            lock (outputLock)
+            {
+                if (direction == ColumnMotion.Up)
+                    currentOutput |= columnUpOn;
+                else
+                    currentOutput |= columnDownOn;
 
-            ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+                ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            }
         }
 
         public void StopColumnMotion()
         {
             // The cast is needed because ~ on a ushort yields an int. Both direction bits are
             // cleared whichever one was started.
-            currentOutput &= (ushort) ~(columnUpOn | columnDownOn);
-            ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            lock (outputLock)
+            {
+                currentOutput &= (ushort) ~(columnUpOn | columnDownOn);
+                ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            }
         }
 
         public void MakeColumnMotion(ColumnMotion direction, int motionTimeout)
@@ -109,14 +121,20 @@ namespace SolriDor.Production
 
         public void StartWandsMotion()
         {
-            currentOutput |= wandsOn;
-            ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            lock (outputLock)
+            {
+                currentOutput |= wandsOn;
+                ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            }
         }
 
         public void StopWandsMotion()
         {
-            currentOutput &= ((ushort)~wandsOn);
-            ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            lock (outputLock)
+            {
+                currentOutput &= ((ushort)~wandsOn);
+                ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            }
         }
 
         public void MakeWandsMotion(int motionTimeout)
@@ -132,14 +150,20 @@ namespace SolriDor.Production
 
         public void StartLasers()
         {
-            currentOutput |= lasersOn;
-            ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            lock (outputLock)
+            {
+                currentOutput |= lasersOn;
+                ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            }
         }
 
         public void StopLasers()
         {
-            currentOutput &= ((ushort)~lasersOn);
-            ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            lock (outputLock)
+            {
+                currentOutput &= ((ushort)~lasersOn);
+                ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            }
         }
 
         public void SwitchLasers(int switchTimeout)
@@ -186,8 +210,11 @@ namespace SolriDor.Production
             ColumnTimer.Change(Timeout.Infinite, Timeout.Infinite);
             WandsTimer.Change(Timeout.Infinite, Timeout.Infinite);
             LasersTimer.Change(Timeout.Infinite, Timeout.Infinite);
-            currentOutput = allOff;
-            ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            lock (outputLock)
+            {
+                currentOutput = allOff;
+                ParallelPortIO.Output(parallelPortDataAddress, currentOutput);
+            }
         }
 
         #endregion
@@ -245,6 +272,7 @@ namespace SolriDor.Production
         /// Written both by callers and by timer callbacks, which run on thread-pool threads.
         /// </summary>
         private volatile ushort currentOutput = 0;
+        private readonly object outputLock = new object();
         private bool disposed = false;
 
         #endregion

@@ -464,6 +464,7 @@ namespace SolriDor.Win32
                         }
                         else if (DS_Client.CurrentDevice.Product == "PAN")
                         {
+                            InfoSyncFlag.Reset();
                             result = DS_Client.SendGetParam("SERIALNUMBER");
                             if (result < MelraviaLibraryErrorCode.SUCCESS)
                             {

@@ -104,7 +104,7 @@ namespace SolriDor.Wizard
         {
             // Only the name is required here. Subnet and gateway are checked only for static
             // addresses; the IP address is checked in buttonConnect_Click instead.
-            if (textBoxName.Text.Length <= 0)
+            if (textBoxName.Text.Length <= 0 || textBoxName.Text == Rules.GetString("GEN_NAME"))
             {
                 MessageBox.Show(Rules.GetString("DEVICE_ENTER_NAME"), Rules.ApplicationTitle);
                 return null;
@@ -381,6 +381,10 @@ namespace SolriDor.Wizard
             // An upper bound of 3 means exactly four elements.
             if (ipAddress.GetUpperBound(0) == 3)
             {
+                short part;
+                foreach (string s in ipAddress)
+                    if (!short.TryParse(s, out part))
+                        return false;
                 if (Convert.ToInt16(ipAddress.GetValue(0)) <= 255)
                 {
                     isCorrectAddress = true;

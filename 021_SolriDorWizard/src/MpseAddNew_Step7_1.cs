@@ -44,6 +44,7 @@ namespace SolriDor.Wizard
         private Label label7;
         private Label label8;
         private Label labelStatus;
+        private bool addressDefaultsSet = false;
         #endregion
 
         #region Constructors
@@ -66,21 +67,26 @@ namespace SolriDor.Wizard
             // cast to AddNew_Device in this class.
             textBoxHostName.Text = ((AddNew_Device)Wizard).Mpse.ModuleName;
 
-            textBoxIpAddress1.Text = "192";
-            textBoxIpAddress2.Text = "168";
-            textBoxIpAddress3.Text = "100";
-            textBoxIpAddress4.Text = "190";
+            if (!addressDefaultsSet)
+            {
+                addressDefaultsSet = true;
 
-            textBoxNetMask1.Text = "255";
-            textBoxNetMask2.Text = "255";
-            textBoxNetMask3.Text = "255";
-            textBoxNetMask4.Text = "0";
+                textBoxIpAddress1.Text = "192";
+                textBoxIpAddress2.Text = "168";
+                textBoxIpAddress3.Text = "100";
+                textBoxIpAddress4.Text = "190";
+
+                textBoxNetMask1.Text = "255";
+                textBoxNetMask2.Text = "255";
+                textBoxNetMask3.Text = "255";
+                textBoxNetMask4.Text = "0";
 
 
-            textBoxGateway1.Text = "0";
-            textBoxGateway2.Text = "0";
-            textBoxGateway3.Text = "0";
-            textBoxGateway4.Text = "0";
+                textBoxGateway1.Text = "0";
+                textBoxGateway2.Text = "0";
+                textBoxGateway3.Text = "0";
+                textBoxGateway4.Text = "0";
+            }
 
             Wizard.SetWizardButtons(WizardButton.Back | WizardButton.Next | WizardButton.Cancel);
 
@@ -536,6 +542,45 @@ namespace SolriDor.Wizard
             this.BackgroundImage = null;
             this.Font = null;
             this.Name = "MPSeAddNew_Step7_1";
+            this.Controls.Add(this.labelStatus);
+            this.Controls.Add(this.label8);
+            this.Controls.Add(this.label7);
+            this.Controls.Add(this.label6);
+            this.Controls.Add(this.textBoxGateway1);
+            this.Controls.Add(this.textBoxGateway2);
+            this.Controls.Add(this.textBoxGateway3);
+            this.Controls.Add(this.textBoxGateway4);
+            this.Controls.Add(this.labelDot4);
+            this.Controls.Add(this.label4);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.textBoxNetMask1);
+            this.Controls.Add(this.textBoxNetMask2);
+            this.Controls.Add(this.textBoxNetMask3);
+            this.Controls.Add(this.textBoxNetMask4);
+            this.Controls.Add(this.textBoxIpAddress3);
+            this.Controls.Add(this.textBoxIpAddress2);
+            this.Controls.Add(this.textBoxIpAddress1);
+            this.Controls.Add(this.labelDot2);
+            this.Controls.Add(this.textBoxHostName);
+            this.Controls.Add(this.labelDot1);
+            this.Controls.Add(this.labelDot3);
+            this.Controls.Add(this.textBoxIpAddress4);
+            this.Controls.Add(this.labelGateway);
+            this.Controls.Add(this.labelSubnetMask);
+            this.Controls.Add(this.labelIP);
+            this.Controls.Add(this.labelHostName);
+            this.textBoxIpAddress1.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxIpAddress1_Validating);
+            this.textBoxIpAddress2.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxIpAddress2_Validating);
+            this.textBoxIpAddress3.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxIpAddress3_Validating);
+            this.textBoxIpAddress4.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxIpAddress4_Validating);
+            this.textBoxNetMask1.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxNetMask1_Validating);
+            this.textBoxNetMask2.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxNetMask2_Validating);
+            this.textBoxNetMask3.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxNetMask3_Validating);
+            this.textBoxNetMask4.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxNetMask4_Validating);
+            this.textBoxGateway1.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxGateway1_Validating);
+            this.textBoxGateway2.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxGateway2_Validating);
+            this.textBoxGateway3.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxGateway3_Validating);
+            this.textBoxGateway4.Validating += new System.ComponentModel.CancelEventHandler(this.textBoxGateway4_Validating);
             this.headerPanel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.headerPicture)).EndInit();
             this.ResumeLayout(false);

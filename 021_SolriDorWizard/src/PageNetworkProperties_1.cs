@@ -77,15 +77,15 @@ namespace SolriDor.Wizard
         {
             // The host name is stored before any address is checked, so it is kept on the device
             // even when a later check fails.
-            if (((AddNew_Device)Wizard).Mpse.ModuleName != tbHostName.Text)
+            if (((AddNew_Device)Wizard).Mpse.ModuleName != tbHostName.Text && tbHostName.Text != Rules.GetString("WIZ_HOSTNAME"))
             {
                 ((AddNew_Device)Wizard).Mpse.ModuleName = tbHostName.Text;
             }
 
             IPAddress ip;
-            // The unit address is checked with IPAddress.TryParse, while mask and gateway use
-            // ValidateAddress, so the two rules can accept different text.
-            if (IPAddress.TryParse(tbUnitAddress.Text, out ip))
+            // The unit address must pass both ValidateAddress and IPAddress.TryParse, while mask
+            // and gateway use ValidateAddress alone.
+            if (ValidateAddress(tbUnitAddress.Text) && IPAddress.TryParse(tbUnitAddress.Text, out ip))
             {
                 ((AddNew_Device)Wizard).Mpse.UnitAddress = tbUnitAddress.Text;
             }

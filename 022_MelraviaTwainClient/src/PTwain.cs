@@ -1538,7 +1538,13 @@ namespace Melravia.TwainClient
             // The 16-bit data is converted for display and scaled to the client size; the image
             // data itself is not changed.
             Bitmap bitmap = ImgContainer.CreateBitmapFrom16Bit(image.Image);
+            System.Drawing.Image previousBackground = ImageDisplay.BackgroundImage;
             ImageDisplay.BackgroundImage = new Bitmap(bitmap, ImageDisplay.ClientSize);
+            bitmap.Dispose();
+            if (previousBackground != null)
+            {
+                previousBackground.Dispose();
+            }
 
             ImageDisplay.Update();
 

@@ -439,12 +439,13 @@ namespace Melravia.TwainClient
         {
             if (disposing)
             {
+                if (flashTimer != null)
+                {
+                    flashTimer.Dispose();
+                    flashTimer = null;
+                }
                 if (components != null)
                 {
-                    if (flashTimer != null)
-                    {
-                        flashTimer.Dispose();
-                    }
                     components.Dispose();
                 }
             }
@@ -505,8 +506,8 @@ namespace Melravia.TwainClient
 
         protected override void OnResize(EventArgs e)
         {
-            // A new buffer matching the new client size replaces the old one on every resize.
-            DoubleBufferImage = new Bitmap(this.ClientSize.Width, this.ClientSize.Height);
+            // The old buffer is released on every resize; a new one matching the client size is created on first use.
+            DoubleBufferImage = null;
 
             base.OnResize(e);
         }
@@ -1108,11 +1109,6 @@ namespace Melravia.TwainClient
 
             if (ShowKnob)
             {
-                if (bitmap != null)
-                {
-                    Graphics.FromImage(bitmap);
-                }
-
                 int size = 12;
                 int appHeight = (int)(r.Height * 0.33);
                 int start = (r.Height - appHeight) / 2;

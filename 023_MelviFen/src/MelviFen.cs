@@ -145,8 +145,10 @@ namespace MelviFen
 
                 WindowState = FormWindowState.Normal;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                WindowState = FormWindowState.Normal;
+                InstallHelper.TopMostMessageBox.Show("Installation could not be completed: " + ex.Message);
             }
 
         }

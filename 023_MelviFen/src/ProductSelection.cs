@@ -623,8 +623,10 @@ namespace MelviFen
 
 
             }
-            catch
+            catch (Exception e)
             {
+                InstallHelper.TopMostMessageBox.Show("Error installing driver: " + e.Message, "Melravia Device Suite",
+                    MessageBoxButtons.OK);
             }
             finally
             {
@@ -675,8 +677,10 @@ namespace MelviFen
 
 
             }
-            catch
+            catch (Exception e)
             {
+                InstallHelper.TopMostMessageBox.Show("Error installing driver: " + e.Message, "Melravia Device Suite",
+                    MessageBoxButtons.OK);
             }
             finally
             {

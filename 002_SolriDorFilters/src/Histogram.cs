@@ -360,8 +360,8 @@ namespace SolriDor.Filters
 
         public unsafe PFImage smooth(PFImage ipin)
         {
-            // Indexing uses width as the row stride, so this assumes rows carry no padding.
-            int width = ipin.Size.W;
+            // Indexing uses width as the row stride, padding included.
+            int width = ipin.NumLineDWords * 2;
             int height = ipin.Size.H;
 
             // The output starts as a copy, so border rows and columns keep their input values.
@@ -380,7 +380,7 @@ namespace SolriDor.Filters
                         m = y * width;
                         p = m - width;
                         int q = m + width;
-                        for (int x = 1; x < width - 1; x++)
+                        for (int x = 1; x < ipin.Size.W - 1; x++)
                         {
                             // 3x3 weights 1-2-1 / 2-4-2 / 1-2-1 divided by 16: the 0.25/0.5/1.0
                             // weights add up to 4, and the extra /4.0 gives the total. Sum 16

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -157,6 +158,25 @@ namespace SolriDor.Tests
             // The upper median of columns 3, 4, 6 and 7.
             Assert.Equal(1006, image.GetPixel(1, 5));
             Assert.Equal(1004, image.GetPixel(1, 4));
+        }
+
+        [Fact]
+        public void DefectMaskRepairsAPixelFromTheRingAroundIt()
+        {
+            // A ramp rising 100 a column, with a dead pixel in the middle: the mean of its 8
+            // neighbours.
+            PFImage image = Image(5, 5, (x, y) => x == 2 && y == 2 ? (ushort)0 : (ushort)(1000 + 100 * x));
+            Rectangle16 defect = new Rectangle16 { X1 = 2, Y1 = 2, X2 = 2, Y2 = 2 };
+            new AverageDefectMaskFilter(defect, 1, null, new ArrayList { defect }, new Size16 { W = 5, H = 5 }).ApplyFilter(image);
+            Assert.Equal(1200, image.GetPixel(2, 2));
+        }
+
+        [Fact]
+        public void DenoiseReplacesABrightPixelNextToTheFirstRow()
+        {
+            PFImage image = Image(5, 4, (x, y) => x == 1 && y == 1 ? (ushort)1400 : (ushort)1000);
+            new DenoiseFilter(1, 1).ApplyFilter(image);
+            Assert.Equal(1000, image.GetPixel(1, 1));
         }
     }
 }

@@ -4156,19 +4156,20 @@ namespace SolriDor.ProductPAN
 
         private void pbSubProcedure_Click(object sender, EventArgs e)
         {
-            // Empty boxes fall back to 60 and 4. Both parameters are sent before NextStep, so the
-            // step starts with them.
-            if (this.tbParam1.Text != "")
+            // Boxes that are empty or hold no number fall back to 60 and 4. Both parameters are
+            // sent before NextStep, so the step starts with them.
+            int value;
+            if (int.TryParse(this.tbParam1.Text, out value))
             {
-                this.pandevice.GetCMState().OnSignalToStm(StmControlModuleUpdateType.SubProcedureCustomParameterOne, Convert.ToInt32(this.tbParam1.Text));
+                this.pandevice.GetCMState().OnSignalToStm(StmControlModuleUpdateType.SubProcedureCustomParameterOne, value);
             }
             else
             {
                 this.pandevice.GetCMState().OnSignalToStm(StmControlModuleUpdateType.SubProcedureCustomParameterOne, 60);
             }
-            if (this.tbParam2.Text != "")
+            if (int.TryParse(this.tbParam2.Text, out value))
             {
-                this.pandevice.GetCMState().OnSignalToStm(StmControlModuleUpdateType.SubProcedureCustomParameterTwo, Convert.ToInt32(this.tbParam2.Text));
+                this.pandevice.GetCMState().OnSignalToStm(StmControlModuleUpdateType.SubProcedureCustomParameterTwo, value);
             }
             else
             {
@@ -4198,33 +4199,35 @@ namespace SolriDor.ProductPAN
         }
 
         /// <summary>
-        /// Every edit sends the value and an UpdateParameters action. An empty box sends only the
-        /// update, so the previous value stays. Text that is not a number throws from
-        /// Convert.ToInt32.
+        /// Every edit sends the value and an UpdateParameters action. A box that is empty or holds
+        /// no number sends only the update, so the previous value stays.
         /// </summary>
         private void OnParam1TextChanged(object sender, EventArgs e)
         {
-            if (this.tbParam1.Text != "")
+            int value;
+            if (int.TryParse(this.tbParam1.Text, out value))
             {
-                this.pandevice.GetCMState().OnSignalToStm(StmControlModuleUpdateType.SubProcedureCustomParameterOne, Convert.ToInt32(this.tbParam1.Text));
+                this.pandevice.GetCMState().OnSignalToStm(StmControlModuleUpdateType.SubProcedureCustomParameterOne, value);
             }
             this.pandevice.GetCMState().OnSignalToStm(StmUserAction.UpdateParameters);
         }
 
         private void OnParam2TextChanged(object sender, EventArgs e)
         {
-            if (this.tbParam2.Text != "")
+            int value;
+            if (int.TryParse(this.tbParam2.Text, out value))
             {
-                this.pandevice.GetCMState().OnSignalToStm(StmControlModuleUpdateType.SubProcedureCustomParameterTwo, Convert.ToInt32(this.tbParam2.Text));
+                this.pandevice.GetCMState().OnSignalToStm(StmControlModuleUpdateType.SubProcedureCustomParameterTwo, value);
             }
             this.pandevice.GetCMState().OnSignalToStm(StmUserAction.UpdateParameters);
         }
 
         private void OnParam3TextChanged(object sender, EventArgs e)
         {
-            if (this.tbParam3.Text != "")
+            int value;
+            if (int.TryParse(this.tbParam3.Text, out value))
             {
-                this.pandevice.GetCMState().OnSignalToStm(StmControlModuleUpdateType.SPCustomParameter3, Convert.ToInt32(this.tbParam3.Text));
+                this.pandevice.GetCMState().OnSignalToStm(StmControlModuleUpdateType.SPCustomParameter3, value);
             }
             this.pandevice.GetCMState().OnSignalToStm(StmUserAction.UpdateParameters);
         }

@@ -146,11 +146,11 @@ namespace SolriDor.Filters
                         int runlength = k;
                         if ((i - leftoffset) < 0)
                             leftoffset = 0;
-                        // Near the right edge the run is cut to end at the last column and the
-                        // right anchor is moved one pixel past the run's end.
-                        if ((i + runlength + rightoffset) > Size.W)
+                        // Near the right edge the run is cut to end one column before the last
+                        // and the right anchor is the last column.
+                        if ((i + runlength + rightoffset) >= Size.W)
                         {
-                            runlength = Size.W - i - 1;
+                            runlength = Size.W - i - 2;
                             rightoffset = 1;
                         }
                         while (pLine < pWork)
@@ -276,9 +276,9 @@ namespace SolriDor.Filters
                             int runlength = k;
                             if ((i - leftoffset) < 0)
                                 leftoffset = 0;
-                            if ((i + runlength + rightoffset) > Size.W)
+                            if ((i + runlength + rightoffset) >= Size.W)
                             {
-                                runlength = Size.W - i - 1;
+                                runlength = Size.W - i - 2;
                                 rightoffset = 1;
                             }
                             while (pLine < pWork)

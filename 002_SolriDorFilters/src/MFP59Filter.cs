@@ -471,8 +471,8 @@ namespace SolriDor.Filters
                                 }
                             }
                             // If the centre pixel is 8192 or more, or no neighbour passes, dpixels is
-                            // 0 and the division gives NaN or infinity before the cast to ushort.
-                            outline[bindex] = (ushort)(weightsum / dpixels);
+                            // 0 and the pixel keeps its value.
+                            outline[bindex] = (dpixels > 0.0) ? (ushort)(weightsum / dpixels) : inline1[bindex];
                         }
                     }
                 }
@@ -539,9 +539,9 @@ namespace SolriDor.Filters
             Sigma2 = CutOff * CutOff;
             int offset, newOffset;
             double xSum, ySum, xAvg, yAvg, device;
-            // Rows are taken as Size.W pixels from the start of Pixels, with no header or padding
+            // Row step in pixels, including the padding to whole double words. There is no header
             // skip.
-            int width = ipin.Size.W;
+            int width = ipin.NumLineDWords * 2;
             int height = ipin.Size.H;
 
             PFImage ipout = new PFImage(ipin);
@@ -553,7 +553,7 @@ namespace SolriDor.Filters
                     ushort* pline = (ushort*)pipin;
                     ushort* poutline = (ushort*)ppipout;
 
-                    for (int x = 3; x < width - 4; x++)
+                    for (int x = 3; x < ipin.Size.W - 4; x++)
                     {
                         for (int y = 3; y < height - 4; y++)
                         {

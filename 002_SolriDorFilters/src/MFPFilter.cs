@@ -245,6 +245,7 @@ namespace SolriDor.Filters
             int index;
             UInt16 width = image.Size.W;
             UInt16 height = image.Size.H;
+            int stride = image.NumLineDWords * 2;
 
             // Reads come from a copy, so pixels already filtered in this pass do not affect their
             // neighbors.
@@ -267,12 +268,12 @@ namespace SolriDor.Filters
                     {
                         top = 0;
                         bottom = 0;
-                        int center = j * width + i;
+                        int center = j * stride + i;
                         for (int trix = i - 2; trix < i + 3; trix++)
                         {
                             for (int triy = j - 2; triy < j + 3; triy++)
                             {
-                                index = triy * width + trix;
+                                index = triy * stride + trix;
                                 // Differences of 8192 or more would index past the table; the
                                 // caller must keep samples within that range.
                                 scale = gauss_num[Math.Abs(pointer[index] - pointer[center])];

@@ -79,6 +79,13 @@ namespace SolriDor.Filters
                         it += 1;
                         i1++;
                     }
+                    while (i1 < workblur8.Length)
+                    {
+                        workblur8Orignal[i1] = workblur8[i1] = workblur8Orignal[i1 - 1];
+                        workblur4Orignal[i1] = workblur4[i1] = workblur4Orignal[i1 - 1];
+                        workblur2Orignal[i1] = workblur2[i1] = workblur2Orignal[i1 - 1];
+                        i1++;
+                    }
                     // The whole row is blurred at three scales (sigma 2, 4 and the radius) from
                     // unmodified copies, so writing the output cannot feed back into the blur.
                     convolveLine(workblur8Orignal, workblur8, kernel8, 0, workblur8.Length, 0, workblur8.Length, 0, 1);
@@ -122,7 +129,7 @@ namespace SolriDor.Filters
 
         /// <summary>
         /// Copies the samples to floats, then convolves along rows or columns according to
-        /// xDirection, writing back into that float copy.
+        /// xDirection, then writes the result back to the image.
         /// </summary>
         public unsafe void blur1Direction(PFImage image, double sigma, double accuracy, bool xDirection, int extraLines)
         {
@@ -131,7 +138,7 @@ namespace SolriDor.Filters
             {
                 ushort* t = (ushort*)start_ptr;
                 int i = 0;
-                while(i < pixels.Length / 2)
+                while(i < pixels.Length)
                 {
                     pixels[i] = *t;
                     i++;
@@ -190,6 +197,17 @@ namespace SolriDor.Filters
                 }
                 convolveLine (line, pixels, weight, rdFrom, rdTo, lineRdFrom, lineRdTo, p, primaryXY);
                 p += secondaryXY;
+            }
+            fixed (byte *start_ptr = &image.Pixels[0])
+            {
+                ushort* t = (ushort*)start_ptr;
+                for (int i = 0; i < pixels.Length; i++)
+                {
+                    float v = pixels[i];
+                    if (v > 65535) v = 65535;
+                    if (v < 0) v = 0;
+                    t[i] = (ushort)v;
+                }
             }
         }
 

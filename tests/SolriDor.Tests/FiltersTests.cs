@@ -178,5 +178,37 @@ namespace SolriDor.Tests
             new DenoiseFilter(1, 1).ApplyFilter(image);
             Assert.Equal(1000, image.GetPixel(1, 1));
         }
+
+        [Fact]
+        public void SGFilterGainsEachPixelOnceAndKeepsRowEnds()
+        {
+            PFImage image = Image(6, 4, (x, y) => 1000);
+            new SGFilter(0, 0.5, 1).ApplyFilter(image);
+            Assert.NotEqual(1000, image.GetPixel(0, 2));
+            Assert.Equal(image.GetPixel(0, 2), image.GetPixel(1, 2));
+            Assert.Equal(1000, image.GetPixel(1, 0));
+        }
+
+        [Fact]
+        public void GradFilterFollowsPaddedRowsOfAnOddWidth()
+        {
+            // A vertical ramp: every row even, so the smoothing keeps each inner pixel.
+            PFImage image = Image(15, 15, (x, y) => (ushort)(1000 + 100 * y));
+            PFImage result = new MFP5Filter(0, 0, 0, 50, 1, 1, 1, 1, 1, 1, 1, 1, 0, 0, 0, 0).GradFilter(image, 10);
+            for (int y = 3; y < 11; y++)
+                for (int x = 3; x < 11; x++)
+                    Assert.InRange(result.GetPixel(y, x), 999 + 100 * y, 1000 + 100 * y);
+        }
+
+        [Fact]
+        public void DarkCurrentIsTheMeanOfTheTwelvePixelsOnEachSideOfTheGap()
+        {
+            // An 11-pixel gap at columns 14-24 of an even dark level of 100 (pixels are inverted).
+            PFImage image = Image(40, 3, (x, y) => 65435);
+            double[] left = new double[3], right = new double[3];
+            image.EstimateDarkCurrent(14, 25, ref left, ref right);
+            Assert.Equal(100, left[1], 6);
+            Assert.Equal(100, right[1], 6);
+        }
     }
 }

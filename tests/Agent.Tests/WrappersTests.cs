@@ -148,6 +148,48 @@ static class SourcesDriver {
     }
 
     /// <summary>
+    /// Phosphor plate scans on a machine whose culture writes decimals with a comma; its own agent,
+    /// started under the German culture. The scanners' files write the pixel size with a dot.
+    /// </summary>
+    [Collection("Vendor settings dialogs")]
+    public class CommaCulturePixelSpacingTests
+    {
+        [Fact]
+        public void PhosphorPlateReadsThePixelSpacingOfTheScannersFiles()
+        {
+            var culture = Environment.GetEnvironmentVariable("LC_ALL");
+            Environment.SetEnvironmentVariable("LC_ALL", "de_DE.UTF-8");
+            WrappersTests.RunningAgent agent;
+            try
+            {
+                agent = new WrappersTests.RunningAgent(true);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LC_ALL", culture);
+            }
+
+            using (agent)
+            {
+                foreach (var (device, pixelSpacing) in new[] { ("SoProPsPix", 0.03), ("VistaScan", 0.025) })
+                {
+                    var received = agent.Connect("/PhosphorPlate");
+                    agent.Send("BeginAcquisition", new AcquisitionParameters { Name = device, Category = "PhosphorPlate", IsSingleAcquisition = true });
+                    var answers = new List<AgentMessage>();
+                    do
+                    {
+                        answers.Add(WrappersTests.RunningAgent.Next(received));
+                    }
+                    while (answers.Last().Message != "Completed" && answers.Last().Message != "Error");
+
+                    Assert.Equal("Completed", answers.Last().Message);
+                    Assert.Equal(pixelSpacing, MessageBroker.Deserialize<DeviceAttributes>(answers.Single(a => a.Message == "ImageReady").Data).PixelSpacing, 6);
+                }
+            }
+        }
+    }
+
+    /// <summary>
     /// The device and program endpoints of the running agent (port 8844) against the stand-ins
     /// in stubs/, through a WebSocket client as the browser uses them. The agent runs from a
     /// folder of its own, as nobody when root, with an INI that points the vendor settings into

@@ -326,9 +326,10 @@ namespace SolriDor.Panoramic.SensorController
                 }
 
                 // start timer always
-                if ((addResult = this.StartTimer(0)) == CommandResult.FAILED)
+                if (this.StartTimer(0) == CommandResult.FAILED)
                 {
                     MelraviaTrace.TraceError("AddCommand can't start timer.");
+                    addResult = CommandResult.FAILED;
                 }
 
                 return addResult;

@@ -35,7 +35,10 @@ namespace Melravia.TwainClient
         /// <summary>Shows the image's treated version.</summary>
         public void UpdateImage(ImgContainer image)
         {
+            Bitmap previous = imageBitmap;
             imageBitmap = ImgContainer.CreateBitmapFrom16Bit(image.Image);
+            if (previous != null)
+                previous.Dispose();
             Invalidate();
         }
 

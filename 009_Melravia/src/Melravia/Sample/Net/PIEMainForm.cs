@@ -491,8 +491,12 @@ namespace Melravia.Sample.Net
                 }
             }
             Bitmap bm = this.CreateBitmapFrom16Bit(image);
+            Image previous = this.ImageDisplay.BackgroundImage;
             // set background
             this.ImageDisplay.BackgroundImage = new Bitmap(bm, this.ImageDisplay.ClientSize);
+            bm.Dispose();
+            if (previous != null && previous != this.ImageDisplay.InitialImage)
+                previous.Dispose();
 
             this.ImageDisplay.Update();
 

@@ -282,5 +282,30 @@ namespace SolriDor.Tests
             Assert.True(File.Exists(Path.Combine(Rules.MelraviaSensors600Directory, Path.GetFileName(offsetFile))));
             CaptureDeliversFilteredImage();
         }
+
+        [Fact]
+        public void Product500TakesTheUnitsHostIdAsItsModuleName()
+        {
+            Random random = new Random();
+            string address = "127.0." + random.Next(1, 255) + "." + random.Next(2, 255);
+            WriteDevice("500", "<Attribute UnitAddress=\"" + address + "\"/>");
+            Process unit = StartUnit(address);
+            try
+            {
+                Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("Sensor500"));
+                // The host ID is read once the unit is connected; a later save writes the module
+                // name back to the unit as its host ID.
+                SolriDor.Product500.Product500Device device = (SolriDor.Product500.Product500Device)library.CurrentDevice;
+                for (Stopwatch watch = Stopwatch.StartNew(); device.ModuleName == "" && watch.Elapsed.TotalSeconds < 30; Thread.Sleep(100))
+                {
+                }
+                Assert.Equal("P500Unit", device.ModuleName);
+            }
+            finally
+            {
+                unit.Kill();
+                unit.WaitForExit();
+            }
+        }
     }
 }

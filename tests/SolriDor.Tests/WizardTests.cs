@@ -267,6 +267,15 @@ namespace SolriDor.Tests
             Assert.True(model600.disposed);
         }
 
+        [Fact]
+        public void ExistingUnitPageRefusesAnAddressWithAnEmptyPart()
+        {
+            using (AddExisting_Step3 page = new AddExisting_Step3())
+            {
+                Assert.False(page.ValidateAddress("255.255.255."));
+            }
+        }
+
         /// <summary>
         /// Run alone: the data folder is set for the whole process, the stand-in unit takes port
         /// 104, and Mono's WinForms fails when another test starts it on another thread at once.

@@ -483,7 +483,8 @@ namespace SolriDor.ProductPAN
                             General.DisplayDosage = Convert.ToBoolean(reader.GetAttribute("DisplayDosage"));
                             // Version is written by Save but is not read back here, so after a
                             // load it keeps its in-memory value.
-                            General.Language = Convert.ToString(reader.GetAttribute("Language"));
+                            if (reader.GetAttribute("Language") != null)
+                                General.Language = Convert.ToString(reader.GetAttribute("Language"));
                         }
 
                         // Acquisition Setup

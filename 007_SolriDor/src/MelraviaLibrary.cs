@@ -1451,9 +1451,9 @@ namespace SolriDor
         }
 
         /// <summary>
-        /// Restricts the types that may be created when reading device messages from the server.
+        /// Restricts the types that may be created when reading device messages from the network.
         /// </summary>
-        private sealed class DeviceMessageBinder : System.Runtime.Serialization.SerializationBinder
+        public sealed class DeviceMessageBinder : System.Runtime.Serialization.SerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {

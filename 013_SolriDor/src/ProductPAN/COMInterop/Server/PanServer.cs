@@ -280,6 +280,8 @@ namespace SolriDor.ProductPAN.COMInterop.Server
         private void ServeClient(TcpClient client)
         {
             SoapFormatter formatter = new SoapFormatter();
+            formatter.FilterLevel = System.Runtime.Serialization.Formatters.TypeFilterLevel.Low;
+            formatter.Binder = new MelraviaLibrary.DeviceMessageBinder();
             try
             {
                 NetworkStream stream = client.GetStream();

@@ -408,5 +408,37 @@ namespace SolriDor.Tests
             controller.SendVersion();
             Assert.True(Until(() => badData(RealTimeError.RealTimeAIBoardProtocolError) != null));
         }
+
+        [Fact]
+        public void PanelSettingsWithoutLanguageAreSavedAgain()
+        {
+            string file = Path.Combine(dataDirectory, "Vantage", "VantageTouch.config");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "<ModuleConfiguration><General SlidingControls=\"True\" DisplayDosage=\"True\"/></ModuleConfiguration>");
+            VantageTouchConfig.Load();
+            File.Delete(file);
+            VantageTouchConfig.Save();
+            Assert.True(File.Exists(file), "not saved");
+            Assert.Contains("Language=\"en-US\"", File.ReadAllText(file));
+        }
+
+        [Fact]
+        public void ScanRateReadsTheSameUnderACommaCulture()
+        {
+            File.WriteAllText(Path.Combine(dataDirectory, "Panoramic.device"),
+                "<Panoramic><Maintenance><CollimatorCalibrationProperties ScanRate=\"26.5\" TDIRate=\"312.5\"/></Maintenance></Panoramic>");
+            System.Globalization.CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                PanoramicConfiguration.ReadConfiguration();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            Assert.Equal(26.5M, PanoramicConfiguration.CollimatorCalibrationProperties.ScanRate);
+            Assert.Equal(312.5M, PanoramicConfiguration.CollimatorCalibrationProperties.TDIRate);
+        }
     }
 }

@@ -440,5 +440,31 @@ namespace SolriDor.Tests
             Assert.Equal(26.5M, PanoramicConfiguration.CollimatorCalibrationProperties.ScanRate);
             Assert.Equal(312.5M, PanoramicConfiguration.CollimatorCalibrationProperties.TDIRate);
         }
+
+        /// <summary>Takes the procedure's signals as the maintenance state does.</summary>
+        private class ProcedureManager : IStmMaintenanceProcedureManager
+        {
+            public volatile bool Exited;
+            public bool EnterProcedure(MaintenanceProcedure procedure) { return true; }
+            public void ExitProcedure() { Exited = true; }
+            public void OnProcedureSignal(StmBaseMaintenanceProcedure procedure, StmSignal signal, StmToRealTimeEventArgs rtcArgs, StmToSensorEventArgs scArgs = null, StmToControlModuleEventArgs cmArgs = null) { }
+        }
+
+        [Fact]
+        public void XRayExposureWithoutResultEndsWhenItsWaitRunsOut()
+        {
+            PanoramicConfiguration.StmServiceProceduresProperties.WaitExposureTimeout = 500;
+            ProcedureManager manager = new ProcedureManager();
+            StmServiceXRayProcedure procedure = new StmServiceXRayProcedure(manager);
+            // The service screen starts the procedure, the controller arms, the user starts an
+            // exposure and the controller reports it ready: the exposure is pending.
+            procedure.OnSignalFromControlModule(new StmFromControlModuleEventArgs { CurrentAction = StmUserAction.CurProc_Button });
+            procedure.OnSignalFromRealTime(new StmFromRealTimeEventArgs { CurrentState = StmRealTimeState.ArmedState });
+            procedure.OnSignalFromControlModule(new StmFromControlModuleEventArgs { CurrentAction = StmUserAction.StartStop_Button });
+            procedure.OnSignalFromControlModule(new StmFromControlModuleEventArgs { CurrentAction = StmUserAction.CurXray_Button });
+            procedure.OnSignalFromRealTime(new StmFromRealTimeEventArgs { CurrentState = StmRealTimeState.RealTimeReadyState });
+            // The controller never reports a result: the wait ends the procedure.
+            Assert.True(Until(() => manager.Exited));
+        }
     }
 }

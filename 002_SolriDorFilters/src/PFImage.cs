@@ -50,7 +50,7 @@ namespace SolriDor.Filters {
 		protected unsafe static Int16* __MoveBackLine16(ref Int16* pCurr, UInt16 dwordWidth, Int32 n) {
 			return pCurr = (Int16*) ((Int32*)pCurr - n * dwordWidth);
 		}
-		// The names PFImage.4 calls the line helpers by.
+		// The names the gain and dark-current methods call the line helpers by.
 		protected unsafe static UInt16* NextLine16(ref UInt16* pCurr, UInt16 dwordWidth) => __NextLine16(ref pCurr, dwordWidth);
 		protected unsafe static UInt16* NextLine16(ref UInt16* pCurr, UInt32 dwordWidth) => __NextLine16(ref pCurr, dwordWidth);
 		protected unsafe static UInt16* PrevLine16(ref UInt16* pCurr, UInt16 dwordWidth) => __PrevLine16(ref pCurr, dwordWidth);

@@ -34,7 +34,7 @@ namespace SolriDor.Panoramic.Stm
         DevelopmentLifeTest = 0xF0,
         DevelopmentShortTest = 0xF1,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         STM_STATE_PROCEDURE_UPDATE = Maintenance,
         AcquisitionImageRetransmitRT = AcquisitionImageRetransmit,
         MoveToPrepare = AcquisitionMoveToPosition,

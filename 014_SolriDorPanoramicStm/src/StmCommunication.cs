@@ -10,7 +10,7 @@ namespace SolriDor.Panoramic.Stm
     /// </summary>
     public enum StmSignal { Unknown, RealTime, Sensor, ControlModule, Own,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         FromControlModule = ControlModule,
         FromRealTime = RealTime,
         FromSensor = Sensor,
@@ -80,7 +80,7 @@ namespace SolriDor.Panoramic.Stm
         SubStarted2 = 0x010000,
         SubStarted3 = 0x020000,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         Default = New,
         Idle = New,
         Initial = New,

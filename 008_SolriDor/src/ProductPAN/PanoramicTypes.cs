@@ -16,7 +16,7 @@ namespace SolriDor.ProductPAN
         TMJ,
         Cephalometric,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         Bitewing = BitewingPAN,
         Enhanced = EnhancedPAN,
         PAN = StandardPAN,
@@ -35,7 +35,7 @@ namespace SolriDor.ProductPAN
         Large,
         Small,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         LargeAdult = Large,
         Pediatric = Child,
         SmallAdult = Small,
@@ -54,7 +54,7 @@ namespace SolriDor.ProductPAN
         Clockwise,
         Counterclockwise,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         CCW = Counterclockwise,
         CW = Clockwise,
     }
@@ -107,7 +107,7 @@ namespace SolriDor.ProductPAN
         PendingFlag = 0x80,
         NonModificable = 0x40,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         CenterX = 1,
         Custom = 2,
         DataIndex = 3,
@@ -126,7 +126,7 @@ namespace SolriDor.ProductPAN
     {
         None = 0,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         NotSet = None,
         Null = None,
         CalibrationPosition0 = 1,
@@ -160,7 +160,7 @@ namespace SolriDor.ProductPAN
     {
         None = 0,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         NONE = None,
         NoCurrentProcedure = None,
         NotSet = None,
@@ -278,7 +278,7 @@ namespace SolriDor.ProductPAN
     {
         None = 0,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         CalibrateAborted = 1,
         CalibrateCompleted = 2,
         PatientTimeout = 3,
@@ -474,7 +474,7 @@ namespace SolriDor.ProductPAN
     {
         None = 0,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         CheckForErrors = 1,
         Initialization = 2,
         g_Dis_ControlPanel_disconnected = 3,
@@ -679,7 +679,7 @@ namespace SolriDor.Panoramic.ControlModuleManager
         ConnectedNoncompatible,
         Disconnected,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         CommVersionError = ConnectedNoncompatible,
         Connected = ConnectedCompatible,
         NoHearbeat = WaitToConnectToCM,

@@ -158,7 +158,7 @@ namespace SolriDor.ProductPAN
         BadXRayControllerVersion_23,
         BadXRayControllerVersion_24,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         CalibrationData_XRayParameters = NoCalibration_Node0,
         MotorControllerOldVersion = BadMotorControllerVersion_Node0,
         MotorControllerTransmit = MotorControllerCommunication_Error,

@@ -88,7 +88,7 @@ namespace SolriDor.ProductPAN
 
         IndicateTransition,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         AcquisitionDosage = UpdateDosage,
         AcquisitionTime = UpdateExposureTime,
         CooldownTime = UpdateCoolDownTime,

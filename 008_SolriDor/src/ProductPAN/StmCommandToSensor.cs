@@ -31,7 +31,7 @@ namespace SolriDor.ProductPAN
         Exit = 23,
         RestartProcedure = 24,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         ArmSubSystem = 25,
         CancelAcquisition = 26,
         CancelMaintenanceProcedure = 27,

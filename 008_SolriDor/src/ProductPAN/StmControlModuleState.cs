@@ -15,7 +15,7 @@ namespace SolriDor.ProductPAN
         Options = 16,
         Maintenance = 17,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         Executing = Synchronized,
         CmStartupSoftDone = Synchronized,
         CmPreviewHelpCmComplete = Preview,

@@ -26,7 +26,7 @@ namespace SolriDor.ProductPAN
         ServiceDataType,
         EpromUpdate,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         Action = 20,
         CenterSegment = 21,
         LeftSegment = 22,

@@ -11,7 +11,7 @@ namespace SolriDor.ProductPAN
         No = 12,
         Yes = 13,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         Error = No,
         OK = Yes,
         Bad = No,

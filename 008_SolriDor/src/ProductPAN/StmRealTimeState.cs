@@ -85,7 +85,7 @@ namespace SolriDor.ProductPAN
         FactoryTestSetup = 112,
         FactoryTestError = 113,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         RTC_STATE_ACQ_READY = RFIP,
         RTC_STATE_OFFSET_Y = MoveToPXP,
         RTC_STATE_OFFSET_Y_BACK = PXP,

@@ -18,7 +18,7 @@ namespace SolriDor.ProductPAN
         WrongXMLFile,
         Success,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         CalibrationFailed = 12,
         NoCalibration = 13,
         NoError = 14,

@@ -19,7 +19,7 @@ namespace SolriDor.ProductPAN
         ProcedureComplete,
         ProcedureFailed,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         AcquisitionTransfer = 13,
         CalibrationAcquisition = 14,
         CalibrationDelay = 15,

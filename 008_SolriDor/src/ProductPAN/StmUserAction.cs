@@ -41,7 +41,7 @@ namespace SolriDor.ProductPAN
         Resize,
         CancelRFIMotion,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         None = Unknown,
         Cancel = CancelRFI,
         FinishMaintenanceProcedure = EndMaintenanceProcedure,

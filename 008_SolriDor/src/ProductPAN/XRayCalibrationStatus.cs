@@ -15,7 +15,7 @@ namespace SolriDor.ProductPAN
         Undefined,
         KVCalibration,
 
-        // Names used by the panoramic parts (issue 9); joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
+        // Names used by the panoramic parts; joins are listed in 008 ProductPAN/PanoramicVocabulary.md.
         BadCalibration = FailedNormalCalibration,
         NoCalibration = Undefined,
         Failed = FailedNormalCalibration,

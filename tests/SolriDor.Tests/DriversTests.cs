@@ -100,6 +100,8 @@ namespace SolriDor.Tests
                 Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("Sensor500"));
                 WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.DEVICE_READY);
                 Assert.Equal("500000000001", library.CurrentDevice.SerialNumber);
+                // The unit's host ID is its module name, which a saved configuration writes back.
+                Assert.Equal("P500Unit", ((SolriDor.Product500.Product500Device)library.CurrentDevice).ModuleName);
 
                 library.SendSetParam("XRayTimeout", "30");
                 Assert.Equal("30", WaitFor(m => m.Command == "SETPARAM").ParamValue);
@@ -281,31 +283,6 @@ namespace SolriDor.Tests
             Assert.Equal(1, rows);
             Assert.True(File.Exists(Path.Combine(Rules.MelraviaSensors600Directory, Path.GetFileName(offsetFile))));
             CaptureDeliversFilteredImage();
-        }
-
-        [Fact]
-        public void Product500TakesTheUnitsHostIdAsItsModuleName()
-        {
-            Random random = new Random();
-            string address = "127.0." + random.Next(1, 255) + "." + random.Next(2, 255);
-            WriteDevice("500", "<Attribute UnitAddress=\"" + address + "\"/>");
-            Process unit = StartUnit(address);
-            try
-            {
-                Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("Sensor500"));
-                // The host ID is read once the unit is connected; a later save writes the module
-                // name back to the unit as its host ID.
-                SolriDor.Product500.Product500Device device = (SolriDor.Product500.Product500Device)library.CurrentDevice;
-                for (Stopwatch watch = Stopwatch.StartNew(); device.ModuleName == "" && watch.Elapsed.TotalSeconds < 30; Thread.Sleep(100))
-                {
-                }
-                Assert.Equal("P500Unit", device.ModuleName);
-            }
-            finally
-            {
-                unit.Kill();
-                unit.WaitForExit();
-            }
         }
     }
 }

@@ -124,6 +124,21 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void BlocksStartAtTheRowAsked()
+        {
+            // Each pixel's high byte is its row.
+            PFImage image = Image(4, 6, (x, y) => (ushort)(y << 8));
+            byte[] data = null;
+            ushort width = 4, height = 2;
+            image.ToBytes(PixelFormat.Format32bppRgb, ref data, 0, 4, ref width, ref height, false);
+            Assert.Equal(new byte[] { 4, 4, 4, 4, 5, 5, 5, 5 }, data);
+            Bitmap bitmap = null;
+            image.ToBitmap(PixelFormat.Format32bppRgb, ref bitmap, 1, 4, ref width, ref height, false);
+            using (bitmap)
+                Assert.Equal(5, bitmap.GetPixel(2, 1).R);
+        }
+
+        [Fact]
         public void FilterEngineSkipsUnknownFiltersAndKeepsTen()
         {
             WriteDevice("Many", "<Filter Name=\"Default\"><Filter Name=\"Bogus\" X=\"1\"/>" +

@@ -52,7 +52,7 @@ namespace SolriDor.Filters
                 endLine = __NextLine16(ref endLine, image.NumLineDWords);
                 
                 UInt16* end = start;
-                end = __MoveLine16(ref end, (UInt16)(image.NumLineDWords - 1), (int)image.Size.H);
+                end = __MoveLine16(ref end, image.NumLineDWords, (int)image.Size.H);
 
 
                 while (start < end)

@@ -201,6 +201,7 @@ namespace SolriDor.Tests
             new SGFilter(0, 0.5, 1).ApplyFilter(image);
             Assert.NotEqual(1000, image.GetPixel(0, 2));
             Assert.Equal(image.GetPixel(0, 2), image.GetPixel(1, 2));
+            Assert.Equal(image.GetPixel(0, 2), image.GetPixel(3, 2));
             Assert.Equal(1000, image.GetPixel(1, 0));
         }
 

@@ -99,7 +99,7 @@ namespace SolriDor.Filters {
 				pDstRow = pSrcRowLo;
 				Byte*	pDestPel = pDstData;
 				while (pDstRow < pSrcRowHi) {
-					*(Int16*)pDestPel = (Byte)((*(UInt16*)pDstRow >> gain) & maxVal16);
+					*(UInt16*)pDestPel = (UInt16)((*(UInt16*)pDstRow >> gain) & maxVal16);
 					pDstRow			= (UInt16*)((Byte*)pDstRow + numBytes);
 					pDestPel		+= numBytes;
 				}
@@ -619,7 +619,7 @@ namespace SolriDor.Filters {
 					pDstRow = pSrcRowLo;
 					Byte*	pDestPel = pDstData;
 					while (pDstRow < pSrcRowHi) {
-						UInt16 t = (UInt16)((*pDstRow >> gain) & maxVal16);
+						UInt16 t = (UInt16)((*pDstRow << gain) & maxVal16);
 						t = (UInt16)(((t & 0xFF00) >> 8));
 						t |= (UInt16)((t & 0xFF) << 8);
 						*(UInt16*)pDestPel = *(UInt16*)(pDestPel + 2) = *(UInt16*)(pDestPel + 4) = t;

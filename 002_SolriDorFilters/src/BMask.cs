@@ -52,16 +52,16 @@ namespace SolriDor.Filters
                     // Line operations work on rows, so the image is rotated first so that a column
                     // defect becomes a row, then rotated again afterwards.
                     image.Rotate90();
-                    image.SaveToFile("C:\\Images\\Ceph\\R90.tiff","TIFF");
+                    if (System.IO.Directory.Exists("C:\\Images\\Ceph")) image.SaveToFile("C:\\Images\\Ceph\\R90.tiff","TIFF");
                     LineBlemish(ref image, BStart, BSize,0, Bias);
-                    image.SaveToFile("C:\\Images\\Ceph\\R90B.tiff", "TIFF");
+                    if (System.IO.Directory.Exists("C:\\Images\\Ceph")) image.SaveToFile("C:\\Images\\Ceph\\R90B.tiff", "TIFF");
                     image.Rotate90();
                     break;
                 case 4:
                     image.Rotate90();
-                    image.SaveToFile("C:\\Images\\Ceph\\R90.tiff", "TIFF");
+                    if (System.IO.Directory.Exists("C:\\Images\\Ceph")) image.SaveToFile("C:\\Images\\Ceph\\R90.tiff", "TIFF");
                     LineBlemish(ref image, BStart, BSize,1, Bias);
-                    image.SaveToFile("C:\\Images\\Ceph\\R90C.tiff", "TIFF");
+                    if (System.IO.Directory.Exists("C:\\Images\\Ceph")) image.SaveToFile("C:\\Images\\Ceph\\R90C.tiff", "TIFF");
                     image.Rotate90();
                     break;
                 case 5:

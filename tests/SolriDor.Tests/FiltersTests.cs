@@ -187,6 +187,18 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void BMaskModes3And4RepairADeadRow()
+        {
+            foreach (int mode in new[] { 3, 4 })
+            {
+                PFImage image = Image(6, 5, (x, y) => y == 2 ? (ushort)0 : (ushort)(1000 + x));
+                new BMask(mode, 2, 2, 1).ApplyFilter(image);
+                Assert.Equal(6, image.Size.W);
+                Assert.Equal(1004, image.GetPixel(2, 4));
+            }
+        }
+
+        [Fact]
         public void DenoiseReplacesABrightPixelNextToTheFirstRow()
         {
             PFImage image = Image(5, 4, (x, y) => x == 1 && y == 1 ? (ushort)1400 : (ushort)1000);

@@ -339,6 +339,13 @@ static class SourcesDriver {
         }
 
         [Fact]
+        public void PrexionTakesThePatientsDateOfBirth()
+        {
+            AssertImageAcquired(Acquire("/SoftwareBridge", "PrexionSoftware", "DigitalSensor"), null);
+            Assert.Contains("1234|John|Doe|M|19800101", File.ReadAllLines(Path.Combine(_agent.Directory, "PreXionPatients.txt")));
+        }
+
+        [Fact]
         public void CarestreamOpensTheImageItAcquired()
         {
             var answers = Acquire("/SoftwareBridge", "CarestreamSoftware", "DigitalSensor");

@@ -1911,7 +1911,7 @@ namespace Acquisition_Agent.Behaviors
 
             string gender = parameters.Gender.ToLower().Contains("f") ? "F" : "M";
             string requestFile = Path.Combine(AgentSettings.PreXionSharedFolder, $"{DateTime.Now:yyyyMMddHHmmssfff}.req");
-            string requestData = $"{parameters.PreferredPatientId}, {parameters.FirstName}, {parameters.LastName}, {gender}, {parameters.DateOfBirth}, 'Example Bridge'";
+            string requestData = $"{parameters.PreferredPatientId}, {parameters.FirstName}, {parameters.LastName}, {gender}, {parameters.DateOfBirth?.ToDateTimeFromEpochMilliseconds().ToString("yyyyMMdd")}, 'Example Bridge'";
 
             if (File.Exists(requestFile))
             {

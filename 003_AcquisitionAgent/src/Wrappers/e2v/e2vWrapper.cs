@@ -434,7 +434,7 @@ namespace Acquisition_Agent.Wrappers.e2v
 
             // XRAY_SetSensorInfo - Writes Eprom info (name and 16 bytes free) on the device
             [DllImport("IO_XRayUSB_MD_VC80.dll", CallingConvention = CallingConvention.Cdecl)]
-            public static extern int XRay_SetSensorInfo(IntPtr hDevice, XRay_EEPROM_INFO EepromInfo);
+            public static extern int XRay_SetSensorInfo(IntPtr hDevice, ref XRay_EEPROM_INFO EepromInfo);
             // int XRay_SetSensorInfo(HANDLE hDevice, XRay_EEPROM_INFO & EepromInfo);
 
 

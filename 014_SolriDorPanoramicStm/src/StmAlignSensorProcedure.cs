@@ -114,7 +114,7 @@ namespace SolriDor.Panoramic.Stm
                 case StmRealTimeState.WaitingForExposureTransition:
                     // Exposure is enabled only if the step is SubStarted and the controller was
                     // Ready. RealTimeStage then becomes Pending, so a repeated Waiting signal does
-                    // not re-enable it.
+                    // not arm the controller again.
                     if (CurrentStage == StmProcedureProgress.SubStarted)
                     {
                         if (RealTimeStage == StmProcedureProgress.RealTimeReady)
@@ -131,9 +131,9 @@ namespace SolriDor.Panoramic.Stm
                             ProcedureManager.OnProcedureSignal(this, StmSignal.RealTime, rtcArgsRTC, null, null);
                         }
                         RealTimeStage = StmProcedureProgress.RealTimePending;
-                        // Directly after enabling, a DisableXRays message is also sent with the
-                        // controller's own parameters. Later branches send only this disable.
-                        cmArgsRTC.CurrentParameters.MaintenanceMessageCode = MaintenanceMessageCode.DisableXRays;
+                        // While the controller waits for the exposure, EnableXRays also goes out
+                        // with the controller's own parameters. Later branches send DisableXRays.
+                        cmArgsRTC.CurrentParameters.MaintenanceMessageCode = MaintenanceMessageCode.EnableXRays;
                         cmArgsRTC.CurrentMaintenanceParameters = args.CurrentMaintenanceParameters;
                         ProcedureManager.OnProcedureSignal(this, StmSignal.ControlModule, null, null,
                             cmArgsRTC);

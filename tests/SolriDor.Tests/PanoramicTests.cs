@@ -447,7 +447,9 @@ namespace SolriDor.Tests
             public volatile bool Exited;
             public bool EnterProcedure(MaintenanceProcedure procedure) { return true; }
             public void ExitProcedure() { Exited = true; }
-            public void OnProcedureSignal(StmBaseMaintenanceProcedure procedure, StmSignal signal, StmToRealTimeEventArgs rtcArgs, StmToSensorEventArgs scArgs = null, StmToControlModuleEventArgs cmArgs = null) { }
+            /// <summary>The messages to the control module, in order.</summary>
+            public readonly List<MaintenanceMessageCode> Messages = new List<MaintenanceMessageCode>();
+            public void OnProcedureSignal(StmBaseMaintenanceProcedure procedure, StmSignal signal, StmToRealTimeEventArgs rtcArgs, StmToSensorEventArgs scArgs = null, StmToControlModuleEventArgs cmArgs = null) { if (cmArgs != null) Messages.Add(cmArgs.CurrentParameters.MaintenanceMessageCode); }
         }
 
         [Fact]
@@ -465,6 +467,23 @@ namespace SolriDor.Tests
             procedure.OnSignalFromRealTime(new StmFromRealTimeEventArgs { CurrentState = StmRealTimeState.RealTimeReadyState });
             // The controller never reports a result: the wait ends the procedure.
             Assert.True(Until(() => manager.Exited));
+        }
+
+        [Fact]
+        public void SensorAlignmentLeavesXRaysEnabledWhileTheControllerWaitsForTheExposure()
+        {
+            ProcedureManager manager = new ProcedureManager();
+            StmAlignSensorProcedure procedure = new StmAlignSensorProcedure(manager, new SensorParameters());
+            // The procedure starts, the controller and the sensor are ready, the user runs the alignment.
+            procedure.OnSignalFromControlModule(new StmFromControlModuleEventArgs { CurrentAction = StmUserAction.StartMaintenance });
+            procedure.OnSignalFromRealTime(new StmFromRealTimeEventArgs { CurrentState = StmRealTimeState.ReceivedExposureTransition });
+            procedure.OnSignalFromSensor(new StmFromSensorEventArgs { CurrentState = StmSensorState.Ready });
+            procedure.OnSignalFromControlModule(new StmFromControlModuleEventArgs { CurrentAction = StmUserAction.PerformMaintenance });
+            manager.Messages.Clear();
+            // The controller waits for the exposure: X-rays are enabled and stay so.
+            procedure.OnSignalFromRealTime(new StmFromRealTimeEventArgs { CurrentState = StmRealTimeState.WaitingForExposureTransition });
+            Assert.Equal(MaintenanceMessageCode.EnableXRays, manager.Messages.First());
+            Assert.Equal(MaintenanceMessageCode.EnableXRays, manager.Messages.Last());
         }
     }
 }

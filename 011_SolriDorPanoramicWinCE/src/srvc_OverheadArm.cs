@@ -110,13 +110,13 @@ namespace SolriDor.Panoramic.WinCE
 
                 case ServiceStatistics.ButtonUp:
                     this.panbuttonXLeft.DrawButton(turnon);
-                    this.panbuttonYDown.DrawButton(turnon);
+                    this.panbuttonYUp.DrawButton(turnon);
                     this.panbuttonRLeft.DrawButton(turnon);
                     break;
 
                 case ServiceStatistics.ButtonDown:
                     this.panbuttonXRight.DrawButton(turnon);
-                    this.panbuttonYUp.DrawButton(turnon);
+                    this.panbuttonYDown.DrawButton(turnon);
                     this.panbuttonRRight.DrawButton(turnon);
                     break;
             }

@@ -1747,13 +1747,13 @@ namespace SolriDor.Product500
                     }
                     finally
                     {
-                        if (arg != null)
-                        {
-                            arg = null;
-                        }
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
                     }
+                }
+                if (arg != null)
+                {
+                    arg = null;
                 }
             }
             else

@@ -124,6 +124,15 @@ namespace SolriDor.Tests
                 unit.WaitForExit();
             }
             Assert.Contains("internal ERROR", WaitFor(m => m.Status == DeviceStatusType.DEVICE_ARRIVING).Text);
+
+            // A capture asked for then fails, and a second handler on the device is told as well.
+            BlockingCollection<string> alsoTold = new BlockingCollection<string>();
+            library.CurrentDevice.DeviceMessageEvent += (sender, e) => alsoTold.Add(e.SrvMessage.Text);
+            library.SendCapture(ImageMode.ANIMAGE);
+            Assert.Contains("Acquisition FAILED", WaitFor(m => m.Command == "CAPTURE").Text);
+            string told;
+            while (alsoTold.TryTake(out told, 10000) && !told.Contains("Acquisition FAILED")) { }
+            Assert.Contains("Acquisition FAILED", told);
         }
 
         private void UsbSensorWorksOnTheSdk(string family)

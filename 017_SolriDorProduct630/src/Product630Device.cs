@@ -421,14 +421,11 @@ namespace SolriDor.Product630
                             VDX630DeviceTraceSource.TraceEvent(TraceEventType.Error, 10, "Product630: FireDeviceMessageArrivedEvent: Exception: {0}", ex.Message.ToString());
                         }
                     }
+                }
 
-                    finally
-                    {
-                        if (arg != null)
-                        {
-                            arg = null;
-                        }
-                    }
+                if (arg != null)
+                {
+                    arg = null;
                 }
             }
         }

@@ -2433,8 +2433,9 @@ namespace SolriDor.ProductPAN
                         else
                             MelraviaTrace.TraceException("FireDeviceMessageArrivedEvent: Exception: ", ex);
                     }
-                    finally { if (arg != null) arg = null; System.GC.Collect(); System.GC.WaitForPendingFinalizers(); }
+                    finally { System.GC.Collect(); System.GC.WaitForPendingFinalizers(); }
                 }
+                if (arg != null) arg = null;
             }
             else
             {

@@ -118,10 +118,13 @@ namespace SolriDor.Tests
         {
             IdValueData<ushort> sensorType = (IdValueData<ushort>)(ushort)5;
             Assert.Equal(5, sensorType.ID);
-            sensorType.Changed += (sender, e) => { throw new InvalidOperationException("refused"); };
+            System.Collections.Generic.List<bool> recoveries = new System.Collections.Generic.List<bool>();
+            sensorType.Changed += (sender, e) => { recoveries.Add(e.IsRecovery); throw new InvalidOperationException("refused"); };
 
-            Assert.Throws<IdData<IdValueData<ushort>.IdType>.InvalidIdException>(() => sensorType.ID = 7);
+            Assert.Throws<IdData<IdValueData<ushort>.IdType>.InvalidEventHandlingException>(() => sensorType.ID = 7);
             Assert.Equal(5, sensorType.ID);
+            // The handler hears the change and then its undoing.
+            Assert.Equal(new[] { false, true }, recoveries);
         }
 
         [TypeConverter(typeof(PropertySorter))]

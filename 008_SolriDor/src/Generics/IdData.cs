@@ -81,8 +81,8 @@ namespace SolriDor.Generics {
 								// try to write really
 								_id = value;
 								// try to call event
-								OnChangeEvent(eArgs);
 								_eventflag = true;
+								OnChangeEvent(eArgs);
 							}
 						}
 						catch(Exception ex) {

@@ -127,6 +127,17 @@ namespace SolriDor.Tests
             Assert.Equal(new[] { false, true }, recoveries);
         }
 
+        [Fact]
+        public void MultiStreamReadsWhatIsWrittenAfterItWasReadToTheEnd()
+        {
+            MultiStream stream = new MultiStream(new MemoryStream(new byte[] { 1, 2 }));
+            byte[] buffer = new byte[4];
+            Assert.Equal(2, stream.Read(buffer, 0, 4));
+            stream.Write(new byte[] { 3 }, 0, 1);
+            Assert.Equal(1, stream.Read(buffer, 0, 4));
+            Assert.Equal(3, buffer[0]);
+        }
+
         [TypeConverter(typeof(PropertySorter))]
         public class SortedProperties
         {

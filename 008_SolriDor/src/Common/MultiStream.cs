@@ -303,8 +303,8 @@ namespace SolriDor.Common
 			lock (this)
 			{
 				streams.Add (stream);
-				if (streams.Count == 1)
-					current_index = 0;
+				if (current_index == -1)
+					current_index = streams.Count - 1;
 			}
 		}
 

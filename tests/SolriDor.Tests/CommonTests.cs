@@ -128,6 +128,21 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void SensorParametersAreReadBackAsWritten()
+        {
+            // As the control-module manager sends them to the panel and reads the panel's.
+            SolriDor.ProductPAN.SensorParameters parameters = new SolriDor.ProductPAN.SensorParameters();
+            parameters.Reset();
+            Assert.Equal(parameters, SolriDor.ProductPAN.SensorParameters.Parse(parameters.ToString()));
+            parameters.Type = "Panoramic";
+            parameters.SerialNumber = "PAN 1042";
+            parameters.SetFirmwareVersion("1642241");
+            parameters.Calibrated = true;
+            parameters.AverageGain = 7;
+            Assert.Equal(parameters, SolriDor.ProductPAN.SensorParameters.Parse(parameters.ToString()));
+        }
+
+        [Fact]
         public void MultiStreamReadsWhatIsWrittenAfterItWasReadToTheEnd()
         {
             MultiStream stream = new MultiStream(new MemoryStream(new byte[] { 1, 2 }));

@@ -17,7 +17,9 @@ namespace SolriDor.ProductPAN
 				output += ExtensionMethods.Delimiter;
 			output += value;
 		}
-		private const string EmptyString = "";
+		// Stands for an empty text, which would otherwise leave no field of its own. A text's
+		// '%' and spaces are sent as "%25" and "%20", so no text is sent as a lone '%'.
+		private const string EmptyString = "%";
 		private static string GetValue(ref string input)
 		{
 			if (String.IsNullOrEmpty(input))
@@ -73,6 +75,8 @@ namespace SolriDor.ProductPAN
 		{
 			if (String.IsNullOrEmpty(value))
 				value = ExtensionMethods.EmptyString;
+			else
+				value = value.Replace("%", "%25").Replace(ExtensionMethods.Delimiter, "%20");
 			ExtensionMethods.SetValue(value, ref output);
 		}
 		internal static void SetNextValue(this string type, DateTime value, ref string output)
@@ -122,6 +126,8 @@ namespace SolriDor.ProductPAN
 			string value = ExtensionMethods.GetValue(ref input);
 			if (value == ExtensionMethods.EmptyString)
 				value = String.Empty;
+			else
+				value = value.Replace("%20", ExtensionMethods.Delimiter).Replace("%25", "%");
 			return value;
 		}
 		internal static DateTime GetNextValue(this DateTime type, ref string input)

@@ -153,6 +153,18 @@ namespace SolriDor.Tests
             Assert.Equal(3, buffer[0]);
         }
 
+        [Fact]
+        public void ClosingAMultiStreamDisposesItsSubstreams()
+        {
+            MemoryStream read = new MemoryStream(new byte[] { 1, 2 }), unread = new MemoryStream(new byte[] { 3 });
+            MultiStream stream = new MultiStream(new Stream[] { read, new MemoryStream(new byte[] { 4 }) }) { DisposeOnRelease = true };
+            stream.Read(new byte[1], 0, 1);
+            stream.Close();
+            Assert.False(read.CanRead);
+            new MultiStream(unread) { DisposeOnRelease = true }.Dispose();
+            Assert.False(unread.CanRead);
+        }
+
         [TypeConverter(typeof(PropertySorter))]
         public class SortedProperties
         {

@@ -226,7 +226,7 @@ namespace SolriDor.Common
 				if (streams.Count == 0)
 					return;
 
-				Stream current = Current;
+				Stream current = current_index == -1 ? null : (Stream) streams [current_index];
 				while (streams.Count > 0) {
 					Stream stream = (Stream) streams [0];
 					if (current == stream)
@@ -258,19 +258,19 @@ namespace SolriDor.Common
 
 		~MultiStream ()
 		{
-			Dispose (true);
+			Dispose (false);
 		}
 
 		/// <summary>
 		/// Calls implemented Stream.Dispose (bool) method.
 		/// </summary>
-		protected override void Dispose (bool is_finalizing)
+		protected override void Dispose (bool disposing)
 		{
 			try
 			{
 				Current = null;
 			
-				if (is_finalizing)
+				if (!disposing)
 					dispose_on_release = false;
 
 				Release ();
@@ -288,7 +288,7 @@ namespace SolriDor.Common
 			try
 			{;
 				GC.SuppressFinalize (this);
-				Dispose (false);
+				Dispose (true);
 			}
 			catch (Exception)
 			{

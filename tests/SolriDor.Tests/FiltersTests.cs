@@ -124,6 +124,23 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void EightBitTiffOfAnOddWidthLoadsRowByRow()
+        {
+            // Width 5: 8 bytes a row at 8 bits, 12 at 16 bits.
+            byte[] data = new byte[3 * 8];
+            for (int y = 0; y < 3; y++)
+                for (int x = 0; x < 5; x++)
+                    data[y * 8 + x] = (byte)(y * 50 + x);
+            using (MemoryStream stream = new MemoryStream())
+            {
+                new PFImage(data, 8, 0, 3, 5, 2, ImageChromaticity.Monochrome, false).SaveToTiff(stream, 10416, 10416);
+                stream.Position = 0;
+                PFImage read = new PFImage(stream, "TIFF");
+                Assert.Equal((2 * 50 + 4) << 8, read.GetPixel(2, 4));
+            }
+        }
+
+        [Fact]
         public void BlocksStartAtTheRowAsked()
         {
             // Each pixel's high byte is its row.

@@ -204,8 +204,8 @@ namespace SolriDor.Filters {
 			}
 		}
 		/// <summary>
-		/// This uses the same field packing as the little-endian variant, with the packed value
-		/// passed through p3 before it is stored.
+		/// This uses the same field packing as the little-endian variant, with the two bytes of the
+		/// packed value p3 swapped before it is stored.
 		/// </summary>
 		private unsafe static void __BmpBigEndianHelperRGB16(Byte* pDstData, Int32 dstStride, UInt16* pSrcData, UInt16 height, UInt16 width, UInt16 width32, SByte gain, SByte size1, SByte size2) {
 			Int32	shift1	= gain - (16 - size1);
@@ -230,7 +230,7 @@ namespace SolriDor.Filters {
 						p1	= ((UInt32)(*pDstRow) << shift1) & mask1;
 						p2	= ((UInt32)(*pDstRow) << shift2) & mask2;
 						p3	= (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
-						*(UInt16*)pDestPel = (UInt16)((p3 & 0xFF00) | (p3 & 0xFF));
+						*(UInt16*)pDestPel = (UInt16)(((p3 & 0xFF00) >> 8) | ((p3 & 0xFF) << 8));
 						pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);
 						pDestPel			+= numBytes;
 					}
@@ -249,7 +249,7 @@ namespace SolriDor.Filters {
 						p1	= ((UInt32)(*pDstRow) >> shift1) & mask1;
 						p2	= ((UInt32)(*pDstRow) << shift2) & mask2;
 						p3	= (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
-						*(UInt16*)pDestPel = (UInt16)((p3 & 0xFF00) | (p3 & 0xFF));
+						*(UInt16*)pDestPel = (UInt16)(((p3 & 0xFF00) >> 8) | ((p3 & 0xFF) << 8));
 						pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);
 						pDestPel			+= numBytes;
 					}
@@ -268,7 +268,7 @@ namespace SolriDor.Filters {
 						p1	= ((UInt32)(*pDstRow) << shift1) & mask1;
 						p2	= ((UInt32)(*pDstRow) >> shift2) & mask2;
 						p3	= (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
-						*(UInt16*)pDestPel = (UInt16)((p3 & 0xFF00) | (p3 & 0xFF));
+						*(UInt16*)pDestPel = (UInt16)(((p3 & 0xFF00) >> 8) | ((p3 & 0xFF) << 8));
 						pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);
 						pDestPel			+= numBytes;
 					}
@@ -287,7 +287,7 @@ namespace SolriDor.Filters {
 					p1	= ((UInt32)(*pDstRow) >> shift1) & mask1;
 					p2	= ((UInt32)(*pDstRow) >> shift2) & mask2;
 					p3	= (UInt16)(p2 | p1 << shiftR2 | p2 << shiftR1);
-					*(UInt16*)pDestPel = (UInt16)((p3 & 0xFF00) | (p3 & 0xFF));
+					*(UInt16*)pDestPel = (UInt16)(((p3 & 0xFF00) >> 8) | ((p3 & 0xFF) << 8));
 					pDstRow				= (UInt16*)((Byte*)pDstRow + numBytes);
 					pDestPel			+= numBytes;
 				}
@@ -620,8 +620,7 @@ namespace SolriDor.Filters {
 					Byte*	pDestPel = pDstData;
 					while (pDstRow < pSrcRowHi) {
 						UInt16 t = (UInt16)((*pDstRow << gain) & maxVal16);
-						t = (UInt16)(((t & 0xFF00) >> 8));
-						t |= (UInt16)((t & 0xFF) << 8);
+						t = (UInt16)(((t & 0xFF00) >> 8) | ((t & 0xFF) << 8));
 						*(UInt16*)pDestPel = *(UInt16*)(pDestPel + 2) = *(UInt16*)(pDestPel + 4) = t;
 						pDstRow				= (UInt16*)((Byte*)pDstRow + 2);
 						pDestPel			+= numBytes;
@@ -638,8 +637,7 @@ namespace SolriDor.Filters {
 				Byte*	pDestPel = pDstData;
 				while (pDstRow < pSrcRowHi) {
 					UInt16 t = (UInt16)((*pDstRow >> gain) & maxVal16);
-					t = (UInt16)(((t & 0xFF00) >> 8));
-					t |= (UInt16)((t & 0xFF) << 8);
+					t = (UInt16)(((t & 0xFF00) >> 8) | ((t & 0xFF) << 8));
 					*(UInt16*)pDestPel = *(UInt16*)(pDestPel + 2) = *(UInt16*)(pDestPel + 4) = t;
 					pDstRow				= (UInt16*)((Byte*)pDstRow + 2);
 					pDestPel			+= numBytes;
@@ -847,10 +845,8 @@ namespace SolriDor.Filters {
 					// remove bitmap Header
 					unsafe {
 						fixed (byte *pOld = Pixels, pNew = tempPixels) {
-							// The header offset is rounded down to a multiple of 4 bytes, so
-							// copying starts at the dword boundary at or before the header end. A
-							// header of 54 starts the copy at byte 52.
-							UInt32*		pc	= (UInt32*)(pOld + (HeaderLength >> 2) * 4);
+							// Copying starts right after the header, whatever its length.
+							UInt32*		pc	= (UInt32*)(pOld + HeaderLength);
 							UInt32*		pn	= (UInt32*)pNew;
 							for ( ; pn < (UInt32*)pNew + _size.H * NumLineDWords; pn++) {
 								*pn		= *pc;

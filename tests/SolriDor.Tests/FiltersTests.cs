@@ -141,6 +141,19 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void ResizeByOneDropsAHeaderOf54Bytes()
+        {
+            PFImage plain = Image(3, 2, (x, y) => (ushort)(1000 + 10 * y + x));
+            byte[] data = new byte[54 + plain.Pixels.Length];
+            plain.Pixels.CopyTo(data, 54);
+            PFImage image = new PFImage(data, 16, 54, 2, 3, plain.NumLineDWords, ImageChromaticity.Monochrome, false);
+            image.ResizeImage(2000, 1);
+            Assert.Equal(0u, image.HeaderLength);
+            Assert.Equal(1000, image.GetPixel(0, 0));
+            Assert.Equal(1012, image.GetPixel(1, 2));
+        }
+
+        [Fact]
         public void BlocksStartAtTheRowAsked()
         {
             // Each pixel's high byte is its row.

@@ -285,14 +285,22 @@ namespace SolriDor.Wizard
 			}
 
 			string[] init;
-			// Every file in the directory is loaded as XML, whatever its extension.
+			// Every file in the directory is loaded as XML, whatever its extension; one that is not
+			// XML holds no name and is passed over.
 			init= System.IO.Directory.GetFiles(Rules.MelraviaDevicesDirectory);
 
 			foreach (string st in init)
 			{
 				XmlDocument xmlDoc;
                 xmlDoc = XmlManager.CreateXmlDocument();
-				xmlDoc.Load(st);
+				try
+				{
+					xmlDoc.Load(st);
+				}
+				catch( XmlException )
+				{
+					continue;
+				}
 				XmlNodeList list;
 				list = xmlDoc.SelectNodes("/Configuration/Device/Attribute");
 				foreach(XmlNode nav in list)

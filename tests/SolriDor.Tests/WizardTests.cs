@@ -214,6 +214,8 @@ namespace SolriDor.Tests
         [Fact]
         public void New600IsSaved()
         {
+            // A file in the devices folder that is not a device file is passed over.
+            File.WriteAllText(Path.Combine(Rules.MelraviaDevicesDirectory, "notes.txt"), "not a device file");
             AddNew_Device wizard = NewDevice("600", "Sensor 600");
             Next(wizard);
             Assert.Equal("AddNew_StepSave", wizard.CurrentPage.Name);

@@ -352,14 +352,22 @@ namespace SolriDor.Wizard
             if (!Directory.Exists(Rules.MelraviaDevicesDirectory))
                 Directory.CreateDirectory(Rules.MelraviaDevicesDirectory);
             string[] deviceList = Directory.GetFiles(Rules.MelraviaDevicesDirectory);
-            // Every file is loaded as XML, and each /Configuration/Device/Attribute node whose
+            // Every file is loaded as XML (one that is not XML holds no name and is passed over),
+            // and each /Configuration/Device/Attribute node whose
             // Name attribute equals the entered text raises a message. The comparison is
             // case-sensitive, several matches show several messages, and leaving the box is
             // blocked.
             foreach (string device in deviceList)
             {
                 XmlDocument xmlDocument = Common.XmlManager.CreateXmlDocument();
-                xmlDocument.Load(device);
+                try
+                {
+                    xmlDocument.Load(device);
+                }
+                catch (XmlException)
+                {
+                    continue;
+                }
                 XmlNodeList nodeList = xmlDocument.SelectNodes("/Configuration/Device/Attribute");
                 foreach (XmlNode xmlNode in nodeList)
                 {

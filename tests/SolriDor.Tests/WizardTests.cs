@@ -231,6 +231,7 @@ namespace SolriDor.Tests
         public void ExistingUnitConnectsReadsItsSerialNumberAndIsSaved()
         {
             StartUnit();
+            File.WriteAllText(Path.Combine(Rules.MelraviaDevicesDirectory, "notes.txt"), "not a device file");
             AddExisting_Device wizard = Choose<AddExisting_Device>("rbExistingDevice");
             Control step3 = wizard.CurrentPage;
             Type(step3, "textBoxName", "Sensor 500");

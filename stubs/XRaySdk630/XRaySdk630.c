@@ -1,6 +1,7 @@
 /*
  * Stand-in for the 630 sensor vendor's native X-ray SDK, the library RalteRel.Device630 (018)
- * calls. One simulated USB sensor is plugged unless XRAY630_PLUGGED=0 is set. Arming starts an
+ * calls. One simulated USB sensor is plugged unless XRAY630_PLUGGED=0 is set (XRAY630_PLUGGED=2
+ * reports two plugged sensors, the search listing the first). Arming starts an
  * exposure that lasts XRAY630_EXPOSURE_MS (default 1000) ms; then the X-ray event fires and a
  * generated 16-bit image (a uniform exposure with a darker frame, width x height of the current
  * parameters, halved when binning) is ready. Disarming cancels a waiting acquisition.
@@ -92,7 +93,8 @@ int XRay_SearchDevices(XRay_DEVICE_INFO *info, int maxCount)
     strcpy(info->DeviceID, SENSOR_ID);
     info->ProductType = 630;
     info->ProductSpeed = 2;
-    return 1;
+    const char *count = getenv("XRAY630_PLUGGED");
+    return count != NULL && atoi(count) > 1 ? atoi(count) : 1;
 }
 
 int XRay_OpenDevice(const char *deviceId, void **handle)

@@ -1014,9 +1014,11 @@ namespace SolriDor.Product630
                     {
                         Status = DeviceStatusType.Closed;
                     }
+                    // The search opens the one sensor left afresh and loads its calibration.
                     if (DeviceInfo.Numdevices == 1)
                     {
-                        Status = DeviceStatusType.Opened;
+                        Driver.CloseDevice();
+                        Status = DeviceStatusType.Searching;
                     }
                     result = true;
                     break;
@@ -1109,8 +1111,8 @@ namespace SolriDor.Product630
                     break;
             }
 
-                // Handlers are called directly here, without the per-handler exception handling in
-                // FireDeviceMessageArrivedEvent. A throwing handler stops the loop.
+                // Handlers are called directly here, not through FireDeviceMessageArrivedEvent. A
+                // throwing handler is traced, and the remaining handlers still run.
                 if (m_deviceMessageHandler != null)
                 {
                     if (result)
@@ -1122,7 +1124,15 @@ namespace SolriDor.Product630
 
                             if (handler != null)
                             {
-                                handler(this, new DeviceMessageArgs(dev_prod));
+                                try
+                                {
+                                    handler(this, new DeviceMessageArgs(dev_prod));
+                                }
+                                catch (System.Exception ex)
+                                {
+                                    VDX630DeviceTraceSource.TraceEvent(TraceEventType.Error, 14,
+                                        "Product630: device message handler exception: {0}", ex.Message);
+                                }
                             }
                         }
                         result = false;
@@ -1157,7 +1167,7 @@ namespace SolriDor.Product630
         }
 
         /// <summary>
-        /// Driver must not be null here. DeviceCaptureCancel dereferences it first.
+        /// Driver must not be null here.
         /// </summary>
         public override CommandResult DeviceCaptureClose()
         {
@@ -1490,10 +1500,11 @@ namespace SolriDor.Product630
 
            
             // If arming fails, the thread exits before the try block, so no message is sent and
-            // the status is unchanged.
+            // the status is unchanged; a dark-field calibration is armed again by the next heartbeat.
             bool result = Driver.ArmSensor();
             if (!result)
             {
+                CalibrationInProgress = false;
                 CaptureThread = null;
                 return;
             }
@@ -1867,7 +1878,15 @@ namespace SolriDor.Product630
 
                             if (handler != null)
                             {
-                                handler(this, new DeviceMessageArgs(dev_img));
+                                try
+                                {
+                                    handler(this, new DeviceMessageArgs(dev_img));
+                                }
+                                catch (System.Exception ex)
+                                {
+                                    VDX630DeviceTraceSource.TraceEvent(TraceEventType.Error, 14,
+                                        "Product630: device message handler exception: {0}", ex.Message);
+                                }
                             }
                         }
 
@@ -1887,7 +1906,7 @@ namespace SolriDor.Product630
         /// <summary>
         /// Disarms the sensor first, so that a blocked WaitForImage returns. It then waits up to
         /// 1.1 s for the capture thread, and always sends an ImageCancelled CLOSE message, even
-        /// when no capture was running. Driver must not be null here.
+        /// when no capture was running or there is no driver.
         /// </summary>
         public override CommandResult DeviceCaptureCancel()
         {
@@ -1895,7 +1914,8 @@ namespace SolriDor.Product630
             try
             {
                 Monitor.Enter(armLock, ref lockTaken);
-                Driver.DisarmSensor();
+                if (Driver != null)
+                    Driver.DisarmSensor();
                 if (CaptureThread != null)
                 {
                     CaptureThread.Join(1100);
@@ -1927,7 +1947,15 @@ namespace SolriDor.Product630
 
                             if (handler != null)
                             {
-                                handler(this, new DeviceMessageArgs(dev_img));
+                                try
+                                {
+                                    handler(this, new DeviceMessageArgs(dev_img));
+                                }
+                                catch (System.Exception ex)
+                                {
+                                    VDX630DeviceTraceSource.TraceEvent(TraceEventType.Error, 14,
+                                        "Product630: device message handler exception: {0}", ex.Message);
+                                }
                             }
                         }
                     }
@@ -1982,12 +2010,13 @@ namespace SolriDor.Product630
             }
             if (param == "LOADCALFILE")
             {
+                lock (deviceLock)
                 if (Status == DeviceStatusType.Opened)
                 {
                     if (Driver != null)
                     {
-                        // Pauses polling while Driver is briefly null. The heartbeat thread is not
-                        // holding deviceLock here.
+                        // Pauses polling while Driver is briefly null. deviceLock is held, so a
+                        // poll under way has ended first.
                         StopHeartbeat = true;
                         Driver.Close();
                         Driver = null;
@@ -1995,6 +2024,7 @@ namespace SolriDor.Product630
                         if (!Driver.Create(""))
                         {
                             Driver = null;
+                            StopHeartbeat = false;
                             return CommandResult.Failure;
                         }
                         Status = DeviceStatusType.WaitForPlugin;
@@ -2005,6 +2035,7 @@ namespace SolriDor.Product630
             }
             if (param == "UNLOADCALFILE")
             {
+                lock (deviceLock)
                 if (Status == DeviceStatusType.Opened)
                 {
                     if (Driver != null)
@@ -2016,6 +2047,7 @@ namespace SolriDor.Product630
                         if (!Driver.Create(""))
                         {
                             Driver = null;
+                            StopHeartbeat = false;
                             return CommandResult.Failure;
                         }
                         Status = DeviceStatusType.WaitForPlugin;

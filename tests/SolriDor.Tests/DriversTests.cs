@@ -227,6 +227,59 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void Product630KeepsWorkingWhenAHandlerOfItsMessagesThrows()
+        {
+            WriteDevice("630", "<Attribute XRayTimeout=\"20\"/><Attribute CalBypass=\"True\"/><Attribute VerticalFlip=\"False\"/>");
+            Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("Sensor630"));
+            WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.Opened);
+            // A second handler on the device that fails: the capture and the status polls go on.
+            library.CurrentDevice.DeviceMessageEvent += (sender, e) => { throw new InvalidOperationException("handler"); };
+
+            CaptureDeliversFilteredImage();
+            Environment.SetEnvironmentVariable("XRAY630_PLUGGED", "0");
+            WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.Closed);
+        }
+
+        [Fact]
+        public void Product630OpensTheSensorLeftWhenASecondIsUnplugged()
+        {
+            WriteDevice("630", "<Attribute XRayTimeout=\"20\"/><Attribute CalBypass=\"True\"/><Attribute VerticalFlip=\"False\"/>");
+            // Two sensors at the search, then one of them is unplugged.
+            Environment.SetEnvironmentVariable("XRAY630_PLUGGED", "2");
+            Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("Sensor630"));
+            WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.InvalidHardware);
+
+            Environment.SetEnvironmentVariable("XRAY630_PLUGGED", null);
+            WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.Opened);
+            CaptureDeliversFilteredImage();
+        }
+
+        [Fact]
+        public void Product630TakesItsFastTransferDarkImageOnceTheSensorArms()
+        {
+            // The stand-in sensor's calibration file (serial 1A2B3 is 107187), without its dark image.
+            WriteDevice("630", "<Attribute XRayTimeout=\"20\"/><Attribute FastTransfer=\"True\"/>");
+            Directory.CreateDirectory(Rules.MelraviaSensors630Directory);
+            File.WriteAllBytes(Rules.MelraviaSensors630Directory + "107187_CAL.raw", new byte[1000 * 1300 * 2]);
+            Assert.Equal(MelraviaLibraryErrorCode.Success, library.SelectDevice("Sensor630"));
+
+            // The heartbeat after this status arms the sensor for the dark image; it is unplugged then.
+            WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.MissingSensorCalFile);
+            Environment.SetEnvironmentVariable("XRAY630_PLUGGED", "0");
+            Thread.Sleep(2500);
+            Environment.SetEnvironmentVariable("XRAY630_PLUGGED", null);
+            WaitFor(m => m.Command == "STATUS" && m.Status == DeviceStatusType.Opened);
+            Assert.True(File.Exists(Rules.MelraviaSensors630Directory + "107187_CAL.dk"));
+        }
+
+        [Fact]
+        public void Product630WithoutADriverIsDisposed()
+        {
+            // Made without a device file, as the wizard makes a 600: there is no sensor to disarm.
+            new Product630Device().Dispose();
+        }
+
+        [Fact]
         public void Product600WorksOnTheSdkAndReportsTheUnpluggedSensor()
         {
             UsbSensorWorksOnTheSdk("600");

@@ -310,9 +310,11 @@ namespace SolriDor.Panoramic.Stm
                     break;
 
                 case StmSensorState.SensorPreparationInProgress:
-                    // Preparation in progress is expected only as a continuation. The first report
-                    // of it in this state is treated as an open-jaw procedural warning.
-                    if (StmSensorState.SensorPreparationInProgress != this.StateManager.LastSystemState.SensorState)
+                    // Preparation in progress is expected only as a continuation of the sensor's
+                    // Ready, with which this state is entered, or of an earlier report. After any
+                    // other state it is treated as an open-jaw procedural warning.
+                    if (StmSensorState.SensorPreparationInProgress != this.StateManager.LastSystemState.SensorState &&
+                        StmSensorState.Ready != this.StateManager.LastSystemState.SensorState)
                     {
                         StmStateManager.StmTraceSource.TraceEvent(TraceEventType.Error, 2213, "StmSensorState is {0}", args.CurrentState);
 
@@ -331,7 +333,7 @@ namespace SolriDor.Panoramic.Stm
                     }
                     else
                     {
-                        // A repeated report is only recorded, without asking for a transition.
+                        // A first or repeated report is only recorded, without asking for a transition.
                         this.UpdateVerifySystem(StmSignal.Sensor, (int)args.CurrentState, 0, false);
                     }
 

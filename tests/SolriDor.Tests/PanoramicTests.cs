@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using SolriDor.Common;
 using SolriDor.Panoramic.ControlModuleManager;
@@ -252,6 +253,29 @@ namespace SolriDor.Tests
             // The controller ends the exposure; the sensor cools down.
             Assert.True(WaitForCommand(sensor.Received, StmCommandToSensor.StopImaging), Describe());
             Assert.True(WaitFor(StmDriverState.AcquisitionSetup, () => Sensor(StmSensorState.OnAirCooling)), Describe());
+        }
+
+        [Fact]
+        public void SensorPreparingInMotionToReadyIsNotTakenForAnOpenJaw()
+        {
+            StmStateManager machine = new StmStateManager();
+            var states = (Dictionary<StmDriverState, StmBaseState>)typeof(StmStateManager).GetField("StateTable", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(machine);
+            // The motion to entry/exit hands over with the sensor ready.
+            machine.LastSystemState.SensorState = StmSensorState.Ready;
+            machine.LastSystemState.DriverState = StmDriverState.AcquisitionMotionToReady;
+            states[StmDriverState.AcquisitionMotionToReady].InitializeState();
+            try
+            {
+                // The sensor answers the preparation request: in progress, then prepared.
+                states[StmDriverState.AcquisitionMotionToReady].SignalHandlerFromSensor(new StmFromSensorEventArgs { CurrentState = StmSensorState.SensorPreparationInProgress });
+                states[StmDriverState.AcquisitionMotionToReady].SignalHandlerFromSensor(new StmFromSensorEventArgs { CurrentState = StmSensorState.SensorPrepared });
+                Assert.Equal(StmDriverState.AcquisitionMotionToReady, machine.LastSystemState.DriverState);
+                Assert.Equal(StmSensorState.SensorPrepared, machine.LastSystemState.SensorState);
+            }
+            finally
+            {
+                states[machine.LastSystemState.DriverState].FinalizeState();
+            }
         }
 
         [Fact]

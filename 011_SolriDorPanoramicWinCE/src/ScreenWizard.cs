@@ -45,6 +45,7 @@ public class ScreenWizard : UserControl
         // 
         resources.ApplyResources(this.btnClose, "btnClose");
         this.btnClose.Name = "btnClose";
+        this.btnClose.Selected = true;
         // 
         // ScreenWizard
         // 
@@ -60,8 +61,7 @@ public class ScreenWizard : UserControl
     #endregion
 
     /// <summary>
-    /// Public so the host can attach a Click handler; the button raises Click only after its
-    /// Selected property is set to true.
+    /// Public so the host can attach a Click handler; the button is selected, so it raises Click.
     /// </summary>
     public PanButton btnClose;
 }

@@ -227,6 +227,16 @@ namespace SolriDor.Tests
         }
 
         [Fact]
+        public void WizardCloseButtonRaisesTheHostsClick()
+        {
+            ScreenWizard wizard = Screen<ScreenWizard>("scrnWizard");
+            bool clicked = false;
+            wizard.btnClose.Click += (sender, e) => clicked = true;
+            p.Press(wizard.btnClose);
+            Assert.True(clicked);
+        }
+
+        [Fact]
         public void PreviewOpensAndItsAcceptanceGoesToStateMachine()
         {
             p.FromStm(new StmToControlModuleEventArgs(StmCommandToControlModule.StmPreviewCompleteHelpOn));

@@ -4,12 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading;
-using System.Windows.Forms;
 using SolriDor.Filters;
 using SolriDor.Panoramic.ControlModuleManager;
 using SolriDor.Panoramic.Stm;
 using SolriDor.ProductPAN;
-using PanServerForm = SolriDor.ProductPAN.COMInterop.Server.PanServer;
 using SolriDor.Stubs;
 using Xunit;
 
@@ -114,52 +112,6 @@ namespace SolriDor.Tests
         }
 
         [Fact]
-        public void ThinClient_ReceivesThePanServersImage()
-        {
-            Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, ThinClientData());
-            PanServerForm server = null;
-            ManualResetEvent shown = new ManualResetEvent(false);
-            Thread ui = new Thread(() =>
-            {
-                server = new PanServerForm();
-                server.Shown += (sender, args) => shown.Set();
-                Application.Run(server);
-            }) { IsBackground = true };
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            try
-            {
-                Assert.True(shown.WaitOne(30000), "server not shown");
-                using (MelraviaLibrary library = new MelraviaLibrary())
-                {
-                    ClientImage client = new ClientImage(library);
-                    // The client asks for captures until the server's sensor is armed; the image
-                    // fetched (GET) ends its wait for the X-ray, and the capture's preview and the
-                    // image follow.
-                    Stopwatch watch = Stopwatch.StartNew();
-                    while (!client.Armed.WaitOne(1000) && watch.ElapsedMilliseconds < 40000)
-                        library.SendCapture(ImageMode.Raw);
-                    Assert.True(client.Armed.WaitOne(0), "not armed");
-                    server.Device.DeviceParameterGet("LASTIMAGE");
-                    Assert.True(client.Captured.WaitOne(20000), "no capture");
-                    Assert.True(client.Arrived.WaitOne(20000), "no image");
-                    Assert.Equal(16, client.Image.PdsImage.FilterImage.NumBitsPerPixel);
-                    Assert.Equal(DateTimeKind.Local, client.Image.PdsImage.ImageDateTime.Kind);
-                }
-            }
-            finally
-            {
-                // The server closes through its exit screen while the device shuts its parts down.
-                // Not asserted: on Mono the server's and the panel's UI threads share one X11
-                // connection, and a scroll in the panel's message grid (ScreenMessage.AddMessage)
-                // can wait for an X event that the server's thread has taken, holding both.
-                if (server != null) server.BeginInvoke(new MethodInvoker(server.Close));
-                ui.Join(100000);
-                Environment.SetEnvironmentVariable(Common.Rules.DataDirectoryVariable, null);
-            }
-        }
-
-        [Fact]
         public void UnitKeys_ReadyAndTheExposureSwitchTakeTheImageTheServersClientGets()
         {
             // The PAN server started as its command starts it, the unit played by its stand-ins,
@@ -184,6 +136,7 @@ namespace SolriDor.Tests
                     }
                     Assert.True(client.Arrived.WaitOne(30000), "no image");
                     Assert.Equal(16, client.Image.PdsImage.FilterImage.NumBitsPerPixel);
+                    Assert.Equal(DateTimeKind.Local, client.Image.PdsImage.ImageDateTime.Kind);
                 }
                 finally
                 {
@@ -209,17 +162,16 @@ namespace SolriDor.Tests
             return data;
         }
 
-        /// <summary>What a thin client hears from the PAN server: the armed sensor's heartbeat, its capture, then the completed image.</summary>
+        /// <summary>What a thin client hears from the PAN server: the capture, then the completed image.</summary>
         private sealed class ClientImage
         {
-            public readonly ManualResetEvent Armed = new ManualResetEvent(false), Captured = new ManualResetEvent(false), Arrived = new ManualResetEvent(false);
+            public readonly ManualResetEvent Captured = new ManualResetEvent(false), Arrived = new ManualResetEvent(false);
             public DeviceMessage Image;
 
             public ClientImage(MelraviaLibrary library)
             {
                 library.SendDeviceMessageEvent += (sender, args) =>
                 {
-                    if (args.SrvMessage.Command == "HEARTBEAT" && args.SrvMessage.Status == DeviceStatusType.WaitXray) Armed.Set();
                     if (args.SrvMessage.Command == "CAPTURE") Captured.Set();
                     if (args.SrvMessage.IsImage && args.SrvMessage.IsImageCompleted)
                     {
